@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class BookBaseController : MonoBehaviour
+{
+    public CollectionDetailModel model;
+    public GameObject unit;
+
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+
+/// <summary>
+/// ユニットとの交流
+/// </summary>
+public class UnitDetailPage : PageRoot
+{
+	#region 標準メソッド
+	protected override void onOpen(params object[] parameters)
+	{
+	}
+
+	protected override void onClose()
+	{
+	}
+
+	protected override void onSuspend()
+	{
+	}
+
+	protected override void onResume(params object[] parameters)
+	{
+	}
+	#endregion
+
+	void OnGUI()
+	{
+	}
+}

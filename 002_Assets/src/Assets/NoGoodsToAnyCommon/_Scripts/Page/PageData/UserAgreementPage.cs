@@ -1,0 +1,26 @@
+using UnityEngine;
+
+
+/// <summary>
+/// 利用規約
+/// </summary>
+public class UserAgreementPage : PageRoot
+{
+	#region 標準メソッド
+	protected override void onOpen(params object[] parameters)
+	{
+	}
+
+	protected override void onClose()
+	{
+	}
+
+	protected override void onSuspend()
+	{
+	}
+
+	protected override void onResume( params object[] parameters)
+	{
+	}
+	#endregion
+}

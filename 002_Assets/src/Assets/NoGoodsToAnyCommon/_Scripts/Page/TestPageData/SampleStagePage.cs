@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class SampleStagePage : PageRoot
+{
+	#region 標準メソッド
+	protected override void onOpen(params object[] parameters)
+	{
+	}
+
+	protected override void onClose()
+	{
+	}
+
+	protected override void onSuspend()
+	{
+	}
+
+	protected override void onResume(params object[] parameters)
+	{
+	}
+	#endregion
+}

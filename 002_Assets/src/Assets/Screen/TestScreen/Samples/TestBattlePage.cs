@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TestBattlePage : PageRoot
+{
+	protected override void onOpen( params object[] parameters)
+	{
+	}
+}

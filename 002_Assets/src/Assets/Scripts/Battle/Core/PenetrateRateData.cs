@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class PenetrateRateData
+{
+	public JobType jobType;
+	public float penetrateRate;
+}

@@ -1,0 +1,2 @@
+public delegate void ConsumeOnError(string msg);
+public delegate void ConsumeOnSuccess(string msg);

@@ -1,0 +1,40 @@
+using UnityEngine;
+using System.Collections;
+using Daldatra;
+
+public class EvolutionBaseCardSelectionPage : PageRoot
+{
+	public Camera NGUICamera;
+	#region default
+
+	protected override void onOpen(params object[] parameters)
+	{
+
+	}
+	
+	protected override void onClose()
+	{
+	}
+	
+	protected override void onSuspend()
+	{
+	}
+	
+	protected override void onResume(params object[] parameters)
+	{
+		StartCoroutine( EnableCamera() );
+	}
+	void OnGUI()
+	{
+	}
+
+	IEnumerator EnableCamera()
+	{
+		yield return new WaitForSeconds( 1.0f );
+		if (NGUICamera != null)
+		{	
+			NGUICamera.GetComponent<UICamera>().eventReceiverMask = ( 1 << Config.LAYER_DEFAULT );
+		}
+	}
+	#endregion default
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+using Daldatra;
+
+public class FriendSearchPage : PageRoot
+{
+
+	#region default
+
+	protected override void onOpen(params object[] parameters)
+	{
+	}
+	
+	protected override void onClose()
+	{
+	}
+	
+	protected override void onSuspend()
+	{
+	}
+	
+	protected override void onResume(params object[] parameters)
+	{
+	}
+	void OnGUI()
+	{
+	}
+	#endregion default
+}

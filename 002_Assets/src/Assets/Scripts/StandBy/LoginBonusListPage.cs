@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class LoginBonusListPage : PageRoot
+{
+
+	#region default
+
+	protected override void onOpen(params object[] parameters)
+	{
+	}
+	
+	protected override void onClose()
+	{
+	}
+	
+	protected override void onSuspend()
+	{
+	}
+	
+	protected override void onResume(params object[] parameters)
+	{
+	}
+	
+	void OnGUI()
+	{
+	}
+	#endregion default
+}

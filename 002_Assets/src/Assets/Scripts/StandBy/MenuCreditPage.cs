@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class MenuCreditPage : PageRoot
+{
+
+	protected override void onOpen(params object[] parameters)
+	{
+	}
+	
+	protected override void onClose()
+	{
+	}
+	
+	protected override void onSuspend()
+	{
+	}
+	
+	protected override void onResume(params object[] parameters)
+	{
+	}
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class MenuInvitationPage : PageRoot
+{
+
+	#region default
+
+	protected override void onOpen(params object[] parameters)
+	{
+	}
+	
+	protected override void onClose()
+	{
+	}
+	
+	protected override void onSuspend()
+	{
+	}
+	
+	protected override void onResume(params object[] parameters)
+	{
+	}
+	#endregion default
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+using Daldatra;
+
+public class SerialFormPage : PageRoot
+{
+
+	#region default
+
+	protected override void onOpen(params object[] parameters)
+	{
+	}
+	
+	protected override void onClose()
+	{
+	}
+	
+	protected override void onSuspend()
+	{
+	}
+	
+	protected override void onResume(params object[] parameters)
+	{
+	}
+	#endregion default
+}

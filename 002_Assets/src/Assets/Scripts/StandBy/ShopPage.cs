@@ -1,0 +1,29 @@
+using UnityEngine;
+using Daldatra;
+
+public class ShopPage : PageRoot
+{
+	
+	#region default
+	
+	protected override void onOpen(params object[] parameters)
+	{
+	}
+	
+	protected override void onClose()
+	{
+	}
+	
+	protected override void onSuspend()
+	{
+	}
+	
+	protected override void onResume(params object[] parameters)
+	{
+	}
+	
+	void OnGUI()
+	{
+	}
+	#endregion default
+}

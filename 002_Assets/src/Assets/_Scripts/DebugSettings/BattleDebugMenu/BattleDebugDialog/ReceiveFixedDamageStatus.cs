@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class ReceiveFixedDamageStatus : DebugStatusComponent
+{
+    public override DebugStatus status
+    {
+        get { return DebugStatus.ReceiveFixedDamage; }
+    }
+
+    public int fixedValue
+    {
+        get;
+        set;
+    }
+
+    public override void SetValue(int value)
+    {
+        fixedValue = value;
+    }
+
+    public override int GetValue()
+    {
+        return fixedValue;
+    }
+
+    protected override void OnStart()
+    {
+    }
+
+    protected override void OnFinish()
+    {
+        unit.unitContext.parameter.DebugStatus.ReceiveFixedDamage = null;
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class ReceiveHitInvalidStatus : DebugStatusComponent
+{
+    public override DebugStatus status
+    {
+        get { return DebugStatus.ReceiveHitInvalid; }
+    }
+
+    protected override void OnStart()
+    {
+    }
+
+    protected override void OnFinish()
+    {
+        unit.unitContext.parameter.DebugStatus.ReceiveHitInvalid = null;
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class SkillGaugeMaxStatus : DebugStatusComponent
+{
+    public override DebugStatus status
+    {
+        get { return DebugStatus.SkillGaugeMax; }
+    }
+
+    protected override void OnStart()
+    {
+    }
+
+    protected override void OnFinish()
+	{
+		unit.unitContext.parameter.DebugStatus.SkillGaugeMax = null;
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class SpecialGaugeMaxStatus : DebugStatusComponent
+{
+    public override DebugStatus status
+    {
+        get { return DebugStatus.SpecialGaugeMax; }
+    }
+
+    protected override void OnStart()
+    {
+    }
+
+    protected override void OnFinish()
+    {
+        unit.unitContext.parameter.DebugStatus.SpecialGaugeMax = null;
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class UnrivaledStatus : DebugStatusComponent
+{
+    public override DebugStatus status
+    {
+        get { return DebugStatus.Unrivaled; }
+    }
+
+    protected override void OnStart()
+    {
+    }
+
+    protected override void OnFinish()
+    {
+        unit.unitContext.parameter.DebugStatus.Unrivaled = null;
+    }
+}

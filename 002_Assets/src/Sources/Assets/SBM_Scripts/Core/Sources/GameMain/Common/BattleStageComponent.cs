@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class BattleStageComponent : MonoBehaviour {
+	public GameObject normal;
+	public GameObject fever;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DirectAttackRangeTrigger : AttackRangeTrigger {
+
+	protected override void OnEnable () {
+		Clear ();
+	}
+}
