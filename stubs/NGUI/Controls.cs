@@ -1,0 +1,294 @@
+// Stand-in for NGUI 3.0.x: UICamera's event messages and the controls that answer them (buttons, toggles, sliders, inputs, popups).
+// [HideInInspector] marks the optional references that NGUI reads as "none" when unset: views leave them null.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+    public LayerMask eventReceiverMask = -1;
+    public bool stickyPress = true;
+    public bool allowMultiTouch = true;
+
+    // Sends an event message (OnClick, OnPress, OnDrag...) by name to an object that can receive it.
+    public static void Notify(GameObject go, string funcName, object obj)
+    {
+        if (go == null || !go.activeInHierarchy) return;
+        Collider col = go.GetComponent<Collider>();
+        if (col != null && !col.enabled) return;
+        go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+    }
+}
+
+public class UIButtonColor : MonoBehaviour
+{
+    [HideInInspector] public GameObject tweenTarget;
+
+    bool mInitDone;
+    Color mColor;
+
+    public Color defaultColor
+    {
+        get { Init(); return mColor; }
+        set { Init(); mColor = value; }
+    }
+
+    protected UIWidget targetWidget
+    {
+        get { return (tweenTarget != null ? tweenTarget : gameObject).GetComponent<UIWidget>(); }
+    }
+
+    void Init()
+    {
+        if (mInitDone) return;
+        mInitDone = true;
+        UIWidget w = targetWidget;
+        mColor = w != null ? w.color : Color.white;
+    }
+}
+
+public class UIButton : UIButtonColor
+{
+    public Color disabledColor = Color.gray;
+
+    public bool isEnabled
+    {
+        get
+        {
+            if (!enabled) return false;
+            Collider col = GetComponent<Collider>();
+            return col == null || col.enabled;
+        }
+        set
+        {
+            Collider col = GetComponent<Collider>();
+            if (col != null) col.enabled = value;
+            else enabled = value;
+            UpdateColor(value, false);
+        }
+    }
+
+    public void UpdateColor(bool shouldBeEnabled, bool immediate)
+    {
+        UIWidget w = targetWidget;
+        if (w != null) w.color = shouldBeEnabled ? defaultColor : disabledColor;
+    }
+}
+
+public class UIButtonMessage : MonoBehaviour
+{
+    public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, OnDoubleClick }
+
+    [HideInInspector] public GameObject target;
+    public string functionName;
+    public Trigger trigger = Trigger.OnClick;
+    public bool includeChildren;
+
+    protected virtual void OnHover(bool isOver)
+    {
+        if (enabled && ((isOver && trigger == Trigger.OnMouseOver) || (!isOver && trigger == Trigger.OnMouseOut))) Send();
+    }
+
+    protected virtual void OnPress(bool isPressed)
+    {
+        if (enabled && ((isPressed && trigger == Trigger.OnPress) || (!isPressed && trigger == Trigger.OnRelease))) Send();
+    }
+
+    protected virtual void OnClick()
+    {
+        if (enabled && trigger == Trigger.OnClick) Send();
+    }
+
+    protected virtual void OnDoubleClick()
+    {
+        if (enabled && trigger == Trigger.OnDoubleClick) Send();
+    }
+
+    protected virtual void Send()
+    {
+        if (string.IsNullOrEmpty(functionName)) return;
+        if (target == null) target = gameObject;
+        if (!includeChildren)
+        {
+            target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+            return;
+        }
+        foreach (Transform t in target.GetComponentsInChildren<Transform>(true))
+            t.gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+    }
+}
+
+public class UIToggle : MonoBehaviour
+{
+    static readonly List<UIToggle> list = new List<UIToggle>();
+    public static UIToggle current;
+
+    public int group;
+    [HideInInspector] public UIWidget activeSprite;
+    public bool startsActive;
+    public bool optionCanBeNone;
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+    // Legacy receiver (3.0 still reads it): functionName is sent to eventReceiver on each change.
+    [HideInInspector] public GameObject eventReceiver;
+    public string functionName = "";
+
+    bool mIsActive = true;
+    bool mStarted;
+
+    public bool value
+    {
+        get { return mStarted ? mIsActive : startsActive; }
+        set
+        {
+            if (!mStarted) startsActive = value;
+            else if (group == 0 || value || optionCanBeNone) Set(value);
+        }
+    }
+
+    void OnEnable() { list.Add(this); }
+    void OnDisable() { list.Remove(this); }
+
+    void Start()
+    {
+        if (mStarted) return;
+        mIsActive = startsActive;
+        if (activeSprite != null) activeSprite.alpha = mIsActive ? 1f : 0f;
+        mStarted = true;
+    }
+
+    void OnClick()
+    {
+        if (enabled) value = !value;
+    }
+
+    void Set(bool state)
+    {
+        if (mIsActive == state) return;
+        if (state && group != 0)
+            foreach (UIToggle t in list.ToArray())
+                if (t != this && t.group == group && t.mIsActive) t.Set(false);
+        mIsActive = state;
+        if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
+        UIToggle prev = current;
+        current = this;
+        EventDelegate.Execute(onChange);
+        if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+            eventReceiver.SendMessage(functionName, state, SendMessageOptions.DontRequireReceiver);
+        current = prev;
+    }
+}
+
+public class UIProgressBar : MonoBehaviour
+{
+    public static UIProgressBar current;
+
+    [HideInInspector] public UIWidget foregroundWidget;
+    public int numberOfSteps;
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+    // Legacy receiver (3.0 still reads it): functionName is sent to eventReceiver on each change.
+    [HideInInspector] public GameObject eventReceiver;
+    public string functionName = "";
+
+    [SerializeField] protected float mValue = 1f;
+
+    public float value
+    {
+        get
+        {
+            if (numberOfSteps > 1) return Mathf.Round(mValue * (numberOfSteps - 1)) / (numberOfSteps - 1);
+            return mValue;
+        }
+        set
+        {
+            float before = this.value;
+            mValue = Mathf.Clamp(value, 0f, 1f);
+            float after = this.value;
+            if (before == after) return;
+            UISprite sp = foregroundWidget as UISprite;
+            if (sp != null && sp.type == UISprite.Type.Filled) sp.fillAmount = after;
+            UIProgressBar prev = current;
+            current = this;
+            EventDelegate.Execute(onChange);
+            if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+                eventReceiver.SendMessage(functionName, after, SendMessageOptions.DontRequireReceiver);
+            current = prev;
+        }
+    }
+}
+
+public class UISlider : UIProgressBar
+{
+}
+
+public class UIScrollBar : UIProgressBar
+{
+    [SerializeField] float mSize = 1f;
+
+    public float barSize { get { return mSize; } set { mSize = Mathf.Clamp(value, 0f, 1f); } }
+}
+
+public class UIInput : MonoBehaviour
+{
+    public static UIInput current;
+
+    [HideInInspector] public UILabel label;
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+
+    [SerializeField] string mValue = "";
+    [SerializeField] string mDefaultText = "";
+
+    public string defaultText { get { return mDefaultText; } set { mDefaultText = value ?? ""; UpdateLabel(); } }
+
+    public string value
+    {
+        get { return mValue; }
+        set
+        {
+            value = value ?? "";
+            if (mValue == value) return;
+            mValue = value;
+            UpdateLabel();
+            UIInput prev = current;
+            current = this;
+            EventDelegate.Execute(onChange);
+            current = prev;
+        }
+    }
+
+    void Start() { UpdateLabel(); }
+
+    void UpdateLabel()
+    {
+        if (label != null) label.text = mValue.Length > 0 ? mValue : mDefaultText;
+    }
+}
+
+public class UIPopupList : MonoBehaviour
+{
+    public static UIPopupList current;
+
+    public List<string> items = new List<string>();
+    [HideInInspector] public UILabel textLabel;
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+    // Legacy receiver (3.0 still reads it): functionName is sent to eventReceiver on each change.
+    [HideInInspector] public GameObject eventReceiver;
+    public string functionName = "";
+
+    [SerializeField] string mSelectedItem;
+
+    public string value
+    {
+        get { return mSelectedItem; }
+        set
+        {
+            if (mSelectedItem == value) return;
+            mSelectedItem = value;
+            if (textLabel != null) textLabel.text = value;
+            UIPopupList prev = current;
+            current = this;
+            EventDelegate.Execute(onChange);
+            if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+                eventReceiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
+            current = prev;
+        }
+    }
+}

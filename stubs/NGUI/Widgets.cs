@@ -1,0 +1,193 @@
+// Stand-in for NGUI 3.0.x: widgets, atlases and panels; they keep their values, nothing is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UIWidget : MonoBehaviour
+{
+    public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+
+    [SerializeField] protected Color mColor = Color.white;
+    [SerializeField] protected Pivot mPivot = Pivot.Center;
+    [SerializeField] protected int mWidth = 100;
+    [SerializeField] protected int mHeight = 100;
+    [SerializeField] protected int mDepth;
+
+    public Color color { get { return mColor; } set { mColor = value; } }
+    public float alpha { get { return mColor.a; } set { mColor.a = value; } }
+    public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
+    public virtual int width { get { return mWidth; } set { mWidth = Math.Max(value, 2); } }
+    public virtual int height { get { return mHeight; } set { mHeight = Math.Max(value, 2); } }
+    public int depth { get { return mDepth; } set { mDepth = value; } }
+    public Vector2 localSize { get { return new Vector2(width, height); } }
+    public Transform cachedTransform { get { return transform; } }
+
+    // Corners of the widget's rectangle in its own local space, from its pivot and size.
+    internal void GetLocalRect(out Vector2 min, out Vector2 max)
+    {
+        int p = (int)mPivot;
+        float px = (p % 3) * 0.5f, py = 1f - (p / 3) * 0.5f;
+        min = new Vector2(-px * width, -py * height);
+        max = new Vector2((1f - px) * width, (1f - py) * height);
+    }
+}
+
+public class UILabel : UIWidget
+{
+    public enum Effect { None, Shadow, Outline }
+    public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
+
+    [SerializeField] string mText = "";
+    [SerializeField, HideInInspector] UIFont mFont;
+    [SerializeField] int mFontSize = 16;
+    [SerializeField] int mMaxLineCount;
+    [SerializeField] Effect mEffectStyle = Effect.None;
+    [SerializeField] Color mEffectColor = Color.black;
+    [SerializeField] Vector2 mEffectDistance = new Vector2(1f, 1f);
+    [SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
+
+    public string text { get { return mText; } set { mText = value ?? ""; } }
+    public UIFont font { get { return mFont; } set { mFont = value; } }
+    public int fontSize { get { return mFontSize; } set { mFontSize = Math.Max(value, 1); } }
+    public int maxLineCount { get { return mMaxLineCount; } set { mMaxLineCount = Math.Max(value, 0); } }
+    public bool multiLine { get { return mMaxLineCount != 1; } set { mMaxLineCount = value ? 0 : 1; } }
+    public Effect effectStyle { get { return mEffectStyle; } set { mEffectStyle = value; } }
+    public Color effectColor { get { return mEffectColor; } set { mEffectColor = value; } }
+    public Vector2 effectDistance { get { return mEffectDistance; } set { mEffectDistance = value; } }
+    public Overflow overflowMethod { get { return mOverflow; } set { mOverflow = value; } }
+
+    // A label that resizes itself takes the size of its text: one fontSize square per character,
+    // wrapped at the label's width when only the height follows the text.
+    public override int width
+    {
+        get { return mOverflow == Overflow.ResizeFreely ? Math.Max(LongestLine() * mFontSize, 2) : mWidth; }
+        set { base.width = value; }
+    }
+
+    public override int height
+    {
+        get
+        {
+            if (mOverflow != Overflow.ResizeFreely && mOverflow != Overflow.ResizeHeight) return mHeight;
+            int perLine = mOverflow == Overflow.ResizeHeight ? Math.Max(mWidth / mFontSize, 1) : int.MaxValue;
+            int lines = 0;
+            foreach (string line in Lines()) lines += Math.Max(1, (line.Length + perLine - 1) / perLine);
+            if (mMaxLineCount > 0) lines = Math.Min(lines, mMaxLineCount);
+            return Math.Max(lines * mFontSize, 2);
+        }
+        set { base.height = value; }
+    }
+
+    string[] Lines()
+    {
+        return NGUITools.StripSymbols(mText).Split('\n');
+    }
+
+    int LongestLine()
+    {
+        int n = 0;
+        foreach (string line in Lines()) n = Math.Max(n, line.Length);
+        return n;
+    }
+}
+
+public class UISprite : UIWidget
+{
+    public enum Type { Simple, Sliced, Tiled, Filled }
+
+    [SerializeField, HideInInspector] UIAtlas mAtlas;
+    [SerializeField] string mSpriteName = "";
+    [SerializeField] Type mType = Type.Simple;
+    [SerializeField] float mFillAmount = 1f;
+
+    public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; } }
+    public string spriteName { get { return mSpriteName; } set { mSpriteName = value ?? ""; } }
+    public Type type { get { return mType; } set { mType = value; } }
+    public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp(value, 0f, 1f); } }
+}
+
+public class UITexture : UIWidget
+{
+    [SerializeField] Texture mTexture;
+
+    public Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
+}
+
+public class UIFont : MonoBehaviour
+{
+}
+
+[Serializable]
+public class UISpriteData
+{
+    public string name = "";
+    public int x;
+    public int y;
+    public int width;
+    public int height;
+}
+
+public class UIAtlas : MonoBehaviour
+{
+    [SerializeField] Material material;
+    [SerializeField] List<UISpriteData> mSprites = new List<UISpriteData>();
+
+    public Material spriteMaterial { get { return material; } set { material = value; } }
+    public List<UISpriteData> spriteList { get { return mSprites; } }
+
+    public UISpriteData GetSprite(string name)
+    {
+        if (string.IsNullOrEmpty(name)) return null;
+        foreach (UISpriteData sd in mSprites)
+            if (sd != null && sd.name == name) return sd;
+        return null;
+    }
+}
+
+public class UIDrawCall : MonoBehaviour
+{
+    public enum Clipping { None, AlphaClip, SoftClip }
+}
+
+public class UIPanel : MonoBehaviour
+{
+    [SerializeField] float mAlpha = 1f;
+    [SerializeField] int mDepth;
+    [SerializeField] UIDrawCall.Clipping mClipping = UIDrawCall.Clipping.None;
+    [SerializeField] Vector4 mClipRange = new Vector4(0f, 0f, 0f, 0f);
+
+    // Told when a scroll moves the clipped region (UIWrapContent listens).
+    internal Action<UIPanel> onClipMove;
+
+    public float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp(value, 0f, 1f); } }
+    public int depth { get { return mDepth; } set { mDepth = value; } }
+    public UIDrawCall.Clipping clipping { get { return mClipping; } set { mClipping = value; } }
+    public Vector4 clipRange { get { return mClipRange; } set { mClipRange = value; } }
+
+    // Offset that brings content [min,max] (panel space) inside the clip region, or covering it when larger.
+    internal Vector3 ConstrainOffset(Vector2 min, Vector2 max)
+    {
+        if (mClipping == UIDrawCall.Clipping.None) return Vector3.zero;
+        Vector4 cr = mClipRange;
+        return new Vector3(
+            Constrain(min.x, max.x, cr.x - cr.z * 0.5f, cr.x + cr.z * 0.5f),
+            Constrain(min.y, max.y, cr.y - cr.w * 0.5f, cr.y + cr.w * 0.5f), 0f);
+    }
+
+    static float Constrain(float min, float max, float areaMin, float areaMax)
+    {
+        bool larger = max - min > areaMax - areaMin;
+        if (larger ? min > areaMin : min < areaMin) return areaMin - min;
+        if (larger ? max < areaMax : max > areaMax) return areaMax - max;
+        return 0f;
+    }
+
+    internal void NotifyClipMove()
+    {
+        if (onClipMove != null) onClipMove(this);
+    }
+}
+
+public class UIRoot : MonoBehaviour
+{
+}

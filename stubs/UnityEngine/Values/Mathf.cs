@@ -1,0 +1,50 @@
+// Stand-in for UnityEngine (Unity 4 engine): Mathf and Random.
+using System;
+
+namespace UnityEngine
+{
+    public static partial class Mathf
+    {
+        public const float PI = (float)Math.PI;
+        public const float Deg2Rad = PI / 180f;
+        public const float Rad2Deg = 180f / PI;
+
+        public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
+        public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
+        public static float Clamp01(float v) => Clamp(v, 0f, 1f);
+        public static float Abs(float f) => Math.Abs(f);
+        public static float Min(float a, float b) => a < b ? a : b;
+        public static float Max(float a, float b) => a > b ? a : b;
+        public static int Min(int a, int b) => a < b ? a : b;
+        public static int Max(int a, int b) => a > b ? a : b;
+        public static float Sign(float f) => f >= 0f ? 1f : -1f;
+        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+        public static float Sqrt(float f) => (float)Math.Sqrt(f);
+        public static float Sin(float f) => (float)Math.Sin(f);
+        public static float Cos(float f) => (float)Math.Cos(f);
+        public static float Tan(float f) => (float)Math.Tan(f);
+        public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+        public static float Floor(float f) => (float)Math.Floor(f);
+        public static float Ceil(float f) => (float)Math.Ceiling(f);
+        public static float Round(float f) => (float)Math.Round(f);
+        public static int FloorToInt(float f) => (int)Math.Floor(f);
+        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+        public static int RoundToInt(float f) => (int)Math.Round(f);
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
+    }
+
+    public static partial class Random
+    {
+        static System.Random rng = new System.Random();
+
+        // Both ends inclusive, as in Unity.
+        public static float value => (float)(rng.Next(0, 0x1000001) / (double)0x1000000);
+
+        public static float Range(float min, float max) => min + (max - min) * value;
+
+        // max exclusive; min when the range is empty.
+        public static int Range(int min, int max) =>
+            max > min ? min + rng.Next(max - min) : max < min ? min - rng.Next(min - max) : min;
+    }
+}
