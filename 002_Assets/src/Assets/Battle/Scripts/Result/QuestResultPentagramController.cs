@@ -1,4 +1,5 @@
 using UnityEngine;
+using Daldatra;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Daldatra;
+using Facebook;
 
 public class QuestResultPageController:UIControllerBase {
 	

@@ -1,0 +1,4 @@
+public enum BattleContinueRecoveryType
+{
+    HP = 1
+}

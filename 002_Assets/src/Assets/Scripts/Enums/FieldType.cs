@@ -1,0 +1,11 @@
+public enum FieldType
+{
+    empty,
+    Normal,
+    Ice,
+    Poison,
+    Wind,
+    Lava,
+    HolyLight,
+    GravityForce
+}

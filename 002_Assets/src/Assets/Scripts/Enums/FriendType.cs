@@ -1,0 +1,7 @@
+public enum FriendType
+{
+    None,
+    Helper,
+    FromParty1,
+    FromParty2
+}

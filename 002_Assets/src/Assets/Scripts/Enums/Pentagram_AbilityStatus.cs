@@ -1,0 +1,5 @@
+public enum Pentagram_AbilityStatus
+{
+    LEARNING = 1,
+    EQUIPPED = 2
+}

@@ -1,0 +1,9 @@
+public enum UnitBattleAttribute
+{
+    None,
+    Fire,
+    Water,
+    Wind,
+    Light,
+    Dark
+}

@@ -1,0 +1,10 @@
+public enum UnitSkillTargetType
+{
+    Self,
+    Player,
+    Battle,
+    OnlyMyParty,
+    WholeParty,
+    Leader,
+    Enemies
+}

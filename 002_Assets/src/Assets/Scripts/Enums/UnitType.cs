@@ -1,0 +1,7 @@
+public enum UnitType
+{
+    None,
+    Player,
+    Enemy,
+    PvpEnemy
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class ApplyingFriendListRes : BaseMsgPackDataRes
+{
+    public FriendDataModel[] applyingFriendList;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class AreaMapListRes : BaseMsgPackDataRes
+{
+    public AreaMapDataModel[] areaMapList;
+    public LatestPositionModel latestPosition;
+}

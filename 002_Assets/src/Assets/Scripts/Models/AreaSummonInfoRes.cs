@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class AreaSummonInfoRes : BaseMsgPackDataRes
+{
+    public AreaSummonInfoModel areaSummonInfo;
+}

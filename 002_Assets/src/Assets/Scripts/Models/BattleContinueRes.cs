@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class BattleContinueRes : BaseMsgPackDataRes
+{
+    public BattleContinueModel battleContinue;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class BattleDataRes : BaseMsgPackDataRes
+{
+    public BattleDataModel battleData;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class BattleEffectRes : BaseMsgPackDataRes
+{
+    public BattleEffectModel battleEffect;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class BattleEnemySubjugationModel : ScriptableObject
+{
+    public int enemyId;
+    public int subjugationCount;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class BattlePartnersRes : BaseMsgPackDataRes
+{
+    public BattlePartnerModel[] partnerList;
+}

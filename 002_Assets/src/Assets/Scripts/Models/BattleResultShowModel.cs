@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class BattleResultShowModel : ScriptableObject
+{
+    public string lastAttackEnemyName;
+    public string lastAttackEnemyTip;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class BattleWaveModel : ScriptableObject
+{
+    public PartyUnitDetailModel[] enemy;
+    public OptionalEnemy optionalEnemy;
+}

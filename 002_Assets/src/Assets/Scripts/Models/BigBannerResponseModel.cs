@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class BigBannerResponseModel : ScriptableObject
+{
+    public bool isUpdated;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class BigBannerUserDataRes : BaseMsgPackDataRes
+{
+    public BigBannerResponseModel bigBannerResponse;
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class ChapterStoryModel : ScriptableObject
+{
+    public int questId;
+    public string questName;
+    public string subtitle;
+    public int questStatus;
+}

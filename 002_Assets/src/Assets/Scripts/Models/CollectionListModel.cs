@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class CollectionListModel : ScriptableObject
+{
+    public CollectionDetailModel[] collectionList;
+    public UnitMstSortModel[] unitMstSortList;
+}

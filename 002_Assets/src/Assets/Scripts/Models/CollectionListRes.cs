@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class CollectionListRes : BaseMsgPackDataRes
+{
+    public CollectionListModel collectionList;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class CompetitionQuestListRes : BaseMsgPackDataRes
+{
+    public CompetitionQuestDataModel[] competitionQuestList;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class CompetitionQuestTargetDistanceModel : ScriptableObject
+{
+    public int distance;
+    public CompetitionQuestDistanceItemModel[] distanceItem;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class CompetitionTopListRes : BaseMsgPackDataRes
+{
+    public CompetitionTopModel competitionTopList;
+}

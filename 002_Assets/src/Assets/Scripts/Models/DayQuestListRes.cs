@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class DayQuestListRes : BaseMsgPackDataRes
+{
+    public DayQuestDataModel[] dayQuestList;
+}

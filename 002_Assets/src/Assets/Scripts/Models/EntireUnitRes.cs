@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class EntireUnitRes : BaseMsgPackDataRes
+{
+    public UnitModel unit;
+}

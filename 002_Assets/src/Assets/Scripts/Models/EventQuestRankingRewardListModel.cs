@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class EventQuestRankingRewardListModel : ScriptableObject
+{
+    public int lowerDistance;
+    public int upperDistance;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class EvolutionMaterialRes : BaseMsgPackDataRes
+{
+    public UserEvolutionMaterialDataModel userEvolutionMaterialData;
+}

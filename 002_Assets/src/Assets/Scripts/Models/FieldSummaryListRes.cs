@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class FieldSummaryListRes : BaseMsgPackDataRes
+{
+    public FieldSummaryModel[] fieldSummaryList;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class FriendSearchResultRes : BaseMsgPackDataRes
+{
+    public FriendDataModel[] searchUsersResult;
+}

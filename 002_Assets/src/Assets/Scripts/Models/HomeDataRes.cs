@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class HomeDataRes : BaseMsgPackDataRes
+{
+    public HomeDataModel homeData;
+}

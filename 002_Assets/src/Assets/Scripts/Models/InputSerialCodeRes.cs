@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class InputSerialCodeRes : BaseMsgPackDataRes
+{
+    public InputSerialCodeResultModel inputSerialCodeResult;
+}

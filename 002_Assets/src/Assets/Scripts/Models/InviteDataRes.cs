@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class InviteDataRes : BaseMsgPackDataRes
+{
+    public InviteDataModel inviteData;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class JointPartnerPartyRes : BaseMsgPackDataRes
+{
+    public JointPartnerPartyDataModel[] jointPartyList;
+}

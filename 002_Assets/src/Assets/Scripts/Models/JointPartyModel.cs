@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class JointPartyModel : ScriptableObject
+{
+    public int partyDataId;
+    public PartyUnitModel[] partyUnit;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class JointPartyRes : BaseMsgPackDataRes
+{
+    public JointPartyModel[] partyList;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class JointQuestListRes : BaseMsgPackDataRes
+{
+    public JointQuestDataModel[] jointQuestList;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class LimitBreakRes : BaseMsgPackDataRes
+{
+    public LimitBreakResultModel limitBreak;
+}

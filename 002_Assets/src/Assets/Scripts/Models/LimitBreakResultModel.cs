@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class LimitBreakResultModel : ScriptableObject
+{
+    public UnitLimitBreakInfoModel limitBreakInfo;
+    public UnitSimpleModel unitData;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class LoadingTipRes : BaseMsgPackDataRes
+{
+    public LoadingTipMstModel[] loadingTips;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class MassBattlePopupModel : ScriptableObject
+{
+    public int massId;
+    public int useStamina;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class MassBattlePopupRes : BaseMsgPackDataRes
+{
+    public MassBattlePopupModel massBattlePopup;
+}

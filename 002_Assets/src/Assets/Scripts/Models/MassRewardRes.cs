@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class MassRewardRes : BaseMsgPackDataRes
+{
+    public MassRewardModel massReward;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class MateriaPowerUpRes : BaseMsgPackDataRes
+{
+    public MateriaPowerUpDetailModel powerUp;
+}

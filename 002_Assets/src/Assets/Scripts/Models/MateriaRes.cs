@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class MateriaRes : BaseMsgPackDataRes
+{
+    public UserMateriaDataModel userMateriaData;
+}

@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class MateriaSellResultModel : ScriptableObject
+{
+    public UnitSellPriceModel sellResult;
+}

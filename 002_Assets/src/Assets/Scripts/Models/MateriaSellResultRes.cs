@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class MateriaSellResultRes : BaseMsgPackDataRes
+{
+    public MateriaSellResultModel sellMateria;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class MateriaSlotExpRsltRes : BaseMsgPackDataRes
+{
+    public MateriaSlotExpRsltModel materiaSlotExpRslt;
+}

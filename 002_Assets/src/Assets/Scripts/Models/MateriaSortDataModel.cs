@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class MateriaSortDataModel : ScriptableObject
+{
+    public int divideNum;
+    public MateriaSortInfoModel[] sortInfoList;
+}

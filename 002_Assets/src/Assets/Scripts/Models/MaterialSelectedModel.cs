@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class MaterialSelectedModel : ScriptableObject
+{
+    public MateriaData selectedMaterialData;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class MedalShopLineupRes : BaseMsgPackDataRes
+{
+    public MedalShopLineupAllModel medalShopLineup;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class MedalShopTradeResultRes : BaseMsgPackDataRes
+{
+    public MedalShopTradeResultModel medalShopTradeResult;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class MenuIndexRes : BaseMsgPackDataRes
+{
+    public MenuDataModel menuData;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class MigrationInfoModel : ScriptableObject
+{
+    public MigrationDataModel migrationData;
+    public MigrationDataModel migrationLog;
+}

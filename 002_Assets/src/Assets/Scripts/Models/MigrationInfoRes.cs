@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class MigrationInfoRes : BaseMsgPackDataRes
+{
+    public MigrationInfoModel migrationInfo;
+}

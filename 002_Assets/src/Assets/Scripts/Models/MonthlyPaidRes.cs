@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class MonthlyPaidRes : BaseMsgPackDataRes
+{
+    public MonthlyPaidModel monthlyPaid;
+}

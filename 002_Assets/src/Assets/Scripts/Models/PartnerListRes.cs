@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class PartnerListRes : BaseMsgPackDataRes
+{
+    public PartnerDataModel[] partnerList;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class PartyRes : BaseMsgPackDataRes
+{
+    public PartyModel[] partyList;
+}

@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class PentagramTopModel : ScriptableObject
+{
+    public UserAbilityDetailModel[] userAbilityDetailList;
+    public UserAttributeDetailModel[] userAttributeData;
+    public UserLimitRingModel[] userLimitRingList;
+}

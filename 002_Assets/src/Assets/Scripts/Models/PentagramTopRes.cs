@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class PentagramTopRes : BaseMsgPackDataRes
+{
+    public PentagramTopModel pentagramTop;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class PresentReceiveRes : BaseMsgPackDataRes
+{
+    public PresentReceiveListModel presentReceive;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class ProcessAbilityRes : BaseMsgPackDataRes
+{
+    public UserAbilityDetailModel abilityDetail;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class PvpAttackDefenseRes : BaseMsgPackDataRes
+{
+    public PvpAttackDefenseModel attackDefenseParty;
+}

@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class PvpBattleListRes : BaseMsgPackDataRes
+{
+    public PvpBattleListModel battlePageData;
+    public PvpRivalListModel rivalPageData;
+    public PvpRankingListModel rankingPageData;
+    public PvpRewardListModel rewardPageData;
+    public PvpAchievementListModel AchievementRewardPageData;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class PvpBattlePageListRes : BaseMsgPackDataRes
+{
+    public PvpBattleListModel battlePageData;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class PvpRankingListRes : BaseMsgPackDataRes
+{
+    public PvpRankingListModel rankingPageData;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class PvpRewardListRes : BaseMsgPackDataRes
+{
+    public PvpRewardListModel rewardPageData;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class PvpRivalListRes : BaseMsgPackDataRes
+{
+    public PvpRivalListModel rivalPageData;
+}

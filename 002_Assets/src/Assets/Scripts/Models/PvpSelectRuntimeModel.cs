@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class PvpSelectRuntimeModel : ScriptableObject
+{
+    public int enemyUid;
+    public string enemyName;
+}

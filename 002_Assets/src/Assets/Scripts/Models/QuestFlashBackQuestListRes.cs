@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class QuestFlashBackQuestListRes : BaseMsgPackDataRes
+{
+    public ChapterListModel questFlashBackQuestList;
+}

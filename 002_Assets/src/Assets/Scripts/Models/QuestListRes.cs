@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class QuestListRes : BaseMsgPackDataRes
+{
+    public QuestDataModel[] questList;
+}

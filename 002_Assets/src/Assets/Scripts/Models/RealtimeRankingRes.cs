@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class RealtimeRankingRes : BaseMsgPackDataRes
+{
+    public RealtimeRankingModel realtimeRanking;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class SearchUsersResultRes : BaseMsgPackDataRes
+{
+    public SearchUsersResultModel[] searchUsersResult;
+}

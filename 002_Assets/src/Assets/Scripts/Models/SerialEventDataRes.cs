@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class SerialEventDataRes : BaseMsgPackDataRes
+{
+    public SerialEventDataModel[] serialEventDataList;
+}

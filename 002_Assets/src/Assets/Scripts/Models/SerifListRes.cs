@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class SerifListRes : BaseMsgPackDataRes
+{
+    public SerifListModel serifList;
+}

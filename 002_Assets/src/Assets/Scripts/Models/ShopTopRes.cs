@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class ShopTopRes : BaseMsgPackDataRes
+{
+    public ShopTopModel shopTop;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class StaminaRecRsltModel : ScriptableObject
+{
+    public int afterStamina;
+    public int staminaMax;
+}

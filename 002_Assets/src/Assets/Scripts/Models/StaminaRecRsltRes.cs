@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class StaminaRecRsltRes : BaseMsgPackDataRes
+{
+    public StaminaRecRsltModel staminaRecRslt;
+}

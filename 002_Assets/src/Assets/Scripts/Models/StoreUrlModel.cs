@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class StoreUrlModel : ScriptableObject
+{
+    public string ios;
+    public string android;
+}

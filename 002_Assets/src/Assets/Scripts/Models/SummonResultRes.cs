@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class SummonResultRes : BaseMsgPackDataRes
+{
+    public SummonResultModel summonResult;
+}

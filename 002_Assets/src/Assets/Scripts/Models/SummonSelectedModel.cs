@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class SummonSelectedModel : ScriptableObject
+{
+    public SummonTopPageController.SummonType type;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class SuperSkillLevelMstRes : BaseMsgPackDataRes
+{
+    public SuperSkillLevelMstListModel superSkillLevelMst;
+}

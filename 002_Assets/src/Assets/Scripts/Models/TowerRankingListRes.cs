@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class TowerRankingListRes : BaseMsgPackDataRes
+{
+    public TowerRankingListModel rankingPageData;
+}

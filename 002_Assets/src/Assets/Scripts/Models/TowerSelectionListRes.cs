@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class TowerSelectionListRes : BaseMsgPackDataRes
+{
+    public TowerSelectionListModel towerSelectionList;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class TowerStageDataListModel : ScriptableObject
+{
+    public int difficulty;
+    public int useStamina;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class TowerStageDataRes : BaseMsgPackDataRes
+{
+    public TowerStageDataModel userTowerStageData;
+}

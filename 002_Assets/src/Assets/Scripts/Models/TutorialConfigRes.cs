@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class TutorialConfigRes : BaseMsgPackDataRes
+{
+    public TutorialConfigModel tutorialConfig;
+}

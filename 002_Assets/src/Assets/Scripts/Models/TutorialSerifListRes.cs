@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class TutorialSerifListRes : BaseMsgPackDataRes
+{
+    public SerifListModel serifList;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class UnitArmMateriaModel : ScriptableObject
+{
+    public string status;
+    public UnitSimpleModel unitData;
+}

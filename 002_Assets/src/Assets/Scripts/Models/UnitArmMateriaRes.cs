@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class UnitArmMateriaRes : BaseMsgPackDataRes
+{
+    public UnitArmMateriaModel armMateria;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class UnitDetailRes : BaseMsgPackDataRes
+{
+    public UnitDetailModel unitDetail;
+}

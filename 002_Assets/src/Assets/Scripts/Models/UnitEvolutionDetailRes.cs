@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class UnitEvolutionDetailRes : BaseMsgPackDataRes
+{
+    public UnitEvolutionDetailModel evolution;
+}

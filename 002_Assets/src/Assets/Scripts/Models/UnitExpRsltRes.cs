@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class UnitExpRsltRes : BaseMsgPackDataRes
+{
+    public UnitExpRsltModel unitExpRslt;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class UnitLeaderSkillMst : ScriptableObject
+{
+    public string name;
+    public string statement;
+}

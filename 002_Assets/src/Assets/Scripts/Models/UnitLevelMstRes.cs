@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class UnitLevelMstRes : BaseMsgPackDataRes
+{
+    public LevelMstListModel unitLevelMst;
+}

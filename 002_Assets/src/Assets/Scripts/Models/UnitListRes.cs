@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class UnitListRes : BaseMsgPackDataRes
+{
+    public UnitListModel unitList;
+}

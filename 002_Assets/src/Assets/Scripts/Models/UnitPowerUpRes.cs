@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class UnitPowerUpRes : BaseMsgPackDataRes
+{
+    public UnitPowerUpDetailModel powerUp;
+}

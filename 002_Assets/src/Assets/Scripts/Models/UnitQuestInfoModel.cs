@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class UnitQuestInfoModel : ScriptableObject
+{
+    public string title;
+    public string areaName;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class UnitSellInfoModel : ScriptableObject
+{
+    public int unitDataId;
+    public UnitSellPriceModel price;
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class UnitSellResultRes : BaseMsgPackDataRes
+{
+    public UnitSellResultModel sellUnit;
+}

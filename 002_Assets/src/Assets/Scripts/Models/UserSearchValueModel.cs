@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class UserSearchValueModel : ScriptableObject
+{
+    public string category;
+    public UserSearchValueListModel[] valueList;
+}

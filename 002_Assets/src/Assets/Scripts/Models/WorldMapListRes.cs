@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class WorldMapListRes : BaseMsgPackDataRes
+{
+    public WorldMapDataModel[] worldMapList;
+}
