@@ -1,4 +1,4 @@
-// Stand-in for the game's server: answers each API path from <dataFolder><path>.json as a MessagePack map.
+// Stand-in for the game's server: answers each API path from <dataFolder><path>.json as a MessagePack map; a path ending in .json (a download) gets that file as it is.
 using System;
 using System.Buffers;
 using System.Collections.Generic;
@@ -96,6 +96,14 @@ namespace GameServer
             {
                 bytes = new byte[0];
                 type = "application/octet-stream";
+            }
+            else if (ext == ".json")
+            {
+                string file = Path.Combine(dataFolder, path.TrimStart('/'));
+                bytes = File.Exists(file) ? File.ReadAllBytes(file) : new byte[0];
+                type = "application/json";
+                if (!File.Exists(file))
+                    ctx.Response.StatusCode = 404;
             }
             else
             {

@@ -12,7 +12,7 @@ public class PvpMainPagePretask : ConnectionTask {
 	
 	//. Pvpページ用プリタスク
 	//. @param from int 戻り先ページ
-	public PvpMainPagePretask(int from = (int)PvpMainPageController.PAGE_TYPE.BACK) {
+	public PvpMainPagePretask(int from = (int)PvpMainPageController.ReturnPage.BACK) {
 		this.from = from;
 	}
 

@@ -132,6 +132,7 @@ public class PvpMainPageController : UIControllerBase
     
     private RequestType requestType = RequestType.Battle;		//どのリクエストか
 	public static int returnPage;
+	public enum ReturnPage { BACK, BATTLE, RIVAL, RANK, MYRANK, REWARD, ACHIEVE }
 	 
     private bool sortPopup = false;
     private UnitSortPageController unitSortController;

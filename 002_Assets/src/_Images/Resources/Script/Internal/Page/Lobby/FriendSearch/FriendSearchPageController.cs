@@ -156,7 +156,7 @@ public class FriendSearchPageController : UIControllerBase {
 
     public void OnReturnButtonClicked() {
         PageSwitchManager.Instance.SwitchPage("friend_list_page",PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean , new FriendListPagePretask());
-        UIControllerBase.PageRoot.PopHistory(true);
+        PageRoot.PopHistory(true);
     }
 	#endregion
 }

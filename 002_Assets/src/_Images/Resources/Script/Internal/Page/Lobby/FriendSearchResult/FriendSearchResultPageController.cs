@@ -124,12 +124,12 @@ public class FriendSearchResultPageController : UIControllerBase {
 
 	public void OnFriendNoticeButtonClicked() {
         PageSwitchManager.Instance.SwitchPage("friend_notice_page",PageSwitchManager.Effect.None, PageSwitchManager.LoadType.Clean , new FriendNoticePagePretask());
-        UIControllerBase.PageRoot.ClearHistory(true);
+        PageRoot.ClearHistory(true);
 	}
 
 	public void OnFriendListButtonClicked() {
         PageSwitchManager.Instance.SwitchPage("friend_list_page",PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean , new FriendListPagePretask());
-        UIControllerBase.PageRoot.ClearHistory(true);
+        PageRoot.ClearHistory(true);
 	}
 
     public void OnReturnButtonClicked() {

@@ -1,0 +1,9 @@
+using System;
+
+public static class DateTimeUtility
+{
+	public static int GetUnixTimeStampNow()
+	{
+		return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+	}
+}

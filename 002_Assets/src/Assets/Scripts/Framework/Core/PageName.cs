@@ -1,0 +1,7 @@
+// Pages a detail page returns to.
+public enum PageName
+{
+	None,
+	SummonTopPage,
+	UnitTopPage,
+}

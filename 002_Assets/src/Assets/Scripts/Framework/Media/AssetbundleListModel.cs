@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// Asset bundles by category and name, downloaded from <server>/assets/assetbundle/<category>/<name>.unity3d.
+public static class AssetbundleListModel
+{
+	private class Reservation
+	{
+		public string category;
+		public string name;
+		public bool isProtected;
+		public bool saveLocal;
+	}
+
+	private static readonly Dictionary<string, AssetbundleModel> bundles = new Dictionary<string, AssetbundleModel>();
+	private static readonly Dictionary<string, Reservation> reservations = new Dictionary<string, Reservation>();
+	private static readonly DownloadQueue queue = new DownloadQueue(loaded);
+
+	// saveLocal: the bundle file is also kept on the device; reload: fetched again even when loaded.
+	public static void ReserveLoad(string category, string name, bool isProtected = false, bool saveLocal = false, bool reload = false)
+	{
+		if (string.IsNullOrEmpty(name)) return;
+		string k = key(category, name);
+		AssetbundleModel model;
+		if (!reload && bundles.TryGetValue(k, out model))
+		{
+			model.IsProtected |= isProtected;
+			return;
+		}
+		Reservation r;
+		if (!reservations.TryGetValue(k, out r))
+		{
+			reservations[k] = r = new Reservation { category = category, name = name };
+		}
+		r.isProtected |= isProtected;
+		r.saveLocal |= saveLocal;
+		queue.Reserve(k, APIConfig.API_SERVER_URL + "/assets/assetbundle/" + category + "/" + name + ".unity3d");
+	}
+
+	public static bool hasAssetBundle(string category, string name)
+	{
+		return bundles.ContainsKey(key(category, name));
+	}
+
+	public static AssetbundleModel GetAssetbundleModel(string category, string name, bool warning = true)
+	{
+		AssetbundleModel model;
+		if (bundles.TryGetValue(key(category, name), out model)) return model;
+		if (warning) Debug.LogWarning("asset bundle not loaded: " + key(category, name));
+		return null;
+	}
+
+	// The bundle's main asset, or (mainAsset false) its asset named name. A bundle that holds
+	// nothing gives what the game keeps in its Resources under that name.
+	public static T getAssetBundle<T>(string category, string name, bool mainAsset = true) where T : Object
+	{
+		AssetbundleModel model = GetAssetbundleModel(category, name, false);
+		if (model == null || model.Assetbundle == null) return null;
+		AssetBundle bundle = model.Assetbundle;
+		T asset = (mainAsset ? bundle.mainAsset : bundle.Load(name, typeof(T))) as T;
+		if (asset == null) asset = (mainAsset ? bundle.Load(name, typeof(T)) : bundle.mainAsset) as T;
+		return asset != null ? asset : Resources.Load<T>(name);
+	}
+
+	// Unloads every bundle but the protected ones.
+	public static void UnloadAllAssetbundle(bool unloadAllLoadedObjects)
+	{
+		foreach (AssetbundleModel model in new List<AssetbundleModel>(bundles.Values))
+		{
+			if (model.IsProtected) continue;
+			if (model.Assetbundle != null) model.Assetbundle.Unload(unloadAllLoadedObjects);
+			bundles.Remove(key(model.Category, model.Name));
+		}
+	}
+
+	public static void LoadReserved()
+	{
+		queue.LoadReserved();
+	}
+
+	public static bool IsLoading()
+	{
+		return queue.IsLoading();
+	}
+
+	public static int GetReserveCount()
+	{
+		return queue.GetReserveCount();
+	}
+
+	public static int GetLoadedCount()
+	{
+		return queue.GetLoadedCount();
+	}
+
+	public static string GetLastError()
+	{
+		return queue.GetLastError();
+	}
+
+	private static string key(string category, string name)
+	{
+		return category + "/" + name;
+	}
+
+	private static string loaded(string k, WWW www)
+	{
+		AssetBundle bundle = www.assetBundle;
+		if (bundle == null) return "not an asset bundle";
+		Reservation r = reservations[k];
+		if (r.saveLocal)
+		{
+			FileManager.WriteBinary(FileManager.GetPersistentDataPath("assetbundle/" + k + ".unity3d"), www.bytes);
+		}
+		AssetbundleModel old;
+		if (bundles.TryGetValue(k, out old) && old.Assetbundle != null && old.Assetbundle != bundle)
+		{
+			old.Assetbundle.Unload(false);
+		}
+		bundles[k] = new AssetbundleModel { Category = r.category, Name = r.name, Assetbundle = bundle, IsProtected = r.isProtected };
+		reservations.Remove(k);
+		return null;
+	}
+}

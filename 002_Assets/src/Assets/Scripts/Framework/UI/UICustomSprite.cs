@@ -1,0 +1,4 @@
+// The game's sprite (drawn as a UISprite).
+public class UICustomSprite : UISprite
+{
+}

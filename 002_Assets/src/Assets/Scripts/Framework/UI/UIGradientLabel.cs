@@ -1,0 +1,4 @@
+// A label drawn with a vertical colour gradient (the gradient is drawing only).
+public class UIGradientLabel : UILabel
+{
+}

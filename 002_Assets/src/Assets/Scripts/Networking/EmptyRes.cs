@@ -1,0 +1,5 @@
+/// <summary>
+/// ヘッダーだけのレスポンス
+/// </summary>
+public class EmptyRes : BaseMsgPackDataRes {
+}

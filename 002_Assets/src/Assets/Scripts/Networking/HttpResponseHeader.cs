@@ -1,0 +1,9 @@
+/// <summary>
+/// レスポンスヘッダーのステータス
+/// </summary>
+public static class HttpResponseHeader {
+
+    public enum Status {
+        Success = 0,
+    }
+}

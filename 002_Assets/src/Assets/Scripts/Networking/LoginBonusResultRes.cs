@@ -1,0 +1,7 @@
+/// <summary>
+/// /loginbonus/check のレスポンス
+/// </summary>
+public class LoginBonusResultRes : BaseMsgPackDataRes {
+
+    public LoginBonusResultModel loginBonusResult;
+}
