@@ -19,6 +19,12 @@ namespace UnityEngine
             return new Vector3((l.x / HalfWidth + 1f) * 0.5f * Screen.width, (l.y / orthographicSize + 1f) * 0.5f * Screen.height, l.z);
         }
 
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            Vector3 s = WorldToScreenPoint(p);
+            return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
+        }
+
         public Vector3 ViewportToWorldPoint(Vector3 p) =>
             transform.position + transform.rotation * new Vector3((p.x * 2f - 1f) * HalfWidth, (p.y * 2f - 1f) * orthographicSize, p.z);
 

@@ -8,7 +8,7 @@ public static class UILabelUtility
     /// <summary>
     /// タグ改行などを書式付改行に変換する
     /// </summary>
-    public static string ReplaceNewLine(string str, string replacement = "nl")
+    public static string ReplaceNewLine(this string str, string replacement = "nl")
     {
         if (replacement == "nl")
         {

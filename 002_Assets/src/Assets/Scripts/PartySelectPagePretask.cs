@@ -10,7 +10,7 @@ public class PartySelectPagePretask : ConnectionTask {
 	private int uid;
 	private int unit_data_id;
 	//. 編成選択ページ用プリタスク
-	public PartySelectPagePretask(int uid, int unit_data_id) {
+	public PartySelectPagePretask(int uid, int unit_data_id = 0) {
 		this.uid = uid;
 		this.unit_data_id = unit_data_id;
 	}

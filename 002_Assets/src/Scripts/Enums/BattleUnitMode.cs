@@ -7,5 +7,6 @@ public enum BattleUnitMode : int
     InBarrier, //バリア中
     Appear,//出現中
     RunAway,//退場中
-    SpModeNormal//スペシャルモードの攻撃
+    SpModeNormal,//スペシャルモードの攻撃
+    Win//勝利
 };

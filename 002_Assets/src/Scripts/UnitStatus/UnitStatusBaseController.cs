@@ -19,6 +19,7 @@ public class UnitStatusBaseController  : MonoBehaviour {
         LimitBreakLevel,
         TeamName,
         JobName,
+        UseSkill,
     }
 
     public ShowNameType showType = ShowNameType.Name;

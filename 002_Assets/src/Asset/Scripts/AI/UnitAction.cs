@@ -1,6 +1,13 @@
 using UnityEngine;
 using System;
 
+public interface UnitAction {
+    void OnStart(AnimatorStateInfo prev);
+    void OnFrame();
+    void OnPhysicsFrame();
+    void OnFinish(AnimatorStateInfo next);
+}
+
 public class EmptyUnitAction : UnitAction {
     public static EmptyUnitAction instance = new EmptyUnitAction();
 

@@ -79,7 +79,7 @@ public class EventQuestPartyConfirmPageController : UIControllerBase {
 	/// </summary>
 	private void OnBackBtnClicked()
 	{
-		Singleton<PageSwitchManager>.Instance.SwitchPage("events/event_quest_partner_select_page");
+		Singleton<PageSwitchManager>.Instance.SwitchPage("events/event_quest_partner_select_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean);
 	}
 
 }

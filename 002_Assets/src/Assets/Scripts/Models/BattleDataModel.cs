@@ -29,6 +29,12 @@ public class BattleDataModel : ScriptableObject
     public BattleFriendPartyModel[] friendParty;
     public BattleWaveModel[] wave;
     public BattleAchievementModel[] battleAchievement;
+    public string bossBgmName;
+    public bool canAutoBattle;
+    public BattleSettingData setting;
+    public UnitSkillCommand[] skill;
+    public FriendDistanceModel[] friendDistance;
+    public CompetitionQuestTargetDistanceModel[] distanceReward;
 
     // The server lists a party leader first; the client places the party from the back, so
     // the first partyUnitCount entries are reversed and any later ones (partners) keep their index.

@@ -4,4 +4,5 @@ using System;
 public class EntireUnitRes : BaseMsgPackDataRes
 {
     public UnitModel unit;
+    public UnitStoryMstModel[] unitStoryMst;
 }

@@ -4,6 +4,7 @@ using UnityEngine;
 [Serializable]
 public class JointQuestDataModel : ScriptableObject
 {
+    public int jointQuestId;
     public string jointQuestName;
     public string endDate;
     public int useGateKey;

@@ -23,6 +23,8 @@ public class MateriaData : ScriptableObject
     public int capableRank;
     public UnitSellPriceModel sellInfo;
     public bool isVisible = true;
+    public bool duplicated;
+    public int num;
 
     public MaterialPageController.TYPE eType
     {

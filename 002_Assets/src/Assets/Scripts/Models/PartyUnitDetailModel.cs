@@ -13,4 +13,5 @@ public class PartyUnitDetailModel : ScriptableObject
     public int hp;
     public string name;
     public string category;
+    public BattleUnitParameter parameter;
 }

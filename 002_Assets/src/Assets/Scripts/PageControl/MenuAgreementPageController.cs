@@ -9,6 +9,7 @@ public class MenuAgreementPageController : UIControllerBase {
 
     // 1: 從 login_page 進來
     public const int FROM_LOGIN_PAGE_SETTINGS = 1;
+    public enum PageNum { MaintenanceNotice = FROM_LOGIN_PAGE_SETTINGS } // login_page から開いた時
 
     public GameObject ReturnButton;
 

@@ -20,6 +20,8 @@ public class BannerInfoModel : ScriptableObject
     public string externalImg; // 外部バナー画像名
     public string externalImgDomain; // 外部バナードメイン
 
+    public enum TYPE { PRESENT = 7 } // バナー種類(type)
+
     /// <summary>
     /// 有効な画像が存在しているかどうか
     /// 外部画像の参照先と、バナー画像のどちらかが設定されているかどうか

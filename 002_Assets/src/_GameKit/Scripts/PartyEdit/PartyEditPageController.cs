@@ -115,6 +115,12 @@ public class PartyEditPageController : UIControllerBase
 
 	public static int PageSettings;
 
+	public enum eTransitSource { ePartyEdit = 2, ePartyDetail = 3 }
+
+	public enum PartyType { Attacck, Defense }
+
+	public enum isLeaderChanged { CHANGED = 1 }
+
 	public PartySkillGroup SkillGroup;
 
 	public GameObject SelectionShortPage;

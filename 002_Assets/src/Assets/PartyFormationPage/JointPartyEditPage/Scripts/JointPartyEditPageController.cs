@@ -251,8 +251,8 @@ public class JointPartyEditPageController : UIControllerBase {
 				}
 			}
 		}
-		foreach (GameObject go in ChangeUnitButtons) {
-			go.SetActive (!go.activeSelf);
+		foreach (GameObject button in ChangeUnitButtons) {
+			button.SetActive (!button.activeSelf);
 		}
 		UpdateSkillStatus(Grid.transform);
 		Panel.SetActive (false);

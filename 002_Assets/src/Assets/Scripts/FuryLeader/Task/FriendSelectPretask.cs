@@ -7,9 +7,9 @@ public class FriendSelectPretask : ConnectionTask
 {
 	bool noServer;
 
-	public FriendSelectPretask(bool noServer = false)
+	public FriendSelectPretask(bool isLocalPush = false)
 	{
-		this.noServer = noServer;
+		this.noServer = isLocalPush;
 	}
 
 	public override void OnStartConnection()

@@ -33,7 +33,7 @@ public class TutorialOpeningPageController : UIControllerBase
 		{
 			string json=textAsset.text;
 			jsondata.addJSON(json);
-			List<Daldatra.JSONData> datalist = jsondata.getJSONArray("data");
+			Daldatra.JSONData[] datalist = jsondata.getJSONArray("data");
 			foreach(Daldatra.JSONData data in datalist)
 			{
 				GameObject langetoobj =transform.parent.Find(data.getString("object",string.Empty)).gameObject;

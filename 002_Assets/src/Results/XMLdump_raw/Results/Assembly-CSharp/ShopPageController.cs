@@ -315,6 +315,12 @@ public partial class ShopPageController : UIControllerBase
 		}
 	}
 
+    // ストアの商品一覧が届いた: 一覧を作り直す
+    public void OnGetFinishProductListSuccess(string msg)
+    {
+		SubInit();
+    }
+
     public void OnGetFinishProductListError(string msg)
     {
 		SubInit();

@@ -95,6 +95,7 @@ public class PvpPartyDetailPageController : UIControllerBase
     public static int returnPage = 0;
 
     public static int IsSetDefense = 0;
+    public enum PAGE_TYPE { RIVAL } // 遷移元(PvpPartyDetailPagePretask の from)
 
     private bool IsQuestStartButtonPressed;
 

@@ -826,7 +826,7 @@ public class UnitDetailPageController : UIControllerBase
 	public void OnPopupMoveToMateriaOkButtonClicked()
 	{
 		MateriaPageParamModel paramModel = ScriptableObject.CreateInstance<MateriaPageParamModel>();
-		paramModel.viewTypeRuntime = (int)MateriaPageController.VIEW_TYPE.LIMITBREAK;
+		paramModel.viewTypeRuntime = (int)MaterialPageController.VIEW_TYPE.LIMIT;
 		Singleton<DataBase>.Instance.SetModel<MateriaPageParamModel>(paramModel);
 		
 		SpriteDotBg.SetActive(true);

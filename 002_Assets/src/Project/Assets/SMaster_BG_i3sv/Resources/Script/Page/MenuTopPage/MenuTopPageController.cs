@@ -346,7 +346,7 @@ public class MenuTopPageController : UIControllerBase {
 			NGUICamera.eventReceiverMask = 1 << Config.LAYER_NONE;
 		}
 
-		PentagramPageController.PageSettings = (int)PentagramPageController.PageSetting.Menu;
+		PentagramPageController.PageSettings = PentagramPageController.MENU_SETTINGS;
         PentagramPageController.pentagramBGMToPlay = (int)PentagramController.PentagramBGMType.Normal;
 		Singleton<PageSwitchManager>.Instance.SwitchPage("pentagram_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean, new PentagramPagePretask(), null);
 	}

@@ -1,0 +1,4 @@
+// The game's own namespace DamageUtility; BattleUnitContext names it in a using, the damage types it uses are global.
+namespace DamageUtility
+{
+}

@@ -1,0 +1,2 @@
+public delegate void ProductListOnError(string msg);
+public delegate void ProductListOnSuccess(string msg);

@@ -1,0 +1,2 @@
+public delegate void PurchaseOnError(string msg);
+public delegate void PurchaseOnSuccess(string msg);

@@ -1,0 +1,5 @@
+// Kinds of banner (BannerInfoModel.type) that pages look up.
+public enum BannerType
+{
+    EventTop = 8,
+}

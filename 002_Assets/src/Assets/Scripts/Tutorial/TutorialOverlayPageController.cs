@@ -1,0 +1,35 @@
+using UnityEngine;
+
+/// <summary>
+/// チュートリアルの案内を前のページに重ねる: アンカーの下の "Ppt_<ppt_id>" の案内だけを表示する
+/// </summary>
+public class TutorialOverlayPageController : UIControllerBase
+{
+	public Transform AnchorCenter;
+	public Transform AnchorTopRight;
+
+	private void OnEnable()
+	{
+		SetAtlasTexture(false);
+		SetLabelText(false);
+		Reset();
+	}
+
+	/// <summary>表示中の案内を消して、現在の TutorialManager.ppt_id の案内を出し直す</summary>
+	public void Reset()
+	{
+		TutorialManager.showingPpt = TutorialManager.ppt_id;
+		foreach (Transform anchor in new Transform[] { AnchorCenter, AnchorTopRight })
+		{
+			if (anchor == null)
+			{
+				continue;
+			}
+			anchor.gameObject.SetActive(true);
+			foreach (Transform child in anchor)
+			{
+				child.gameObject.SetActive(child.name == "Ppt_" + TutorialManager.ppt_id);
+			}
+		}
+	}
+}

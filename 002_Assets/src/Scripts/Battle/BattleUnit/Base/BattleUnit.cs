@@ -1,0 +1,119 @@
+using UnityEngine;
+
+// A character on the battlefield (a player's unit, an enemy, a PvP opponent), run by the AIs of its prefab.
+public class BattleUnit : BattleUnitBase
+{
+    [System.Serializable]
+    public class UIParameter
+    {
+        public Texture normalFace;  // the face of the thumbnail
+    }
+
+    public UIParameter uiParameter = new UIParameter();
+    public UnitAnimationSetting animationSetting = new UnitAnimationSetting();
+    public UnitAISetting aiSetting = new UnitAISetting();
+
+    public SpriteRenderer spriteRenderer { get { return GetComponentInChildren<SpriteRenderer>(); } }
+
+    public void Init(UnitType type, BattleUnitParameter parameter, BattleContext context, BattleUnitMode mode, bool isVisible)
+    {
+        Init(type, parameter, new BattleUnitRuntimeParameter(type, parameter), context, mode, isVisible);
+    }
+
+    public void Init(UnitType type, BattleUnitParameter initialParameter, BattleUnitRuntimeParameter parameter, BattleContext context, BattleUnitMode mode, bool isVisible)
+    {
+        var unitBrain = gameObject.AddComponent<BattleUnitBrain>();
+        InitUnit(type, initialParameter, parameter, context, unitBrain);
+        if (initialParameter.skillRecoveryTimeMax > 0f) {
+            aiSetting.skillRecoveryTimeMin = initialParameter.skillRecoveryTimeMin;
+            aiSetting.skillRecoveryTimeMax = initialParameter.skillRecoveryTimeMax;
+        }
+        if (initialParameter.enemySuperArmorAccessionValuePerSecond > 0f) {
+            aiSetting.enemySuperArmorAccessionStartTime = initialParameter.enemySuperArmorAccessionStartTime;
+            aiSetting.enemySuperArmorAccessionValuePerSecond = initialParameter.enemySuperArmorAccessionValuePerSecond;
+        }
+        helper.LookAtRegular();
+        gameObject.AddComponent<SkillCounter>().Init(this);
+        unitBrain.parts.Add(this);
+        foreach (var ai in GetComponents<UnitAIBase>()) {
+            ai.Init();
+        }
+        context.AddUnit(this);
+        unitBrain.Init(this, mode, isVisible);
+    }
+
+    protected override void OnDamage(AttackRangeTrigger trigger)
+    {
+        if (brain.currentAI != null) {
+            brain.currentAI.OnDamage(trigger);
+        }
+    }
+
+    protected override void OnHeal(AttackRangeTrigger trigger)
+    {
+        anyAI.OnHeal(trigger);
+    }
+
+    protected override void OnRecoveryItem(RecoveryItemRangeTrigger item)
+    {
+        switch (item.itemType) {
+        case RecoveryItemRangeTrigger.RecoveryItemType.Power:
+            RecoverPower(item);
+            break;
+        case RecoveryItemRangeTrigger.RecoveryItemType.Hp:
+            anyAI.OnRecoverHp(item);
+            break;
+        case RecoveryItemRangeTrigger.RecoveryItemType.Fever:
+            anyAI.OnFeverTime(item);
+            break;
+        }
+    }
+
+    public void RecoverPower(RecoveryItemRangeTrigger item)
+    {
+        anyAI.OnRecoverPower(item);
+    }
+
+    // Heals and items are taken in any mode, the AIs of the modes take them alike.
+    UnitAIBase anyAI { get { return brain.currentAI ?? GetComponent<UnitAIBase>(); } }
+
+    public override bool IsAvailableUltraSkill()
+    {
+        return GetComponent<UltraSkillAI>() != null && !unitContext.parameter.isDead;
+    }
+
+    bool IsInvokable()
+    {
+        return (brain.mode == BattleUnitMode.Normal || brain.mode == BattleUnitMode.SpModeNormal)
+            && !battleContext.inAnotherWorld && unitContext.IsAvailableSkill();
+    }
+
+    public bool CanInvokeUltraSkill()
+    {
+        return IsAvailableUltraSkill() && unitContext.parameter.ultraSkillPower >= aiSetting.ultraSkillUsePower && IsInvokable();
+    }
+
+    // Tapping the thumbnail: the skill, while the skill count lasts and it has recovered.
+    public bool InvokeSkill()
+    {
+        var parameter = unitContext.parameter;
+        if (GetComponent<SkillAI>() == null || parameter.skillRecover || !IsInvokable()) {
+            return false;
+        }
+        if (parameter.skillCount <= 0 && !parameter.isInfinitySkillCount) {
+            return false;
+        }
+        brain.SwitchMode(BattleUnitMode.Skill);
+        return true;
+    }
+
+    // Swiping the thumbnail up: the ultra skill, once its gauge is full.
+    public bool InvokeUltraSkill()
+    {
+        if (!CanInvokeUltraSkill()) {
+            return false;
+        }
+        brain.SwitchMode(BattleUnitMode.UltraSkill);
+        return true;
+    }
+}

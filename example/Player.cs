@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// The host's part of the game: steps the engine's frames, runs the game server stand-in, creates what the
+/// scenes hold for the scripts, starts the game as Unity would, prints the screen and passes taps on.
+/// </summary>
+public class Player
+{
+    public const float FrameTime = 1f / 30f;
+
+    public GameServer.Server Server { get; private set; }
+    public string Root { get; private set; }
+
+    public Player(string root)
+    {
+        Root = root;
+    }
+
+    /// <summary>Starts the server on a free loopback port with the data folder, then the game at its login page.</summary>
+    public void Start(string dataFolder = null)
+    {
+        Host.Reset();
+        Host.LogWriter = null;
+        string resources = Path.Combine(Root, "002_Assets/src/Assets/Resources");
+        if (!Host.ResourcesFolders.Contains(resources))
+            Host.ResourcesFolders.Add(resources);
+        Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-player-" + Environment.ProcessId);
+        if (Directory.Exists(Host.PersistentDataPath))
+            Directory.Delete(Host.PersistentDataPath, true);
+
+        Server = new GameServer.Server();
+        Server.Start(GameServer.Server.FreePort(), dataFolder ?? Path.Combine(Root, "stubs/GameServer/data"));
+        APIConfig.API_SERVER_URL = Server.Url;
+
+        Host.LevelLoaded -= CreateScene;
+        Host.LevelLoaded += CreateScene;
+        Application.LoadLevel("main_scene");
+        Host.Step(FrameTime);
+
+        Singleton<PageSwitchManager>.Instance.SwitchScene("main_scene", "login_page", PageSwitchManager.Effect.Loading, new LoginPagePretask(true));
+    }
+
+    public void Stop()
+    {
+        Host.LevelLoaded -= CreateScene;
+        Host.Reset();
+        if (Server != null)
+            Server.Stop();
+    }
+
+    /// <summary>What the scenes main_scene and battle_scene hold for the scripts.</summary>
+    private void CreateScene(string scene)
+    {
+        new GameObject(scene).AddComponent<SceneRoot>();
+        new GameObject("PageLoader").AddComponent<PageLoader>();
+        new GameObject("CommonScene").AddComponent<CommonScene>();
+
+        GameObject camera = new GameObject("UI Root");
+        camera.AddComponent<UIRoot>();
+        camera.AddComponent<Camera>();
+        camera.AddComponent<UICamera>();
+
+        GameObject netUI = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("net_ui"));
+        netUI.name = "net_ui";
+        NetUIController netUICon = netUI.GetComponent<NetUIController>();
+
+        PageSwitchManager manager = Singleton<PageSwitchManager>.Instance;
+        manager.NetUICon = netUICon;
+        manager.DownloadUI = netUICon.DownloadUI;
+        manager.ErrorUI = netUICon.ErrorUI;
+    }
+
+    /// <summary>Steps frames of game time (fast) until nothing is loading or switching, or the time runs out.</summary>
+    public void Run(float maxSeconds = 30f)
+    {
+        int quiet = 0;
+        for (float t = 0; t < maxSeconds && quiet < 10; t += FrameTime)
+        {
+            bool idle = Host.WaitForRequests(5000) && !Singleton<PageSwitchManager>.Instance.IsPageSwitching();
+            Host.Step(FrameTime);
+            quiet = idle ? quiet + 1 : 0;
+        }
+    }
+
+    /// <summary>The active objects whose path ends with the given path (parts separated by '/').</summary>
+    public GameObject Find(string path)
+    {
+        foreach (GameObject go in Active())
+        {
+            string full = PathOf(go);
+            if (full == path || full.EndsWith("/" + path))
+                return go;
+        }
+        return null;
+    }
+
+    /// <summary>Taps a button as NGUI's camera would: press, release, click; refused where the camera takes no input from its layer.</summary>
+    public bool Tap(string path)
+    {
+        GameObject go = Find(path);
+        if (go == null)
+            return false;
+        UICamera cam = UnityEngine.Object.FindObjectOfType<UICamera>();
+        if (cam != null && (cam.eventReceiverMask.value & (1 << go.layer)) == 0)
+            return false;
+        UICamera.Notify(go, "OnPress", true);
+        UICamera.Notify(go, "OnPress", false);
+        UICamera.Notify(go, "OnClick", null);
+        return true;
+    }
+
+    /// <summary>The open pages, their visible labels and buttons, and what OnGUI drew.</summary>
+    public string Screen()
+    {
+        var text = new StringBuilder();
+        foreach (GameObject go in Active())
+        {
+            string path = PathOf(go);
+            if (go.GetComponent<PageRoot>() != null)
+                text.AppendLine("page " + path);
+            UILabel label = go.GetComponent<UILabel>();
+            if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
+                text.AppendLine("  \"" + label.text.Replace("\n", " ") + "\"  (" + path + ")");
+            if (go.GetComponent<UIButtonMessage>() != null)
+                text.AppendLine("  [" + path + "]");
+        }
+        foreach (string line in Host.GuiLines)
+            text.AppendLine("  gui " + line);
+        return text.ToString();
+    }
+
+    private static IEnumerable<GameObject> Active()
+    {
+        var stack = new Stack<Transform>(Host.RootObjects().Reverse().Select(g => g.transform));
+        while (stack.Count > 0)
+        {
+            Transform t = stack.Pop();
+            if (!t.gameObject.activeSelf)
+                continue;
+            yield return t.gameObject;
+            for (int i = t.childCount - 1; i >= 0; i--)
+                stack.Push(t.GetChild(i));
+        }
+    }
+
+    private static string PathOf(GameObject go)
+    {
+        string path = go.name;
+        for (Transform t = go.transform.parent; t != null; t = t.parent)
+            path = t.name + "/" + path;
+        return path;
+    }
+}

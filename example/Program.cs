@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+/// <summary>
+/// Plays the game in a terminal: prints the screen when it settles and reads commands from standard input:
+/// tap PATH (a button), gui CAPTION (an OnGUI button), back (the device back key), quit. Time runs as on a device.
+/// </summary>
+public static class Program
+{
+    public static void Main(string[] args)
+    {
+        string root = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(root, "Game.csproj")))
+            root = Path.GetDirectoryName(root);
+        var player = new Player(root);
+        player.Start(args.Length > 0 ? args[0] : null);
+
+        var lines = new BlockingCollection<string>();
+        new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+
+        var clock = Stopwatch.StartNew();
+        double last = 0;
+        int quiet = 0;
+        string shown = null;
+        while (true)
+        {
+            double now = clock.Elapsed.TotalSeconds;
+            Host.Step((float)(now - last));
+            last = now;
+            quiet = Host.WaitForRequests(0) && !Singleton<PageSwitchManager>.Instance.IsPageSwitching() ? quiet + 1 : 0;
+            if (quiet == 15)
+            {
+                string screen = player.Screen();
+                if (screen != shown)
+                {
+                    Console.WriteLine("----");
+                    Console.Write(screen);
+                    shown = screen;
+                }
+            }
+            string line;
+            if (!lines.TryTake(out line, 30))
+            {
+                if (lines.IsCompleted && quiet > 15)
+                    break;
+                continue;
+            }
+            string[] cmd = line.Trim().Split(' ', 2);
+            if (cmd[0] == "quit")
+                break;
+            else if (cmd[0] == "tap" && cmd.Length > 1)
+                Console.WriteLine(player.Tap(cmd[1]) ? "> tapped " + cmd[1] : "> no button " + cmd[1]);
+            else if (cmd[0] == "gui" && cmd.Length > 1)
+                Host.TapGui(cmd[1]);
+            else if (cmd[0] == "back")
+                Host.KeyDown(KeyCode.Escape);
+            else if (cmd[0].Length > 0)
+                Console.WriteLine("> tap PATH | gui CAPTION | back | quit");
+        }
+        player.Stop();
+    }
+}
