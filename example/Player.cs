@@ -25,7 +25,9 @@ public class Player
     public void Start(string dataFolder = null)
     {
         Host.Reset();
-        Host.LogWriter = null;
+        Host.LogWriter = Environment.GetEnvironmentVariable("GAME_LOG") != null ? Console.Error : null;
+        Host.SystemLanguage = SystemLanguage.English;
+        Daldatra.Localization.initialize();
         string resources = Path.Combine(Root, "002_Assets/src/Assets/Resources");
         if (!Host.ResourcesFolders.Contains(resources))
             Host.ResourcesFolders.Add(resources);
@@ -40,6 +42,7 @@ public class Player
         Host.LevelLoaded -= CreateScene;
         Host.LevelLoaded += CreateScene;
         Application.LoadLevel("main_scene");
+        Host.Step(FrameTime);
         Host.Step(FrameTime);
 
         Singleton<PageSwitchManager>.Instance.SwitchScene("main_scene", "login_page", PageSwitchManager.Effect.Loading, new LoginPagePretask(true));
@@ -59,6 +62,7 @@ public class Player
         new GameObject(scene).AddComponent<SceneRoot>();
         new GameObject("PageLoader").AddComponent<PageLoader>();
         new GameObject("CommonScene").AddComponent<CommonScene>();
+        new GameObject("TutorialDebugMode").AddComponent<TutorialDebugMode>();
 
         GameObject camera = new GameObject("UI Root");
         camera.AddComponent<UIRoot>();

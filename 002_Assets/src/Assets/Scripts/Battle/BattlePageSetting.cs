@@ -33,7 +33,8 @@ public class BattlePageSetting
 		/// <summary>耐性レベル(ResistanceLevel)ごとの状態異常の防ぎやすさ</summary>
 		public static float[] resistanceFactors;
 
-		public float[] resistanceFactorsByLevel = { 0f, 0.1f, 0.2f, 0.3f, 0.4f, 0.5f, 0.7f, 1f };
+		// 耐性なし、弱、(なし)、中、(なし)、強、(なし)、無効 (毒フィールドの耐性の並びと同じ)
+		public float[] resistanceFactorsByLevel = { 0f, 0.25f, 0f, 0.5f, 0f, 0.75f, 0f, 1f };
 		public GameObject poisonEffect;
 		public GameObject paralysisEffect;
 		public GameObject curseEffect;

@@ -132,7 +132,11 @@ public class BattleStartData
 		giantBoss = new BattleBossData();
 		giantBoss.prefab = AssetbundleListModel.getAssetBundle<GameObject>(boss.category, boss.name);
 		giantBoss.parameter = ToParameter(boss, FriendType.None);
-		waves = new WaveData[] { new WaveData { enemies = new BattleUnitData[0], dropItems = waveModels[0].dropItems } };
+		// ボス戦はウェーブを数えない(waveCount 0 で討伐が勝利)。ウェーブのドロップはボスが持つ
+		if (ArrayUtility.IsNullOrEmpty(giantBoss.parameter.dropItems))
+		{
+			giantBoss.parameter.dropItems = waveModels[0].dropItems;
+		}
 	}
 
 	private void SetSpModeEnemies(BattleWaveModel[] waveModels)
