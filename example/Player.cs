@@ -27,10 +27,10 @@ public class Player
         Host.Reset();
         Host.LogWriter = Environment.GetEnvironmentVariable("GAME_LOG") != null ? Console.Error : null;
         Host.SystemLanguage = SystemLanguage.English;
-        Daldatra.Localization.initialize();
         string resources = Path.Combine(Root, "002_Assets/src/Assets/Resources");
         if (!Host.ResourcesFolders.Contains(resources))
             Host.ResourcesFolders.Add(resources);
+        Daldatra.Localization.initialize();
         Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-player-" + Environment.ProcessId);
         if (Directory.Exists(Host.PersistentDataPath))
             Directory.Delete(Host.PersistentDataPath, true);

@@ -118,7 +118,8 @@ namespace UnityEngine
                     n = v.line;
                     Set(v.c, v.field, v.value, root);
                 }
-                Fill(root);
+                // a field given as null stays null, as a prefab's field set to None
+                Fill(root, new HashSet<(object, string)>(values.Where(v => v.value == "null").Select(v => ((object)v.c, v.field))));
                 return root;
             }
             catch (Exception e) when (!(e is ViewException && e.Message.StartsWith(file)))
@@ -188,6 +189,18 @@ namespace UnityEngine
 
         static void Set(object target, string field, string value, GameObject root)
         {
+            int dot = field.IndexOf('.');
+            if (dot > 0)
+            {
+                // a field of a [Serializable] class held in a field: Group.Field=value
+                FieldInfo holder = null;
+                for (var t = target.GetType(); t != null && holder == null; t = t.BaseType) holder = t.GetField(field.Substring(0, dot), Members);
+                if (holder == null) throw new ViewException(target.GetType().Name + " has no field " + field);
+                var inner = holder.GetValue(target) ?? Activator.CreateInstance(holder.FieldType);
+                Set(inner, field.Substring(dot + 1), value, root);
+                holder.SetValue(target, inner);
+                return;
+            }
             for (var t = target.GetType(); t != null; t = t.BaseType)
             {
                 var f = t.GetField(field, Members);
@@ -247,7 +260,7 @@ namespace UnityEngine
 
         // ---- blank filling of null serialized fields, as a prefab would hold them ----
 
-        static void Fill(GameObject root)
+        static void Fill(GameObject root, HashSet<(object, string)> keepNull)
         {
             var queue = new Queue<(GameObject, int)>();
             void Add(GameObject g) { queue.Enqueue((g, 0)); foreach (var t in g.transform.m_children) Add(t.m_gameObject); }
@@ -255,11 +268,11 @@ namespace UnityEngine
             while (queue.Count > 0)
             {
                 var (g, depth) = queue.Dequeue();
-                foreach (var c in g.m_components.ToArray()) FillFields(c, g, depth, queue, 0);
+                foreach (var c in g.m_components.ToArray()) FillFields(c, g, depth, queue, 0, keepNull);
             }
         }
 
-        static void FillFields(object target, GameObject owner, int depth, Queue<(GameObject, int)> queue, int nest)
+        static void FillFields(object target, GameObject owner, int depth, Queue<(GameObject, int)> queue, int nest, HashSet<(object, string)> keepNull)
         {
             for (var t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly && t.Assembly != typeof(object).Assembly; t = t.BaseType)
                 foreach (var f in t.GetFields(Members))
@@ -269,6 +282,7 @@ namespace UnityEngine
                     var v = f.GetValue(target);
                     if (v == null)
                     {
+                        if (keepNull.Contains((target, f.Name))) continue;
                         v = Blank(f.FieldType, f.Name, owner, depth, hidden, queue);
                         if (v == null) continue;
                         f.SetValue(target, v);
@@ -280,7 +294,7 @@ namespace UnityEngine
                             if (Object.IsNull(list[i] as Object)) list[i] = Blank(element, f.Name + i, owner, depth, false, queue);
                     }
                     else if (element == null && !(v is Object) && !(v is string) && v.GetType().IsClass && v.GetType().IsSerializable && nest < 4)
-                        FillFields(v, owner, depth, queue, nest + 1);
+                        FillFields(v, owner, depth, queue, nest + 1, keepNull);
                 }
         }
 

@@ -54,7 +54,15 @@ namespace UnityEngine
             }
         }
 
-        public AssetBundle assetBundle => m_bundle ?? (m_done && m_error == null ? m_bundle = new AssetBundle() : null);
+        public AssetBundle assetBundle => m_bundle ?? (m_done && m_error == null ? m_bundle = BlankBundle() : null);
+
+        // The downloaded bundle is a blank placeholder: its main asset is a blank prefab named after the file.
+        AssetBundle BlankBundle()
+        {
+            Engine.s_assetDepth++;
+            try { return new AssetBundle { mainAsset = new GameObject(System.IO.Path.GetFileNameWithoutExtension(new Uri(url).AbsolutePath)) }; }
+            finally { Engine.s_assetDepth--; }
+        }
 
         public void Dispose() => m_cancel.Cancel();
 

@@ -24,9 +24,10 @@ public class MassPopupController : UIControllerBase
     public GameObject YesToShopButton;
     public GameObject NoToShopButton;
 
-    public UICamera AreaCamera;
-    public UICamera FooterCamera;
-    public AreaPageController areaPageController;
+    // set by the area page
+    [NonSerialized] public UICamera AreaCamera;
+    [NonSerialized] public UICamera FooterCamera;
+    [NonSerialized] public AreaPageController areaPageController;
 
     void Awake()
     {

@@ -2,9 +2,9 @@ using UnityEngine;
 
 public static class RandomUtility
 {
-	// True with the given chance in percent.
+	// True with the given chance (0 to 1), as the battle's probabilities are given.
 	public static bool IsHitPercent(float percent)
 	{
-		return Random.Range(0f, 100f) < percent;
+		return Random.value < percent;
 	}
 }

@@ -50,12 +50,14 @@ public static class AssetbundleListModel
 		return null;
 	}
 
-	// The bundle's main asset, or (mainAsset false) its asset named name. A bundle that holds
-	// nothing gives what the game keeps in its Resources under that name.
+	// The bundle's main asset, or (mainAsset false) its asset named name. A prefab that the game keeps
+	// in its Resources under that name, or a bundle that holds nothing, gives the Resources' one.
 	public static T getAssetBundle<T>(string category, string name, bool mainAsset = true) where T : Object
 	{
 		AssetbundleModel model = GetAssetbundleModel(category, name, false);
 		if (model == null || model.Assetbundle == null) return null;
+		GameObject view = typeof(T) == typeof(GameObject) ? Resources.Load<GameObject>(name) : null;
+		if (view != null) return view as T;
 		AssetBundle bundle = model.Assetbundle;
 		T asset = (mainAsset ? bundle.mainAsset : bundle.Load(name, typeof(T))) as T;
 		if (asset == null) asset = (mainAsset ? bundle.Load(name, typeof(T)) : bundle.mainAsset) as T;

@@ -101,7 +101,7 @@ public abstract class BattleUnitBrainBase : MonoBehaviour
             }
             part.unitContext.NoticeChangeMode(prev, next);
         }
-        if (ai != null && !_stopped) {
+        if (ai != null) {
             ai.enabled = true;
         }
     }
@@ -135,7 +135,7 @@ public abstract class BattleUnitBrainBase : MonoBehaviour
 
     public void DisableForceIdle()
     {
-        if (ai != null && !_stopped) {
+        if (ai != null) {
             ai.enabled = true;
         }
         foreach (var part in parts) {
