@@ -21,10 +21,13 @@ public class Player
         Root = root;
     }
 
-    /// <summary>Starts the server on a free loopback port with the data folder, then the game at its login page.</summary>
-    public void Start(string dataFolder = null)
+    /// <summary>Starts the server on the port (a free loopback port if 0) with the data folder, then the game at its login page.</summary>
+    public void Start(string dataFolder = null, int port = 0)
     {
         Host.Reset();
+        Server = new GameServer.Server();
+        Server.Start(port != 0 ? port : GameServer.Server.FreePort(), dataFolder ?? Path.Combine(Root, "stubs/GameServer/data"));
+        APIConfig.API_SERVER_URL = Server.Url;
         Host.LogWriter = Environment.GetEnvironmentVariable("GAME_LOG") != null ? Console.Error : null;
         Host.SystemLanguage = SystemLanguage.English;
         string resources = Path.Combine(Root, "002_Assets/src/Assets/Resources");
@@ -35,9 +38,6 @@ public class Player
         if (Directory.Exists(Host.PersistentDataPath))
             Directory.Delete(Host.PersistentDataPath, true);
 
-        Server = new GameServer.Server();
-        Server.Start(GameServer.Server.FreePort(), dataFolder ?? Path.Combine(Root, "stubs/GameServer/data"));
-        APIConfig.API_SERVER_URL = Server.Url;
 
         Host.LevelLoaded -= CreateScene;
         Host.LevelLoaded += CreateScene;
@@ -103,14 +103,14 @@ public class Player
         return null;
     }
 
-    /// <summary>Taps a button as NGUI's camera would: press, release, click; refused where the camera takes no input from its layer.</summary>
+    /// <summary>Taps a button as NGUI's cameras would: press, release, click; refused where no camera takes input from its layer.</summary>
     public bool Tap(string path)
     {
         GameObject go = Find(path);
         if (go == null)
             return false;
-        UICamera cam = UnityEngine.Object.FindObjectOfType<UICamera>();
-        if (cam != null && (cam.eventReceiverMask.value & (1 << go.layer)) == 0)
+        UICamera[] cams = UnityEngine.Object.FindObjectsOfType<UICamera>();
+        if (cams.Length > 0 && !cams.Any(c => c.enabled && (c.eventReceiverMask.value & (1 << go.layer)) != 0))
             return false;
         UICamera.Notify(go, "OnPress", true);
         UICamera.Notify(go, "OnPress", false);

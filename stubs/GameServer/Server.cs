@@ -1,4 +1,4 @@
-// Stand-in for the game's server: answers each API path from <dataFolder><path>.json as a MessagePack map; a path ending in .json (a download) gets that file as it is.
+// Stand-in for the game's server: answers each API path from <dataFolder><path>.json (or <path>/<name>=<value>.json for a query value) as a MessagePack map; a path ending in .json (a download) gets that file as it is.
 using System;
 using System.Buffers;
 using System.Collections.Generic;
@@ -109,6 +109,12 @@ namespace GameServer
             {
                 string api = "/" + path.Trim('/');
                 string file = Path.Combine(dataFolder, api.TrimStart('/') + ".json");
+                // the answer kept for one of the query's values, if any: <path>/<name>=<value>.json
+                foreach (string pair in req.Url.Query.TrimStart('?').Split('&'))
+                {
+                    string own = Path.Combine(dataFolder, api.TrimStart('/'), Uri.UnescapeDataString(pair) + ".json");
+                    if (pair.Length > 0 && File.Exists(own)) { file = own; break; }
+                }
                 bytes = File.Exists(file) ? ToMsgPack(File.ReadAllText(file)) : NotFound(api);
             }
             var res = ctx.Response;

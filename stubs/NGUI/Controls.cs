@@ -254,7 +254,12 @@ public class UIInput : MonoBehaviour
         }
     }
 
-    void Start() { UpdateLabel(); }
+    // With no default text of its own, the input keeps the text its label was made with as the hint.
+    void Start()
+    {
+        if (mDefaultText.Length == 0 && label != null) mDefaultText = label.text ?? "";
+        UpdateLabel();
+    }
 
     void UpdateLabel()
     {

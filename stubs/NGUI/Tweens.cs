@@ -132,8 +132,6 @@ public abstract class UITweener : MonoBehaviour
         comp.mForward = true;
         comp.style = Style.Once;
         comp.animationCurve = DefaultCurve();
-        comp.eventReceiver = null;
-        comp.callWhenFinished = null;
         comp.enabled = true;
         return comp;
     }

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.IO;
 using UnityEngine;
 
@@ -9,9 +12,35 @@ public class PlayerSession : IDisposable
 
     public PlayerSession(string dataFolder = null)
     {
+        RestoreStatics();
         Player = new Player(LocalizationTests.RepoRoot());
-        Player.Start(dataFolder);
+        Player.Start(dataFolder, Port);
         Player.Run();
+    }
+
+    // One port for the whole run: the game keeps the server address in static fields once read, as a process would.
+    private static readonly int Port = GameServer.Server.FreePort();
+    private static Dictionary<FieldInfo, object> initialStatics;
+
+    /// <summary>Gives the game's static fields back the values they had before the first session, as a new process would have them.</summary>
+    private static void RestoreStatics()
+    {
+        const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        if (initialStatics == null)
+        {
+            initialStatics = new Dictionary<FieldInfo, object>();
+            foreach (Type type in typeof(PageSwitchManager).Assembly.GetTypes())
+            {
+                if (type.ContainsGenericParameters)
+                    continue;
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (FieldInfo field in type.GetFields(statics))
+                    if (!field.IsLiteral && !field.IsInitOnly)
+                        initialStatics[field] = field.GetValue(null);
+            }
+        }
+        foreach (KeyValuePair<FieldInfo, object> field in initialStatics)
+            field.Key.SetValue(null, field.Value);
     }
 
     public string Screen { get { return Player.Screen(); } }

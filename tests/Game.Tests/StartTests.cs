@@ -1,8 +1,45 @@
-using System.Linq;
+using System;
+using System.IO;
+using UnityEngine;
 using Xunit;
 
+// The start (issue 7): login, terms, version up and maintenance, the net error overlay, home, login bonus, footer menu.
 public class StartTests
 {
+    static readonly string DefaultData = Path.Combine(LocalizationTests.RepoRoot(), "stubs/GameServer/data");
+
+    // A copy of the default server data under a temp folder, with the given files (data-relative path, json) written over.
+    static string Data(params (string file, string json)[] files)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
+        foreach (string f in Directory.GetFiles(DefaultData, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(dir, Path.GetRelativePath(DefaultData, f));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(f, to);
+        }
+        foreach (var (file, json) in files)
+            File.WriteAllText(Path.Combine(dir, file), json);
+        return dir;
+    }
+
+    static string User(string from, string to) => File.ReadAllText(Path.Combine(DefaultData, "user.json")).Replace(from, to);
+
+    static void Restore(string dir, string file) => File.Copy(Path.Combine(DefaultData, file), Path.Combine(dir, file), true);
+
+    static bool Shown(PlayerSession s, string page) => s.Screen.Contains("page main_scene/" + page + "\n");
+
+    // Steps the game (as the player does) until the condition holds.
+    static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 900 && !done(); i++)
+        {
+            Host.WaitForRequests(5000);
+            Host.Step(Player.FrameTime);
+        }
+        Assert.True(done());
+    }
+
     [Fact]
     public void LoginPageOpensAfterLoginAndDownloads()
     {
@@ -15,6 +52,369 @@ public class StartTests
             Assert.Contains("/user", requests);
             Assert.Contains("/assets/dictionary/en.json", requests);
             Assert.Contains(requests, r => r.StartsWith("/assets/texture/atlas/"));
+        }
+    }
+
+    [Fact]
+    public void LoginButtonOpensHomeUnderTheFooter()
+    {
+        using (var s = new PlayerSession())
+        {
+            s.Tap("LoginButton");
+            Assert.True(Shown(s, "home_page"));
+            Assert.False(Shown(s, "login_page"));
+            Assert.Contains("FooterButtonGroup/FooterQuest]", s.Screen);
+            Assert.Contains("/home", s.Requests());
+        }
+    }
+
+    [Fact]
+    public void NewPlayerGoesToTheTutorialInsteadOfHome()
+    {
+        using (var s = new PlayerSession(Data(("user.json", User("\"tutorialStep\": 79", "\"tutorialStep\": 1")))))
+        {
+            try
+            {
+                s.Tap("LoginButton");
+                Assert.True(TutorialManager.inTutorial);
+                Assert.False(Shown(s, "home_page"));
+            }
+            finally
+            {
+                TutorialManager.inTutorial = false;
+            }
+        }
+    }
+
+    [Fact]
+    public void PendingBattleAsksToContinueAndDenyingGoesHome()
+    {
+        string pending = "{\"header\": {\"status\": 0, \"errorMessage\": \"\"}, \"pendingBattle\": {\"pendingBattleId\": 7, \"finishTime\": \"21:00\", \"remainCount\": 2}}";
+        using (var s = new PlayerSession(Data(("battle/inquire_pending_battle.json", pending))))
+        {
+            s.Tap("LoginButton");
+            Assert.Contains("\"A battle was left unfinished (until 21:00, 2 left). Continue it?\"", s.Screen);
+            s.Tap("PendingBattlePopupWindow/NoButton");
+            Assert.Contains("\"Give up the battle?\"", s.Screen);
+            s.Tap("PendingBattlePopupWindow/YesButton");
+            Assert.Contains("/battle/deny_pending_battle", s.Requests());
+            Assert.True(Shown(s, "home_page"));
+        }
+    }
+
+    [Fact]
+    public void SettingsButtonOpensTheSettingsPage()
+    {
+        using (var s = new PlayerSession())
+        {
+            s.Tap("SettingsButton");
+            Assert.True(Shown(s, "menu_setting_page"));
+        }
+    }
+
+    [Fact]
+    public void TermsOfUseRefuseStaysAndAcceptReturnsToLogin()
+    {
+        using (var s = new PlayerSession())
+        {
+            Singleton<PageSwitchManager>.Instance.SwitchPage("user_agreement_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean);
+            s.Player.Run();
+            s.Tap("RefuseButton");
+            Assert.Contains("\"You must agree to the terms of use to play.\"", s.Screen);
+            s.Tap("PopupReturnButton");
+            Assert.DoesNotContain("AgreementWindow", s.Screen);
+            Assert.True(Shown(s, "user_agreement_page"));
+
+            s.Tap("AcceptButton");
+            s.Tap("PopupYesButton");
+            Assert.Equal(1, PlayerPrefs.GetInt("UserAgreement"));
+            Assert.True(Shown(s, "login_page"));
+        }
+    }
+
+    [Fact]
+    public void NewerAppVersionOpensVersionUpAndOkGoesToTheStore()
+    {
+        string user = User("\"isNeedUpdate\": false, \"storeUrl\": \"\"", "\"isNeedUpdate\": true, \"storeUrl\": \"https://store.example/app\"");
+        using (var s = new PlayerSession(Data(("user.json", user))))
+        {
+            Assert.True(Shown(s, "version_up_page"));
+            Assert.False(Shown(s, "login_page"));
+            s.Tap("OKButton");
+            Assert.Equal("https://store.example/app", Host.LastOpenedUrl);
+        }
+    }
+
+    [Fact]
+    public void MaintenanceAnswerOpensMaintenanceAndReloadLogsInAgain()
+    {
+        string user = User("{\"header\": {\"status\": 0, \"errorMessage\": \"\"},",
+            "{\"header\": {\"status\": 503, \"errorMessage\": \"maintenance\"}, \"maintenance\": {\"message\": \"Servers are being updated.\", \"dispStartTime\": \"10:00\", \"dispEndTime\": \"12:30\", \"daldatraApps\": []},");
+        string data = Data(("user.json", user));
+        using (var s = new PlayerSession(data))
+        {
+            Assert.True(Shown(s, "maintenance_page"));
+            Assert.Contains("\"Servers are being updated.\"", s.Screen);
+            Restore(data, "user.json");
+            s.Tap("ReloadButton");
+            Assert.True(Shown(s, "login_page"));
+            Assert.False(Shown(s, "maintenance_page"));
+        }
+    }
+
+    [Fact]
+    public void NetErrorOverlayRetriesAndLogsInAgain()
+    {
+        string data = Data(("user.json", "{\"header\": {\"status\": 401, \"errorMessage\": \"no such user\"}}"));
+        using (var s = new PlayerSession(data))
+        {
+            NetUIErrorController error = s.Player.Find("net_ui/ErrorUI").GetComponent<NetUIErrorController>();
+            Assert.Equal(NetUIErrorController.ERROR_LOGIN_FAILURE, error.ErrorNo);
+            Restore(data, "user.json");
+            s.Tap("ErrorUI/LeftReloginButton");
+            Assert.True(Shown(s, "login_page"));
+            Assert.Null(s.Player.Find("net_ui/ErrorUI"));
+
+            s.Player.Server.Stop();
+            s.Tap("LoginButton");
+            error = s.Player.Find("net_ui/ErrorUI").GetComponent<NetUIErrorController>();
+            Assert.Equal(NetUIErrorController.ERROR_RETRY, error.ErrorNo);
+            Assert.Contains("Connection refused", s.Screen);
+            s.Player.Server.Start(s.Player.Server.Port, data);
+            s.Tap("ErrorUI/LeftRetryButton");
+            Assert.True(Shown(s, "home_page"));
+        }
+    }
+
+    [Fact]
+    public void HomeShowsUserBannersFieldsAndSerifAndItsShortcutsSwitch()
+    {
+        using (var s = new PlayerSession())
+        {
+            s.Tap("LoginButton");
+            foreach (string text in new[] { "Welcome back, Alto!", "Alto", "Rank:[FFD426]12[-]", ":[FFD426]18[-]/30", "2 new quests" })
+                Assert.Contains("\"" + text + "\"", s.Screen);
+            Assert.Contains("BannerGrid/Banner_Button_1]", s.Screen);
+            Assert.Contains("BannerGrid/Banner_Button_2]", s.Screen);
+            Assert.Equal(2, Singleton<DataBase>.Instance.GetModel<FieldSummaryModel[]>().Length);
+
+            s.Tap("home_page/GoQuestButton");
+            Assert.True(Shown(s, "area_page"));
+            Assert.False(Shown(s, "home_page"));
+        }
+    }
+
+    [Fact]
+    public void LoginBonusShowsTheDaysStampAndOkClosesIt()
+    {
+        string bonus = "{\"header\": {\"status\": 0, \"errorMessage\": \"\"}, \"loginBonusResult\": {\"processed\": false, " +
+            "\"loginBonusToday\": {\"mstId\": 103, \"sheet\": 1, \"step\": 3, \"rewardType\": 4, \"rewardName\": \"Gold\", \"rewardNum\": 500}, " +
+            "\"loginBonusNext\": {\"mstId\": 104, \"sheet\": 1, \"step\": 4, \"rewardType\": 3, \"rewardName\": \"Summon stone\", \"rewardNum\": 1}, " +
+            "\"loginBonusList\": [{\"mstId\": 101, \"step\": 1, \"rewardType\": 4, \"rewardNum\": 300}, {\"mstId\": 102, \"step\": 2, \"rewardType\": 5, \"rewardNum\": 50}, " +
+            "{\"mstId\": 103, \"step\": 3, \"rewardType\": 4, \"rewardNum\": 500}, {\"mstId\": 104, \"step\": 4, \"rewardType\": 3, \"rewardNum\": 1}, " +
+            "{\"mstId\": 105, \"step\": 5, \"rewardType\": 6, \"rewardNum\": 2}]}}";
+        using (var s = new PlayerSession(Data(("loginbonus/check.json", bonus))))
+        {
+            s.Tap("LoginButton");
+            Assert.True(Shown(s, "login_bonus_list_page"));
+            Assert.Contains("\"Today's bonus: Gold x500\"", s.Screen);
+            Assert.NotNull(s.Player.Find("Sprite_3_Item/Sprite_Stamp"));
+            Assert.NotNull(s.Player.Find("Sprite_2_Item/Sprite_Stamp_nonanim"));
+
+            s.Tap("TouchScreenButton");
+            s.Tap("TouchOKButton");
+            Assert.False(Shown(s, "login_bonus_list_page"));
+            Assert.True(Singleton<DataBase>.Instance.GetModel<LoginBonusResultModel>().processed);
+        }
+    }
+
+    [Fact]
+    public void FooterTabsAndSubMenusSwitchToTheirPagesAndTheBackKeyAsksToQuit()
+    {
+        using (var s = new PlayerSession())
+        {
+            s.Tap("LoginButton");
+            Host.KeyDown(KeyCode.Escape);
+            s.Player.Run();
+            Assert.Contains("ExitWindow/CancelButton]", s.Screen);
+            s.Tap("ExitWindow/CancelButton");
+            Assert.DoesNotContain("ExitWindow", s.Screen);
+
+            var routes = new[]
+            {
+                new[] { "FooterOther", "OtherSound", "menu_setting_page" },
+                new[] { "FooterUnit", "UnitList", "unit_top_page" },
+                new[] { "FooterHome", null, "home_page" },
+            };
+            foreach (string[] route in routes)
+            {
+                if (!Shown(s, "home_page"))
+                    s.Tap("OpenButton");
+                s.Tap(route[0]);
+                if (route[1] != null)
+                    s.Tap(route[1]);
+                Assert.True(Shown(s, route[2]), route[2] + " not shown:\n" + s.Screen);
+                Assert.Null(PageRoot.PeekHistory());
+            }
+        }
+    }
+
+    // ---- the rules the jobs rest on ----
+
+    class Counter : UIControllerBase
+    {
+        public int hits;
+        public void Regist(GameObject button) { RegistUIButton(button, "Hit"); }
+        void Hit() { hits++; }
+    }
+
+    class FetchTask : ConnectionTask
+    {
+        public UserDataModel user;
+        public HomeDataModel home;
+
+        public override void OnStartConnection()
+        {
+            GetData<UserRequest, UserDataModel>(m => { user = m; GetData<HomeRequest, HomeDataModel>(h => home = h, true); }, true);
+        }
+    }
+
+    class MenuTask : ConnectionTask
+    {
+        public override void OnStartConnection()
+        {
+            GetData<MenuRequest, MenuDataModel>(null, true);
+        }
+    }
+
+    [Fact]
+    public void PageLoaderLoadTypesKeepPersistentPagesAndKeepTheHistory()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "start-pages-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        foreach (string name in new[] { "t_a", "t_b", "t_c", "t_p" })
+            File.WriteAllText(Path.Combine(dir, name + ".txt"), "view " + name + "\n:PageRoot\n");
+        Host.ResourcesFolders.Add(dir);
+        try
+        {
+            using (var s = new PlayerSession())
+            {
+                PageLoader loader = Singleton<PageLoader>.Instance;
+                Func<string, bool> open = page => loader.GetPage(page) != null && loader.GetPage(page).gameObject.activeSelf;
+                PageRoot.ClearHistory();
+
+                loader.Load("t_a");
+                Assert.True(open("t_a"));
+                Assert.False(open("login_page"));
+                loader.AddLoad("t_b");
+                Assert.True(open("t_a") && open("t_b"));
+                loader.Load("t_c");
+                Assert.False(open("t_a") || open("t_b"));
+                loader.Reload("t_a");
+                Assert.True(open("t_a"));
+                Assert.False(open("t_c"));
+
+                Assert.Equal("t_c", PageRoot.PopHistory());
+                Assert.Equal("t_b", PageRoot.PeekHistory());
+                Assert.Null(PageRoot.PopHistory(true));
+                loader.Load("t_b");
+                Assert.Equal("t_b", PageRoot.PeekHistory());
+
+                loader.AddPersistentPage("t_p");
+                loader.AddLoad("t_p");
+                loader.CleanLoad("t_c");
+                Assert.Null(loader.GetPage("t_a"));
+                Assert.NotNull(loader.GetPage("t_p"));
+                Assert.False(open("t_p"));
+                loader.MustCleanLoad("t_a");
+                Assert.Null(loader.GetPage("t_p"));
+                Assert.Null(loader.GetPage("t_c"));
+
+                PageRoot.ClearHistory(true);
+                loader.Load("t_b");
+                Assert.Null(PageRoot.PeekHistory());
+                loader.Load("t_c");
+                Assert.Equal("t_b", PageRoot.PeekHistory());
+            }
+        }
+        finally
+        {
+            Host.ResourcesFolders.Remove(dir);
+        }
+    }
+
+    [Fact]
+    public void RegisteredButtonsIgnoreRepeatedPressesAndPressesDuringAPageSwitch()
+    {
+        using (var s = new PlayerSession())
+        {
+            Counter counter = new GameObject("counter").AddComponent<Counter>();
+            GameObject button = new GameObject("button");
+            button.transform.parent = counter.transform;
+            counter.Regist(button);
+
+            s.Player.Tap("counter/button");
+            s.Player.Tap("counter/button");
+            Assert.Equal(1, counter.hits);
+            for (int i = 0; i < 16; i++)
+                Host.Step(Player.FrameTime);
+            s.Player.Tap("counter/button");
+            Assert.Equal(2, counter.hits);
+
+            Singleton<PageSwitchManager>.Instance.SwitchPage("user_agreement_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Additional);
+            Host.Step(Player.FrameTime);
+            Assert.True(Singleton<PageSwitchManager>.Instance.IsPageSwitching());
+            s.Player.Tap("counter/button");
+            Assert.Equal(2, counter.hits);
+            s.Player.Run();
+            s.Player.Tap("counter/button");
+            Assert.Equal(3, counter.hits);
+        }
+    }
+
+    [Fact]
+    public void PretaskStoresModelsRunsCallbacksAndRetriesADroppedConnection()
+    {
+        using (var s = new PlayerSession())
+        {
+            ConnectionTaskManager manager = Singleton<ConnectionTaskManager>.Instance;
+            var task = new FetchTask();
+            task.OnStartConnection();
+            manager.StartConnection(task);
+            Until(() => manager.CheckFinish() == ConnectionTaskManager.Res.Success);
+            Assert.Equal("Alto", task.user.name);
+            Assert.Same(task.user, Singleton<DataBase>.Instance.GetModel<UserDataModel>());
+            Assert.Equal(12, task.home.rank);
+
+            s.Player.Server.Stop();
+            task = new FetchTask();
+            task.OnStartConnection();
+            manager.StartConnection(task);
+            Until(() => manager.GetState() == ConnectionTaskManager.State.Retry);
+            Assert.Contains("refused", manager.GetLastErrorMessage());
+            Assert.Null(task.user);
+            s.Player.Server.Start(s.Player.Server.Port, DefaultData);
+            manager.StartRetry();
+            Until(() => manager.CheckFinish() == ConnectionTaskManager.Res.Success);
+            Assert.Equal(12, task.home.rank);
+        }
+    }
+
+    [Fact]
+    public void FailingHeaderOfAPretaskShowsTheErrorAndGoesHome()
+    {
+        string menu = "{\"header\": {\"status\": 1203, \"errorMessage\": \"Menu closed for now\"}}";
+        string data = Data(("menu.json", menu));
+        using (var s = new PlayerSession(data))
+        {
+            Singleton<PageSwitchManager>.Instance.RunPreTask(new MenuTask());
+            s.Player.Run();
+            NetUIErrorController error = s.Player.Find("net_ui/ErrorUI").GetComponent<NetUIErrorController>();
+            Assert.Equal(NetUIErrorController.ERROR_API_STATUS, error.ErrorNo);
+            Assert.Contains("\"Menu closed for now\"", s.Screen);
+            Restore(data, "menu.json");
+            s.Tap("ErrorUI/CenterHomeButton");
+            Assert.True(Shown(s, "home_page"));
         }
     }
 }

@@ -246,7 +246,7 @@ namespace UnityEngine
                     foreach (var t in types)
                     {
                         s_types[t.FullName.Replace('+', '.')] = t;
-                        s_types.TryAdd(t.Name, t);
+                        if (typeof(Object).IsAssignableFrom(t)) s_types.TryAdd(t.Name, t);
                     }
                 }
                 if (s_types.TryGetValue(name, out var found)) return found;

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -25,8 +26,9 @@ namespace UnityEngine
         float m_StateTime, m_Last;
         int m_Id;
 
-        // The stand-in's state machine (Unity keeps it in the controller asset): states, "name [seconds]" (1 second by default;
-        // the first is the entry state), and transitions, "from > to : condition, ...", from "*" meaning any other state, tried
+        // The stand-in's state machine (Unity keeps it in the controller asset): states, "name [seconds] [child ...]" (1 second by
+        // default; the first is the entry state; the children, paths under the object, are active only while the state plays, as
+        // a clip would switch them), and transitions, "from > to : condition, ...", from "*" meaning any other state, tried
         // in that order. A condition is "p" (trigger or bool set), "!p", "p=1", "p!=1", "p>1", "p<1", or "exit [normalized time]"
         // (the state has played that far; 1 by default). Triggers are used up by the transition that names them.
         public string[] states = new string[0];
@@ -63,15 +65,30 @@ namespace UnityEngine
             return new AnimatorStateInfo { m_Name = StringToHash("Base Layer." + m_State), m_Time = m_StateTime / len, m_Length = len };
         }
 
-        float Length(string state)
+        string[] Line(string state)
         {
             foreach (var line in states)
             {
                 var p = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-                if (p.Length > 0 && p[0] == state)
-                    return p.Length > 1 && float.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var s) && s > 0f ? s : 1f;
+                if (p.Length > 0 && p[0] == state) return p;
             }
-            return 1f;
+            return new string[0];
+        }
+
+        float Length(string state)
+        {
+            var p = Line(state);
+            return p.Length > 1 && float.TryParse(p[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var s) && s > 0f ? s : 1f;
+        }
+
+        void Enter(string state)
+        {
+            foreach (var name in new[] { m_State, state })
+                if (name != null)
+                    foreach (var child in Line(name).Skip(1))
+                        if (!float.TryParse(child, NumberStyles.Float, CultureInfo.InvariantCulture, out _))
+                            transform.Find(child)?.gameObject.SetActive(name == state);
+            m_State = state;
         }
 
         // Advances the state to Time.time; a new frame may take transitions. A clone starts over.
@@ -82,7 +99,8 @@ namespace UnityEngine
             if (m_Id != GetInstanceID() || m_State == null)
             {
                 m_Id = GetInstanceID();
-                m_State = states[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries)[0];
+                m_State = null;
+                Enter(states[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries)[0]);
                 m_StateTime = 0f;
             }
             else if (now == m_Last) return;
@@ -119,7 +137,7 @@ namespace UnityEngine
                     if (!ok) continue;
                     foreach (var raw in conditions) if (m_Triggers.Contains(raw.Trim())) m_Params[raw.Trim()] = 0f;
                     m_StateTime = exit >= 0f ? m_StateTime - exit * Length(m_State) : 0f;
-                    m_State = to;
+                    Enter(to);
                     return true;
                 }
             return false;

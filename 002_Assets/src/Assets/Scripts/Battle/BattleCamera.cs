@@ -46,6 +46,9 @@ public class BattleCamera : MonoBehaviour
 		_position = transform.position;
 		_zoom = zoomMax;
 		moveNow = true;
+		// ボス出現の演出中は動かさない
+		context.OnStartBossAppearUIEffect += () => fixedCamera = true;
+		context.OnStartWave += () => fixedCamera = false;
 	}
 
 	/// <summary>最も引いた時に point の位置で見える横幅</summary>

@@ -184,7 +184,9 @@ public class BattleStartData
 			{
 				continue;
 			}
-			result[BattleDataModel.GetClientUnitIndex(i, partyUnitCount)] = ToUnitData(units[i], friendType);
+			// 助っ人のユニット
+			FriendType type = units[i].isPartnerUnit ? FriendType.Helper : friendType;
+			result[BattleDataModel.GetClientUnitIndex(i, partyUnitCount)] = ToUnitData(units[i], type);
 		}
 		return result;
 	}

@@ -31,5 +31,10 @@ public class TutorialOverlayPageController : UIControllerBase
 				child.gameObject.SetActive(child.name == "Ppt_" + TutorialManager.ppt_id);
 			}
 		}
+		// 案内が指すフッターのボタンだけを出す(編成を案内する 212)
+		if (TutorialManager.ppt_id == 212 && FooterMenuUtility.getFooterController() != null)
+		{
+			FooterMenuUtility.ShowFooterMenuTutorialPartySelect();
+		}
 	}
 }

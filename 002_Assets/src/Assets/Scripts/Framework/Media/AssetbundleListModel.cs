@@ -22,7 +22,7 @@ public static class AssetbundleListModel
 		if (string.IsNullOrEmpty(name)) return;
 		string k = key(category, name);
 		AssetbundleModel model;
-		if (!reload && bundles.TryGetValue(k, out model))
+		if (!reload && bundles.TryGetValue(k, out model) && !destroyed(model))
 		{
 			model.IsProtected |= isProtected;
 			return;
@@ -98,6 +98,13 @@ public static class AssetbundleListModel
 	public static string GetLastError()
 	{
 		return queue.GetLastError();
+	}
+
+	// The bundle's main asset was destroyed under it (the engine was reset): it is loaded anew.
+	private static bool destroyed(AssetbundleModel model)
+	{
+		object main = model.Assetbundle != null ? model.Assetbundle.mainAsset : null;
+		return main != null && (Object)main == null;
 	}
 
 	private static string key(string category, string name)

@@ -79,6 +79,7 @@ public class BattlePagePretask : ConnectionTask
 		List<string> bgm = new List<string>();
 		AddName(bgm, model.bgmName);
 		AddName(bgm, model.bossBgmName);
+		AddName(bgm, "bgm_quest_result");	// 勝利後のリザルトページの BGM
 		AddAssetbundleList(model.bgmCategory, bgm);
 
 		List<string> stage = new List<string>();

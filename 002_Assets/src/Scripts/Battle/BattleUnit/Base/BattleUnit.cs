@@ -38,8 +38,15 @@ public class BattleUnit : BattleUnitBase
         foreach (var ai in GetComponents<UnitAIBase>()) {
             ai.Init();
         }
-        context.AddUnit(this);
         unitBrain.Init(this, mode, isVisible);
+    }
+
+    // The unit joins the battle on its first frame, once the page's UI listens for it (thumbnails).
+    void Start()
+    {
+        if (unitContext != null) {
+            battleContext.AddUnit(this);
+        }
     }
 
     protected override void OnDamage(AttackRangeTrigger trigger)

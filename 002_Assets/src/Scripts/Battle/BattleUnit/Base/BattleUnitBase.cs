@@ -84,6 +84,9 @@ public abstract class BattleUnitBase : MonoBehaviour
         effect.Init(this);
         component = GetComponentInChildren<UnitComponent>() ?? gameObject.AddComponent<UnitComponent>();
         component.Init(this);
+        // Items drop while the unit takes part in the battle.
+        unitContext.OnFinishInactive += component.EnableItemLoader;
+        unitContext.OnStartInactive += component.DisableItemLoader;
         foreach (var c in GetComponentsInChildren<UnitCollider>(true)) {
             c.unit = this;
         }

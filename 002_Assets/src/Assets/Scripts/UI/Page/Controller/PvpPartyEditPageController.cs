@@ -35,6 +35,26 @@ public class PvpPartyEditPageController : UIControllerBase
 	public Camera MainCamera;
 	/// <summary>侵攻・守備を切り替える SelectorPanel</summary>
 	public GameObject Panel;
+	/// <summary>侵攻と守備のパーティ(それぞれ Party_Grid/Unit_n/Unit_Sprite_BG の枠を持つ)</summary>
+	public GameObject[] Parties;
+
+	/// <summary>DataBase の侵攻・守備パーティを枠に並べる</summary>
+	private void OnEnable()
+	{
+		PvpPartyModel[] parties = Singleton<DataBase>.Instance.GetModel<PvpPartyModel[]>();
+		for (int p = 0; parties != null && p < Parties.Length && p < parties.Length; p++)
+		{
+			for (int j = 0; j < parties[p].partyUnit.Length; j++)
+			{
+				Transform slot = Parties[p].transform.Find("Party_Grid/Unit_" + (j + 1) + "/Unit_Sprite_BG");
+				if (slot == null) continue;
+				PvpPartySelectBaseController unit = slot.GetComponent<PvpPartySelectBaseController>();
+				unit.isEditPage = true;
+				unit.model = parties[p].partyUnit[j];
+				unit._init = false;
+			}
+		}
+	}
 
 	/// <summary>侵攻と守備のパーティを保存する(それぞれの結果を渡す)</summary>
 	public void SaveParty(Action<PvpAttackPartyRes> onAttackSaved, Action<PvpDefensePartyRes> onDefenseSaved)

@@ -19,6 +19,7 @@ public class EventQuestTopPagePretask : ConnectionTask
 		AddApiRequest(MsgPackDataAPI.CreateConnection<DayQuestListRes>("/day_quest/get_day_quest", OnDailyQuestConnectionFinished));
 	
 		AddApiRequest(MsgPackDataAPI.CreateConnection<CompetitionQuestListRes>("/competition/get_competition_quest", OnCompetitionQuestConnectionFinished));
+		AddApiRequest(MsgPackDataAPI.CreateConnection<JointQuestListRes>("/joint/get_joint_quest", OnJointQuestConnectionFinished));
 		
 		// バナーデータ
 		//取得したバナーが多岐にわたりうるので、modelからとってくるようにする。

@@ -1,0 +1,227 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EventTests
+{
+    static PlayerSession AtEventTop()
+    {
+        PlayerSession session = QuestTests.AtHome();
+        session.Tap("EventButton");
+        return session;
+    }
+
+    [Fact]
+    public void ArenaListsSkipEmptyPlayerSlots()
+    {
+        PvpBattleDataModel[] list = new[] { 100003, 0, 100004 }.Select(uid =>
+        {
+            var row = ScriptableObject.CreateInstance<PvpBattleDataModel>();
+            row.userData = ScriptableObject.CreateInstance<UserDataModel>();
+            row.userData.uid = uid;
+            return row;
+        }).ToArray();
+
+        Assert.Equal(100003, PvpRivalListModel.GetVisibleItem(list, 0).userData.uid);
+        Assert.Equal(100004, PvpRivalListModel.GetVisibleItem(list, 1).userData.uid);
+        Assert.Null(PvpRivalListModel.GetVisibleItem(list, 2));
+        Assert.Null(PvpRivalListModel.GetVisibleItem(list, -1));
+    }
+
+    [Fact]
+    public void EventTopShowsDailyCompetitionAndJointBanners()
+    {
+        using (var session = AtEventTop())
+        {
+            Assert.Contains("page main_scene/events/event_quest_top_page", session.Screen);
+            Assert.Contains("\"Gold Cave\"", session.Screen);
+            Assert.Contains("\"Endless Road\"", session.Screen);
+            Assert.Contains("\"Titan Hunt\"", session.Screen);
+            Assert.Contains("\"Next reward at 2000m\"", session.Screen);
+            Assert.Contains("/joint/get_joint_quest", session.Requests());
+        }
+    }
+
+    [Fact]
+    public void DailyQuestDetailGoesToHelpersOrAsksForAp()
+    {
+        using (var session = AtEventTop())
+        {
+            session.Tap("DailyBannerInfo(Clone)");
+            Assert.Contains("page main_scene/events/daily_quest_detail_page", session.Screen);
+            Assert.Contains("\"Level 3\"", session.Screen);
+
+            QuestTests.TapAt(session, "BannerInfo(Clone)", 2);
+            Assert.Contains("\"Not enough AP\"", session.Screen);
+            session.Tap("EnergyWindow/NoButton");
+
+            QuestTests.TapAt(session, "BannerInfo(Clone)", 1);
+            Assert.Contains("page main_scene/friend_select_page", session.Screen);
+            BattleSelectedModel selected = BattleSelectedModel.Get();
+            Assert.Equal(BattleType.Daily, selected.battleType);
+            Assert.Equal(2, selected.questStepId);
+            Assert.Contains("/day_quest/search_partners", session.Requests());
+        }
+    }
+
+    [Fact]
+    public void CompetitionDetailChargesAGateKeyAndGoes()
+    {
+        using (var session = AtEventTop())
+        {
+            session.Tap("CompetitionBannerInfo(Clone)");
+            Assert.Contains("page main_scene/events/event_quest_detail_page", session.Screen);
+            Assert.Contains("\"5000m\"", session.Screen);
+            Assert.Contains("\"14 place\"", session.Screen);
+
+            session.Tap("ChargeGateKeyBtn");
+            session.Tap("ConfirmPopup/Btns1/OkBtn");
+            Assert.Contains("\"Gate keys charged\"", session.Screen);
+            session.Tap("ConfirmPopup/Btns2/ReturnBtn");
+
+            session.Tap("GoBtn");
+            Assert.Contains("page main_scene/friend_select_page", session.Screen);
+            Assert.Equal(BattleType.Competition, BattleSelectedModel.Get().battleType);
+            Assert.Contains("/competition/charge_gate_key", session.Requests());
+            Assert.Contains("/competition/search_partners", session.Requests());
+        }
+    }
+
+    [Fact]
+    public void JointDetailAndPartnerSelectTakeTwoPartiesIntoBattle()
+    {
+        using (var session = AtEventTop())
+        {
+            session.Tap("JointBannerInfo(Clone)");
+            Assert.Contains("page main_scene/events/event_quest_joint_detail_page", session.Screen);
+            Assert.Contains("\"Titan Hunt\"", session.Screen);
+            Assert.Contains("/realtime_ranking/get_ranking_friend_joint_quest", session.Requests());
+
+            session.Tap("GoBtn");
+            Assert.Contains("page main_scene/events/event_quest_partner_select_page", session.Screen);
+            QuestTests.TapAt(session, "PartnerSelectBase(Clone)", 0);
+            Assert.Contains("\"Sera the Knight\"", session.Screen);
+            session.Tap("SelectPartyPopup/OkBtn");
+            QuestTests.TapAt(session, "PartnerSelectBase(Clone)", 1);
+            session.Tap("SelectPartyPopup/OkBtn");
+            Assert.Contains("\"Kai\"  (main_scene/events/event_quest_partner_select_page/EventQuestPartnerSelectPageController/ConfirmPartyPopup/Party2Name)", session.Screen);
+
+            session.Tap("ConfirmPartyPopup/OkBtn");
+            Assert.Contains("/joint/get_battle_data", session.Requests());
+            BattleSelectedModel selected = BattleSelectedModel.Get();
+            Assert.Equal(100002, selected.jointPartnerParty1.userData.uid);
+            Assert.Equal(100003, selected.jointPartnerParty2.userData.uid);
+        }
+    }
+
+    [Fact]
+    public void TowerChoosesTowerAndStageThenStartsTheBattle()
+    {
+        using (var session = QuestTests.AtHome())
+        {
+            session.Tap("TowerButton");
+            session.Tap("TowerBase(Clone)/TowerRewardButton");
+            Assert.Contains("\"Tower of Embers (Hard)\"", session.Screen);
+            session.Tap("RewardBase(Clone)/RewardCloseButton");
+
+            session.Tap("TowerBase(Clone)/TowerStartButton");
+            session.Tap("SelectPopupWindow/YesButton");
+            Assert.Contains("\"3\"  (main_scene/tower_pages/tower_page/TowerPageController/StagePanel/Stage3/icon_lock/Label)", session.Screen);
+            session.Tap("RankingButton");
+            Assert.Contains("\"Mira\"", session.Screen);
+            session.Tap("RankingWindow/CloseButton");
+
+            session.Tap("Stage3");
+            Assert.Contains("\"Stage 3\"", session.Screen);
+            session.Tap("BattleWindow/StartButton");
+            Assert.Contains("page main_scene/party_select_page", session.Screen);
+            QuestTests.Wait(session, 2);
+            session.Tap("PartySelectPageController/StartButton");
+            Assert.Equal("battle_scene", Application.loadedLevelName);
+            Assert.Contains("/tower/set_tower_selection", session.Requests());
+            Assert.Contains("/tower/get_battle_data", session.Requests());
+        }
+    }
+
+    [Fact]
+    public void TowerHardStageAsksForAp()
+    {
+        using (var session = QuestTests.AtHome())
+        {
+            session.Tap("TowerButton");
+            session.Tap("TowerBase(Clone)/TowerStartButton");
+            session.Tap("SelectPopupWindow/YesButton");
+            session.Tap("DifficultyButton");
+            Assert.Contains("\"Hard\"", session.Screen);
+            session.Tap("Stage1");
+            session.Tap("BattleWindow/StartButton");
+            Assert.Contains("\"Not enough AP\"", session.Screen);
+            Assert.Contains("page main_scene/tower_pages/tower_page", session.Screen);
+        }
+    }
+
+    [Fact]
+    public void ArenaListsOpponentsRankingRewardsAndRematches()
+    {
+        using (var session = QuestTests.AtHome())
+        {
+            session.Tap("ArenaButton");
+            Assert.Contains("page main_scene/pvp_pages/pvp_pages_match", session.Screen);
+            Assert.Contains("\"Rook\"", session.Screen);
+
+            session.Tap("RankingButton");
+            Assert.Contains("\"Ranking\"", session.Screen);
+            Assert.Contains("\"Mira\"", session.Screen);
+            session.Tap("RewardButton");
+            Assert.Contains("\"Summon Stone x 50\"", session.Screen);
+            session.Tap("TopRightButton");
+            Assert.Contains("\"Achievements\"", session.Screen);
+
+            session.Tap("BattleButton");
+            session.Tap("TopRightButton");
+            session.Tap("ReloadWindow/RightOkButton");
+            Assert.Contains("\"Vale\"", session.Screen);
+            Assert.Contains("/pvp/rematch", session.Requests());
+        }
+    }
+
+    [Fact]
+    public void ArenaVersusShowsBothPartiesAndStartsTheBattle()
+    {
+        using (var session = QuestTests.AtHome())
+        {
+            session.Tap("ArenaButton");
+            session.Tap("PvpBattleList(Clone)/BattleStartButton");
+            Assert.Contains("page main_scene/pvp_pages/pvp_pages_versus", session.Screen);
+            Assert.Contains("\"Kai\"  (main_scene/pvp_pages/pvp_pages_versus/PvpVersusPageController/EnemyName)", session.Screen);
+            Assert.Contains("/Enemy/Party_Grid/Unit_3/Unit_Sprite_BG/Status/Name)", session.Screen);
+
+            QuestTests.Wait(session, 2);
+            session.Tap("PvpVersusPageController/StartButton");
+            Assert.Equal("battle_scene", Application.loadedLevelName);
+            Assert.Equal(100003, BattleSelectedModel.Get().enemyUid);
+            Assert.Contains("/pvp/get_battle_data", session.Requests());
+        }
+    }
+
+    [Fact]
+    public void ArenaShowsARivalsPartiesAndEditsOwnParties()
+    {
+        using (var session = QuestTests.AtHome())
+        {
+            session.Tap("ArenaButton");
+            session.Tap("PvpBattleList(Clone)");
+            Assert.Contains("page main_scene/pvp_pages/pvp_party_detail_page", session.Screen);
+            Assert.Contains("\"Kai\"  (main_scene/pvp_pages/pvp_party_detail_page/PvpPartyDetailPageController/EnemyName)", session.Screen);
+            Assert.Contains("/Attack/Units/Unit_Sprite_BG_2/Status/Name)", session.Screen);
+
+            session.Tap("PvpPartyDetailPageController/ReturnButton");
+            session.Tap("FormationButton");
+            Assert.Contains("page main_scene/pvp_pages/pvp_party_edit_page", session.Screen);
+            Assert.Contains("/Defense/Party_Grid/Unit_1/Unit_Sprite_BG/Status/Name)", session.Screen);
+            session.Tap("Attack/Party_Grid/Unit_1/Unit_Sprite_BG");
+            Assert.Contains("/pvp/save_attack_party", session.Requests());
+            Assert.Contains("/pvp/save_defense_party", session.Requests());
+        }
+    }
+}

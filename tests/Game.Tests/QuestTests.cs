@@ -1,0 +1,229 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class QuestTests
+{
+    // Logs in and taps the home page's quest button: the area map of field 1.
+    internal static PlayerSession AtHome()
+    {
+        var session = new PlayerSession();
+        session.Tap("LoginButton");
+        return session;
+    }
+
+    // Lets game time pass (buttons some pages register after a delay, walks, springs).
+    internal static void Wait(PlayerSession session, float seconds)
+    {
+        for (float t = 0; t < seconds; t += Player.FrameTime)
+            Host.Step(Player.FrameTime);
+        session.Player.Run();
+    }
+
+    // Taps the index-th active object named name (lists whose items share a name).
+    internal static void TapAt(PlayerSession session, string name, int index)
+    {
+        var found = new List<GameObject>();
+        var stack = new Stack<Transform>(Host.RootObjects().Select(g => g.transform));
+        while (stack.Count > 0)
+        {
+            Transform t = stack.Pop();
+            if (!t.gameObject.activeSelf)
+                continue;
+            if (t.name == name)
+                found.Add(t.gameObject);
+            for (int i = 0; i < t.childCount; i++)
+                stack.Push(t.GetChild(i));
+        }
+        GameObject go = found.OrderByDescending(g => g.transform.localPosition.y).ThenBy(g => g.transform.localPosition.x).ElementAt(index);
+        UICamera.Notify(go, "OnClick", null);
+        session.Player.Run();
+    }
+
+    [Fact]
+    public void AreaMapOpensFromHomeAndAnAreaOpensItsQuests()
+    {
+        using (var session = AtHome())
+        {
+            session.Tap("GoQuestButton");
+            Assert.Contains("page main_scene/area_page", session.Screen);
+            Assert.Contains("\"Dark Woods\"", session.Screen);
+            Assert.Contains("\"Wolf Den\"", session.Screen);
+
+            session.Tap("City_1");
+            Assert.Contains("page main_scene/quest_selection_page", session.Screen);
+            Assert.Contains("\"Green Plains\"", session.Screen);
+            Assert.Equal(1, Singleton<DataBase>.Instance.GetModel<BattleSelectedModel>().areaId);
+            Assert.Contains("/quest/quest", session.Requests());
+        }
+    }
+
+    [Fact]
+    public void AreaMassesOpenTheBattlePopupAndTheReward()
+    {
+        using (var session = AtHome())
+        {
+            session.Tap("GoQuestButton");
+            session.Tap("Mass_1");
+            Assert.Contains("\"5\"  (main_scene/area_page/area_mass_popup(Clone)/BattlePopup/Stamina)", session.Screen);
+
+            session.Tap("BattlePopup/YesButton");
+            Assert.Contains("page main_scene/friend_select_page", session.Screen);
+            Assert.Equal(BattleType.Mass, BattleSelectedModel.Get().battleType);
+            Assert.Contains("/mass/search_partners", session.Requests());
+
+            session.Tap("FriendSelectPageController/ReturnButton");
+            session.Tap("Mass_2");
+            Assert.Contains("[main_scene/area_page/area_mass_popup(Clone)/EventPopup/OKButton]", session.Screen);
+            Assert.Contains("/mass/get_mass_reward", session.Requests());
+        }
+    }
+
+    [Fact]
+    public void QuestSelectionChecksStaminaAndRefillsIt()
+    {
+        using (var session = AtHome())
+        {
+            session.Tap("GoQuestButton");
+            session.Tap("City_2");
+            session.Tap("FreeButton");
+            Assert.Contains("\"Woods Patrol\"", session.Screen);
+
+            session.Tap("SubQuestBase(Clone)0");
+            Assert.Contains("\"Not enough AP\"", session.Screen);
+            session.Tap("EnergyWindow/YesButton");
+            Assert.Contains("\"AP refilled\"", session.Screen);
+            Assert.Equal(30, Singleton<DataBase>.Instance.GetModel<UserDataModel>().stamina);
+            session.Tap("EnergyWindow/OKButton");
+
+            session.Tap("HardButton");
+            session.Tap("SubQuestBase(Clone)0");
+            Assert.Contains("\"Your max AP is too low\"", session.Screen);
+        }
+    }
+
+    [Fact]
+    public void HelperSelectListsPartnersOfTheQuestStep()
+    {
+        using (var session = AtHome())
+        {
+            session.Tap("GoQuestButton");
+            session.Tap("City_2");
+            session.Tap("1_MainStoryBase(Clone)");
+            Wait(session, 2);
+            session.Tap("SubQuestBase(Clone)1");
+            Assert.Contains("page main_scene/friend_select_page", session.Screen);
+            Assert.Contains("\"Mira\"", session.Screen);
+            Assert.Contains("\"Kai\"", session.Screen);
+            BattleSelectedModel selected = BattleSelectedModel.Get();
+            Assert.Equal(10203, selected.questId);
+            Assert.Equal(2, selected.questStepId);
+            Assert.Contains("/battle/search_partners", session.Requests());
+        }
+    }
+
+    [Fact]
+    public void PartySelectStartsTheStoryThenTheBattle()
+    {
+        using (var session = AtHome())
+        {
+            session.Tap("GoQuestButton");
+            session.Tap("City_2");
+            session.Tap("1_MainStoryBase(Clone)");
+            Wait(session, 2);
+            session.Tap("SubQuestBase(Clone)1");
+            session.Tap("FriendSelectBase(Clone)");
+            Assert.Contains("page main_scene/party_select_page", session.Screen);
+            Assert.Contains("\"Sera's Wall\"", session.Screen);
+
+            Wait(session, 2);
+            session.Tap("PartySelectPageController/StartButton");
+            Assert.Contains("page main_scene/conversation_page", session.Screen);
+            Assert.Contains("\"Wolves ahead. Get ready, Alto!\"", session.Screen);
+            Assert.Equal(1, BattleSelectedModel.Get().partyDataId);
+
+            session.Tap("SkipButton");
+            Assert.Equal("battle_scene", Application.loadedLevelName);
+            Assert.Contains("/battle/get_battle_data", session.Requests());
+        }
+    }
+
+    [Fact]
+    public void StoryReplayPlaysAChapterSceneFrameByFrame()
+    {
+        using (var session = AtHome())
+        {
+            session.Tap("FooterOther");
+            session.Tap("OtherStory");
+            Assert.Contains("\"Prologue\"", session.Screen);
+            session.Tap("menu_story_page/Right");
+            Wait(session, 1);
+            Assert.Contains("\"1-1 Green Plains\"", session.Screen);
+
+            session.Tap("10101");
+            Assert.Contains("page main_scene/conversation_page", session.Screen);
+            Assert.Contains("\"Mira\"", session.Screen);
+            Wait(session, 2);
+            session.Tap("FrameButton");
+            Wait(session, 2);
+            Assert.Contains("\"Alto\"  (main_scene/conversation_page/LabelTitle)", session.Screen);
+            Assert.Contains("\"Too quiet. Stay close.\"", session.Screen);
+
+            session.Tap("SkipButton");
+            Assert.Contains("page main_scene/menu_story_page", session.Screen);
+            Assert.Contains("/quest/getQuestSerif", session.Requests());
+        }
+    }
+
+    [Fact]
+    public void AreaMapWalksTheShortestRoad()
+    {
+        var graph = new AreaMapGraph();
+        AreaMapNode a = Node(graph), b = Node(graph), c = Node(graph);
+        Road(a, c, 100);
+        Road(a, b, 30);
+        Road(b, c, 40);
+
+        List<AreaMapNode> route = graph.Execute(a, c);
+        Assert.Equal(new[] { a, b, c }, route);
+        Assert.Equal(new[] { 0f, 30f, 40f }, route.Select(n => n.fromEdgeCost));
+        Assert.Empty(graph.Execute(a, a));
+        Assert.Empty(graph.Execute(a, Node(graph)));
+    }
+
+    [Fact]
+    public void ConversationSkipGoesToTheEndOfTheScene()
+    {
+        var list = ScriptableObject.CreateInstance<SerifListModel>();
+        list.serifList = new[] { 2, -1, 4, -1 }.Select((next, i) =>
+        {
+            var serif = ScriptableObject.CreateInstance<SerifDetailModel>();
+            serif.order = i + 1;
+            serif.serifGoto = next;
+            return serif;
+        }).ToArray();
+
+        Assert.Equal(1, list.GetNextBreakpointIndex(-1));
+        Assert.Equal(3, list.GetNextBreakpointIndex(1));
+        Assert.Equal(-1, list.GetNextBreakpointIndex(3));
+        Assert.Equal(2, list.GetSerifIndexDetailByOrder(3));
+        Assert.Null(list.GetSerifDetailByOrder(9));
+    }
+
+    static AreaMapNode Node(AreaMapGraph graph)
+    {
+        var node = new AreaMapNode { index = graph.nodes.Count };
+        graph.nodes.Add(node);
+        return node;
+    }
+
+    static void Road(AreaMapNode from, AreaMapNode to, int cost)
+    {
+        var edge = new AreaMapEdge { cost = cost };
+        edge.nodes.Add(from);
+        edge.nodes.Add(to);
+        from.edges.Add(edge);
+        to.edges.Add(edge);
+    }
+}

@@ -1,0 +1,169 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class TutorialTests : IDisposable
+{
+    private readonly string data = Path.Combine(Path.GetTempPath(), "tutorial-data-" + Guid.NewGuid().ToString("N"));
+    private PlayerSession session;
+
+    // The default data with the player at the given tutorial step (and the given files), logged in from the title.
+    private PlayerSession LogIn(int step, params (string path, string json)[] files)
+    {
+        string source = Path.Combine(LocalizationTests.RepoRoot(), "stubs/GameServer/data");
+        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+        {
+            string target = Path.Combine(data, Path.GetRelativePath(source, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(target));
+            File.Copy(file, target);
+        }
+        string user = Path.Combine(data, "user.json");
+        File.WriteAllText(user, Regex.Replace(File.ReadAllText(user), "\"tutorialStep\": *\\d+", "\"tutorialStep\": " + step));
+        foreach (var (path, json) in files)
+            File.WriteAllText(Path.Combine(data, path), json);
+        session = new PlayerSession(data);
+        session.Tap("LoginButton");
+        return session;
+    }
+
+    // Lets the game time pass (the buttons' repeat guard, typing labels).
+    private void Wait()
+    {
+        for (int i = 0; i < 30; i++)
+            Host.Step(Player.FrameTime);
+        session.Player.Run();
+    }
+
+    // Lets the game run until the screen shows the text (or ten seconds have passed).
+    private void WaitFor(string text)
+    {
+        for (int i = 0; i < 10 && !session.Screen.Contains(text); i++)
+            Wait();
+        Assert.True(session.Screen.Contains(text), session.Screen);
+    }
+
+    private string[] SavedSteps()
+    {
+        return session.Player.Server.Requests.Where(r => r.Path == "/tutorial/save_step").Select(r => r.Query).ToArray();
+    }
+
+    public void Dispose()
+    {
+        session?.Dispose();
+        Directory.Delete(data, true);
+    }
+
+    [Fact]
+    public void NewPlayerAtStepZeroSeesTheOpeningThenTheFirstTalk()
+    {
+        LogIn(0);
+        Assert.Contains("page main_scene/tutorial_opening_page", session.Screen);
+
+        session.Tap("Op");
+        session.Tap("Op");
+
+        Assert.DoesNotContain("tutorial_opening_page", session.Screen);
+        Assert.Contains("\"You are awake at last. The kingdom needs you.\"  (main_scene/conversation_page/LabelContent)", session.Screen);
+        Assert.Equal(new[] { "step=2" }, SavedSteps());
+    }
+
+    [Fact]
+    public void FirstTalkEndsInTheFirstTutorialBattle()
+    {
+        LogIn(2);
+        Assert.Contains("\"Eris\"  (main_scene/conversation_page/LabelTitle)", session.Screen);
+
+        session.Tap("SkipButton");
+
+        Assert.Equal(new[] { "step=3" }, SavedSteps());
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90001&"));
+    }
+
+    [Fact]
+    public void NameEntryRefusesThePlaceholderAndSavesTheChosenName()
+    {
+        LogIn(4);
+        session.Tap("SkipButton");
+        Assert.Contains("\"Enter a name (up to 8 letters)\"  (main_scene/tutorial_story_page/Step/LabelName)", session.Screen);
+
+        session.Tap("ConfirmButton");
+        Assert.DoesNotContain("ConfirmPopup", session.Screen);
+
+        session.Tap("DefaultNameButton");
+        string name = session.Player.Find("Step/LabelName").GetComponent<UILabel>().text;
+        Wait();
+        session.Tap("ConfirmButton");
+        Assert.Contains("\"Call the hero " + name + "? The name can be changed later.\"", session.Screen);
+
+        session.Tap("ConfirmPopup/ButtonYes");
+
+        var save = session.Player.Server.Requests.Single(r => r.Path == "/user/save_name");
+        Assert.Contains(name, Encoding.UTF8.GetString(save.Body));
+        Assert.Equal(new[] { "step=4", "step=4" }, SavedSteps());
+        Assert.Contains("\"Alto. A fine name.\"  (main_scene/conversation_page/LabelContent)", session.Screen);
+    }
+
+    [Fact]
+    public void ANameTheServerRefusesShowsItsMessage()
+    {
+        LogIn(4, ("user/save_name.json", "{\"header\": {\"status\": 1, \"errorMessage\": \"That name cannot be used.\"}}"));
+        session.Tap("SkipButton");
+        session.Tap("DefaultNameButton");
+        session.Tap("ConfirmButton");
+
+        session.Tap("ConfirmPopup/ButtonYes");
+
+        Assert.Contains("\"That name cannot be used.\"  (main_scene/tutorial_story_page/ReturnPopup/Label)", session.Screen);
+        Assert.Contains("page main_scene/tutorial_story_page", session.Screen);
+        Assert.Equal(new[] { "step=4" }, SavedSteps());
+    }
+
+    [Fact]
+    public void OverlayPointsAtThePartyButtonWhichOpensTheTutorialParty()
+    {
+        LogIn(15);
+        Assert.Contains("\"Tap Party to choose who fights with you.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_212)", session.Screen);
+        Assert.Equal(new[] { "step=15" }, SavedSteps());
+
+        session.Tap("UnitComposition");
+
+        Assert.Contains("page main_scene/party_edit_page", session.Screen);
+        Assert.Contains("/tutorial/get_parties", session.Requests());
+        Assert.Equal(215, TutorialManager.ppt_id);
+    }
+
+    [Fact]
+    public void FirstBattlePausesToExplainAndGoesOnWhenThePlayerDoesAsTold()
+    {
+        LogIn(3);
+        WaitFor("\"Your units fight on their own. Tap to go on.\"");
+
+        session.Tap("TouchButton");
+        Assert.Contains("\"Tap the prince's portrait to use his skill.\"", session.Screen);
+
+        // only the prince's portrait takes the tap
+        for (int i = 1; i <= 5; i++)
+            session.Player.Tap("Thumbnails/thumbnail" + i);
+        session.Player.Run();
+        Assert.Contains("\"Skills strike hard but need time to charge.\"", session.Screen);
+        WaitFor("\"Well done! Each unit has a skill of its own.\"");
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90001&"));
+    }
+
+    [Fact]
+    public void LastTalkEndsTheTutorialOnTheHomePage()
+    {
+        LogIn(66);
+        Assert.Contains("\"The kingdom is yours to protect now, Alto.\"", session.Screen);
+
+        session.Tap("FrameButton");
+
+        Assert.Contains("page main_scene/home_page", session.Screen);
+        Assert.Equal(new[] { "step=67" }, SavedSteps());
+        Assert.False(TutorialManager.inTutorial);
+    }
+}
