@@ -82,10 +82,19 @@ public class PageLoader : Singleton<PageLoader>
 		load(prefab.name, prefab, preTask, Mode.MustClean);
 	}
 
-	// Loads the page's view; a resident page is also shown.
+	// Loads the page's view; a resident page is also shown (again, after a clean load suspended it).
 	public void PreLoad(string page)
 	{
-		if (pages.ContainsKey(page)) return;
+		GameObject loaded;
+		if (pages.TryGetValue(page, out loaded))
+		{
+			if (loaded != null && !loaded.activeSelf && isResident(page))
+			{
+				loaded.SetActive(true);
+				loaded.GetComponent<PageRoot>().Resume(null);
+			}
+			return;
+		}
 		GameObject prefab = Resources.Load(page) as GameObject;
 		PageRoot root = prefab != null ? prefab.GetComponent<PageRoot>() : null;
 		if (root == null || !root.resident) return;
@@ -244,11 +253,17 @@ public class PageLoader : Singleton<PageLoader>
 			{
 				close(page);
 			}
-			else if (openPages.Contains(page))
+			else if (openPages.Contains(page) || isResident(page))
 			{
 				suspend(page);
 			}
 		}
+	}
+
+	private bool isResident(string page)
+	{
+		PageRoot root = pages[page] != null ? pages[page].GetComponent<PageRoot>() : null;
+		return root != null && root.resident;
 	}
 
 	private void suspend(string page)
