@@ -118,6 +118,17 @@ public class Player
         return true;
     }
 
+    /// <summary>Types the text into the input field, as the device keyboard would.</summary>
+    public bool Type(string path, string text)
+    {
+        GameObject go = Find(path);
+        UIInput input = go != null ? go.GetComponent<UIInput>() : null;
+        if (input == null)
+            return false;
+        input.value = text;
+        return true;
+    }
+
     /// <summary>The open pages, their visible labels and buttons, and what OnGUI drew.</summary>
     public string Screen()
     {

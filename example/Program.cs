@@ -7,7 +7,7 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the game in a terminal: prints the screen when it settles and reads commands from standard input:
-/// tap PATH (a button), gui CAPTION (an OnGUI button), back (the device back key), quit. Time runs as on a device.
+/// tap PATH (a button), type PATH TEXT (an input field), gui CAPTION (an OnGUI button), back (the device back key), quit. Time runs as on a device.
 /// </summary>
 public static class Program
 {
@@ -54,12 +54,17 @@ public static class Program
                 break;
             else if (cmd[0] == "tap" && cmd.Length > 1)
                 Console.WriteLine(player.Tap(cmd[1]) ? "> tapped " + cmd[1] : "> no button " + cmd[1]);
+            else if (cmd[0] == "type" && cmd.Length > 1)
+            {
+                string[] input = cmd[1].Split(' ', 2);
+                Console.WriteLine(player.Type(input[0], input.Length > 1 ? input[1] : "") ? "> typed into " + input[0] : "> no input " + input[0]);
+            }
             else if (cmd[0] == "gui" && cmd.Length > 1)
                 Host.TapGui(cmd[1]);
             else if (cmd[0] == "back")
                 Host.KeyDown(KeyCode.Escape);
             else if (cmd[0].Length > 0)
-                Console.WriteLine("> tap PATH | gui CAPTION | back | quit");
+                Console.WriteLine("> tap PATH | type PATH TEXT | gui CAPTION | back | quit");
         }
         player.Stop();
     }

@@ -32,6 +32,7 @@ public abstract class NormalAI : UnitAI
 		if (this.existsFinishModeRequest && !this._dying && !this.unitContext.parameter.isDead && !this.unit.helper.IsDamageMotionState()) {
 			this.existsFinishModeRequest = false;
 			this.unit.helper.SetAnimatorState(UnitAnimatorState.ForceIdle);
+			this.rigidbody2D.velocity = Vector2.zero;	// a walk or step back stops with the mode
 			AllowFinishMode();
 			return;
 		}

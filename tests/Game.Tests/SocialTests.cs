@@ -1,0 +1,258 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Friends, missions and the menu pages, from the program's start (footer "Other" tab and home shortcuts).
+public class SocialTests
+{
+    static PlayerSession Other(string button)
+    {
+        return ShopTests.Start(null, "FooterOther", button);
+    }
+
+    static void Type(PlayerSession session, string input, string text)
+    {
+        session.Player.Find(input).GetComponent<UIInput>().value = text;
+    }
+
+    [Fact]
+    public void FriendListShowsFriendsWithTheirLeadersAndRemovesOne()
+    {
+        using (var session = Other("OtherFriend"))
+        {
+            Assert.Contains("page main_scene/friend_list_page", session.Screen);
+            Assert.Contains("\"Mika\"", session.Screen);
+            Assert.Contains("\"Lina's Call\"", session.Screen);
+            Assert.Contains("\"3/30\"", session.Screen);
+
+            session.Tap("FriendCancelButton");
+            session.Tap("ConfirmWindow/OptionPopup/OKButton");
+            Assert.Equal("friend_uid=100002", ShopTests.Query(session, "/friend/remove_friend"));
+            Assert.DoesNotContain("\"Mika\"", session.Screen);
+            Assert.Contains("\"2/30\"", session.Screen);
+        }
+    }
+
+    [Fact]
+    public void FriendListSortFiltersLeadersByTypeAndOrdersByLevel()
+    {
+        using (var session = Other("OtherFriend"))
+        {
+            FriendListModel model = Singleton<DataBase>.Instance.GetModel<FriendListModel>();
+            UIFriendSortUtility.SortFriends(0, 5);
+            Assert.Equal(new[] { "Sora", "Mika", "Ren" }, model.friendList.Select(f => f.userData.name));
+
+            UIFriendSortUtility.SortFriends(3, 6);
+            Assert.Equal(new[] { "Ren" }, model.friendList.Where(f => f.leaderUnitData.isVisible).Select(f => f.userData.name));
+            Assert.Equal(1, model.FriendListVisibleLength);
+        }
+    }
+
+    [Fact]
+    public void AFriendRequestIsAccepted()
+    {
+        using (var session = Other("OtherFriend"))
+        {
+            session.Tap("FriendNoticeButton");
+            Assert.Contains("page main_scene/friend_notice_page", session.Screen);
+            Assert.Contains("\"Yuki\"", session.Screen);
+
+            session.Tap("FriendAdmitButton");
+            Assert.Equal("friend_uid=100005", ShopTests.Query(session, "/friend/admit_friend"));
+            Assert.DoesNotContain("\"Yuki\"", session.Screen);
+            Assert.Contains(Singleton<DataBase>.Instance.GetModel<FriendListModel>().friendList, f => f.userData.name == "Yuki");
+        }
+    }
+
+    [Fact]
+    public void FriendSearchRefusesAnEmptyIdThenFindsAPlayerAndApplies()
+    {
+        using (var session = Other("OtherFriend"))
+        {
+            session.Tap("FriendSearchButton");
+            session.Tap("KeywordSearchResultButton");
+            Assert.Contains("\"Enter a player ID.\"", session.Screen);
+            Assert.DoesNotContain("/friend/search_users", session.Requests());
+
+            session.Tap("ErrorPopupBackBtn");
+            Type(session, "KeywordInput", "100007");
+            session.Tap("KeywordSearchResultButton");
+            Assert.Contains("page main_scene/friend_search_result_page", session.Screen);
+            Assert.Equal("category=id_name&value=100007", ShopTests.Query(session, "/friend/search_users"));
+            Assert.Contains("\"Taro\"", session.Screen);
+
+            session.Tap("FriendRequestButton");
+            session.Tap("ConfirmWindow/OptionPopup/OKButton");
+            Assert.Equal("friend_uid=100007", ShopTests.Query(session, "/friend/apply_friend"));
+            Assert.DoesNotContain("\"Taro\"", session.Screen);
+            Assert.Contains(Singleton<DataBase>.Instance.GetModel<FriendListModel>().applyingFriendList, f => f.userData.name == "Taro");
+        }
+    }
+
+    [Fact]
+    public void MissionsClaimOneThenAllThenShowTheHistory()
+    {
+        using (var session = ShopTests.Start(null, "MissionButton"))
+        {
+            Assert.Contains("page main_scene/mission_top_page", session.Screen);
+            Assert.Contains("\"Log in today\"", session.Screen);
+            Assert.Contains("\"2\"  (main_scene/mission_top_page/DailyButtonBubbleLabel)", session.Screen);
+
+            session.Tap("GetButton");
+            Assert.Equal("mission_id=101", ShopTests.Query(session, "/mission/receive_daily_reward"));
+            Assert.Contains("\"Received Gold x1000.\"", session.Screen);
+            Assert.DoesNotContain("\"Log in today\"  (main_scene/mission_top_page/Daily", session.Screen);
+
+            session.Tap("Popup/OkButton");
+            session.Tap("AllReceiveButton");
+            Assert.Equal("", ShopTests.Query(session, "/mission/receive_daily_reward"));
+            Assert.Contains("\"Rewards received\"", session.Screen);
+            Assert.DoesNotContain("\"Summon once\"  (main_scene/mission_top_page/Daily", session.Screen);
+
+            session.Tap("Popup/OkButton");
+            session.Tap("ReceiveHistoryButton");
+            Assert.Contains("page main_scene/mission_history_page", session.Screen);
+            Assert.Contains("/mission/history", session.Requests());
+        }
+    }
+
+    [Fact]
+    public void MenuTopButtonsOpenTheirPages()
+    {
+        using (var session = ShopTests.Start(null))
+        {
+            foreach (var (button, page) in new[] {
+                ("SettingButton", "menu_setting_page"), ("PlayerButton", "menu_playerinfo_page"), ("SerialCodeButton", "menu_serial_code_page"),
+                ("PresentButton", "menu_invitation_page"), ("LinkButton", "menu_link_page"), ("AgreementButton", "menu_agreement_page"),
+                ("CreditButton", "menu_credit_page"), ("DLButton", "menu_DL_page") })
+            {
+                // as the unit detail page's Menu button does
+                Singleton<PageSwitchManager>.Instance.SwitchPage("menu_top_page", PageSwitchManager.Effect.Fade, PageSwitchManager.LoadType.Clean, new MenuPagePretask());
+                session.Player.Run();
+                session.Tap("menu_top_page/" + button);
+                Assert.Contains("page main_scene/" + page, session.Screen);
+            }
+        }
+    }
+
+    [Fact]
+    public void PlayerInfoShowsThePlayerAndSavesANewName()
+    {
+        using (var session = Other("OtherUserInfo"))
+        {
+            Assert.Contains("\"Alto\"  (main_scene/menu_playerinfo_page/UserNameLabel)", session.Screen);
+            Assert.Contains("\"Rudo the Fighter\"", session.Screen);
+            Assert.Contains("\"Stamina: 18/30\"", session.Screen);
+
+            session.Tap("ChangeButton");
+            Type(session, "UserNameInput", "Kaito");
+            session.Tap("ConfirmButton");
+            Assert.Contains("Kaito", ShopTests.Body(session, "/user/saveName"));
+        }
+    }
+
+    [Fact]
+    public void AnEmptyNameIsReplacedByTheCurrentOne()
+    {
+        using (var session = Other("OtherUserInfo"))
+        {
+            session.Tap("ChangeButton");
+            Type(session, "UserNameInput", "");
+            session.Tap("ConfirmButton");
+            Assert.Contains("Alto", ShopTests.Body(session, "/user/saveName"));
+        }
+    }
+
+    [Fact]
+    public void SettingsAreKeptAndApplied()
+    {
+        using (var session = Other("OtherSound"))
+        {
+            Assert.Contains("[main_scene/menu_setting_page/GoogleLoginButton]", session.Screen);
+            session.Player.Find("BgmSlider").GetComponent<UISlider>().value = 0.3f;
+            Assert.Equal(0.3f, SoundManager.Instance.VOLUME.BGM);
+            Assert.Equal(0.3f, PlayerPrefs.GetFloat("bgm_value", 0f));
+
+            session.Tap("VoiceToggleOff");
+            session.Tap("ReduceFpsToggleOn");
+            Assert.Equal(0, PlayerPrefs.GetInt("localized_audio", 1));
+            Assert.Equal(30, Application.targetFrameRate);
+
+            session.Tap("GoogleLoginButton");
+            Assert.False(GameManager.Instance.Authenticated);
+            Assert.Contains("[main_scene/menu_setting_page/GoogleLoginButton]", session.Screen);
+        }
+    }
+
+    [Fact]
+    public void SerialCodeIsRefusedWithoutACampaignThenAccepted()
+    {
+        using (var session = Other("OtherSerial"))
+        {
+            session.Tap("SubmitSerialCodeButton");
+            Assert.Contains("\"Choose a campaign and enter a code.\"", session.Screen);
+            Assert.DoesNotContain("/serial_code/input_serial_code", session.Requests());
+
+            session.Tap("CenterReturnButton");
+            session.Tap("SerialFormPullDown");
+            session.Tap("serial_form_page/SearchButton");
+            ShopTests.Wait(session, 1.5f);
+            Assert.Contains("\"Launch campaign\"  (main_scene/menu_serial_code_page/SerialFormPullDown/Label)", session.Screen);
+
+            Type(session, "SerialCodeInput", "ABCD-1234");
+            session.Tap("SubmitSerialCodeButton");
+            string body = ShopTests.Body(session, "/serial_code/input_serial_code");
+            Assert.Contains("ABCD-1234", body);
+            Assert.Contains("\"The reward was sent to your gift box.\"", session.Screen);
+        }
+    }
+
+    [Fact]
+    public void InvitationShowsTheIdCopiesItAndTakesAFriendsId()
+    {
+        using (var session = Other("OtherInvite"))
+        {
+            Assert.Contains("\"Your invite ID: 5550001\"", session.Screen);
+            session.Tap("InviteIdCopyButton");
+            Assert.Contains("\"Your invite ID was copied.\"", session.Screen);
+            Assert.Equal("5550001", NGUITools.clipboard);
+
+            session.Tap("CenterOKButton");
+            session.Tap("ReceiveButton");
+            Assert.Contains("\"Entry error\"", session.Screen);
+
+            session.Tap("CenterOKButton");
+            Type(session, "ReceiveInput", "5550002");
+            session.Tap("ReceiveButton");
+            session.Tap("RightOKButton");
+            Assert.Contains("5550002", ShopTests.Body(session, "/menu/receive_invite"));
+            Assert.Contains("\"Invite ID accepted\"", session.Screen);
+        }
+    }
+
+    [Fact]
+    public void LinksHelpTermsAndCreditsOpenTheirPagesAndAddresses()
+    {
+        using (var session = Other("OtherGuide"))
+        {
+            session.Tap("OfficialSiteButton");
+            Assert.Equal("http://game-wiki.example/wiki/Main_Page", Host.LastOpenedUrl);
+
+            session.Tap("OpenButton");
+            session.Tap("FooterOther");
+            session.Tap("OtherHelp");
+            Assert.EndsWith("/help/", WebviewLoader.Url);
+            session.Tap("WebviewUI/CloseButton");
+
+            session.Tap("OtherAgreement");
+            session.Tap("menu_agreement_page/Button4");
+            Assert.EndsWith("/legaldocument/privacyPolicy/", WebviewLoader.Url);
+            session.Tap("WebviewUI/CloseButton");
+
+            session.Tap("OpenButton");
+            session.Tap("FooterOther");
+            session.Tap("OtherCredit");
+            Assert.Contains("\"Arlo Penfield\"", session.Screen);
+        }
+    }
+}
