@@ -1,0 +1,135 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests
+{
+    // From the login page through the quest flow (first quest step, first helper, first party) into its battle.
+    internal static PlayerSession ToBattle(string dataFolder = null)
+    {
+        var session = new PlayerSession(dataFolder);
+        foreach (string button in new[] { "LoginButton", "GoQuestButton", "City_2", "SubQuestBase(Clone)0", "FriendSelectBase(Clone)", "StartButton" })
+            session.Tap(button);
+        return session;
+    }
+
+    // Game time passes until the object shows (a battle is fought, an effect ends).
+    internal static void PlayUntil(PlayerSession session, string path, float seconds = 60f)
+    {
+        for (float t = 0; t < seconds && session.Player.Find(path) == null; t += Player.FrameTime)
+            Host.Step(Player.FrameTime);
+        session.Player.Run();
+        Assert.True(session.Player.Find(path) != null, path + " did not show:\n" + session.Screen);
+    }
+
+    internal static void Play(float seconds)
+    {
+        for (float t = 0; t < seconds; t += Player.FrameTime)
+            Host.Step(Player.FrameTime);
+    }
+
+    internal static BattleContext Battle => Object.FindObjectOfType<BattleMainPage>().battleContext;
+
+    internal static BattleUnit Unit(string name) =>
+        Battle.all.Cast<BattleUnit>().First(u => u.unitContext.initialParameter.name == name);
+
+    [Fact]
+    public void TheHudInvokesSkillsAutoBattleAndSpeedAndPauseThenRetireGoesHome()
+    {
+        using (var session = ToBattle())
+        {
+            Assert.Contains("\"BATTLE:[FBC500]1[-]/2\"", session.Screen);
+            Play(1.5f);
+            session.Tap("AutoBattleButton");
+            Assert.True(Battle.autoBattleEnabled);
+            Assert.Equal(1.5f, Time.timeScale);
+            session.Tap("FastButton");
+            Assert.Equal(1.6f, Time.timeScale);
+            BattleUnit rudo = Unit("Rudo");
+            session.Tap("thumbnail2");      // the leader's thumbnail: its skill
+            Assert.Equal(BattleUnitMode.Skill, rudo.brain.mode);
+            Play(1f);
+            Assert.True(rudo.unitContext.parameter.skillCount < 2);
+
+            session.Tap("PauseButton");
+            Assert.Equal(0f, Time.timeScale);
+            session.Tap("RetireButton");
+            Assert.Contains("\"Retire from this battle?\"", session.Screen);
+            session.Tap("OKButton");
+            session.Tap("OKButton");
+            session.Tap("HomeButton");
+
+            Assert.Contains("page main_scene/home_page", session.Screen);
+            Assert.DoesNotContain("battle_page", session.Screen);
+            Assert.Contains("\"win\":false", ResultTests.Sent(session, "/battle/battle_result"));
+        }
+    }
+
+    [Fact]
+    public void DamageGrowsAgainstAWeakAttributeAndShrinksAgainstAStrongOne()
+    {
+        using (var session = ToBattle())
+        {
+            BattleUnit rudo = Unit("Rudo"), slime = Unit("Slime");
+            rudo.unitContext.parameter.criticalProbability = 0f;
+            // Fire beats Wind (the slime), Water does not
+            float normal = slime.helper.CalculateDamage(rudo, 1f, UnitBattleAttribute.None).damage;
+            DamageData weak = slime.helper.CalculateDamage(rudo, 1f, UnitBattleAttribute.Fire);
+            DamageData strong = slime.helper.CalculateDamage(rudo, 1f, UnitBattleAttribute.Water);
+            Assert.Equal(DamageTextType.UpDamage, weak.textType);
+            Assert.Equal(DamageTextType.DownDamage, strong.textType);
+            Assert.InRange(weak.damage / normal, 1.3f, 1.7f);
+            Assert.InRange(strong.damage / normal, 0.4f, 0.6f);
+            // the slime's blow on the knight (defence 260) is smaller than on the mage (defence 70)
+            Assert.True(Unit("Sera").helper.CalculateDamage(slime, 1f, UnitBattleAttribute.None).damage
+                < Unit("Cain").helper.CalculateDamage(slime, 1f, UnitBattleAttribute.None).damage);
+        }
+    }
+
+    [Fact]
+    public void AnAttackRangeHitsEachOtherUnitOnceAndSearchesFindTheNearest()
+    {
+        using (var session = ToBattle())
+        {
+            BattleUnit rudo = Unit("Rudo"), cain = Unit("Cain"), slime = Unit("Slime");
+            Assert.Same(rudo, slime.helper.SearchNearestInOthers());
+            Assert.Same(slime, cain.helper.SearchNearestInOthers());
+
+            AttackRangeTrigger attack = rudo.GetComponentsInChildren<AttackRangeTrigger>(true).First();
+            Assert.Same(rudo, attack.unit);
+            Assert.False(attack.IsValid(cain));
+            Assert.True(attack.IsValid(slime));
+            Assert.False(attack.IsValid(slime));
+            attack.Clear();
+            attack.targetType = AttackRangeTrigger.TargetType.Ours;
+            Assert.True(attack.IsValid(cain));
+            Assert.False(attack.IsValid(slime));
+        }
+    }
+
+    [Fact]
+    public void PoisonHurtsEverySecondUntilItWearsOffAndFullResistanceKeepsItOff()
+    {
+        using (var session = ToBattle())
+        {
+            PlayUntil(session, "wave_interval(Clone)");
+            BattleUnit rudo = Unit("Rudo"), cain = Unit("Cain");
+            int hp = rudo.unitContext.parameter.hp;
+            rudo.helper.DealBadStatus(BadStatus.Poison);
+            Play(3.5f);
+            Assert.Equal(hp - 3 * 16, rudo.unitContext.parameter.hp);    // 2% of 820 a second
+            Play(7f);
+            Assert.Null(rudo.unitContext.parameter.badStatus);
+
+            AttackRangeTrigger bite = Unit("Sera").GetComponentsInChildren<AttackRangeTrigger>(true).First();
+            bite.badStatus = BadStatus.Poison;
+            bite.badStatusProbability = 1f;
+            cain.unitContext.parameter.resistances[(int)BadStatus.Poison] = (ResistanceLevel)7;
+            cain.helper.DealBadStatus(bite);
+            Assert.Null(cain.unitContext.parameter.badStatus);
+            cain.unitContext.parameter.resistances[(int)BadStatus.Poison] = ResistanceLevel.None;
+            cain.helper.DealBadStatus(bite);
+            Assert.Equal(BadStatus.Poison, cain.unitContext.parameter.badStatus.status);
+        }
+    }
+}

@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+public class ResultTests
+{
+    // The body of the last request to the path, as JSON.
+    internal static string Sent(PlayerSession session, string path)
+    {
+        var request = session.Player.Server.Requests.Last(r => r.Path == path);
+        return MessagePack.MessagePackSerializer.ConvertToJson(request.Body);
+    }
+
+    // The default server data, with the battle of the quest step being the Wolf Den's (a battle the party loses)
+    // and the player holding the given summon stones.
+    static string LosingData(int stones)
+    {
+        string root = LocalizationTests.RepoRoot(), data = Path.Combine(root, "stubs/GameServer/data");
+        string folder = Path.Combine(Path.GetTempPath(), "battle-tests-" + Guid.NewGuid().ToString("N"));
+        foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(folder, Path.GetRelativePath(data, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        File.Copy(Path.Combine(data, "battle/get_battle_data/quest_id=10203.json"), Path.Combine(folder, "battle/get_battle_data.json"), true);
+        JsonNode user = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "user.json")));
+        user["user"]["coin"] = stones;
+        File.WriteAllText(Path.Combine(folder, "user.json"), user.ToJsonString());
+        return folder;
+    }
+
+    [Fact]
+    public void AWonBattleIsSentAndItsResultShowsStepByStepUpToTheFriendRequest()
+    {
+        using (var session = BattleTests.ToBattle())
+        {
+            BattleTests.PlayUntil(session, "wave_interval(Clone)");
+            BattleTests.Play(1f);   // the next wave is taken a moment after the interval shows
+            session.Tap("wave_interval(Clone)");
+            BattleTests.PlayUntil(session, "quest_result_page");
+            Assert.Contains("\"Into the Woods\"", session.Screen);
+            string json = Sent(session, "/battle/battle_result");
+            Assert.Contains("\"win\":true", json);
+            Assert.Contains("\"itemId\":3001", json);
+
+            string seen = "";
+            for (int i = 0; i < 30 && session.Player.Find("Confirm/OKButton") == null; i++)
+            {
+                session.Player.Tap("quest_result_page");
+                BattleTests.Play(1.2f);
+                session.Player.Run();
+                seen += session.Screen;
+            }
+            Assert.Contains("\"1120\"", seen);          // score
+            Assert.Contains("\"Fire Stone\"", seen);    // drop
+            Assert.Contains("\"13\"  (battle_scene/battle_scene_pages/quest_result_page/RankUp/rankNewLabel)", seen);
+            Assert.Contains("\"Mira\"", session.Screen);
+
+            session.Tap("Confirm/OKButton");
+            Assert.Contains("\"Request sent\"", session.Screen);
+            Assert.Equal("friend_uid=100002", session.Player.Server.Requests.Last(r => r.Path == "/friend/apply_friend").Query.TrimStart('?'));
+            session.Tap("Result/BackButton");
+            Assert.Contains("page main_scene/quest_selection_page", session.Screen);
+        }
+    }
+
+    [Fact]
+    public void ALostBattleOffersAContinueThatBringsThePartyBackForAStone()
+    {
+        string data = LosingData(5);
+        using (var session = BattleTests.ToBattle(data))
+        {
+            BattleTests.PlayUntil(session, "battle_result_continue_page/ContinueButton");
+            Assert.Contains("\"Dire Wolf\"", session.Screen);
+            Assert.Contains("/battle/get_battle_continue_data", session.Requests());
+
+            session.Tap("ContinueButton");
+            Assert.Contains("/battle/continue_by_summon_stone", session.Requests());
+            Assert.Equal(4, BattleTests.Battle.players.Count);
+            Assert.All(BattleTests.Battle.players, u => Assert.Equal(u.unitContext.initialParameter.hp, u.unitContext.parameter.hp));
+            Assert.Equal(4, Singleton<DataBase>.Instance.GetModel<UserDataModel>().coin);
+            Assert.True(BattleRuntimeModel.Get().useSummonstoneContinued);
+        }
+        Directory.Delete(data, true);
+    }
+
+    [Fact]
+    public void WithoutStonesTheContinueShowsTheShopMessageAndGivingUpSendsTheLoss()
+    {
+        string data = LosingData(0);
+        using (var session = BattleTests.ToBattle(data))
+        {
+            BattleTests.PlayUntil(session, "battle_result_continue_page/ContinueButton");
+            session.Tap("ContinueButton");
+            Assert.Contains("\"Not enough stones\"", session.Screen);
+            Assert.DoesNotContain("/battle/continue_by_summon_stone", session.Requests());
+
+            session.Tap("ShortageWindow/CloseButton");
+            session.Tap("GiveUpButton");
+            Assert.Contains("page main_scene/home_page", session.Screen);
+            Assert.Contains("\"win\":false", Sent(session, "/battle/battle_result"));
+        }
+        Directory.Delete(data, true);
+    }
+}
