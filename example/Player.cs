@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -141,12 +142,19 @@ public class Player
             UILabel label = go.GetComponent<UILabel>();
             if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
                 text.AppendLine("  \"" + label.text.Replace("\n", " ") + "\"  (" + path + ")");
-            if (go.GetComponent<UIButtonMessage>() != null)
+            if (go.GetComponent<UIButtonMessage>() != null || Clickable(go))
                 text.AppendLine("  [" + path + "]");
         }
         foreach (string line in Host.GuiLines)
             text.AppendLine("  gui " + line);
         return text.ToString();
+    }
+
+    // A collider with a script that takes NGUI's OnClick itself (battle thumbnails and the like).
+    private static bool Clickable(GameObject go)
+    {
+        return go.GetComponent<Collider>() != null && go.GetComponents<MonoBehaviour>().Any(b =>
+            b.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
     }
 
     private static IEnumerable<GameObject> Active()
