@@ -22,12 +22,6 @@ public class BattleTests
         Assert.True(session.Player.Find(path) != null, path + " did not show:\n" + session.Screen);
     }
 
-    internal static void Play(float seconds)
-    {
-        for (float t = 0; t < seconds; t += Player.FrameTime)
-            Host.Step(Player.FrameTime);
-    }
-
     internal static BattleContext Battle => Object.FindObjectOfType<BattleMainPage>().battleContext;
 
     internal static BattleUnit Unit(string name) =>
@@ -39,7 +33,7 @@ public class BattleTests
         using (var session = ToBattle())
         {
             Assert.Contains("\"BATTLE:[FBC500]1[-]/2\"", session.Screen);
-            Play(1.5f);
+            session.PassTime(1.5f);
             session.Tap("AutoBattleButton");
             Assert.True(Battle.autoBattleEnabled);
             Assert.Equal(1.5f, Time.timeScale);
@@ -48,7 +42,7 @@ public class BattleTests
             BattleUnit rudo = Unit("Rudo");
             session.Tap("thumbnail2");      // the leader's thumbnail: its skill
             Assert.Equal(BattleUnitMode.Skill, rudo.brain.mode);
-            Play(1f);
+            session.PassTime(1f);
             Assert.True(rudo.unitContext.parameter.skillCount < 2);
 
             session.Tap("PauseButton");
@@ -61,7 +55,7 @@ public class BattleTests
 
             Assert.Contains("page main_scene/home_page", session.Screen);
             Assert.DoesNotContain("battle_page", session.Screen);
-            Assert.Contains("\"win\":false", ResultTests.Sent(session, "/battle/battle_result"));
+            Assert.Contains("\"win\":false", session.LastBody("/battle/battle_result"));
         }
     }
 
@@ -116,9 +110,9 @@ public class BattleTests
             BattleUnit rudo = Unit("Rudo"), cain = Unit("Cain");
             int hp = rudo.unitContext.parameter.hp;
             rudo.helper.DealBadStatus(BadStatus.Poison);
-            Play(3.5f);
+            session.PassTime(3.5f);
             Assert.Equal(hp - 3 * 16, rudo.unitContext.parameter.hp);    // 2% of 820 a second
-            Play(7f);
+            session.PassTime(7f);
             Assert.Null(rudo.unitContext.parameter.badStatus);
 
             AttackRangeTrigger bite = Unit("Sera").GetComponentsInChildren<AttackRangeTrigger>(true).First();

@@ -70,8 +70,7 @@ public class DebugTests
                 unit.helper.ApplyDebugStatus(DebugStatus.Unrivaled);
             int[] partyHp = party.Select(u => u.unitContext.parameter.hp).ToArray();
             int enemyHp = enemies.Sum(u => u.unitContext.parameter.hp);
-            for (int i = 0; i < 300; i++)
-                Host.Step(Player.FrameTime);
+            session.PassTime(10);
 
             Assert.Equal(partyHp, party.Select(u => u.unitContext.parameter.hp).ToArray());
             Assert.True(enemies.Sum(u => u.unitContext.parameter.hp) < enemyHp);

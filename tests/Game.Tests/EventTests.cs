@@ -51,11 +51,11 @@ public class EventTests
             Assert.Contains("page main_scene/events/daily_quest_detail_page", session.Screen);
             Assert.Contains("\"Level 3\"", session.Screen);
 
-            QuestTests.TapAt(session, "BannerInfo(Clone)", 2);
+            session.TapAt("BannerInfo(Clone)", 2);
             Assert.Contains("\"Not enough AP\"", session.Screen);
             session.Tap("EnergyWindow/NoButton");
 
-            QuestTests.TapAt(session, "BannerInfo(Clone)", 1);
+            session.TapAt("BannerInfo(Clone)", 1);
             Assert.Contains("page main_scene/friend_select_page", session.Screen);
             BattleSelectedModel selected = BattleSelectedModel.Get();
             Assert.Equal(BattleType.Daily, selected.battleType);
@@ -99,10 +99,10 @@ public class EventTests
 
             session.Tap("GoBtn");
             Assert.Contains("page main_scene/events/event_quest_partner_select_page", session.Screen);
-            QuestTests.TapAt(session, "PartnerSelectBase(Clone)", 0);
+            session.TapAt("PartnerSelectBase(Clone)", 0);
             Assert.Contains("\"Sera the Knight\"", session.Screen);
             session.Tap("SelectPartyPopup/OkBtn");
-            QuestTests.TapAt(session, "PartnerSelectBase(Clone)", 1);
+            session.TapAt("PartnerSelectBase(Clone)", 1);
             session.Tap("SelectPartyPopup/OkBtn");
             Assert.Contains("\"Kai\"  (main_scene/events/event_quest_partner_select_page/EventQuestPartnerSelectPageController/ConfirmPartyPopup/Party2Name)", session.Screen);
 
@@ -135,7 +135,7 @@ public class EventTests
             Assert.Contains("\"Stage 3\"", session.Screen);
             session.Tap("BattleWindow/StartButton");
             Assert.Contains("page main_scene/party_select_page", session.Screen);
-            QuestTests.Wait(session, 2);
+            session.Wait(2);
             session.Tap("PartySelectPageController/StartButton");
             Assert.Equal("battle_scene", Application.loadedLevelName);
             Assert.Contains("/tower/set_tower_selection", session.Requests());
@@ -196,7 +196,7 @@ public class EventTests
             Assert.Contains("\"Kai\"  (main_scene/pvp_pages/pvp_pages_versus/PvpVersusPageController/EnemyName)", session.Screen);
             Assert.Contains("/Enemy/Party_Grid/Unit_3/Unit_Sprite_BG/Status/Name)", session.Screen);
 
-            QuestTests.Wait(session, 2);
+            session.Wait(2);
             session.Tap("PvpVersusPageController/StartButton");
             Assert.Equal("battle_scene", Application.loadedLevelName);
             Assert.Equal(100003, BattleSelectedModel.Get().enemyUid);

@@ -1,5 +1,4 @@
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 public class GrowthTests
@@ -10,14 +9,14 @@ public class GrowthTests
         using (var s = UnitPlay.Start())
         {
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitEnhancement");
-            UnitPlay.TapItem(s, "Slime");
+            s.TapItem("Slime");
             s.Tap("enhancement_page/PlusButton");
             s.Tap("enhancement_page/PlusButton");
             Assert.Equal("[feb00a]19[-]", UnitPlay.Label(s, "enhancement_page/LabelConsumePoint"));
             s.Tap("enhancement_page/EnhanceButton");
-            Assert.StartsWith("unit_data_id=10006&unit_growth_point=19&", UnitPlay.Query(s, "/unit/power_up"));
+            Assert.StartsWith("unit_data_id=10006&unit_growth_point=19&", s.LastQuery("/unit/power_up"));
             Assert.Contains("\"Enhanced!\"", s.Screen);
-            UnitPlay.Wait(s, 4);
+            s.Wait(4);
             Assert.Equal("3/30", UnitPlay.Label(s, "enhancement_page/LabelLv"));
             Assert.Equal("21", UnitPlay.Label(s, "enhancement_page/LabelPoint"));
         }
@@ -47,12 +46,12 @@ public class GrowthTests
         using (var s = UnitPlay.Start())
         {
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitEvolution");
-            UnitPlay.TapItem(s, "Lina");
+            s.TapItem("Lina");
             Assert.Equal("[3c0000](2/2)[-]", UnitPlay.Label(s, "Material0/Count"));
             s.Tap("evolution_material_card_selection_page/EvolutionButton");
-            Assert.Equal("unit_data_id=10002", UnitPlay.Query(s, "/unit/evolution"));
+            Assert.Equal("unit_data_id=10002", s.LastQuery("/unit/evolution"));
             Assert.Contains("page main_scene/evolution_effect_page", s.Screen);
-            UnitPlay.Wait(s, 4);
+            s.Wait(4);
             Assert.Contains("page main_scene/unit_detail_page", s.Screen);
             Assert.Equal("12/40", UnitPlay.Label(s, "EvolutionStatusPopup/BeforeLv"));
         }
@@ -76,13 +75,13 @@ public class GrowthTests
         using (var s = UnitPlay.Start())
         {
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitList");
-            UnitPlay.Wait(s, 1.5f);
-            UnitPlay.TapItem(s, "Rudo");
+            s.Wait(1.5f);
+            s.TapItem("Rudo");
             s.Tap("unit_detail_page/MaterialInfo1");
             Assert.Contains("\"Cannot be equipped twice\"", s.Screen);
-            UnitPlay.TapItem(s, "Lv3/16");
+            s.TapItem("Lv3/16");
             s.Tap("Confirm2Popup/OkButton");
-            Assert.Equal("unit_data_id=10001&materia_data_id=20001&slot_idx=1", UnitPlay.Query(s, "/unit/armMateria"));
+            Assert.Equal("unit_data_id=10001&materia_data_id=20001&slot_idx=1", s.LastQuery("/unit/armMateria"));
             Assert.Equal("Power Stone", UnitPlay.Label(s, "InfoPopup/Name"));
             s.Tap("material_page/SlotUpButton");
             s.Tap("MateriaSlotWindow/YesButton");
@@ -99,10 +98,10 @@ public class GrowthTests
             s.Tap("material_page/SaleButton");
             Assert.Contains("\"Equipped\"", s.Screen);
             Assert.False(UnitPlay.Enabled(s, "materia_sale_page/SaleButton"));
-            UnitPlay.TapItem(s, "Lv3/16");
+            s.TapItem("Lv3/16");
             s.Tap("materia_sale_page/SaleButton");
             s.Tap("ConfirmWindow/OKButton");
-            Assert.Equal("materia_data_ids=20001", UnitPlay.Query(s, "/materia/sell_materia"));
+            Assert.Equal("materia_data_ids=20001", s.LastQuery("/materia/sell_materia"));
             Assert.Equal("105", UnitPlay.Label(s, "materia_sale_page/LabelCurrentGold"));
         }
     }
@@ -117,7 +116,7 @@ public class GrowthTests
             Assert.Contains("\"Limit break\"", s.Screen);
             UnitPlay.Drag(s, "SortPanel/Grid/Button0", 500); // level, high first
             s.Tap("SortGroup/SearchButton");
-            UnitPlay.Wait(s, 2);
+            s.Wait(2);
             string[] levels = s.Player.Find("material_page/Panel/Grid").GetComponentsInChildren<MaterialBaseController>()
                 .Select(m => m.materiaData.level.ToString()).ToArray();
             Assert.Equal(new[] { "16", "5", "3", "1" }, levels);
@@ -130,11 +129,11 @@ public class GrowthTests
         using (var s = UnitPlay.Start())
         {
             s.Tap("home_page/MateriaButton");
-            UnitPlay.TapItem(s, "Lv3/16");
+            s.TapItem("Lv3/16");
             Assert.Equal("[00ff00] 20 gold", UnitPlay.Label(s, "materia_enhancement_page/GoldLabel"));
             s.Tap("materia_enhancement_page/EnhanceButton");
-            Assert.Equal("materia_data_id=20001", UnitPlay.Query(s, "/materia/power_up"));
-            UnitPlay.Wait(s, 5);
+            Assert.Equal("materia_data_id=20001", s.LastQuery("/materia/power_up"));
+            s.Wait(5);
             Assert.Equal("[ff3333]Lv4 [-]Power Stone", UnitPlay.Label(s, "materia_enhancement_page/LabelMateria"));
             Assert.Equal("Not enough gold (needs 30)", UnitPlay.Label(s, "materia_enhancement_page/GoldLabel"));
             Assert.False(UnitPlay.Enabled(s, "materia_enhancement_page/EnhanceButton"));
@@ -151,14 +150,14 @@ public class GrowthTests
             s.Tap("menu_playerinfo_page/PentagramButton");
             PentagramBaseController[] abilities = s.Player.Find("Board/Part0/Abilities").GetComponentsInChildren<PentagramBaseController>();
             Assert.Equal(new[] { "Fire Oath", "Fire Rush", "Fire Storm" }, abilities.Select(a => a.model.abilityName));
-            Tap(s, abilities[2].gameObject);
+            s.Tap(abilities[2].gameObject);
             Assert.True(s.Player.Find("PopupPanel/CannotLabel").GetComponent<UILabel>().enabled);
             Assert.Null(s.Player.Find("PopupPanel/PopupYesButton"));
             s.Tap("PopupPanel/PopupOKButton");
-            Tap(s, abilities[1].gameObject);
+            s.Tap(abilities[1].gameObject);
             Assert.Equal("AP cost: 2", UnitPlay.Label(s, "PopupPanel/APLabel"));
             s.Tap("PopupPanel/PopupYesButton");
-            Assert.Equal("data_id=502", UnitPlay.Query(s, "/pentagram/processAbility"));
+            Assert.Equal("data_id=502", s.LastQuery("/pentagram/processAbility"));
             Assert.Equal("The ability is now yours.", UnitPlay.Label(s, "PopupPanel/ErrorMsg"));
         }
     }
@@ -170,7 +169,7 @@ public class GrowthTests
         {
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitEvolution");
             Assert.Contains("\"Missing materials\"", s.Screen);
-            UnitPlay.TapItem(s, "Cain");
+            s.TapItem("Cain");
             Assert.Equal("[ff0000](1/2)[-]", UnitPlay.Label(s, "Material0/Count"));
             Assert.Contains("\"Materials: missing\"", s.Screen);
             Assert.False(UnitPlay.Enabled(s, "evolution_material_card_selection_page/EvolutionButton"));
@@ -183,7 +182,7 @@ public class GrowthTests
         using (var s = UnitPlay.Start())
         {
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitEnhancement");
-            UnitPlay.TapItem(s, "Rudo");
+            s.TapItem("Rudo");
             s.Tap("enhancement_page/PlusButton");
             Assert.Equal("[ff0000]285[-]", UnitPlay.Label(s, "enhancement_page/LabelConsumePoint"));
             Assert.False(UnitPlay.Enabled(s, "enhancement_page/EnhanceButton"));
@@ -202,11 +201,5 @@ public class GrowthTests
             UIMateriaSortUtility.SortMateriaList(5, 2);   // limit break only, id low first
             Assert.Equal(new[] { 20004 }, list.Where(m => m.isVisible).Select(m => m.materiaDataId));
         }
-    }
-
-    static void Tap(PlayerSession s, GameObject go)
-    {
-        UICamera.Notify(go, "OnClick", null);
-        s.Player.Run();
     }
 }

@@ -13,34 +13,6 @@ public class QuestTests
         return session;
     }
 
-    // Lets game time pass (buttons some pages register after a delay, walks, springs).
-    internal static void Wait(PlayerSession session, float seconds)
-    {
-        for (float t = 0; t < seconds; t += Player.FrameTime)
-            Host.Step(Player.FrameTime);
-        session.Player.Run();
-    }
-
-    // Taps the index-th active object named name (lists whose items share a name).
-    internal static void TapAt(PlayerSession session, string name, int index)
-    {
-        var found = new List<GameObject>();
-        var stack = new Stack<Transform>(Host.RootObjects().Select(g => g.transform));
-        while (stack.Count > 0)
-        {
-            Transform t = stack.Pop();
-            if (!t.gameObject.activeSelf)
-                continue;
-            if (t.name == name)
-                found.Add(t.gameObject);
-            for (int i = 0; i < t.childCount; i++)
-                stack.Push(t.GetChild(i));
-        }
-        GameObject go = found.OrderByDescending(g => g.transform.localPosition.y).ThenBy(g => g.transform.localPosition.x).ElementAt(index);
-        UICamera.Notify(go, "OnClick", null);
-        session.Player.Run();
-    }
-
     [Fact]
     public void AreaMapOpensFromHomeAndAnAreaOpensItsQuests()
     {
@@ -111,7 +83,7 @@ public class QuestTests
             session.Tap("GoQuestButton");
             session.Tap("City_2");
             session.Tap("1_MainStoryBase(Clone)");
-            Wait(session, 2);
+            session.Wait(2);
             session.Tap("SubQuestBase(Clone)1");
             Assert.Contains("page main_scene/friend_select_page", session.Screen);
             Assert.Contains("\"Mira\"", session.Screen);
@@ -131,13 +103,13 @@ public class QuestTests
             session.Tap("GoQuestButton");
             session.Tap("City_2");
             session.Tap("1_MainStoryBase(Clone)");
-            Wait(session, 2);
+            session.Wait(2);
             session.Tap("SubQuestBase(Clone)1");
             session.Tap("FriendSelectBase(Clone)");
             Assert.Contains("page main_scene/party_select_page", session.Screen);
             Assert.Contains("\"Sera's Wall\"", session.Screen);
 
-            Wait(session, 2);
+            session.Wait(2);
             session.Tap("PartySelectPageController/StartButton");
             Assert.Contains("page main_scene/conversation_page", session.Screen);
             Assert.Contains("\"Wolves ahead. Get ready, Alto!\"", session.Screen);
@@ -158,15 +130,15 @@ public class QuestTests
             session.Tap("OtherStory");
             Assert.Contains("\"Prologue\"", session.Screen);
             session.Tap("menu_story_page/Right");
-            Wait(session, 1);
+            session.Wait(1);
             Assert.Contains("\"1-1 Green Plains\"", session.Screen);
 
             session.Tap("10101");
             Assert.Contains("page main_scene/conversation_page", session.Screen);
             Assert.Contains("\"Mira\"", session.Screen);
-            Wait(session, 2);
+            session.Wait(2);
             session.Tap("FrameButton");
-            Wait(session, 2);
+            session.Wait(2);
             Assert.Contains("\"Alto\"  (main_scene/conversation_page/LabelTitle)", session.Screen);
             Assert.Contains("\"Too quiet. Stay close.\"", session.Screen);
 

@@ -1,35 +1,18 @@
-using System;
 using System.IO;
-using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
 public class ResultTests
 {
-    // The body of the last request to the path, as JSON.
-    internal static string Sent(PlayerSession session, string path)
-    {
-        var request = session.Player.Server.Requests.Last(r => r.Path == path);
-        return MessagePack.MessagePackSerializer.ConvertToJson(request.Body);
-    }
-
     // The default server data, with the battle of the quest step being the Wolf Den's (a battle the party loses)
     // and the player holding the given summon stones.
     static string LosingData(int stones)
     {
-        string root = LocalizationTests.RepoRoot(), data = Path.Combine(root, "stubs/GameServer/data");
-        string folder = Path.Combine(Path.GetTempPath(), "battle-tests-" + Guid.NewGuid().ToString("N"));
-        foreach (string file in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
-        {
-            string copy = Path.Combine(folder, Path.GetRelativePath(data, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(file, copy);
-        }
-        File.Copy(Path.Combine(data, "battle/get_battle_data/quest_id=10203.json"), Path.Combine(folder, "battle/get_battle_data.json"), true);
-        JsonNode user = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "user.json")));
+        JsonNode user = JsonNode.Parse(PlayerSession.DefaultDataText("user.json"));
         user["user"]["coin"] = stones;
-        File.WriteAllText(Path.Combine(folder, "user.json"), user.ToJsonString());
-        return folder;
+        return PlayerSession.DataWith(
+            ("battle/get_battle_data.json", PlayerSession.DefaultDataText("battle/get_battle_data/quest_id=10203.json")),
+            ("user.json", user.ToJsonString()));
     }
 
     [Fact]
@@ -38,11 +21,11 @@ public class ResultTests
         using (var session = BattleTests.ToBattle())
         {
             BattleTests.PlayUntil(session, "wave_interval(Clone)");
-            BattleTests.Play(1f);   // the next wave is taken a moment after the interval shows
+            session.PassTime(1f);   // the next wave is taken a moment after the interval shows
             session.Tap("wave_interval(Clone)");
             BattleTests.PlayUntil(session, "quest_result_page");
             Assert.Contains("\"Into the Woods\"", session.Screen);
-            string json = Sent(session, "/battle/battle_result");
+            string json = session.LastBody("/battle/battle_result");
             Assert.Contains("\"win\":true", json);
             Assert.Contains("\"itemId\":3001", json);
 
@@ -50,8 +33,7 @@ public class ResultTests
             for (int i = 0; i < 30 && session.Player.Find("Confirm/OKButton") == null; i++)
             {
                 session.Player.Tap("quest_result_page");
-                BattleTests.Play(1.2f);
-                session.Player.Run();
+                session.Wait(1.2f);
                 seen += session.Screen;
             }
             Assert.Contains("\"1120\"", seen);          // score
@@ -61,7 +43,7 @@ public class ResultTests
 
             session.Tap("Confirm/OKButton");
             Assert.Contains("\"Request sent\"", session.Screen);
-            Assert.Equal("friend_uid=100002", session.Player.Server.Requests.Last(r => r.Path == "/friend/apply_friend").Query.TrimStart('?'));
+            Assert.Equal("friend_uid=100002", session.LastQuery("/friend/apply_friend").TrimStart('?'));
             session.Tap("Result/BackButton");
             Assert.Contains("page main_scene/quest_selection_page", session.Screen);
         }
@@ -101,7 +83,7 @@ public class ResultTests
             session.Tap("ShortageWindow/CloseButton");
             session.Tap("GiveUpButton");
             Assert.Contains("page main_scene/home_page", session.Screen);
-            Assert.Contains("\"win\":false", Sent(session, "/battle/battle_result"));
+            Assert.Contains("\"win\":false", session.LastBody("/battle/battle_result"));
         }
         Directory.Delete(data, true);
     }

@@ -1,7 +1,5 @@
-using System;
 using System.IO;
 using System.Linq;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -18,47 +16,12 @@ public class ShopTests
         return session;
     }
 
-    // Lets game time pass: timed callbacks (list fills, clip ends, delayed buttons) run.
-    internal static void Wait(PlayerSession session, float seconds)
-    {
-        for (float t = 0; t < seconds; t += Player.FrameTime)
-            Host.Step(Player.FrameTime);
-        session.Player.Run();
-    }
-
-    // A copy of the default server data with some answers replaced (API path -> JSON).
-    internal static string DataWith(params string[] pathsAndJson)
-    {
-        string source = Path.Combine(LocalizationTests.RepoRoot(), "stubs/GameServer/data");
-        string folder = Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N"));
-        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-        {
-            string target = Path.Combine(folder, Path.GetRelativePath(source, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(target));
-            File.Copy(file, target);
-        }
-        for (int i = 0; i < pathsAndJson.Length; i += 2)
-            File.WriteAllText(Path.Combine(folder, pathsAndJson[i].TrimStart('/') + ".json"), pathsAndJson[i + 1]);
-        return folder;
-    }
-
-    // The query of the last request the server received on the path.
-    internal static string Query(PlayerSession session, string path)
-    {
-        return session.Player.Server.Requests.Last(r => r.Path == path).Query;
-    }
-
-    internal static string Body(PlayerSession session, string path)
-    {
-        return Encoding.UTF8.GetString(session.Player.Server.Requests.Last(r => r.Path == path).Body);
-    }
-
     [Fact]
     public void SummonFromTheWebPageConfirmsThenRevealsAndGoesToTheUnit()
     {
         using (var session = Start(null, "FooterSummon"))
         {
-            Wait(session, 1);
+            session.Wait(1);
             Assert.Contains("page main_scene/summon_top_page", session.Screen);
             Assert.Contains("\"Stones: 12000\"", session.Screen);
             Assert.Contains("\"Kingdom summon (5 stones)\"  (net_ui/WebviewUI/Link1)", session.Screen);
@@ -68,7 +31,7 @@ public class ShopTests
 
             session.Tap("PopupOKButton");
             Assert.Contains("page main_scene/summon_effect_page", session.Screen);
-            Assert.StartsWith("id=11&num=1", Query(session, "/summon/execSummon"));
+            Assert.StartsWith("id=11&num=1", session.LastQuery("/summon/execSummon"));
             Assert.Equal("Cain the Mage", Singleton<DataBase>.Instance.GetModel<SummonResultModel>().summonResultUnitList[0].name);
 
             session.Tap("summon_effect_page/Button");
@@ -80,15 +43,15 @@ public class ShopTests
     [Fact]
     public void ARefusedSummonReturnsToTheSummonPageWithTheServersMessage()
     {
-        string data = DataWith("/summon/execSummon", "{\"header\": {\"status\": 1, \"errorMessage\": \"Not enough summon stones.\"}}");
+        string data = PlayerSession.DataWith(("summon/execSummon.json", "{\"header\": {\"status\": 1, \"errorMessage\": \"Not enough summon stones.\"}}"));
         try
         {
             using (var session = Start(data, "FooterSummon"))
             {
-                Wait(session, 1);
+                session.Wait(1);
                 session.Tap("Link2");
                 session.Tap("PopupOKButton");
-                Wait(session, 1);
+                session.Wait(1);
                 Assert.Contains("page main_scene/summon_top_page", session.Screen);
                 Assert.Contains("\"Not enough summon stones.\"  (main_scene/summon_top_page/PopupError/PopupErrorMessage)", session.Screen);
             }
@@ -104,14 +67,14 @@ public class ShopTests
     {
         using (var session = Start(null, "FooterSummon"))
         {
-            Wait(session, 1);
+            session.Wait(1);
             session.Tap("Tabs/Button4");
-            Wait(session, 1);
+            session.Wait(1);
             session.Tap("Link1");
             Assert.Contains("\"Trade 2 medals for 1000 Gold? \"", session.Screen);
 
             session.Tap("PopupOKButton");
-            Assert.Equal("id=2&num=1", Query(session, "/item/tradeExec").Substring(0, 10));
+            Assert.Equal("id=2&num=1", session.LastQuery("/item/tradeExec").Substring(0, 10));
             Assert.Contains("\"You received 1000 Gold.\"", session.Screen);
             Assert.Equal(1, Singleton<DataBase>.Instance.GetModel<UserDataModel>().medal);
         }
@@ -122,9 +85,9 @@ public class ShopTests
     {
         using (var session = Start(null, "FooterSummon"))
         {
-            Wait(session, 1);
+            session.Wait(1);
             session.Tap("Circle/Item9");
-            Wait(session, 1);
+            session.Wait(1);
             Assert.EndsWith("/summon/event/?id=9", WebviewLoader.Url);
             Assert.Contains("\"All-world summon (5 stones)\"  (net_ui/WebviewUI/Link1)", session.Screen);
         }
@@ -135,15 +98,15 @@ public class ShopTests
     {
         using (var session = Start(null, "FooterSummon"))
         {
-            Wait(session, 1);
+            session.Wait(1);
             session.Tap("Tabs/Button4");
-            Wait(session, 1);
+            session.Wait(1);
             session.Tap("Link2");
             session.Tap("APResetOKButton");
             Assert.Contains("\"Your AP will be reset. Really?\"", session.Screen);
             Assert.DoesNotContain("/item/tradeAPReset", session.Requests());
 
-            Wait(session, 1);
+            session.Wait(1);
             session.Tap("APResetOKButton");
             Assert.Contains("/item/tradeAPReset", session.Requests());
             Assert.Contains("page main_scene/pentagram_page", session.Screen);
@@ -155,7 +118,7 @@ public class ShopTests
     {
         using (var session = Start(null, "FooterShop"))
         {
-            Wait(session, 1.5f);
+            session.Wait(1.5f);
             Assert.Contains("\"5 Summon stones\"", session.Screen);
             int shopRequests = session.Requests().Count(r => r == "/shop");
 
@@ -171,12 +134,12 @@ public class ShopTests
     {
         using (var session = Start(null, "FooterShop"))
         {
-            Wait(session, 1.5f);
+            session.Wait(1.5f);
             session.Tap("ButtonGold");
             session.Tap("GoldGrid/ShopBase(Clone)/PurchaseButton");
             Assert.Contains("\"Price: 10 stones\"", session.Screen);
             session.Tap("ConfirmPurchaseYesButton");
-            Assert.Equal("product_id=gold_10000", Query(session, "/shop/purchase_gold"));
+            Assert.Equal("product_id=gold_10000", session.LastQuery("/shop/purchase_gold"));
             Assert.Contains("\"Purchase complete.\"", session.Screen);
 
             session.Tap("ConfirmPurchaseCloseButtonCenter");
@@ -192,7 +155,7 @@ public class ShopTests
     {
         using (var session = Start(null, "FooterShop"))
         {
-            Wait(session, 1.5f);
+            session.Wait(1.5f);
             session.Tap("ButtonItem");
             string screen = session.Screen;
             Assert.Contains("\"Stamina potion\"", screen);
@@ -207,13 +170,13 @@ public class ShopTests
     {
         using (var session = Start(null, "PresentButton"))
         {
-            Wait(session, 1);
+            session.Wait(1);
             Assert.Contains("page main_scene/present_box_page", session.Screen);
             Assert.Contains("\"Cain the Mage\"", session.Screen);
             Assert.Contains("\"Summon stone\"", session.Screen);
 
             session.Tap("AllExceptUnitButton");
-            Assert.Equal("present_data_ids=502,503", Query(session, "/present/receive_select_ids"));
+            Assert.Equal("present_data_ids=502,503", session.LastQuery("/present/receive_select_ids"));
             Assert.Contains("\"Received 2 gifts.\"", session.Screen);
         }
     }
@@ -221,12 +184,12 @@ public class ShopTests
     [Fact]
     public void AFullUnitBoxRefusesTheUnitGiftsWithTheServersMessage()
     {
-        string data = DataWith("/present/receive_all", "{\"header\": {\"status\": 0, \"errorMessage\": \"\"}, \"presentReceive\": {\"errorMessage\": \"Your unit box is full.\", \"unitError\": true, \"materiaError\": false, \"evolutionMaterialError\": false, \"receivedPresentList\": []}}");
+        string data = PlayerSession.DataWith(("present/receive_all.json", "{\"header\": {\"status\": 0, \"errorMessage\": \"\"}, \"presentReceive\": {\"errorMessage\": \"Your unit box is full.\", \"unitError\": true, \"materiaError\": false, \"evolutionMaterialError\": false, \"receivedPresentList\": []}}"));
         try
         {
             using (var session = Start(data, "PresentButton"))
             {
-                Wait(session, 1);
+                session.Wait(1);
                 session.Tap("AllReceiveButton");
                 Assert.Contains("\"Your unit box is full.\"  (main_scene/present_box_page/WarningWindow/WarningTextLabel)", session.Screen);
                 Assert.Contains("[main_scene/present_box_page/WarningWindow/ToShopButton]", session.Screen);

@@ -27,7 +27,7 @@ public class SocialTests
 
             session.Tap("FriendCancelButton");
             session.Tap("ConfirmWindow/OptionPopup/OKButton");
-            Assert.Equal("friend_uid=100002", ShopTests.Query(session, "/friend/remove_friend"));
+            Assert.Equal("friend_uid=100002", session.LastQuery("/friend/remove_friend"));
             Assert.DoesNotContain("\"Mika\"", session.Screen);
             Assert.Contains("\"2/30\"", session.Screen);
         }
@@ -58,7 +58,7 @@ public class SocialTests
             Assert.Contains("\"Yuki\"", session.Screen);
 
             session.Tap("FriendAdmitButton");
-            Assert.Equal("friend_uid=100005", ShopTests.Query(session, "/friend/admit_friend"));
+            Assert.Equal("friend_uid=100005", session.LastQuery("/friend/admit_friend"));
             Assert.DoesNotContain("\"Yuki\"", session.Screen);
             Assert.Contains(Singleton<DataBase>.Instance.GetModel<FriendListModel>().friendList, f => f.userData.name == "Yuki");
         }
@@ -78,12 +78,12 @@ public class SocialTests
             Type(session, "KeywordInput", "100007");
             session.Tap("KeywordSearchResultButton");
             Assert.Contains("page main_scene/friend_search_result_page", session.Screen);
-            Assert.Equal("category=id_name&value=100007", ShopTests.Query(session, "/friend/search_users"));
+            Assert.Equal("category=id_name&value=100007", session.LastQuery("/friend/search_users"));
             Assert.Contains("\"Taro\"", session.Screen);
 
             session.Tap("FriendRequestButton");
             session.Tap("ConfirmWindow/OptionPopup/OKButton");
-            Assert.Equal("friend_uid=100007", ShopTests.Query(session, "/friend/apply_friend"));
+            Assert.Equal("friend_uid=100007", session.LastQuery("/friend/apply_friend"));
             Assert.DoesNotContain("\"Taro\"", session.Screen);
             Assert.Contains(Singleton<DataBase>.Instance.GetModel<FriendListModel>().applyingFriendList, f => f.userData.name == "Taro");
         }
@@ -99,13 +99,13 @@ public class SocialTests
             Assert.Contains("\"2\"  (main_scene/mission_top_page/DailyButtonBubbleLabel)", session.Screen);
 
             session.Tap("GetButton");
-            Assert.Equal("mission_id=101", ShopTests.Query(session, "/mission/receive_daily_reward"));
+            Assert.Equal("mission_id=101", session.LastQuery("/mission/receive_daily_reward"));
             Assert.Contains("\"Received Gold x1000.\"", session.Screen);
             Assert.DoesNotContain("\"Log in today\"  (main_scene/mission_top_page/Daily", session.Screen);
 
             session.Tap("Popup/OkButton");
             session.Tap("AllReceiveButton");
-            Assert.Equal("", ShopTests.Query(session, "/mission/receive_daily_reward"));
+            Assert.Equal("", session.LastQuery("/mission/receive_daily_reward"));
             Assert.Contains("\"Rewards received\"", session.Screen);
             Assert.DoesNotContain("\"Summon once\"  (main_scene/mission_top_page/Daily", session.Screen);
 
@@ -147,7 +147,7 @@ public class SocialTests
             session.Tap("ChangeButton");
             Type(session, "UserNameInput", "Kaito");
             session.Tap("ConfirmButton");
-            Assert.Contains("Kaito", ShopTests.Body(session, "/user/saveName"));
+            Assert.Contains("Kaito", session.LastBody("/user/saveName"));
         }
     }
 
@@ -159,7 +159,7 @@ public class SocialTests
             session.Tap("ChangeButton");
             Type(session, "UserNameInput", "");
             session.Tap("ConfirmButton");
-            Assert.Contains("Alto", ShopTests.Body(session, "/user/saveName"));
+            Assert.Contains("Alto", session.LastBody("/user/saveName"));
         }
     }
 
@@ -196,12 +196,12 @@ public class SocialTests
             session.Tap("CenterReturnButton");
             session.Tap("SerialFormPullDown");
             session.Tap("serial_form_page/SearchButton");
-            ShopTests.Wait(session, 1.5f);
+            session.Wait(1.5f);
             Assert.Contains("\"Launch campaign\"  (main_scene/menu_serial_code_page/SerialFormPullDown/Label)", session.Screen);
 
             Type(session, "SerialCodeInput", "ABCD-1234");
             session.Tap("SubmitSerialCodeButton");
-            string body = ShopTests.Body(session, "/serial_code/input_serial_code");
+            string body = session.LastBody("/serial_code/input_serial_code");
             Assert.Contains("ABCD-1234", body);
             Assert.Contains("\"The reward was sent to your gift box.\"", session.Screen);
         }
@@ -225,7 +225,7 @@ public class SocialTests
             Type(session, "ReceiveInput", "5550002");
             session.Tap("ReceiveButton");
             session.Tap("RightOKButton");
-            Assert.Contains("5550002", ShopTests.Body(session, "/menu/receive_invite"));
+            Assert.Contains("5550002", session.LastBody("/menu/receive_invite"));
             Assert.Contains("\"Invite ID accepted\"", session.Screen);
         }
     }

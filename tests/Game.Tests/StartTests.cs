@@ -6,27 +6,6 @@ using Xunit;
 // The start (issue 7): login, terms, version up and maintenance, the net error overlay, home, login bonus, footer menu.
 public class StartTests
 {
-    static readonly string DefaultData = Path.Combine(LocalizationTests.RepoRoot(), "stubs/GameServer/data");
-
-    // A copy of the default server data under a temp folder, with the given files (data-relative path, json) written over.
-    static string Data(params (string file, string json)[] files)
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
-        foreach (string f in Directory.GetFiles(DefaultData, "*", SearchOption.AllDirectories))
-        {
-            string to = Path.Combine(dir, Path.GetRelativePath(DefaultData, f));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(f, to);
-        }
-        foreach (var (file, json) in files)
-            File.WriteAllText(Path.Combine(dir, file), json);
-        return dir;
-    }
-
-    static string User(string from, string to) => File.ReadAllText(Path.Combine(DefaultData, "user.json")).Replace(from, to);
-
-    static void Restore(string dir, string file) => File.Copy(Path.Combine(DefaultData, file), Path.Combine(dir, file), true);
-
     static bool Shown(PlayerSession s, string page) => s.Screen.Contains("page main_scene/" + page + "\n");
 
     // Steps the game (as the player does) until the condition holds.
@@ -71,7 +50,8 @@ public class StartTests
     [Fact]
     public void NewPlayerGoesToTheTutorialInsteadOfHome()
     {
-        using (var s = new PlayerSession(Data(("user.json", User("\"tutorialStep\": 79", "\"tutorialStep\": 1")))))
+        string user = PlayerSession.DefaultDataText("user.json").Replace("\"tutorialStep\": 79", "\"tutorialStep\": 1");
+        using (var s = new PlayerSession(PlayerSession.DataWith(("user.json", user))))
         {
             try
             {
@@ -90,7 +70,7 @@ public class StartTests
     public void PendingBattleAsksToContinueAndDenyingGoesHome()
     {
         string pending = "{\"header\": {\"status\": 0, \"errorMessage\": \"\"}, \"pendingBattle\": {\"pendingBattleId\": 7, \"finishTime\": \"21:00\", \"remainCount\": 2}}";
-        using (var s = new PlayerSession(Data(("battle/inquire_pending_battle.json", pending))))
+        using (var s = new PlayerSession(PlayerSession.DataWith(("battle/inquire_pending_battle.json", pending))))
         {
             s.Tap("LoginButton");
             Assert.Contains("\"A battle was left unfinished (until 21:00, 2 left). Continue it?\"", s.Screen);
@@ -135,8 +115,8 @@ public class StartTests
     [Fact]
     public void NewerAppVersionOpensVersionUpAndOkGoesToTheStore()
     {
-        string user = User("\"isNeedUpdate\": false, \"storeUrl\": \"\"", "\"isNeedUpdate\": true, \"storeUrl\": \"https://store.example/app\"");
-        using (var s = new PlayerSession(Data(("user.json", user))))
+        string user = PlayerSession.DefaultDataText("user.json").Replace("\"isNeedUpdate\": false, \"storeUrl\": \"\"", "\"isNeedUpdate\": true, \"storeUrl\": \"https://store.example/app\"");
+        using (var s = new PlayerSession(PlayerSession.DataWith(("user.json", user))))
         {
             Assert.True(Shown(s, "version_up_page"));
             Assert.False(Shown(s, "login_page"));
@@ -148,14 +128,14 @@ public class StartTests
     [Fact]
     public void MaintenanceAnswerOpensMaintenanceAndReloadLogsInAgain()
     {
-        string user = User("{\"header\": {\"status\": 0, \"errorMessage\": \"\"},",
+        string user = PlayerSession.DefaultDataText("user.json").Replace("{\"header\": {\"status\": 0, \"errorMessage\": \"\"},",
             "{\"header\": {\"status\": 503, \"errorMessage\": \"maintenance\"}, \"maintenance\": {\"message\": \"Servers are being updated.\", \"dispStartTime\": \"10:00\", \"dispEndTime\": \"12:30\", \"daldatraApps\": []},");
-        string data = Data(("user.json", user));
+        string data = PlayerSession.DataWith(("user.json", user));
         using (var s = new PlayerSession(data))
         {
             Assert.True(Shown(s, "maintenance_page"));
             Assert.Contains("\"Servers are being updated.\"", s.Screen);
-            Restore(data, "user.json");
+            PlayerSession.RestoreData(data, "user.json");
             s.Tap("ReloadButton");
             Assert.True(Shown(s, "login_page"));
             Assert.False(Shown(s, "maintenance_page"));
@@ -165,12 +145,12 @@ public class StartTests
     [Fact]
     public void NetErrorOverlayRetriesAndLogsInAgain()
     {
-        string data = Data(("user.json", "{\"header\": {\"status\": 401, \"errorMessage\": \"no such user\"}}"));
+        string data = PlayerSession.DataWith(("user.json", "{\"header\": {\"status\": 401, \"errorMessage\": \"no such user\"}}"));
         using (var s = new PlayerSession(data))
         {
             NetUIErrorController error = s.Player.Find("net_ui/ErrorUI").GetComponent<NetUIErrorController>();
             Assert.Equal(NetUIErrorController.ERROR_LOGIN_FAILURE, error.ErrorNo);
-            Restore(data, "user.json");
+            PlayerSession.RestoreData(data, "user.json");
             s.Tap("ErrorUI/LeftReloginButton");
             Assert.True(Shown(s, "login_page"));
             Assert.Null(s.Player.Find("net_ui/ErrorUI"));
@@ -213,7 +193,7 @@ public class StartTests
             "\"loginBonusList\": [{\"mstId\": 101, \"step\": 1, \"rewardType\": 4, \"rewardNum\": 300}, {\"mstId\": 102, \"step\": 2, \"rewardType\": 5, \"rewardNum\": 50}, " +
             "{\"mstId\": 103, \"step\": 3, \"rewardType\": 4, \"rewardNum\": 500}, {\"mstId\": 104, \"step\": 4, \"rewardType\": 3, \"rewardNum\": 1}, " +
             "{\"mstId\": 105, \"step\": 5, \"rewardType\": 6, \"rewardNum\": 2}]}}";
-        using (var s = new PlayerSession(Data(("loginbonus/check.json", bonus))))
+        using (var s = new PlayerSession(PlayerSession.DataWith(("loginbonus/check.json", bonus))))
         {
             s.Tap("LoginButton");
             Assert.True(Shown(s, "login_bonus_list_page"));
@@ -393,7 +373,7 @@ public class StartTests
             Until(() => manager.GetState() == ConnectionTaskManager.State.Retry);
             Assert.Contains("refused", manager.GetLastErrorMessage());
             Assert.Null(task.user);
-            s.Player.Server.Start(s.Player.Server.Port, DefaultData);
+            s.Player.Server.Start(s.Player.Server.Port, PlayerSession.DefaultData);
             manager.StartRetry();
             Until(() => manager.CheckFinish() == ConnectionTaskManager.Res.Success);
             Assert.Equal(12, task.home.rank);
@@ -404,7 +384,7 @@ public class StartTests
     public void FailingHeaderOfAPretaskShowsTheErrorAndGoesHome()
     {
         string menu = "{\"header\": {\"status\": 1203, \"errorMessage\": \"Menu closed for now\"}}";
-        string data = Data(("menu.json", menu));
+        string data = PlayerSession.DataWith(("menu.json", menu));
         using (var s = new PlayerSession(data))
         {
             Singleton<PageSwitchManager>.Instance.RunPreTask(new MenuTask());
@@ -412,7 +392,7 @@ public class StartTests
             NetUIErrorController error = s.Player.Find("net_ui/ErrorUI").GetComponent<NetUIErrorController>();
             Assert.Equal(NetUIErrorController.ERROR_API_STATUS, error.ErrorNo);
             Assert.Contains("\"Menu closed for now\"", s.Screen);
-            Restore(data, "menu.json");
+            PlayerSession.RestoreData(data, "menu.json");
             s.Tap("ErrorUI/CenterHomeButton");
             Assert.True(Shown(s, "home_page"));
         }

@@ -8,41 +8,24 @@ using Xunit;
 
 public class TutorialTests : IDisposable
 {
-    private readonly string data = Path.Combine(Path.GetTempPath(), "tutorial-data-" + Guid.NewGuid().ToString("N"));
+    private string data;
     private PlayerSession session;
 
     // The default data with the player at the given tutorial step (and the given files), logged in from the title.
-    private PlayerSession LogIn(int step, params (string path, string json)[] files)
+    private PlayerSession LogIn(int step, params (string file, string json)[] files)
     {
-        string source = Path.Combine(LocalizationTests.RepoRoot(), "stubs/GameServer/data");
-        foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-        {
-            string target = Path.Combine(data, Path.GetRelativePath(source, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(target));
-            File.Copy(file, target);
-        }
-        string user = Path.Combine(data, "user.json");
-        File.WriteAllText(user, Regex.Replace(File.ReadAllText(user), "\"tutorialStep\": *\\d+", "\"tutorialStep\": " + step));
-        foreach (var (path, json) in files)
-            File.WriteAllText(Path.Combine(data, path), json);
+        string user = Regex.Replace(PlayerSession.DefaultDataText("user.json"), "\"tutorialStep\": *\\d+", "\"tutorialStep\": " + step);
+        data = PlayerSession.DataWith(files.Prepend(("user.json", user)).ToArray());
         session = new PlayerSession(data);
         session.Tap("LoginButton");
         return session;
-    }
-
-    // Lets the game time pass (the buttons' repeat guard, typing labels).
-    private void Wait()
-    {
-        for (int i = 0; i < 30; i++)
-            Host.Step(Player.FrameTime);
-        session.Player.Run();
     }
 
     // Lets the game run until the screen shows the text (or ten seconds have passed).
     private void WaitFor(string text)
     {
         for (int i = 0; i < 10 && !session.Screen.Contains(text); i++)
-            Wait();
+            session.Wait(1);
         Assert.True(session.Screen.Contains(text), session.Screen);
     }
 
@@ -95,7 +78,7 @@ public class TutorialTests : IDisposable
 
         session.Tap("DefaultNameButton");
         string name = session.Player.Find("Step/LabelName").GetComponent<UILabel>().text;
-        Wait();
+        session.Wait(1);
         session.Tap("ConfirmButton");
         Assert.Contains("\"Call the hero " + name + "? The name can be changed later.\"", session.Screen);
 

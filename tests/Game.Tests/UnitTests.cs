@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using MessagePack;
 using UnityEngine;
 using Xunit;
 
@@ -19,32 +18,9 @@ static class UnitPlay
     public static void Menu(PlayerSession s, string tab, string item)
     {
         s.Tap(tab);
-        Wait(s, 1);
+        s.Wait(1);
         s.Tap(item);
-        Wait(s, 1);
-    }
-
-    /// <summary>Lets game time pass (delayed button registrations, effects, page switches after animations).</summary>
-    public static void Wait(PlayerSession s, float seconds)
-    {
-        for (float t = 0; t < seconds; t += Player.FrameTime)
-            Host.Step(Player.FrameTime);
-        s.Player.Run();
-    }
-
-    /// <summary>Taps the list item (unit, materia, book entry) whose LabelProperty shows the text.</summary>
-    public static void TapItem(PlayerSession s, string text)
-    {
-        UILabel label = UnityEngine.Object.FindObjectsOfType<UILabel>()
-            .FirstOrDefault(l => l.name == "LabelProperty" && l.text == text && l.gameObject.activeInHierarchy);
-        Assert.True(label != null, "no item " + text + " on the screen:\n" + s.Screen);
-        Transform t = label.transform.parent;
-        while (t.GetComponent<UIButtonMessage>() == null && t.parent != null)
-            t = t.parent;
-        UICamera.Notify(t.gameObject, "OnPress", true);
-        UICamera.Notify(t.gameObject, "OnPress", false);
-        UICamera.Notify(t.gameObject, "OnClick", null);
-        s.Player.Run();
+        s.Wait(1);
     }
 
     /// <summary>Drags a scrolled list (a sort page's wheel) by dy and lets it settle.</summary>
@@ -54,7 +30,7 @@ static class UnitPlay
         UICamera.Notify(go, "OnPress", true);
         UICamera.Notify(go, "OnDrag", new Vector2(0, dy));
         UICamera.Notify(go, "OnPress", false);
-        Wait(s, 1);
+        s.Wait(1);
     }
 
     public static string Label(PlayerSession s, string path)
@@ -65,20 +41,6 @@ static class UnitPlay
     public static bool Enabled(PlayerSession s, string path)
     {
         return s.Player.Find(path).GetComponent<BoxCollider>().enabled;
-    }
-
-    /// <summary>The query of the last request the server received on the path.</summary>
-    public static string Query(PlayerSession s, string path)
-    {
-        GameServer.ReceivedRequest r = s.Player.Server.Requests.LastOrDefault(q => q.Path == path);
-        Assert.True(r != null, "no request " + path);
-        return r.Query;
-    }
-
-    /// <summary>The body of the last request on the path, as JSON.</summary>
-    public static string Body(PlayerSession s, string path)
-    {
-        return MessagePackSerializer.ConvertToJson(s.Player.Server.Requests.Last(q => q.Path == path).Body);
     }
 }
 
@@ -92,11 +54,11 @@ public class UnitTests
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitList");
             Assert.Contains("\"[ffd11b]6[-]/100\"", s.Screen);
             Assert.Contains("\"Slime\"", s.Screen);
-            UnitPlay.Wait(s, 1.5f);
-            UnitPlay.TapItem(s, "Cain");
+            s.Wait(1.5f);
+            s.TapItem("Cain");
             Assert.Contains("page main_scene/unit_detail_page", s.Screen);
             Assert.Equal("Cain the Mage", UnitPlay.Label(s, "unit_detail_page/LabelName"));
-            Assert.Equal("unit_data_id=10003", UnitPlay.Query(s, "/unit/get_entire_unit"));
+            Assert.Equal("unit_data_id=10003", s.LastQuery("/unit/get_entire_unit"));
         }
     }
 
@@ -106,8 +68,8 @@ public class UnitTests
         using (var s = UnitPlay.Start())
         {
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitList");
-            UnitPlay.Wait(s, 1.5f);
-            UnitPlay.TapItem(s, "Rudo");
+            s.Wait(1.5f);
+            s.TapItem("Rudo");
             Assert.Equal("15/50", UnitPlay.Label(s, "unit_detail_page/LabelLv"));
             Assert.Equal("Rudo Strike", UnitPlay.Label(s, "unit_detail_page/LabelSuperSkillName"));
             Assert.Equal("Empty slot", UnitPlay.Label(s, "unit_detail_page/MaterialInfo1/Detail"));
@@ -126,12 +88,12 @@ public class UnitTests
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitSale");
             Assert.False(UnitPlay.Enabled(s, "unit_sale_page/SaleButton"));
             Assert.Contains("\"In a party: cannot be sold\"", s.Screen);
-            UnitPlay.TapItem(s, "Slime");
+            s.TapItem("Slime");
             Assert.Equal("100", UnitPlay.Label(s, "unit_sale_page/LabelGold"));
             Assert.True(UnitPlay.Enabled(s, "unit_sale_page/SaleButton"));
             s.Tap("unit_sale_page/SaleButton");
             s.Tap("ConfirmWindow/OKButton");
-            Assert.Equal("unit_data_ids=10006", UnitPlay.Query(s, "/unit/sell_unit"));
+            Assert.Equal("unit_data_ids=10006", s.LastQuery("/unit/sell_unit"));
             Assert.Equal("125", UnitPlay.Label(s, "unit_sale_page/LabelCurrentGold"));
             Assert.Contains("\"Sold.\"", s.Screen);
         }
@@ -143,12 +105,12 @@ public class UnitTests
         using (var s = UnitPlay.Start())
         {
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitList");
-            UnitPlay.Wait(s, 1.5f);
+            s.Wait(1.5f);
             s.Tap("unit_top_page/SortButton");
             UnitPlay.Drag(s, "SortPanel/Grid/Button0", 500);   // five rows down: level, high first
             UnitPlay.Drag(s, "BattlePanel/Grid/Button0", 100); // one row down: close range
             s.Tap("SortGroup/SearchButton");
-            UnitPlay.Wait(s, 2);
+            s.Wait(2);
             Assert.Equal(new[] { "Gale", "Rudo", "Slime" }, new[] { 1, 2, 3 }.Select(i => UnitPlay.Label(s, "Grid/Unit" + i + "/LabelProperty")));
             Assert.Null(s.Player.Find("Grid/Unit4"));
         }
@@ -163,11 +125,11 @@ public class UnitTests
             Assert.Equal("23/60", UnitPlay.Label(s, "party_edit_page/CostLabel"));
             s.Tap("Party_1/Units/Unit_4/Unit_Sprite_BG/Change/ChangeButton");
             Assert.Contains("\"Already in the party\"", s.Screen);
-            UnitPlay.TapItem(s, "Mira");
+            s.TapItem("Mira");
             Assert.Equal("[8CCE15]Mira[-]", UnitPlay.Label(s, "Party_1/Units/Unit_4/Unit_Sprite_BG/Sprite_Status_Bg/Name"));
             Assert.Equal("30/60", UnitPlay.Label(s, "party_edit_page/CostLabel"));
             s.Tap("party_edit_page/DecisionButton");
-            Assert.Contains("10004", UnitPlay.Body(s, "/party/saveParties"));
+            Assert.Contains("10004", s.LastBody("/party/saveParties"));
         }
     }
 
@@ -190,7 +152,7 @@ public class UnitTests
             Assert.Equal("15/60", UnitPlay.Label(s, "joint_party_edit_page/CostLabel"));
             Assert.Equal("[8CCE15]Mira[-]", UnitPlay.Label(s, "Party_1/Units/Unit_2/Unit_Sprite_BG/Sprite_Status_Bg/Name"));
             s.Tap("joint_party_edit_page/DecisionButton");
-            Assert.Contains("10004", UnitPlay.Body(s, "/party/saveJointParties"));
+            Assert.Contains("10004", s.LastBody("/party/saveJointParties"));
             Assert.Contains("\"The party was saved.\"", s.Screen);
         }
     }
@@ -203,7 +165,7 @@ public class UnitTests
             s.Tap("Party_1/Units/Unit_3/Unit_Sprite_BG/Change/ChangeButton");
             Assert.Contains("page main_scene/party_card_selection_page", s.Screen);
             Assert.Contains("\"Already in the party\"", s.Screen);
-            UnitPlay.TapItem(s, "Lina");
+            s.TapItem("Lina");
             Assert.Equal("210", UnitPlay.Label(s, "Party_1/Units/Unit_3/Unit_Sprite_BG/Sprite_Status_Bg/ATKNum"));
             Assert.Equal("21/60", UnitPlay.Label(s, "joint_party_edit_page/CostLabel"));
         }
@@ -216,7 +178,7 @@ public class UnitTests
         {
             UnitPlay.Menu(s, "FooterOther", "OtherButtonGroup/OtherPictorial");
             Assert.Equal("[ffd11b]6[-]/8", UnitPlay.Label(s, "menu_unitlist_page/LabelUnit"));
-            UnitPlay.TapItem(s, "Lina the Archer");
+            s.TapItem("Lina the Archer");
             Assert.Equal("Lina the Archer", UnitPlay.Label(s, "unit_detail_page/LabelName"));
             s.Tap("unit_detail_page/AfterEvoButton");
             Assert.Equal("Lina the Sharpshooter", UnitPlay.Label(s, "unit_detail_page/LabelName"));
@@ -229,8 +191,8 @@ public class UnitTests
         using (var s = UnitPlay.Start())
         {
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitList");
-            UnitPlay.Wait(s, 1.5f);
-            UnitPlay.TapItem(s, "Rudo");
+            s.Wait(1.5f);
+            s.TapItem("Rudo");
             s.Tap("unit_detail_page/FullScreenButton");
             Assert.Contains("page main_scene/image_page", s.Screen);
             Assert.NotNull(s.Player.Find("image_page/Panel/Image").GetComponent<UITexture>().mainTexture);
