@@ -171,11 +171,23 @@ public class Player
         }
     }
 
+    // The names from the root down; the second of same-named siblings is "name#2", and so on, so every object has its own path.
     private static string PathOf(GameObject go)
     {
-        string path = go.name;
-        for (Transform t = go.transform.parent; t != null; t = t.parent)
-            path = t.name + "/" + path;
+        string path = null;
+        for (Transform t = go.transform; t != null; t = t.parent)
+            path = path == null ? NameOf(t) : NameOf(t) + "/" + path;
         return path;
+    }
+
+    private static string NameOf(Transform t)
+    {
+        if (t.parent == null)
+            return t.name;
+        int same = 0;
+        for (int i = 0; i < t.parent.childCount && t.parent.GetChild(i) != t; i++)
+            if (t.parent.GetChild(i).name == t.name)
+                same++;
+        return same == 0 ? t.name : t.name + "#" + (same + 1);
     }
 }

@@ -32,7 +32,7 @@ public static class Program
             Host.Step((float)(now - last));
             last = now;
             quiet = Host.WaitForRequests(0) && !Singleton<PageSwitchManager>.Instance.IsPageSwitching() ? quiet + 1 : 0;
-            if (quiet == 15)
+            if (quiet >= 15 && quiet % 15 == 0)
             {
                 string screen = player.Screen();
                 if (screen != shown)
