@@ -12,7 +12,6 @@ public class AutoBattleController : MonoBehaviour
 	public float interval = 1f;		// 判断の間隔(秒)
 
 	private BattleContext _context;
-	private BattleUI _ui;
 	private bool _isPvp;
 	private float _nextTime;
 	private readonly List<BattleUnitBase> _units = new List<BattleUnitBase>();
@@ -20,7 +19,6 @@ public class AutoBattleController : MonoBehaviour
 	public void Init(BattleContext context, BattleUI ui, bool isPvp)
 	{
 		_context = context;
-		_ui = ui;
 		_isPvp = isPvp;
 		// Pvpはお互いに自動で戦う
 		enabled = isPvp;

@@ -33,11 +33,6 @@ public class BattleCamera : MonoBehaviour
 	private Vector3 _position;
 	private float _zoom;
 
-	public float zoom
-	{
-		get { return _zoom; }
-	}
-
 	public void Init(BattleContext context)
 	{
 		_context = context;

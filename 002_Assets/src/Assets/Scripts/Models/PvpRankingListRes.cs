@@ -3,5 +3,4 @@ using System;
 [Serializable]
 public class PvpRankingListRes : BaseMsgPackDataRes
 {
-    public PvpRankingListModel rankingPageData;
 }

@@ -3,5 +3,4 @@ using System;
 [Serializable]
 public class PvpRewardListRes : BaseMsgPackDataRes
 {
-    public PvpRewardListModel rewardPageData;
 }

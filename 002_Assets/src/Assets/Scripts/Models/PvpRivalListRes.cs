@@ -3,5 +3,4 @@ using System;
 [Serializable]
 public class PvpRivalListRes : BaseMsgPackDataRes
 {
-    public PvpRivalListModel rivalPageData;
 }

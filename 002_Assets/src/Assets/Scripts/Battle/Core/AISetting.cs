@@ -16,7 +16,6 @@ public class AISetting
 	public float skillLevelDamageFactor = 0.05f;	// per skill level
 
 	public float canBackHeadDistance = 3f;			// a unit backs off only this near its head unit
-	public float backStepInterval = 0.5f;
 	public float escapeRangeStopMoveFactor = 1.5f;
 	public float tightSkillRangeStopMoveFactor = 0.8f;
 	public float wideSkillRangeStopMoveFactor = 0.8f;

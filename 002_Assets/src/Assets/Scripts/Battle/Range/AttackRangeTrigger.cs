@@ -13,7 +13,6 @@ public class AttackRangeTrigger : UnitRange
 	{
 		Others,
 		Ours,
-		All,
 	}
 
 	/// <summary>最初の1体だけに当たるか、範囲内の全員に当たるか</summary>

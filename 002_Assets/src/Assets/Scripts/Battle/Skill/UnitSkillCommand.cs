@@ -22,8 +22,6 @@ public class UnitSkillCommand
 		public float value;
 	}
 
-	public int skillId;
-	public string name;
 	public float duration;
 	public UnitSkillEffect[] effectList;
 	public Condition[] conditionList;

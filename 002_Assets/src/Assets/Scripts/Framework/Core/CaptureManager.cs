@@ -12,7 +12,6 @@ public class CaptureManager : Singleton<CaptureManager>
 		public bool isManual;
 		public int achievement_id;
 		public int capture_time;
-		public string short_message;
 		public string sns_message;
 		public Texture2D texture;
 		public byte[] binary;
@@ -45,16 +44,16 @@ public class CaptureManager : Singleton<CaptureManager>
 	{
 		if (!CanTakeManualScreenshot()) return;
 		pending++;
-		StartCoroutine(capture(true, 0, null, null, onFinished));
+		StartCoroutine(capture(true, 0, null, onFinished));
 	}
 
 	public void Screenshot_Auto(int achievementId, string shortMessage, string snsMessage)
 	{
-		StartCoroutine(capture(false, achievementId, shortMessage, snsMessage, null));
+		StartCoroutine(capture(false, achievementId, snsMessage, null));
 	}
 
 	// The frame as drawn; the stand-in screen has no pixels, so the picture is blank.
-	private IEnumerator capture(bool manual, int achievementId, string shortMessage, string snsMessage, Action onFinished)
+	private IEnumerator capture(bool manual, int achievementId, string snsMessage, Action onFinished)
 	{
 		yield return new WaitForEndOfFrame();
 		List<CaptureData> list = manual ? manualList : autoList;
@@ -65,7 +64,6 @@ public class CaptureManager : Singleton<CaptureManager>
 			isManual = manual,
 			achievement_id = achievementId,
 			capture_time = Mathf.FloorToInt(Time.time - startTime),
-			short_message = shortMessage,
 			sns_message = snsMessage,
 			texture = new Texture2D(Screen.width, Screen.height, TextureFormat.ARGB32, false),
 			binary = new byte[0],

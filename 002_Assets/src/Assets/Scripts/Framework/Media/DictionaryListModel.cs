@@ -30,16 +30,6 @@ public static class DictionaryListModel
 		return queue.IsLoading();
 	}
 
-	public static int GetReserveCount()
-	{
-		return queue.GetReserveCount();
-	}
-
-	public static int GetLoadedCount()
-	{
-		return queue.GetLoadedCount();
-	}
-
 	public static string GetLastError()
 	{
 		return queue.GetLastError();
