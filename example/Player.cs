@@ -39,7 +39,6 @@ public class Player
         if (Directory.Exists(Host.PersistentDataPath))
             Directory.Delete(Host.PersistentDataPath, true);
 
-
         Host.LevelLoaded -= CreateScene;
         Host.LevelLoaded += CreateScene;
         Application.LoadLevel("main_scene");

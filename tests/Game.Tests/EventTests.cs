@@ -160,14 +160,32 @@ public class EventTests
         }
     }
 
-    [Fact]
-    public void ArenaListsOpponentsRankingRewardsAndRematches()
+    // A player without arena keys: battling an opponent offers to charge the keys instead.
+    private static string NoKeys(string file)
     {
-        using (var session = QuestTests.AtHome())
+        return System.Text.RegularExpressions.Regex.Replace(PlayerSession.DefaultDataText(file), "\"pvpKey\": *\\d+", "\"pvpKey\": 0");
+    }
+
+    [Fact]
+    public void ArenaListsOpponentsRankingRewardsChargesKeysAndRematches()
+    {
+        string data = PlayerSession.DataWith(("user.json", NoKeys("user.json")), ("pvp/get_all_pages.json", NoKeys("pvp/get_all_pages.json")));
+        using (var session = new PlayerSession(data))
         {
+            session.Tap("LoginButton");
             session.Tap("ArenaButton");
             Assert.Contains("page main_scene/pvp_pages/pvp_pages_match", session.Screen);
             Assert.Contains("\"Rook\"", session.Screen);
+
+            session.Tap("PvpBattleList(Clone)/BattleStartButton");
+            Assert.Contains("\"Refill your keys for 10 stones? You have 12000 stones.\"  (main_scene/pvp_pages/pvp_pages_match/PvpMainPageController/RefillWindow/Body)", session.Screen);
+            Assert.DoesNotContain("/pvp/charge_pvp_key", session.Requests());
+            session.Tap("RefillWindow/RightOkButton");
+            Assert.Contains("\"Keys charged\"  (main_scene/pvp_pages/pvp_pages_match/PvpMainPageController/RefillWindow/Title)", session.Screen);
+            Assert.Contains("/pvp/charge_pvp_key", session.Requests());
+            Assert.DoesNotContain("pvp_pages_versus", session.Screen);
+            session.Tap("RefillWindow/CenterReturnButton");
+            Assert.DoesNotContain("RefillWindow", session.Screen);
 
             session.Tap("RankingButton");
             Assert.Contains("\"Ranking\"", session.Screen);
@@ -183,6 +201,7 @@ public class EventTests
             Assert.Contains("\"Vale\"", session.Screen);
             Assert.Contains("/pvp/rematch", session.Requests());
         }
+        System.IO.Directory.Delete(data, true);
     }
 
     [Fact]

@@ -135,6 +135,25 @@ public class TutorialTests : IDisposable
         Assert.Contains("\"Skills strike hard but need time to charge.\"", session.Screen);
         WaitFor("\"Well done! Each unit has a skill of its own.\"");
         Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90001&"));
+        session.Tap("TouchButton");
+        session.Tap("TouchButton");
+        Assert.Contains("\"Now tap your hero's portrait.\"", session.Screen);
+        session.Tap("Thumbnails/thumbnail5");      // the hero's
+        WaitFor("\"A defeated foe may drop an item.\"");
+        session.Tap("TouchButton");
+        session.Tap("TouchButton");
+        session.Tap("TouchButton");
+        WaitFor("\"Swipe your hero's portrait up for the ultra skill!\"");
+        GameObject hero = session.Player.Find("Thumbnails/thumbnail5");
+        UICamera.Notify(hero, "OnPress", true);
+        UICamera.Notify(hero, "OnDrag", new Vector2(0, 100));
+        UICamera.Notify(hero, "OnPress", false);
+        WaitFor("\"Victory is near. Tap to fight on.\"");
+
+        session.Tap("TouchButton");
+
+        WaitFor("\"Well fought!\"  (main_scene/conversation_page/LabelContent)");
+        Assert.Equal(new[] { "step=4" }, SavedSteps());
     }
 
     [Fact]

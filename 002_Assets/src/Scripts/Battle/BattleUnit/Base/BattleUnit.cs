@@ -49,10 +49,16 @@ public class BattleUnit : BattleUnitBase
         }
     }
 
+    // A waiting (inactive) unit is hit as in its normal mode (the tutorial's skills strike idle foes); felled, it wakes to die.
     protected override void OnDamage(AttackRangeTrigger trigger)
     {
-        if (brain.currentAI != null) {
-            brain.currentAI.OnDamage(trigger);
+        bool inactive = brain.mode == BattleUnitMode.Inactive;
+        UnitAIBase ai = inactive ? GetComponent<NormalAI>() : brain.currentAI;
+        if (ai != null) {
+            ai.OnDamage(trigger);
+        }
+        if (inactive && unitContext.parameter.hp == 0) {
+            brain.SwitchMode(BattleUnitMode.Normal);
         }
     }
 
