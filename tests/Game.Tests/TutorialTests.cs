@@ -106,11 +106,22 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
+    public void AfterTheNamingTalkTheMapShowsTheHeroAtTheFirstArea()
+    {
+        LogIn(5);
+        session.Tap("SkipButton");
+
+        WaitFor("\"This is the map. Slimes block the road ahead.\"");
+        Assert.Equal("City_1", session.Player.Find("AreaPageController").GetComponent<AreaPageController>().crntCharaStandObj.name);
+    }
+
+    [Fact]
     public void OverlayPointsAtThePartyButtonWhichOpensTheTutorialParty()
     {
         LogIn(15);
         Assert.Contains("\"Tap Party to choose who fights with you.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_212)", session.Screen);
         Assert.Equal(new[] { "step=15" }, SavedSteps());
+        Assert.Equal("Mass_11", session.Player.Find("AreaPageController").GetComponent<AreaPageController>().crntCharaStandObj.name);
 
         session.Tap("UnitComposition");
 
