@@ -179,4 +179,29 @@ public class TutorialTests : IDisposable
         Assert.Equal(new[] { "step=67" }, SavedSteps());
         Assert.False(TutorialManager.inTutorial);
     }
+
+    [Fact]
+    public void FirstSummonShowsTheNewUnitAndItsTutorialThenTheMapPointsAtTheParty()
+    {
+        LogIn(14);
+        WaitFor("\"New allies answer a summon.\"  (main_scene/conversation_page/LabelContent)");
+        for (int i = 0; i < 20 && session.Screen.Contains("conversation_page/FrameButton"); i++)
+            session.Tap("FrameButton");
+
+        session.Tap("TutorialNormalButton");
+        WaitFor("page main_scene/unit_detail_page");
+        session.Tap("RichAnimBackgd");
+        Assert.Contains("\"This is the unit detail screen.\"  (main_scene/tutorial_unit_detail_basic_page/Step1)", session.Screen);
+        for (int i = 0; i < 80 && session.Screen.Contains("tutorial_unit_detail_basic_page/TouchButton"); i++)
+            session.Tap("TouchButton");
+        WaitFor("\"A new ally! Let us look at this unit.\"  (main_scene/conversation_page/LabelContent)");
+        Assert.Equal(new[] { "step=14" }, SavedSteps());
+
+        session.Tap("FrameButton");
+
+        WaitFor("\"Tap Party to choose who fights with you.\"");
+        Assert.Contains("page main_scene/area_page", session.Screen);
+        Assert.Contains("/summon/execTutorialSummon", session.Requests());
+        Assert.Equal(new[] { "step=14", "step=15" }, SavedSteps());
+    }
 }
