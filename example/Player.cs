@@ -22,8 +22,9 @@ public class Player
         Root = root;
     }
 
-    /// <summary>Starts the server on the port (a free loopback port if 0) with the data folder, then the game at its login page.</summary>
-    public void Start(string dataFolder = null, int port = 0)
+    /// <summary>Starts the server on the port (a free loopback port if 0) with the data folder, then the game at its login page,
+    /// or at the given debug page as the editor's test scene opens one (as the debug pages' back buttons load them).</summary>
+    public void Start(string dataFolder = null, int port = 0, string page = null)
     {
         Host.Reset();
         Server = new GameServer.Server();
@@ -45,7 +46,10 @@ public class Player
         Host.Step(FrameTime);
         Host.Step(FrameTime);
 
-        Singleton<PageSwitchManager>.Instance.SwitchScene("main_scene", "login_page", PageSwitchManager.Effect.Loading, new LoginPagePretask(true));
+        if (page != null)
+            Singleton<PageLoader>.Instance.CleanLoad(page);
+        else
+            Singleton<PageSwitchManager>.Instance.SwitchScene("main_scene", "login_page", PageSwitchManager.Effect.Loading, new LoginPagePretask(true));
     }
 
     public void Stop()

@@ -17,7 +17,15 @@ public static class Program
         while (!File.Exists(Path.Combine(root, "Game.csproj")))
             root = Path.GetDirectoryName(root);
         var player = new Player(root);
-        player.Start(args.Length > 0 ? args[0] : null);
+        string dataFolder = null, page = null;
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--page" && i + 1 < args.Length)
+                page = args[++i];
+            else
+                dataFolder = args[i];
+        }
+        player.Start(dataFolder, 0, page);
 
         var lines = new BlockingCollection<string>();
         new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();

@@ -2,15 +2,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Nothing in the game opens the debug screens: they are opened as their own back buttons open them, by PageLoader.
+// Nothing in the game opens the debug screens: the player starts at one (--page), as the editor's test scene would.
 public class DebugTests
 {
-    private static void Open(PlayerSession session, string page)
-    {
-        Singleton<PageLoader>.Instance.CleanLoad(page);
-        session.Player.Run();
-    }
-
     private static void TapGui(PlayerSession session, string caption)
     {
         Host.TapGui(caption);
@@ -20,9 +14,8 @@ public class DebugTests
     [Fact]
     public void IndexJumpsToTheSamplesAndTheirButtonsComeBack()
     {
-        using (var session = new PlayerSession())
+        using (var session = new PlayerSession(page: "index_page"))
         {
-            Open(session, "index_page");
             Assert.Contains("gui button: jump to testngui_page", session.Screen);
 
             TapGui(session, "jump to test3d_page");
@@ -40,9 +33,9 @@ public class DebugTests
     [Fact]
     public void NetSampleFetchesBattleDataBeforeOpeningTheAssetBundleSample()
     {
-        using (var session = new PlayerSession())
+        using (var session = new PlayerSession(page: "index_page"))
         {
-            Open(session, "testNet_page");
+            TapGui(session, "jump to testNet_page");
 
             TapGui(session, "to asset bundle test");
 
@@ -55,9 +48,9 @@ public class DebugTests
     [Fact]
     public void UnrivaledCheatKeepsThePartyFromHarm()
     {
-        using (var session = new PlayerSession())
+        using (var session = new PlayerSession(page: "index_page"))
         {
-            Open(session, "testNet_page");
+            TapGui(session, "jump to testNet_page");
             TapGui(session, "to battle test");
             var units = Object.FindObjectsOfType<BattleUnitBase>();
             var party = units.Where(u => u.unitContext.parameter.type == BattleParameterType.Player).ToArray();
@@ -80,11 +73,10 @@ public class DebugTests
     [Fact]
     public void StubPagesGoBackHome()
     {
-        using (var session = new PlayerSession())
+        foreach (string page in new[] { "menu_page", "normal_quest_page", "present_page", "unit_page" })
         {
-            foreach (string page in new[] { "menu_page", "normal_quest_page", "present_page", "unit_page" })
+            using (var session = new PlayerSession(page: page))
             {
-                Open(session, page);
                 TapGui(session, "back to home");
                 Assert.Contains("page main_scene/home_page", session.Screen);
                 Assert.DoesNotContain("page main_scene/" + page, session.Screen);
@@ -114,9 +106,8 @@ public class DebugTests
     [Fact]
     public void TestServerPageShowsItsPartsOnceLoggedIn()
     {
-        using (var session = new PlayerSession())
+        using (var session = new PlayerSession(page: "test_server_page"))
         {
-            Open(session, "test_server_page");
             Assert.Null(session.Player.Find("test_server_page/Panel"));
 
             Singleton<LoginManager>.Instance.ReLogin();

@@ -7,16 +7,16 @@ using System.Runtime.CompilerServices;
 using MessagePack;
 using UnityEngine;
 
-/// <summary>The player of example/ on the default server data (or a test's own folder), started at the login page.</summary>
+/// <summary>The player of example/ on the default server data (or a test's own folder), started at the login page (or a debug page).</summary>
 public class PlayerSession : IDisposable
 {
     public Player Player { get; private set; }
 
-    public PlayerSession(string dataFolder = null)
+    public PlayerSession(string dataFolder = null, string page = null)
     {
         RestoreStatics();
         Player = new Player(LocalizationTests.RepoRoot());
-        Player.Start(dataFolder, Port);
+        Player.Start(dataFolder, Port, page);
         Player.Run();
     }
 
