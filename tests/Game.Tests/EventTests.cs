@@ -88,6 +88,31 @@ public class EventTests
     }
 
     [Fact]
+    public void ACompetitionWonShowsTheRankingAmongTheResults()
+    {
+        using (var session = AtEventTop())
+        {
+            foreach (string button in new[] { "CompetitionBannerInfo(Clone)", "GoBtn", "FriendSelectBase(Clone)", "StartButton" })
+                session.Tap(button);
+            BattleTests.PlayUntil(session, "wave_interval(Clone)");
+            session.PassTime(1f);
+            session.Tap("wave_interval(Clone)");
+            BattleTests.PlayUntil(session, "quest_result_page");
+            Assert.Contains("/competition/battle_result", session.Requests());
+
+            for (int i = 0; i < 10 && session.Player.Find("Ranking/rankingGrid/result_ranking_base(Clone)") == null; i++)
+            {
+                session.Player.Tap("quest_result_page");
+                session.Wait(1.2f);
+            }
+            Assert.Contains("\"Distance [ffd11b]1250[-]m\"", session.Screen);
+            Assert.Contains("\"Mira\"", session.Screen);
+            Assert.Contains("\"14\"  (battle_scene/battle_scene_pages/quest_result_page/Ranking/rankingGrid/result_ranking_base(Clone)#2/RankNum)", session.Screen);
+            Assert.NotNull(session.Player.Find("result_ranking_base(Clone)#2/OwnRankIcon"));
+        }
+    }
+
+    [Fact]
     public void JointDetailAndPartnerSelectTakeTwoPartiesIntoBattle()
     {
         using (var session = AtEventTop())
