@@ -111,7 +111,7 @@ public class Player
     public bool Tap(string path)
     {
         GameObject go = Find(path);
-        if (go == null)
+        if (go == null || (go.GetComponent<Collider>() != null && !go.GetComponent<Collider>().enabled))
             return false;
         UICamera[] cams = UnityEngine.Object.FindObjectsOfType<UICamera>();
         if (cams.Length > 0 && !cams.Any(c => c.enabled && (c.eventReceiverMask.value & (1 << go.layer)) != 0))
@@ -119,6 +119,18 @@ public class Player
         UICamera.Notify(go, "OnPress", true);
         UICamera.Notify(go, "OnPress", false);
         UICamera.Notify(go, "OnClick", null);
+        return true;
+    }
+
+    /// <summary>Drags the object by (dx, dy) screen points, as NGUI's camera reports a swipe (press, drag, release).</summary>
+    public bool Drag(string path, float dx, float dy)
+    {
+        GameObject go = Find(path);
+        if (go == null)
+            return false;
+        UICamera.Notify(go, "OnPress", true);
+        UICamera.Notify(go, "OnDrag", new Vector2(dx, dy));
+        UICamera.Notify(go, "OnPress", false);
         return true;
     }
 

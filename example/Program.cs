@@ -7,7 +7,7 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the game in a terminal: prints the screen when it settles and reads commands from standard input:
-/// tap PATH (a button), type PATH TEXT (an input field), gui CAPTION (an OnGUI button), back (the device back key), quit. Time runs as on a device.
+/// tap PATH (a button), type PATH TEXT (an input field), drag PATH DX DY (a swipe), gui CAPTION (an OnGUI button), back (the device back key), quit. Time runs as on a device.
 /// </summary>
 public static class Program
 {
@@ -67,12 +67,19 @@ public static class Program
                 string[] input = cmd[1].Split(' ', 2);
                 Console.WriteLine(player.Type(input[0], input.Length > 1 ? input[1] : "") ? "> typed into " + input[0] : "> no input " + input[0]);
             }
+            else if (cmd[0] == "drag" && cmd.Length > 1)
+            {
+                string[] drag = cmd[1].Split(' ');
+                float dx, dy;
+                bool ok = drag.Length == 3 && float.TryParse(drag[1], out dx) && float.TryParse(drag[2], out dy) && player.Drag(drag[0], dx, dy);
+                Console.WriteLine(ok ? "> dragged " + drag[0] : "> no object " + drag[0]);
+            }
             else if (cmd[0] == "gui" && cmd.Length > 1)
                 Host.TapGui(cmd[1]);
             else if (cmd[0] == "back")
                 Host.KeyDown(KeyCode.Escape);
             else if (cmd[0].Length > 0)
-                Console.WriteLine("> tap PATH | type PATH TEXT | gui CAPTION | back | quit");
+                Console.WriteLine("> tap PATH | type PATH TEXT | drag PATH DX DY | gui CAPTION | back | quit");
         }
         player.Stop();
     }

@@ -26,10 +26,7 @@ static class UnitPlay
     /// <summary>Drags a scrolled list (a sort page's wheel) by dy and lets it settle.</summary>
     public static void Drag(PlayerSession s, string path, float dy)
     {
-        GameObject go = s.Player.Find(path);
-        UICamera.Notify(go, "OnPress", true);
-        UICamera.Notify(go, "OnDrag", new Vector2(0, dy));
-        UICamera.Notify(go, "OnPress", false);
+        s.Player.Drag(path, 0, dy);
         s.Wait(1);
     }
 
