@@ -116,6 +116,22 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
+    public void AfterTheFourthBattleTheOverlayPointsAtSummonWhichOpensTheFirstSummon()
+    {
+        LogIn(13);
+        WaitFor("\"The road is clear, but we need more allies.\"  (main_scene/conversation_page/LabelContent)");
+
+        session.Tap("FrameButton");
+        WaitFor("\"Tap Summon to call a new ally.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_205)");
+        Assert.Equal(new[] { "step=13", "step=14" }, SavedSteps());
+
+        session.Tap("FooterSummon");
+
+        WaitFor("\"New allies answer a summon.\"  (main_scene/conversation_page/LabelContent)");
+        Assert.Contains("page main_scene/summon_top_page", session.Screen);
+    }
+
+    [Fact]
     public void OverlayPointsAtThePartyButtonWhichOpensTheTutorialParty()
     {
         LogIn(15);

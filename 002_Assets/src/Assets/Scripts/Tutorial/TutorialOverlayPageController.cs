@@ -31,8 +31,16 @@ public class TutorialOverlayPageController : UIControllerBase
 				child.gameObject.SetActive(child.name == "Ppt_" + TutorialManager.ppt_id);
 			}
 		}
-		// 案内が指すフッターのボタンだけを出す(編成を案内する 212)
-		if (TutorialManager.ppt_id == 212 && FooterMenuUtility.getFooterController() != null)
+		// 案内が指すフッターのボタンだけを出す(召喚を案内する 205、編成を案内する 212)
+		if (FooterMenuUtility.getFooterController() == null)
+		{
+			return;
+		}
+		if (TutorialManager.ppt_id == 205)
+		{
+			FooterMenuUtility.ShowFooterMenuTutorialSummon();
+		}
+		else if (TutorialManager.ppt_id == 212)
 		{
 			FooterMenuUtility.ShowFooterMenuTutorialPartySelect();
 		}
