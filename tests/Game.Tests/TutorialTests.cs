@@ -209,7 +209,11 @@ public class TutorialTests : IDisposable
         session.Tap("RichAnimBackgd");
         Assert.Contains("\"This is the unit detail screen.\"  (main_scene/tutorial_unit_detail_basic_page/Step1)", session.Screen);
         for (int i = 0; i < 80 && session.Screen.Contains("tutorial_unit_detail_basic_page/TouchButton"); i++)
+        {
             session.Tap("TouchButton");
+            // one text of the tutorial at a time: each step's container hides the last one's
+            Assert.True(Regex.Matches(session.Screen, "\"  \\(main_scene/tutorial_unit_detail_basic_page/").Count <= 1, session.Screen);
+        }
         WaitFor("\"A new ally! Let us look at this unit.\"  (main_scene/conversation_page/LabelContent)");
         Assert.Equal(new[] { "step=14" }, SavedSteps());
 
