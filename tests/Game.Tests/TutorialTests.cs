@@ -183,6 +183,55 @@ public class TutorialTests : IDisposable
         Assert.Equal(new[] { "step=4" }, SavedSteps());
     }
 
+    // The player reads (the text has typed out), then taps.
+    private void ReadAndTap(string path)
+    {
+        session.Wait(2);
+        session.Tap(path);
+    }
+
+    // Luu talks on, a tap a line, until the screen shows the text.
+    private void LuuUntil(string text)
+    {
+        for (int i = 0; i < 12 && !session.Screen.Contains(text); i++)
+            ReadAndTap("SerihuFrame");
+        Assert.Contains(text, session.Screen);
+    }
+
+    [Fact]
+    public void PentagramHelpPlaysLuusLessonThenGoesBackToThePentagram()
+    {
+        LogIn(67);
+        UnitPlay.Menu(session, "FooterOther", "OtherButtonGroup/OtherUserInfo");
+        session.Tap("menu_playerinfo_page/PentagramButton");
+        session.Tap("HelpButton");
+        session.Tap("HelpMovieButton");
+        Assert.Contains("\"Meow! I am Luu. Let me show you the pentagram.\"  (main_scene/tutorial_pentagram_page/SerihuFrame/Label)", session.Screen);
+
+        LuuUntil("step7/Button]");
+        ReadAndTap("step7/Button");
+        LuuUntil("\"Learned! Its power is yours now.\"");
+        ReadAndTap("PopupWindow/Yes");
+        Assert.Contains("\"AP:4\"", session.Screen);
+        ReadAndTap("PopupWindow/OK");
+        ReadAndTap("step9/Button");
+        Assert.Contains("\"The conditions are not met. It cannot be learned yet.\"  (main_scene/tutorial_pentagram_page/PopupWindow/Msg)", session.Screen);
+        LuuUntil("\"Conditions also ask for proficiency in an element.\"");
+        ReadAndTap("PopupWindow/OK");
+        ReadAndTap("step12/Button");
+        LuuUntil("\"Strong abilities mix two elements.\"");
+        ReadAndTap("PopupWindow/Yes");
+        ReadAndTap("PopupWindow/OK");
+        LuuUntil("step21/Button]");
+        ReadAndTap("step21/Button");
+        ReadAndTap("PopupWindow/Yes");
+        Assert.Contains("\"AP:2\"", session.Screen);
+        ReadAndTap("PopupWindow/OK");
+
+        LuuUntil("page main_scene/pentagram_page");
+        Assert.DoesNotContain("tutorial_pentagram_page", session.Screen);
+    }
+
     [Fact]
     public void LastTalkEndsTheTutorialOnTheHomePage()
     {
