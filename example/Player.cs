@@ -111,7 +111,7 @@ public class Player
     public bool Tap(string path)
     {
         GameObject go = Find(path);
-        if (go == null || (go.GetComponent<Collider>() != null && !go.GetComponent<Collider>().enabled))
+        if (go == null || ColliderOff(go))
             return false;
         UICamera[] cams = UnityEngine.Object.FindObjectsOfType<UICamera>();
         if (cams.Length > 0 && !cams.Any(c => c.enabled && (c.eventReceiverMask.value & (1 << go.layer)) != 0))
@@ -157,12 +157,19 @@ public class Player
             UILabel label = go.GetComponent<UILabel>();
             if (label != null && label.enabled && !string.IsNullOrEmpty(label.text))
                 text.AppendLine("  \"" + label.text.Replace("\n", " ") + "\"  (" + path + ")");
-            if (go.GetComponent<UIButtonMessage>() != null || Clickable(go))
+            if ((go.GetComponent<UIButtonMessage>() != null || Clickable(go)) && !ColliderOff(go))
                 text.AppendLine("  [" + path + "]");
         }
         foreach (string line in Host.GuiLines)
             text.AppendLine("  gui " + line);
         return text.ToString();
+    }
+
+    // NGUI's cameras do not hit a disabled collider.
+    private static bool ColliderOff(GameObject go)
+    {
+        Collider collider = go.GetComponent<Collider>();
+        return collider != null && !collider.enabled;
     }
 
     // A collider with a script that takes NGUI's OnClick itself (battle thumbnails and the like).

@@ -116,6 +116,22 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
+    public void AfterTheFourthBattleTheOverlayPointsAtSummonWhichOpensTheFirstSummon()
+    {
+        LogIn(13);
+        WaitFor("\"The road is clear, but we need more allies.\"  (main_scene/conversation_page/LabelContent)");
+
+        session.Tap("FrameButton");
+        WaitFor("\"Tap Summon to call a new ally.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_205)");
+        Assert.Equal(new[] { "step=13", "step=14" }, SavedSteps());
+
+        session.Tap("FooterSummon");
+
+        WaitFor("\"New allies answer a summon.\"  (main_scene/conversation_page/LabelContent)");
+        Assert.Contains("page main_scene/summon_top_page", session.Screen);
+    }
+
+    [Fact]
     public void OverlayPointsAtThePartyButtonWhichOpensTheTutorialParty()
     {
         LogIn(15);
@@ -155,16 +171,67 @@ public class TutorialTests : IDisposable
         session.Tap("TouchButton");
         session.Tap("TouchButton");
         WaitFor("\"Swipe your hero's portrait up for the ultra skill!\"");
-        GameObject hero = session.Player.Find("Thumbnails/thumbnail5");
-        UICamera.Notify(hero, "OnPress", true);
-        UICamera.Notify(hero, "OnDrag", new Vector2(0, 100));
-        UICamera.Notify(hero, "OnPress", false);
+        session.Player.Drag("Thumbnails/thumbnail5", 0, 100);
         WaitFor("\"Victory is near. Tap to fight on.\"");
 
         session.Tap("TouchButton");
 
         WaitFor("\"Well fought!\"  (main_scene/conversation_page/LabelContent)");
         Assert.Equal(new[] { "step=4" }, SavedSteps());
+    }
+
+    // The player reads (the text has typed out), then taps.
+    private void ReadAndTap(string path)
+    {
+        session.Wait(2);
+        session.Tap(path);
+    }
+
+    // Luu talks on, a tap a line, until the screen shows the text.
+    private void LuuUntil(string text)
+    {
+        for (int i = 0; i < 12; i++)
+        {
+            session.Wait(2);
+            if (session.Screen.Contains(text))
+                break;
+            session.Tap("SerihuFrame");
+        }
+        Assert.Contains(text, session.Screen);
+    }
+
+    [Fact]
+    public void PentagramHelpPlaysLuusLessonThenGoesBackToThePentagram()
+    {
+        LogIn(67);
+        UnitPlay.Menu(session, "FooterOther", "OtherButtonGroup/OtherUserInfo");
+        session.Tap("menu_playerinfo_page/PentagramButton");
+        session.Tap("HelpButton");
+        session.Tap("HelpMovieButton");
+        Assert.Contains("\"Meow! I am Luu. Let me show you the pentagram.\"  (main_scene/tutorial_pentagram_page/SerihuFrame/Label)", session.Screen);
+
+        LuuUntil("step7/Button]");
+        ReadAndTap("step7/Button");
+        LuuUntil("\"Learned! Its power is yours now.\"");
+        ReadAndTap("PopupWindow/Yes");
+        Assert.Contains("\"AP:4\"", session.Screen);
+        ReadAndTap("PopupWindow/OK");
+        ReadAndTap("step9/Button");
+        Assert.Contains("\"The conditions are not met. It cannot be learned yet.\"  (main_scene/tutorial_pentagram_page/PopupWindow/Msg)", session.Screen);
+        LuuUntil("\"Conditions also ask for proficiency in an element.\"");
+        ReadAndTap("PopupWindow/OK");
+        ReadAndTap("step12/Button");
+        LuuUntil("\"Strong abilities mix two elements.\"");
+        ReadAndTap("PopupWindow/Yes");
+        ReadAndTap("PopupWindow/OK");
+        LuuUntil("step21/Button]");
+        ReadAndTap("step21/Button");
+        ReadAndTap("PopupWindow/Yes");
+        Assert.Contains("\"AP:2\"", session.Screen);
+        ReadAndTap("PopupWindow/OK");
+
+        LuuUntil("page main_scene/pentagram_page");
+        Assert.DoesNotContain("tutorial_pentagram_page", session.Screen);
     }
 
     [Fact]
@@ -193,7 +260,11 @@ public class TutorialTests : IDisposable
         session.Tap("RichAnimBackgd");
         Assert.Contains("\"This is the unit detail screen.\"  (main_scene/tutorial_unit_detail_basic_page/Step1)", session.Screen);
         for (int i = 0; i < 80 && session.Screen.Contains("tutorial_unit_detail_basic_page/TouchButton"); i++)
+        {
             session.Tap("TouchButton");
+            // one text of the tutorial at a time: each step's container hides the last one's
+            Assert.True(Regex.Matches(session.Screen, "\"  \\(main_scene/tutorial_unit_detail_basic_page/").Count <= 1, session.Screen);
+        }
         WaitFor("\"A new ally! Let us look at this unit.\"  (main_scene/conversation_page/LabelContent)");
         Assert.Equal(new[] { "step=14" }, SavedSteps());
 
