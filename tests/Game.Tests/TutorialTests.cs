@@ -212,7 +212,7 @@ public class TutorialTests : IDisposable
 
         LuuUntil("step7/Button]");
         ReadAndTap("step7/Button");
-        LuuUntil("\"Learned! Its power is yours now.\"");
+        LuuUntil("\"Tap Yes to learn it.\"");
         ReadAndTap("PopupWindow/Yes");
         Assert.Contains("\"AP:4\"", session.Screen);
         ReadAndTap("PopupWindow/OK");
@@ -221,7 +221,7 @@ public class TutorialTests : IDisposable
         LuuUntil("\"Conditions also ask for proficiency in an element.\"");
         ReadAndTap("PopupWindow/OK");
         ReadAndTap("step12/Button");
-        LuuUntil("\"Strong abilities mix two elements.\"");
+        LuuUntil("\"Tap Yes to learn it.\"");
         ReadAndTap("PopupWindow/Yes");
         ReadAndTap("PopupWindow/OK");
         LuuUntil("step21/Button]");
