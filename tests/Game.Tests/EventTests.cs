@@ -88,18 +88,19 @@ public class EventTests
     }
 
     [Fact]
-    public void ACompetitionWonShowsTheRankingAmongTheResults()
+    public void ACompetitionRunGoesOnUntilThePartyFallsThenSendsTheDistanceAndShowsTheRanking()
     {
         using (var session = AtEventTop())
         {
             foreach (string button in new[] { "CompetitionBannerInfo(Clone)", "GoBtn", "FriendSelectBase(Clone)", "StartButton" })
                 session.Tap(button);
-            BattleTests.PlayUntil(session, "wave_interval(Clone)");
-            session.PassTime(1f);
-            session.Tap("wave_interval(Clone)");
-            BattleTests.PlayUntil(session, "quest_result_page");
-            Assert.Contains("/competition/battle_result", session.Requests());
+            Assert.Contains("\"NEXT 1 place\"  (battle_scene/battle_page/UI/NextFriendUserInfo/rankingLabel)", session.Screen);
+            BattleTests.PlayUntil(session, "ContinueButton", 300);
+            string distance = UnitPlay.Label(session, "UI/spModeCountLabel").TrimEnd('m');
+            Assert.True(int.Parse(distance) > 0);
 
+            session.Tap("GiveUpButton");
+            Assert.Contains("\"competitionDistance\":" + distance + ",", session.LastBody("/competition/battle_result"));
             for (int i = 0; i < 10 && session.Player.Find("Ranking/rankingGrid/result_ranking_base(Clone)") == null; i++)
             {
                 session.Player.Tap("quest_result_page");
@@ -136,6 +137,9 @@ public class EventTests
             BattleSelectedModel selected = BattleSelectedModel.Get();
             Assert.Equal(100002, selected.jointPartnerParty1.userData.uid);
             Assert.Equal(100003, selected.jointPartnerParty2.userData.uid);
+            session.PassTime(2);
+            Assert.Equal(new[] { FriendType.None, FriendType.None, FriendType.None, FriendType.FromParty1, FriendType.FromParty2 },
+                BattleTests.Battle.players.Select(u => u.unitContext.initialParameter.friendType).OrderBy(t => t));
         }
     }
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// 敗北後のコンティニュー画面(battle_scene_pages/battle_result_continue_page)。
-/// 召喚石で全員を回復して(BattleContinueModel)バトルを続けるか、諦めて敗北を送りホームへ戻る
+/// 召喚石で全員を回復して(BattleContinueModel)バトルを続けるか、諦めて敗北を送りホーム(競争・共闘はリザルト)へ
 /// </summary>
 public class BattleResultContinuePageController : UIControllerBase
 {
@@ -69,12 +69,22 @@ public class BattleResultContinuePageController : UIControllerBase
 		ShortageWindow.SetActive(false);
 	}
 
-	// 諦める: 敗北を送ってホームへ
+	// 諦める: 敗北を送ってホームへ。競争・共闘は到達距離を送ってリザルトへ(PvPの敗北と同じ)
 	void OnGiveUpButtonClicked()
 	{
 		BattleResultModel result = Singleton<DataBase>.Instance.GetModel<BattleResultModel>();
 		result.win = false;
 		result.useSummonstoneContinued = BattleRuntimeModel.Get().useSummonstoneContinued;
+		BattleType battleType = BattleSelectedModel.Get().battleType;
+		if (battleType == BattleType.Competition || battleType == BattleType.Joint)
+		{
+			Singleton<PageLoader>.Instance.SetPageActive(PageName, false);
+			BattleEndPreTask task = new BattleEndPreTask(result);
+			task.SetUnloadAssetBundleAll(false);
+			task.SetUnloadTextureAll(false, false);
+			Singleton<PageSwitchManager>.Instance.SwitchPage("battle_scene_pages/quest_result_page", PageSwitchManager.Effect.None, PageSwitchManager.LoadType.Additional, task);
+			return;
+		}
 		CommonPretaskProxy pretask = new CommonPretaskProxy();
 		pretask.AddPreTask(new BattleEndPreTask(result));
 		pretask.AddPreTask(new HomePagePretask(true));

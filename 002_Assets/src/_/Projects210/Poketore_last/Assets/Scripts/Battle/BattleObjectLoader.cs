@@ -509,6 +509,11 @@ public class BattleObjectLoader : MonoBehaviour
     /// </summary>
     private void OnFinishStartEffect()
     {
+        if (this._startData.battleType == BattleType.Competition || this._startData.battleType == BattleType.Joint)
+        {
+            StartSpMode();
+            return;
+        }
         // ボスがいるかどうか
         bool isBossExists = false;
         foreach (var enemy in this._battleContext.enemies)
