@@ -34,16 +34,15 @@ public class BattleTests
         {
             Assert.Contains("\"BATTLE:[FBC500]1[-]/2\"", session.Screen);
             session.PassTime(1.5f);
+            BattleUnit rudo = Unit("Rudo");
+            session.Tap("thumbnail2");      // the leader's thumbnail: its skill, at once or after the move under way
+            session.PassTime(1f);
+            Assert.True(rudo.unitContext.parameter.skillCount < 2);
             session.Tap("AutoBattleButton");
             Assert.True(Battle.autoBattleEnabled);
             Assert.Equal(1.5f, Time.timeScale);
             session.Tap("FastButton");
             Assert.Equal(1.6f, Time.timeScale);
-            BattleUnit rudo = Unit("Rudo");
-            session.Tap("thumbnail2");      // the leader's thumbnail: its skill
-            Assert.Equal(BattleUnitMode.Skill, rudo.brain.mode);
-            session.PassTime(1f);
-            Assert.True(rudo.unitContext.parameter.skillCount < 2);
 
             session.Tap("PauseButton");
             Assert.Equal(0f, Time.timeScale);

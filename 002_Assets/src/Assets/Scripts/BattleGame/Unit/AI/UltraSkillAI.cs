@@ -53,7 +53,6 @@ public class UltraSkillAI : UnitAI
 	
 	protected void StartUltraSkill () 
 	{
-		this.unit.rigidbody2D.velocity = Vector2.zero;	// 歩いていても、その場で放つ
 		this.unit.helper.LookAtRegular();
 		if (targetUnit != null) {
 			AdjustUnitPosition();
