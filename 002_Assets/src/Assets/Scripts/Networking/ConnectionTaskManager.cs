@@ -169,52 +169,53 @@ public class ConnectionTaskManager : Singleton<ConnectionTaskManager> {
             }
         }
 
-        DictionaryListModel.LoadReserved();
-        while (DictionaryListModel.IsLoading()) {
+        DictionaryListModel.queue.LoadReserved();
+        while (DictionaryListModel.queue.IsLoading()) {
             yield return null;
             if (gen != generation) {
                 yield break;
             }
         }
-        if (downloadFailed(DictionaryListModel.GetLastError())) {
+        if (downloadFailed(DictionaryListModel.queue.GetLastError())) {
             yield break;
         }
 
-        AssetbundleListModel.LoadReserved();
-        maxAssetBundleNum = AssetbundleListModel.GetReserveCount();
-        if (maxAssetBundleNum > 0) {
-            state = State.WaitDownloadAssetBundle;
+        IEnumerator bundles = download(gen, AssetbundleListModel.queue, State.WaitDownloadAssetBundle,
+            (max, now) => { maxAssetBundleNum = max; nowAssetBundleNum = now; });
+        while (bundles.MoveNext()) {
+            yield return bundles.Current;
         }
-        while (AssetbundleListModel.IsLoading()) {
-            nowAssetBundleNum = AssetbundleListModel.GetLoadedCount();
-            yield return null;
-            if (gen != generation) {
-                yield break;
-            }
-        }
-        nowAssetBundleNum = AssetbundleListModel.GetLoadedCount();
-        if (downloadFailed(AssetbundleListModel.GetLastError())) {
+        if (gen != generation || downloadFailed(AssetbundleListModel.queue.GetLastError())) {
             yield break;
         }
 
-        TextureListModel.LoadReserved();
-        maxTextureNum = TextureListModel.GetReserveCount();
-        if (maxTextureNum > 0) {
-            state = State.WaitDownloadTexture;
+        IEnumerator textures = download(gen, TextureListModel.queue, State.WaitDownloadTexture,
+            (max, now) => { maxTextureNum = max; nowTextureNum = now; });
+        while (textures.MoveNext()) {
+            yield return textures.Current;
         }
-        while (TextureListModel.IsLoading()) {
-            nowTextureNum = TextureListModel.GetLoadedCount();
-            yield return null;
-            if (gen != generation) {
-                yield break;
-            }
-        }
-        nowTextureNum = TextureListModel.GetLoadedCount();
-        if (downloadFailed(TextureListModel.GetLastError())) {
+        if (gen != generation || downloadFailed(TextureListModel.queue.GetLastError())) {
             yield break;
         }
 
         state = State.Finished;
+    }
+
+    /// <summary>予約をダウンロードして終わるまで待つ。予約があれば waiting の状態にし、progress に(予約数, 完了数)を渡す</summary>
+    private IEnumerator download(int gen, DownloadQueue queue, State waiting, System.Action<int, int> progress) {
+        queue.LoadReserved();
+        int max = queue.GetReserveCount();
+        if (max > 0) {
+            state = waiting;
+        }
+        while (queue.IsLoading()) {
+            progress(max, queue.GetLoadedCount());
+            yield return null;
+            if (gen != generation) {
+                yield break;
+            }
+        }
+        progress(max, queue.GetLoadedCount());
     }
 
     /// <summary>ダウンロードの失敗はリトライ可能(失敗したものは予約に残る)</summary>

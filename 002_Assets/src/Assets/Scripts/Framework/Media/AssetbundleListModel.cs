@@ -14,7 +14,8 @@ public static class AssetbundleListModel
 
 	private static readonly Dictionary<string, AssetbundleModel> bundles = new Dictionary<string, AssetbundleModel>();
 	private static readonly Dictionary<string, Reservation> reservations = new Dictionary<string, Reservation>();
-	private static readonly DownloadQueue queue = new DownloadQueue(loaded);
+	// The reservations not fetched yet; ConnectionTaskManager fetches them.
+	internal static readonly DownloadQueue queue = new DownloadQueue(loaded);
 
 	// saveLocal: the bundle file is also kept on the device; reload: fetched again even when loaded.
 	public static void ReserveLoad(string category, string name, bool isProtected = false, bool saveLocal = false, bool reload = false)
@@ -73,31 +74,6 @@ public static class AssetbundleListModel
 			if (model.Assetbundle != null) model.Assetbundle.Unload(unloadAllLoadedObjects);
 			bundles.Remove(key(model.Category, model.Name));
 		}
-	}
-
-	public static void LoadReserved()
-	{
-		queue.LoadReserved();
-	}
-
-	public static bool IsLoading()
-	{
-		return queue.IsLoading();
-	}
-
-	public static int GetReserveCount()
-	{
-		return queue.GetReserveCount();
-	}
-
-	public static int GetLoadedCount()
-	{
-		return queue.GetLoadedCount();
-	}
-
-	public static string GetLastError()
-	{
-		return queue.GetLastError();
 	}
 
 	// The bundle's main asset was destroyed under it (the engine was reset): it is loaded anew.

@@ -5,7 +5,8 @@ using UnityEngine;
 public static class DictionaryListModel
 {
 	private static DictionaryModel dictionary;
-	private static readonly DownloadQueue queue = new DownloadQueue(loaded);
+	// The reservations not fetched yet; ConnectionTaskManager fetches them.
+	internal static readonly DownloadQueue queue = new DownloadQueue(loaded);
 
 	// force: fetched again even when loaded.
 	public static void ReserveLoad(bool force)
@@ -18,21 +19,6 @@ public static class DictionaryListModel
 	public static DictionaryModel GetDictionaryModel()
 	{
 		return dictionary;
-	}
-
-	public static void LoadReserved()
-	{
-		queue.LoadReserved();
-	}
-
-	public static bool IsLoading()
-	{
-		return queue.IsLoading();
-	}
-
-	public static string GetLastError()
-	{
-		return queue.GetLastError();
 	}
 
 	private static string loaded(string code, WWW www)

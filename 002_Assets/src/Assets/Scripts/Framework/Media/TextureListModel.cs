@@ -17,7 +17,8 @@ public static class TextureListModel
 
 	private static readonly Dictionary<string, TextureModel> textures = new Dictionary<string, TextureModel>();
 	private static readonly Dictionary<string, Reservation> reservations = new Dictionary<string, Reservation>();
-	private static readonly DownloadQueue queue = new DownloadQueue(loaded);
+	// The reservations not fetched yet; ConnectionTaskManager fetches them.
+	internal static readonly DownloadQueue queue = new DownloadQueue(loaded);
 
 	// saveLocal: the file is also kept on the device (atlases).
 	public static void ReserveLoad(string category, string fileName, bool isProtected = false, bool saveLocal = false)
@@ -45,31 +46,6 @@ public static class TextureListModel
 		{
 			if (unloadProtected || !item.Value.IsProtected) textures.Remove(item.Key);
 		}
-	}
-
-	public static void LoadReserved()
-	{
-		queue.LoadReserved();
-	}
-
-	public static bool IsLoading()
-	{
-		return queue.IsLoading();
-	}
-
-	public static int GetReserveCount()
-	{
-		return queue.GetReserveCount();
-	}
-
-	public static int GetLoadedCount()
-	{
-		return queue.GetLoadedCount();
-	}
-
-	public static string GetLastError()
-	{
-		return queue.GetLastError();
 	}
 
 	private static string key(string category, string fileName)
