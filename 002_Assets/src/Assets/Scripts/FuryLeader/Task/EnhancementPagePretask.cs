@@ -1,9 +1,7 @@
-using System.Collections.Generic;
-
 /// <summary>
-/// 強化(ベースカード選択、強化ページ)のプリタスク。ユニット一覧、成長ポイント、レベル・スキルのマスター
+/// 強化(ベースカード選択、強化ページ)のプリタスク。ユニット売却と同じユニット一覧・ユーザー情報に、成長ポイント、レベル・スキルのマスター
 /// </summary>
-public class EnhancementPagePretask : ConnectionTask
+public class EnhancementPagePretask : UnitSalePretask
 {
 	public EnhancementPagePretask()
 	{
@@ -11,22 +9,9 @@ public class EnhancementPagePretask : ConnectionTask
 
 	public override void OnStartConnection()
 	{
-		UnitListModel unitList = Singleton<DataBase>.Instance.GetModel<UnitListModel>();
-		GetData<UnitGetUnitListRequest, UnitListModel>(OnReceiveUnitList, unitList != null && unitList.needGetApi);
-		GetData<UserRequest, UserDataModel>(null, true);
+		base.OnStartConnection();
 		GetData<UnitGetUnitLevelMstRequest, LevelMstListModel>(null);
 		GetData<UnitGetSuperSkillLevelMstRequest, SuperSkillLevelMstListModel>(null);
 		GetData<UnitGetEsotericSkillLevelMstRequest, EsotericSkillLevelMstListModel>(null);
-	}
-
-	private void OnReceiveUnitList(UnitListModel model)
-	{
-		model.needGetApi = false;
-		List<string> icons = new List<string>();
-		foreach (UnitSimpleModel unit in model.unitList)
-		{
-			icons.Add(unit.unitMst.img + ".png");
-		}
-		AddTextureList("unit/icon", icons, false);
 	}
 }
