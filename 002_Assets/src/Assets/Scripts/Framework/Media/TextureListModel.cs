@@ -81,14 +81,12 @@ public static class TextureListModel
 		Reservation r = reservations[k];
 		TextureModel model = new TextureModel
 		{
-			Category = r.category,
-			FileName = r.fileName,
 			Texture = www.texture,
 			IsProtected = r.isProtected,
 		};
 		if (r.saveLocal)
 		{
-			FileManager.WriteBinary(FileManager.GetPersistentDataPath(TextureModel.GetLocalPath(model.Category, model.FileName)), www.bytes);
+			FileManager.WriteBinary(FileManager.GetPersistentDataPath(TextureModel.GetLocalPath(r.category, r.fileName)), www.bytes);
 		}
 		textures[k] = model;
 		reservations.Remove(k);

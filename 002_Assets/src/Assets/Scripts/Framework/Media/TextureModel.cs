@@ -3,8 +3,6 @@ using UnityEngine;
 // A downloaded texture.
 public class TextureModel
 {
-	public string Category;
-	public string FileName;
 	public Texture2D Texture;
 	// Kept when textures are unloaded.
 	public bool IsProtected;
