@@ -17,7 +17,8 @@ public static class TextureListModel
 
 	private static readonly Dictionary<string, TextureModel> textures = new Dictionary<string, TextureModel>();
 	private static readonly Dictionary<string, Reservation> reservations = new Dictionary<string, Reservation>();
-	private static readonly DownloadQueue queue = new DownloadQueue(loaded);
+	// The reservations not fetched yet; ConnectionTaskManager fetches them.
+	internal static readonly DownloadQueue queue = new DownloadQueue(loaded);
 
 	// saveLocal: the file is also kept on the device (atlases).
 	public static void ReserveLoad(string category, string fileName, bool isProtected = false, bool saveLocal = false)
@@ -45,31 +46,6 @@ public static class TextureListModel
 		{
 			if (unloadProtected || !item.Value.IsProtected) textures.Remove(item.Key);
 		}
-	}
-
-	public static void LoadReserved()
-	{
-		queue.LoadReserved();
-	}
-
-	public static bool IsLoading()
-	{
-		return queue.IsLoading();
-	}
-
-	public static int GetReserveCount()
-	{
-		return queue.GetReserveCount();
-	}
-
-	public static int GetLoadedCount()
-	{
-		return queue.GetLoadedCount();
-	}
-
-	public static string GetLastError()
-	{
-		return queue.GetLastError();
 	}
 
 	private static string key(string category, string fileName)
@@ -105,14 +81,12 @@ public static class TextureListModel
 		Reservation r = reservations[k];
 		TextureModel model = new TextureModel
 		{
-			Category = r.category,
-			FileName = r.fileName,
 			Texture = www.texture,
 			IsProtected = r.isProtected,
 		};
 		if (r.saveLocal)
 		{
-			FileManager.WriteBinary(FileManager.GetPersistentDataPath(TextureModel.GetLocalPath(model.Category, model.FileName)), www.bytes);
+			FileManager.WriteBinary(FileManager.GetPersistentDataPath(TextureModel.GetLocalPath(r.category, r.fileName)), www.bytes);
 		}
 		textures[k] = model;
 		reservations.Remove(k);
