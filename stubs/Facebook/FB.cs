@@ -64,5 +64,5 @@ public static class FB
 
 namespace Facebook
 {
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { POST }
 }

@@ -76,17 +76,12 @@ public class UIButton : UIButtonColor
 
 public class UIButtonMessage : MonoBehaviour
 {
-    public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, OnDoubleClick }
+    public enum Trigger { OnClick, OnPress, OnRelease }
 
     [HideInInspector] public GameObject target;
     public string functionName;
     public Trigger trigger = Trigger.OnClick;
     public bool includeChildren;
-
-    protected virtual void OnHover(bool isOver)
-    {
-        if (enabled && ((isOver && trigger == Trigger.OnMouseOver) || (!isOver && trigger == Trigger.OnMouseOut))) Send();
-    }
 
     protected virtual void OnPress(bool isPressed)
     {
@@ -96,11 +91,6 @@ public class UIButtonMessage : MonoBehaviour
     protected virtual void OnClick()
     {
         if (enabled && trigger == Trigger.OnClick) Send();
-    }
-
-    protected virtual void OnDoubleClick()
-    {
-        if (enabled && trigger == Trigger.OnDoubleClick) Send();
     }
 
     protected virtual void Send()

@@ -16,8 +16,8 @@ public class UIWidget : MonoBehaviour
     public Color color { get { return mColor; } set { mColor = value; } }
     public float alpha { get { return mColor.a; } set { mColor.a = value; } }
     public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
-    public virtual int width { get { return mWidth; } set { mWidth = Math.Max(value, 2); } }
-    public virtual int height { get { return mHeight; } set { mHeight = Math.Max(value, 2); } }
+    public int width { get { return mWidth; } set { mWidth = Math.Max(value, 2); } }
+    public int height { get { return mHeight; } set { mHeight = Math.Max(value, 2); } }
     public int depth { get { return mDepth; } set { mDepth = value; } }
     public Vector2 localSize { get { return new Vector2(width, height); } }
     public Transform cachedTransform { get { return transform; } }
@@ -34,66 +34,27 @@ public class UIWidget : MonoBehaviour
 
 public class UILabel : UIWidget
 {
-    public enum Effect { None, Shadow, Outline }
-    public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
+    public enum Effect { None }
 
     [SerializeField] string mText = "";
     [SerializeField, HideInInspector] UIFont mFont;
-    [SerializeField] int mFontSize = 16;
     [SerializeField] int mMaxLineCount;
     [SerializeField] Effect mEffectStyle = Effect.None;
     [SerializeField] Color mEffectColor = Color.black;
     [SerializeField] Vector2 mEffectDistance = new Vector2(1f, 1f);
-    [SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
 
     public string text { get { return mText; } set { mText = value ?? ""; } }
     public UIFont font { get { return mFont; } set { mFont = value; } }
-    public int fontSize { get { return mFontSize; } set { mFontSize = Math.Max(value, 1); } }
     public int maxLineCount { get { return mMaxLineCount; } set { mMaxLineCount = Math.Max(value, 0); } }
     public bool multiLine { get { return mMaxLineCount != 1; } set { mMaxLineCount = value ? 0 : 1; } }
     public Effect effectStyle { get { return mEffectStyle; } set { mEffectStyle = value; } }
     public Color effectColor { get { return mEffectColor; } set { mEffectColor = value; } }
     public Vector2 effectDistance { get { return mEffectDistance; } set { mEffectDistance = value; } }
-    public Overflow overflowMethod { get { return mOverflow; } set { mOverflow = value; } }
-
-    // A label that resizes itself takes the size of its text: one fontSize square per character,
-    // wrapped at the label's width when only the height follows the text.
-    public override int width
-    {
-        get { return mOverflow == Overflow.ResizeFreely ? Math.Max(LongestLine() * mFontSize, 2) : mWidth; }
-        set { base.width = value; }
-    }
-
-    public override int height
-    {
-        get
-        {
-            if (mOverflow != Overflow.ResizeFreely && mOverflow != Overflow.ResizeHeight) return mHeight;
-            int perLine = mOverflow == Overflow.ResizeHeight ? Math.Max(mWidth / mFontSize, 1) : int.MaxValue;
-            int lines = 0;
-            foreach (string line in Lines()) lines += Math.Max(1, (line.Length + perLine - 1) / perLine);
-            if (mMaxLineCount > 0) lines = Math.Min(lines, mMaxLineCount);
-            return Math.Max(lines * mFontSize, 2);
-        }
-        set { base.height = value; }
-    }
-
-    string[] Lines()
-    {
-        return NGUITools.StripSymbols(mText).Split('\n');
-    }
-
-    int LongestLine()
-    {
-        int n = 0;
-        foreach (string line in Lines()) n = Math.Max(n, line.Length);
-        return n;
-    }
 }
 
 public class UISprite : UIWidget
 {
-    public enum Type { Simple, Sliced, Tiled, Filled }
+    public enum Type { Simple, Filled }
 
     [SerializeField, HideInInspector] UIAtlas mAtlas;
     [SerializeField] string mSpriteName = "";
@@ -146,7 +107,7 @@ public class UIAtlas : MonoBehaviour
 
 public class UIDrawCall : MonoBehaviour
 {
-    public enum Clipping { None, AlphaClip, SoftClip }
+    public enum Clipping { None, SoftClip }
 }
 
 public class UIPanel : MonoBehaviour

@@ -7,14 +7,9 @@ namespace UnityEngine
     public static partial class Application
     {
         public static string loadedLevelName { get; internal set; } = "";
-        public static bool isPlaying => true;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static SystemLanguage systemLanguage => Host.SystemLanguage;
         public static string persistentDataPath => Directory.CreateDirectory(Host.PersistentDataPath).FullName;
-        public static string temporaryCachePath => Directory.CreateDirectory(Path.Combine(Host.PersistentDataPath, "cache")).FullName;
-        public static string dataPath => AppContext.BaseDirectory;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         /// <summary>Loads the level at the end of the frame: the scene's objects not kept by DontDestroyOnLoad are destroyed, then Host.LevelLoaded runs.</summary>
         public static void LoadLevel(string name) => Engine.s_pendingLevel = name;
@@ -30,8 +25,8 @@ namespace UnityEngine
 
     public static partial class Screen
     {
-        public static int width { get; internal set; } = 1136;
-        public static int height { get; internal set; } = 640;
+        public static int width { get; } = 1136;
+        public static int height { get; } = 640;
     }
 
     public static partial class Handheld

@@ -4,12 +4,11 @@ using System;
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-    public enum SystemLanguage { English = 10, French = 14, German = 15, Japanese = 22, Unknown = 42 }
-    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
+    public enum SystemLanguage { English = 10, French = 14, German = 15 }
     public enum Space { World, Self }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum KeyCode { None = 0, Escape = 27, Mouse0 = 323 }
-    public enum AndroidActivityIndicatorStyle { DontShow = -1, Large = 0, InversedLarge = 1, Small = 2, InversedSmall = 3 }
+    public enum TouchPhase { Began, Moved, Ended, Canceled }
+    public enum KeyCode { Escape = 27, Mouse0 = 323 }
+    public enum AndroidActivityIndicatorStyle { Small = 2 }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed partial class SerializeField : Attribute { }
@@ -49,6 +48,5 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) => mask.m_mask;
         public static implicit operator LayerMask(int mask) => new LayerMask { m_mask = mask };
         public static int NameToLayer(string layerName) => layerName == null ? -1 : Array.IndexOf(s_names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_names[layer] ?? "" : "";
     }
 }

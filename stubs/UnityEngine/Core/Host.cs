@@ -32,19 +32,8 @@ namespace UnityEngine
         public static void TapGui(string caption) => GUI.s_tap = caption;
         /// <summary>The key is down during the next frame (e.g. KeyCode.Escape for the Android back key).</summary>
         public static void KeyDown(KeyCode key) => Input.Press(key);
-        public static void SetScreenSize(int width, int height) { Screen.width = width; Screen.height = height; }
         /// <summary>Waits for the pending WWW requests; false if some are still running after the timeout.</summary>
         public static bool WaitForRequests(int millisecondsTimeout) => WWW.WaitAll(millisecondsTimeout);
-
-        public static void ApplicationPause(bool paused)
-        {
-            foreach (var b in Engine.s_behaviours.ToArray())
-            {
-                if (b.m_destroyed) continue;
-                var m = Engine.Pick(b.GetType(), "OnApplicationPause", paused);
-                if (m != null) Engine.Call(b, m, paused);
-            }
-        }
 
         /// <summary>Destroys every object and clears the engine's static state; folders, paths, language and screen size stay.</summary>
         public static void Reset()

@@ -18,16 +18,10 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) => Coroutines.Stop(this, c => c.m_name == methodName);
-        public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, c => ReferenceEquals(c.m_routine, routine));
-        public void StopAllCoroutines() => Coroutines.Stop(this, c => true);
 
         public void Invoke(string methodName, float time) => Engine.s_invokes.Add(new Engine.Invocation(this, methodName, Time.time + time, -1f));
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             Engine.s_invokes.Add(new Engine.Invocation(this, methodName, Time.time + time, repeatRate));
-        public void CancelInvoke() => Engine.s_invokes.RemoveAll(i => ReferenceEquals(i.owner, this));
         public void CancelInvoke(string methodName) => Engine.s_invokes.RemoveAll(i => ReferenceEquals(i.owner, this) && i.name == methodName);
-        public bool IsInvoking(string methodName) => Engine.s_invokes.Exists(i => ReferenceEquals(i.owner, this) && i.name == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -12,11 +12,8 @@ namespace UnityEngine
     public static partial class Resources
     {
         public static Object Load(string path) => Views.Load(path, typeof(Object));
-        public static Object Load(string path, Type systemTypeInstance) => Views.Load(path, systemTypeInstance);
         public static T Load<T>(string path) => Views.Load(path, typeof(T)) is T t ? t : default;
         public static Object[] FindObjectsOfTypeAll(Type type) => Engine.FindAll(type, true).ToArray();
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-        public static void UnloadAsset(Object assetToUnload) => Views.Forget(assetToUnload);
     }
 
     /// <summary>The view file format: see the README of the engine stand-in.</summary>

@@ -25,6 +25,5 @@ namespace UnityEngine
         internal byte[] m_bytes;
         internal TextAsset() { }
         public string text => System.Text.Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF');
-        public byte[] bytes => m_bytes;
     }
 }

@@ -30,8 +30,6 @@ namespace UnityEngine
             set => m_rot = (object)m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => m_rot.eulerAngles; set => m_rot = Quaternion.Euler(value); }
         public Vector3 lossyScale => (object)m_parent == null ? m_scale : Vector3.Scale(m_parent.lossyScale, m_scale);
         public Vector3 up => rotation * Vector3.up;
 
@@ -86,12 +84,6 @@ namespace UnityEngine
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
-
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; (object)t != null; t = t.m_parent) if (ReferenceEquals(t, p)) return true;
-            return false;
-        }
 
         public void DetachChildren()
         {

@@ -25,7 +25,6 @@ namespace UnityEngine
         AssetBundle m_bundle;
 
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
         public WWW(string url, byte[] postData) : this(url, postData, null) { }
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
@@ -38,7 +37,6 @@ namespace UnityEngine
         public string url { get; }
         public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
         public bool isDone => m_done;
-        public float progress => m_done ? 1f : 0f;
         public byte[] bytes => m_done ? m_bytes : new byte[0];
         public string text => m_done ? Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF') : "";
         public string error => m_done ? m_error : null;

@@ -14,8 +14,6 @@ namespace UnityEngine
         internal float m_Time, m_Length;
 
         public int nameHash => m_Name;
-        public float normalizedTime => m_Time;
-        public float length => m_Length;
     }
 
     public partial class Animator : Behaviour

@@ -11,10 +11,6 @@ namespace UnityEngine
 
         public Object mainAsset { get; set; }
 
-        public bool Contains(string name) => assets.ContainsKey(name);
-
-        public Object Load(string name) => Load(name, typeof(Object));
-
         public Object Load(string name, Type type)
         {
             if (!assets.TryGetValue(name, out var o) || o == null) return null;

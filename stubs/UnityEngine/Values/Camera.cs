@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine (Unity 4 engine): Camera (orthographic projection over the whole screen; nothing drawn).
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
     public partial class Camera : Behaviour
     {

@@ -97,12 +97,6 @@ namespace UnityEngine
             foreach (var ps in GetComponentsInChildren<ParticleSystem>()) { ps.Advance(); if (ps.m_Playing) ps.m_Paused = true; }
         }
 
-        // Stops emitting; the living particles run out.
-        public void Stop()
-        {
-            foreach (var ps in GetComponentsInChildren<ParticleSystem>()) { ps.Advance(); ps.m_Emitting = ps.m_Paused = false; ps.m_Time = 0f; }
-        }
-
         public void Clear(bool withChildren)
         {
             foreach (var ps in withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }) { ps.Advance(); ps.m_Particles.Clear(); }

@@ -1,8 +1,8 @@
 // Stand-in for UnityEngine (Unity 4 engine): textures, materials, meshes, sprites and renderers (values held, nothing drawn).
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum TextureWrapMode { Repeat, Clamp }
+    public enum TextureFormat { ARGB32 = 5 }
+    public enum TextureWrapMode { Clamp = 1 }
 
     public partial class Texture : Object
     {
