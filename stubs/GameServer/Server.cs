@@ -13,7 +13,6 @@ namespace GameServer
 {
     public class ReceivedRequest
     {
-        public string Method;
         public string Path;
         public string Query;
         public byte[] Body;
@@ -82,7 +81,7 @@ namespace GameServer
             req.InputStream.CopyTo(body);
             string path = req.Url.AbsolutePath;
             lock (requests)
-                requests.Add(new ReceivedRequest { Method = req.HttpMethod, Path = path, Query = req.Url.Query.TrimStart('?'), Body = body.ToArray() });
+                requests.Add(new ReceivedRequest { Path = path, Query = req.Url.Query.TrimStart('?'), Body = body.ToArray() });
 
             byte[] bytes;
             string type = "application/x-msgpack";

@@ -21,8 +21,6 @@ public class UICamera : MonoBehaviour
 
 public class UIButtonColor : MonoBehaviour
 {
-    [HideInInspector] public GameObject tweenTarget;
-
     bool mInitDone;
     Color mColor;
 
@@ -34,7 +32,7 @@ public class UIButtonColor : MonoBehaviour
 
     protected UIWidget targetWidget
     {
-        get { return (tweenTarget != null ? tweenTarget : gameObject).GetComponent<UIWidget>(); }
+        get { return GetComponent<UIWidget>(); }
     }
 
     void Init()
@@ -81,7 +79,6 @@ public class UIButtonMessage : MonoBehaviour
     [HideInInspector] public GameObject target;
     public string functionName;
     public Trigger trigger = Trigger.OnClick;
-    public bool includeChildren;
 
     protected virtual void OnPress(bool isPressed)
     {
@@ -97,13 +94,7 @@ public class UIButtonMessage : MonoBehaviour
     {
         if (string.IsNullOrEmpty(functionName)) return;
         if (target == null) target = gameObject;
-        if (!includeChildren)
-        {
-            target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
-            return;
-        }
-        foreach (Transform t in target.GetComponentsInChildren<Transform>(true))
-            t.gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+        target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
     }
 }
 
@@ -113,7 +104,6 @@ public class UIToggle : MonoBehaviour
     public static UIToggle current;
 
     public int group;
-    [HideInInspector] public UIWidget activeSprite;
     public bool startsActive;
     public bool optionCanBeNone;
     public List<EventDelegate> onChange = new List<EventDelegate>();
@@ -141,7 +131,6 @@ public class UIToggle : MonoBehaviour
     {
         if (mStarted) return;
         mIsActive = startsActive;
-        if (activeSprite != null) activeSprite.alpha = mIsActive ? 1f : 0f;
         mStarted = true;
     }
 
@@ -157,7 +146,6 @@ public class UIToggle : MonoBehaviour
             foreach (UIToggle t in list.ToArray())
                 if (t != this && t.group == group && t.mIsActive) t.Set(false);
         mIsActive = state;
-        if (activeSprite != null) activeSprite.alpha = state ? 1f : 0f;
         UIToggle prev = current;
         current = this;
         EventDelegate.Execute(onChange);
@@ -171,8 +159,6 @@ public class UIProgressBar : MonoBehaviour
 {
     public static UIProgressBar current;
 
-    [HideInInspector] public UIWidget foregroundWidget;
-    public int numberOfSteps;
     public List<EventDelegate> onChange = new List<EventDelegate>();
     // Legacy receiver (3.0 still reads it): functionName is sent to eventReceiver on each change.
     [HideInInspector] public GameObject eventReceiver;
@@ -182,19 +168,12 @@ public class UIProgressBar : MonoBehaviour
 
     public float value
     {
-        get
-        {
-            if (numberOfSteps > 1) return Mathf.Round(mValue * (numberOfSteps - 1)) / (numberOfSteps - 1);
-            return mValue;
-        }
+        get { return mValue; }
         set
         {
-            float before = this.value;
-            mValue = Mathf.Clamp(value, 0f, 1f);
-            float after = this.value;
-            if (before == after) return;
-            UISprite sp = foregroundWidget as UISprite;
-            if (sp != null && sp.type == UISprite.Type.Filled) sp.fillAmount = after;
+            float after = Mathf.Clamp(value, 0f, 1f);
+            if (mValue == after) return;
+            mValue = after;
             UIProgressBar prev = current;
             current = this;
             EventDelegate.Execute(onChange);

@@ -13,7 +13,6 @@ public class UIGrid : MonoBehaviour
     public float cellHeight = 200f;
     public bool repositionNow;
     public bool sorted;
-    public bool hideInactive = true;
 
     void Start() { Reposition(); }
 
@@ -29,7 +28,7 @@ public class UIGrid : MonoBehaviour
     {
         List<Transform> children = new List<Transform>();
         foreach (Transform t in transform)
-            if (t != null && (!hideInactive || t.gameObject.activeSelf)) children.Add(t);
+            if (t != null && t.gameObject.activeSelf) children.Add(t);
         if (sorted) children.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
         for (int i = 0; i < children.Count; i++)
         {
@@ -54,9 +53,6 @@ public class UIDraggablePanel : MonoBehaviour
     public delegate void OnDragFinished();
 
     public Vector3 scale = new Vector3(1f, 1f, 0f);
-    public bool restrictWithinPanel = true;
-    [HideInInspector] public UIScrollBar horizontalScrollBar;
-    [HideInInspector] public UIScrollBar verticalScrollBar;
     public OnDragFinished onDragFinished;
 
     public UIPanel panel { get { return GetComponent<UIPanel>(); } }
@@ -69,15 +65,7 @@ public class UIDraggablePanel : MonoBehaviour
     {
         transform.localPosition = transform.localPosition + relative;
         UIPanel p = panel;
-        if (p != null)
-        {
-            Vector4 cr = p.clipRange;
-            cr.x -= relative.x;
-            cr.y -= relative.y;
-            p.clipRange = cr;
-            p.NotifyClipMove();
-        }
-        UpdateScrollbars(false);
+        if (p != null) p.MoveClip(relative);
     }
 
     // Back to the start: the content's top-left edge at the clip region's top-left edge.
@@ -91,7 +79,6 @@ public class UIDraggablePanel : MonoBehaviour
         if (scale.x != 0f) off.x = (cr.x - cr.z * 0.5f) - NGUIMath.Min(b).x;
         if (scale.y != 0f) off.y = (cr.y + cr.w * 0.5f) - NGUIMath.Max(b).y;
         if (off != Vector3.zero) MoveRelative(off);
-        else UpdateScrollbars(false);
     }
 
     public bool RestrictWithinBounds(bool instant)
@@ -108,23 +95,9 @@ public class UIDraggablePanel : MonoBehaviour
         return true;
     }
 
-    // Scroll bars show where the clip region is along the content and how much of it is seen.
+    // The panels here have no scroll bars (none is ever attached): nothing to update.
     public void UpdateScrollbars(bool recalculateBounds)
     {
-        UIPanel p = panel;
-        if (p == null || (horizontalScrollBar == null && verticalScrollBar == null)) return;
-        Bounds b = bounds;
-        Vector4 cr = p.clipRange;
-        if (horizontalScrollBar != null)
-            SetBar(horizontalScrollBar, b.size.x, cr.z, (cr.x - cr.z * 0.5f) - NGUIMath.Min(b).x);
-        if (verticalScrollBar != null)
-            SetBar(verticalScrollBar, b.size.y, cr.w, NGUIMath.Max(b).y - (cr.y + cr.w * 0.5f));
-    }
-
-    static void SetBar(UIScrollBar bar, float content, float view, float scrolled)
-    {
-        bar.barSize = content > 0f ? Mathf.Clamp(view / content, 0f, 1f) : 1f;
-        bar.value = content > view ? Mathf.Clamp(scrolled / (content - view), 0f, 1f) : 0f;
     }
 
     // A drag (from UIDragPanelContents) moves the content along the allowed axes.
@@ -135,7 +108,7 @@ public class UIDraggablePanel : MonoBehaviour
 
     internal void Release()
     {
-        if (restrictWithinPanel) RestrictWithinBounds(false);
+        RestrictWithinBounds(false);
         if (onDragFinished != null) onDragFinished();
     }
 }
@@ -180,16 +153,7 @@ public class SpringPanel : MonoBehaviour
         Vector3 offset = after - before;
         transform.localPosition = after;
         UIPanel p = GetComponent<UIPanel>();
-        if (p != null)
-        {
-            Vector4 cr = p.clipRange;
-            cr.x -= offset.x;
-            cr.y -= offset.y;
-            p.clipRange = cr;
-            p.NotifyClipMove();
-        }
-        UIDraggablePanel drag = GetComponent<UIDraggablePanel>();
-        if (drag != null) drag.UpdateScrollbars(false);
+        if (p != null) p.MoveClip(offset);
         if (!done) return;
         enabled = false;
         if (onFinished != null) onFinished();

@@ -67,28 +67,26 @@ public static class NGUITools
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {
         GameObject go = UnityEngine.Object.Instantiate(prefab) as GameObject;
-        if (go != null && parent != null)
-        {
-            Transform t = go.transform;
-            t.parent = parent.transform;
-            t.localPosition = Vector3.zero;
-            t.localRotation = Quaternion.identity;
-            t.localScale = Vector3.one;
-            go.layer = parent.layer;
-        }
+        if (go != null && parent != null) Attach(go, parent);
         return go;
+    }
+
+    // Puts child under parent at the parent's origin, on the parent's layer.
+    static void Attach(GameObject child, GameObject parent)
+    {
+        Transform t = child.transform;
+        t.parent = parent.transform;
+        t.localPosition = Vector3.zero;
+        t.localRotation = Quaternion.identity;
+        t.localScale = Vector3.one;
+        child.layer = parent.layer;
     }
 
     public static T AddWidget<T>(GameObject go) where T : UIWidget
     {
         int depth = CalculateNextDepth(go);
         GameObject child = new GameObject();
-        Transform t = child.transform;
-        t.parent = go.transform;
-        t.localPosition = Vector3.zero;
-        t.localRotation = Quaternion.identity;
-        t.localScale = Vector3.one;
-        child.layer = go.layer;
+        Attach(child, go);
         T widget = child.AddComponent<T>();
         widget.width = 100;
         widget.height = 100;
@@ -127,12 +125,6 @@ public static class NGUITools
     }
 
     static readonly Regex Symbol = new Regex(@"\[(?:[0-9A-Fa-f]{6}|[0-9A-Fa-f]{8}|-|/?[bius]|/?su[bp])\]");
-
-    // The text without its colour and style tags.
-    internal static string StripSymbols(string text)
-    {
-        return string.IsNullOrEmpty(text) ? "" : Symbol.Replace(text, "");
-    }
 
     // Length of the tag starting at index i, or 0.
     internal static int SymbolLength(string text, int i)

@@ -5,11 +5,6 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
-    public enum Style { Once, Loop, PingPong }
-
-    public Method method = Method.Linear;
-    public Style style = Style.Once;
     public AnimationCurve animationCurve = DefaultCurve();
     public bool ignoreTimeScale = true;
     public float delay;
@@ -50,26 +45,7 @@ public abstract class UITweener : MonoBehaviour
 
         float apd = amountPerDelta;
         mFactor += apd * delta;
-        if (style == Style.Loop)
-        {
-            if (mFactor > 1f) mFactor -= (float)Math.Floor(mFactor);
-        }
-        else if (style == Style.PingPong)
-        {
-            if (mFactor > 1f)
-            {
-                mFactor = 1f - (mFactor - (float)Math.Floor(mFactor));
-                mForward = !mForward;
-            }
-            else if (mFactor < 0f)
-            {
-                mFactor = -mFactor;
-                mFactor -= (float)Math.Floor(mFactor);
-                mForward = !mForward;
-            }
-        }
-
-        if (style == Style.Once && (duration == 0f || mFactor > 1f || mFactor < 0f))
+        if (duration == 0f || mFactor > 1f || mFactor < 0f)
         {
             mFactor = Mathf.Clamp(mFactor, 0f, 1f);
             Sample(mFactor, true);
@@ -84,25 +60,8 @@ public abstract class UITweener : MonoBehaviour
     public void Sample(float factor, bool isFinished)
     {
         float val = Mathf.Clamp(factor, 0f, 1f);
-        switch (method)
-        {
-            case Method.EaseIn: val = 1f - (float)Math.Cos(val * Math.PI * 0.5); break;
-            case Method.EaseOut: val = (float)Math.Sin(val * Math.PI * 0.5); break;
-            case Method.EaseInOut: val = 0.5f - 0.5f * (float)Math.Cos(val * Math.PI); break;
-            case Method.BounceIn: val = 1f - Bounce(1f - val); break;
-            case Method.BounceOut: val = Bounce(val); break;
-        }
         if (animationCurve != null && animationCurve.keys.Length > 0) val = animationCurve.Evaluate(val);
         OnUpdate(val, isFinished);
-    }
-
-    static float Bounce(float t)
-    {
-        if (t < 1f / 2.75f) return 7.5625f * t * t;
-        if (t < 2f / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
-        if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return 7.5625f * t * t + 0.9375f; }
-        t -= 2.625f / 2.75f;
-        return 7.5625f * t * t + 0.984375f;
     }
 
     public void Play() { Play(true); }
@@ -130,7 +89,6 @@ public abstract class UITweener : MonoBehaviour
         comp.duration = duration;
         comp.mFactor = 0f;
         comp.mForward = true;
-        comp.style = Style.Once;
         comp.animationCurve = DefaultCurve();
         comp.enabled = true;
         return comp;

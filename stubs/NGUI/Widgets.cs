@@ -54,17 +54,11 @@ public class UILabel : UIWidget
 
 public class UISprite : UIWidget
 {
-    public enum Type { Simple, Filled }
-
     [SerializeField, HideInInspector] UIAtlas mAtlas;
     [SerializeField] string mSpriteName = "";
-    [SerializeField] Type mType = Type.Simple;
-    [SerializeField] float mFillAmount = 1f;
 
     public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; } }
     public string spriteName { get { return mSpriteName; } set { mSpriteName = value ?? ""; } }
-    public Type type { get { return mType; } set { mType = value; } }
-    public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp(value, 0f, 1f); } }
 }
 
 public class UITexture : UIWidget
@@ -143,8 +137,11 @@ public class UIPanel : MonoBehaviour
         return 0f;
     }
 
-    internal void NotifyClipMove()
+    // The panel's object moved by offset: the clip region moves back, so the view stays put.
+    internal void MoveClip(Vector3 offset)
     {
+        mClipRange.x -= offset.x;
+        mClipRange.y -= offset.y;
         if (onClipMove != null) onClipMove(this);
     }
 }

@@ -85,7 +85,7 @@ public class iTween : MonoBehaviour
         if (p < 1f || !tweens.Contains(args)) return;
         tweens.Remove(args);
         Destroy(this);
-        Send("oncomplete", "oncompletetarget", args["oncompleteparams"]);
+        Send("oncomplete", "oncompletetarget", null);
     }
 
     void Begin()
@@ -99,7 +99,6 @@ public class iTween : MonoBehaviour
                 end = args["position"] is Vector3 pos ? pos : start;
                 if (args["x"] != null) end.x = Num(args["x"], 0f);
                 if (args["y"] != null) end.y = Num(args["y"], 0f);
-                if (args["z"] != null) end.z = Num(args["z"], 0f);
                 if (args["speed"] != null && args["time"] == null)
                     time = (end - start).magnitude / Num(args["speed"], 1f);
                 break;

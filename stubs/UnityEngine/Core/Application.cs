@@ -16,11 +16,7 @@ namespace UnityEngine
 
         public static void OpenURL(string url) => Host.LastOpenedUrl = url;
 
-        public static void Quit()
-        {
-            PlayerPrefs.Save();
-            Host.QuitRequested = true;
-        }
+        public static void Quit() => PlayerPrefs.Save();
     }
 
     public static partial class Screen

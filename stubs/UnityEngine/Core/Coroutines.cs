@@ -15,12 +15,6 @@ namespace UnityEngine
 
     public partial class WaitForEndOfFrame : YieldInstruction { }
 
-    public partial class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-        public float progress => 1f;
-    }
-
     public partial class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;

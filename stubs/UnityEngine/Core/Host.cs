@@ -14,7 +14,6 @@ namespace UnityEngine
         /// <summary>Where Debug writes (null: nowhere).</summary>
         public static TextWriter LogWriter { get; set; } = Console.Error;
         public static string LastOpenedUrl { get; internal set; }
-        public static bool QuitRequested { get; internal set; }
 
         /// <summary>Raised by Application.LoadLevel at the end of the frame, after the old scene is destroyed and loadedLevelName set.</summary>
         public static event Action<string> LevelLoaded;
@@ -47,7 +46,6 @@ namespace UnityEngine
             WWW.Reset();
             Application.loadedLevelName = "";
             LastOpenedUrl = null;
-            QuitRequested = false;
         }
     }
 }

@@ -27,11 +27,6 @@ namespace UnityEngine
 
         internal static void Reset() => s_cache.Clear();
 
-        internal static void Forget(Object o)
-        {
-            foreach (var k in s_cache.Where(kv => ReferenceEquals(kv.Value, o)).Select(kv => kv.Key).ToList()) s_cache.Remove(k);
-        }
-
         internal static Object Load(string path, Type type)
         {
             type = type ?? typeof(Object);
@@ -129,44 +124,31 @@ namespace UnityEngine
         static GameObject Prefab(string reference) =>
             Load(reference.Trim('<', '>'), typeof(GameObject)) as GameObject ?? throw new ViewException("no view " + reference);
 
-        static List<string> Tokens(string s)
-        {
-            var tokens = new List<string>();
-            int i = 0;
-            while (i < s.Length)
-            {
-                while (i < s.Length && s[i] == ' ') i++;
-                int start = i, depth = 0;
-                bool quoted = false;
-                for (; i < s.Length; i++)
-                {
-                    char c = s[i];
-                    if (quoted) { if (c == '\\') i++; else if (c == '"') quoted = false; }
-                    else if (c == '"') quoted = true;
-                    else if (c == '(' || c == '[') depth++;
-                    else if (c == ')' || c == ']') depth--;
-                    else if (c == ' ' && depth == 0) break;
-                }
-                if (i > start) tokens.Add(s.Substring(start, i - start));
-            }
-            return tokens;
-        }
+        static List<string> Tokens(string s) => Split(s, ' ').FindAll(t => t.Length > 0);
 
         static List<string> SplitList(string s)
         {
-            var items = new List<string>();
+            var items = Split(s, ',').ConvertAll(x => x.Trim());
+            return items.Count == 1 && items[0].Length == 0 ? new List<string>() : items;
+        }
+
+        // The parts of s between the separators that stand outside quotes and brackets.
+        static List<string> Split(string s, char separator)
+        {
+            var parts = new List<string>();
             int depth = 0, start = 0;
             bool quoted = false;
-            for (int i = 0; i <= s.Length; i++)
+            for (int i = 0; i < s.Length; i++)
             {
-                char c = i < s.Length ? s[i] : ',';
+                char c = s[i];
                 if (quoted) { if (c == '\\') i++; else if (c == '"') quoted = false; }
                 else if (c == '"') quoted = true;
                 else if (c == '(' || c == '[') depth++;
                 else if (c == ')' || c == ']') depth--;
-                else if (c == ',' && depth == 0) { items.Add(s.Substring(start, i - start).Trim()); start = i + 1; }
+                else if (c == separator && depth == 0) { parts.Add(s.Substring(start, i - start)); start = i + 1; }
             }
-            return items.Count == 1 && items[0].Length == 0 ? new List<string>() : items;
+            parts.Add(s.Substring(Math.Min(start, s.Length)));
+            return parts;
         }
 
         static string Unquote(string s)

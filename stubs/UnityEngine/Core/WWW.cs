@@ -35,7 +35,6 @@ namespace UnityEngine
         }
 
         public string url { get; }
-        public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
         public bool isDone => m_done;
         public byte[] bytes => m_done ? m_bytes : new byte[0];
         public string text => m_done ? Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF') : "";
@@ -87,9 +86,6 @@ namespace UnityEngine
                     }
                 using var response = await s_client.SendAsync(request, m_cancel.Token);
                 m_bytes = await response.Content.ReadAsByteArrayAsync(m_cancel.Token);
-                foreach (var h in response.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                foreach (var h in response.Content.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-                responseHeaders["STATUS"] = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
                 if (!response.IsSuccessStatusCode) m_error = (int)response.StatusCode + " " + response.ReasonPhrase;
             }
             catch (Exception e)
@@ -124,46 +120,9 @@ namespace UnityEngine
 
     public partial class WWWForm
     {
-        readonly List<(string name, byte[] data, string fileName, string mimeType)> m_fields = new List<(string, byte[], string, string)>();
-        readonly string m_boundary = "----" + Guid.NewGuid().ToString("N");
-        bool m_binary;
+        // The game only hands its forms to FB.API, whose stand-in sends nothing: the fields are not kept.
+        public void AddField(string fieldName, string value) { }
 
-        public void AddField(string fieldName, string value) => m_fields.Add((fieldName, Encoding.UTF8.GetBytes(value ?? ""), null, null));
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null)
-        {
-            m_binary = true;
-            m_fields.Add((fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
-        }
-
-        public Dictionary<string, string> headers => new Dictionary<string, string>
-        {
-            ["Content-Type"] = m_binary ? "multipart/form-data; boundary=" + m_boundary : "application/x-www-form-urlencoded",
-        };
-
-        public byte[] data
-        {
-            get
-            {
-                var s = new MemoryStream();
-                void Put(string text) { var b = Encoding.UTF8.GetBytes(text); s.Write(b, 0, b.Length); }
-                foreach (var f in m_fields)
-                {
-                    if (!m_binary)
-                    {
-                        if (s.Length > 0) Put("&");
-                        Put(WWW.EscapeURL(f.name) + "=" + WWW.EscapeURL(Encoding.UTF8.GetString(f.data)));
-                        continue;
-                    }
-                    Put("--" + m_boundary + "\r\nContent-Disposition: form-data; name=\"" + f.name + "\"");
-                    Put(f.fileName == null ? "\r\nContent-Type: text/plain; charset=utf-8\r\n\r\n"
-                        : "; filename=\"" + f.fileName + "\"\r\nContent-Type: " + f.mimeType + "\r\n\r\n");
-                    s.Write(f.data, 0, f.data.Length);
-                    Put("\r\n");
-                }
-                if (m_binary) Put("--" + m_boundary + "--\r\n");
-                return s.ToArray();
-            }
-        }
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) { }
     }
 }

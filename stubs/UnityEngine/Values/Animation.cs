@@ -4,12 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1 }
-
     public partial class AnimationClip : Object
     {
         public float length { get; set; } = 1f;
-        public WrapMode wrapMode { get; set; }
     }
 
     public partial class AnimationState
@@ -31,8 +28,8 @@ namespace UnityEngine
             m_Last = now;
             if (!m_Enabled || !m_Owner.enabled || !m_Owner.gameObject.activeInHierarchy) return;
             m_Time += dt * speed;
-            var wrap = m_Clip != null ? m_Clip.wrapMode : WrapMode.Default;
-            if ((wrap == WrapMode.Default || wrap == WrapMode.Once) && m_Time >= length) { m_Enabled = false; m_Time = 0f; }
+            // A clip plays once: at its end the state stops and rewinds.
+            if (m_Time >= length) { m_Enabled = false; m_Time = 0f; }
         }
 
         internal void Set(bool enabled, bool rewind)
