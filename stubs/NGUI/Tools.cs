@@ -203,40 +203,7 @@ public class TypewriterEffect : MonoBehaviour
     }
 }
 
-// Plays the atlas sprites named namePrefix* in name order, framesPerSecond a second.
+// The sprite frames it would play are art, which is blank here: the game only turns it on and off.
 public class UISpriteAnimation : MonoBehaviour
 {
-    public int framesPerSecond = 30;
-    public string namePrefix = "";
-    public bool loop = true;
-
-    readonly List<string> mNames = new List<string>();
-    float mDelta;
-    int mIndex;
-    bool mActive = true;
-
-    void Update()
-    {
-        UISprite sprite = GetComponent<UISprite>();
-        if (!mActive || sprite == null || sprite.atlas == null || framesPerSecond <= 0) return;
-        if (mNames.Count == 0)
-        {
-            foreach (UISpriteData sd in sprite.atlas.spriteList)
-                if (sd != null && sd.name.StartsWith(namePrefix, StringComparison.Ordinal)) mNames.Add(sd.name);
-            mNames.Sort(string.CompareOrdinal);
-            if (mNames.Count == 0) return;
-        }
-        mDelta += Time.deltaTime;
-        float rate = 1f / framesPerSecond;
-        while (mDelta >= rate && mActive)
-        {
-            mDelta -= rate;
-            if (++mIndex >= mNames.Count)
-            {
-                mIndex = 0;
-                mActive = loop;
-            }
-            if (mActive) sprite.spriteName = mNames[mIndex];
-        }
-    }
 }

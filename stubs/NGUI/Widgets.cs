@@ -88,7 +88,6 @@ public class UIAtlas : MonoBehaviour
     [SerializeField] List<UISpriteData> mSprites = new List<UISpriteData>();
 
     public Material spriteMaterial { get { return material; } set { material = value; } }
-    public List<UISpriteData> spriteList { get { return mSprites; } }
 
     public UISpriteData GetSprite(string name)
     {
