@@ -76,8 +76,6 @@ public class UIFont : MonoBehaviour
 public class UISpriteData
 {
     public string name = "";
-    public int x;
-    public int y;
     public int width;
     public int height;
 }
