@@ -67,28 +67,26 @@ public static class NGUITools
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {
         GameObject go = UnityEngine.Object.Instantiate(prefab) as GameObject;
-        if (go != null && parent != null)
-        {
-            Transform t = go.transform;
-            t.parent = parent.transform;
-            t.localPosition = Vector3.zero;
-            t.localRotation = Quaternion.identity;
-            t.localScale = Vector3.one;
-            go.layer = parent.layer;
-        }
+        if (go != null && parent != null) Attach(go, parent);
         return go;
+    }
+
+    // Puts child under parent at the parent's origin, on the parent's layer.
+    static void Attach(GameObject child, GameObject parent)
+    {
+        Transform t = child.transform;
+        t.parent = parent.transform;
+        t.localPosition = Vector3.zero;
+        t.localRotation = Quaternion.identity;
+        t.localScale = Vector3.one;
+        child.layer = parent.layer;
     }
 
     public static T AddWidget<T>(GameObject go) where T : UIWidget
     {
         int depth = CalculateNextDepth(go);
         GameObject child = new GameObject();
-        Transform t = child.transform;
-        t.parent = go.transform;
-        t.localPosition = Vector3.zero;
-        t.localRotation = Quaternion.identity;
-        t.localScale = Vector3.one;
-        child.layer = go.layer;
+        Attach(child, go);
         T widget = child.AddComponent<T>();
         widget.width = 100;
         widget.height = 100;
@@ -127,12 +125,6 @@ public static class NGUITools
     }
 
     static readonly Regex Symbol = new Regex(@"\[(?:[0-9A-Fa-f]{6}|[0-9A-Fa-f]{8}|-|/?[bius]|/?su[bp])\]");
-
-    // The text without its colour and style tags.
-    internal static string StripSymbols(string text)
-    {
-        return string.IsNullOrEmpty(text) ? "" : Symbol.Replace(text, "");
-    }
 
     // Length of the tag starting at index i, or 0.
     internal static int SymbolLength(string text, int i)
@@ -211,40 +203,7 @@ public class TypewriterEffect : MonoBehaviour
     }
 }
 
-// Plays the atlas sprites named namePrefix* in name order, framesPerSecond a second.
+// The sprite frames it would play are art, which is blank here: the game only turns it on and off.
 public class UISpriteAnimation : MonoBehaviour
 {
-    public int framesPerSecond = 30;
-    public string namePrefix = "";
-    public bool loop = true;
-
-    readonly List<string> mNames = new List<string>();
-    float mDelta;
-    int mIndex;
-    bool mActive = true;
-
-    void Update()
-    {
-        UISprite sprite = GetComponent<UISprite>();
-        if (!mActive || sprite == null || sprite.atlas == null || framesPerSecond <= 0) return;
-        if (mNames.Count == 0)
-        {
-            foreach (UISpriteData sd in sprite.atlas.spriteList)
-                if (sd != null && sd.name.StartsWith(namePrefix, StringComparison.Ordinal)) mNames.Add(sd.name);
-            mNames.Sort(string.CompareOrdinal);
-            if (mNames.Count == 0) return;
-        }
-        mDelta += Time.deltaTime;
-        float rate = 1f / framesPerSecond;
-        while (mDelta >= rate && mActive)
-        {
-            mDelta -= rate;
-            if (++mIndex >= mNames.Count)
-            {
-                mIndex = 0;
-                mActive = loop;
-            }
-            if (mActive) sprite.spriteName = mNames[mIndex];
-        }
-    }
 }
