@@ -73,9 +73,10 @@ public class BattleTests
             Assert.Equal(DamageTextType.DownDamage, strong.textType);
             Assert.InRange(weak.damage / normal, 1.3f, 1.7f);
             Assert.InRange(strong.damage / normal, 0.4f, 0.6f);
-            // the slime's blow on the knight (defence 260) is smaller than on the mage (defence 70)
-            Assert.True(Unit("Sera").helper.CalculateDamage(slime, 1f, UnitBattleAttribute.None).damage
-                < Unit("Cain").helper.CalculateDamage(slime, 1f, UnitBattleAttribute.None).damage);
+            // a skill blow (factor 4) on the knight (defence 260) is smaller than on the mage (defence 70);
+            // the slime's own blows fall under the random floor that defence does not order
+            Assert.True(Unit("Sera").helper.CalculateDamage(rudo, 4f, UnitBattleAttribute.None).damage
+                < Unit("Cain").helper.CalculateDamage(rudo, 4f, UnitBattleAttribute.None).damage);
         }
     }
 
