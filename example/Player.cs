@@ -16,14 +16,19 @@ public class Player
 
     public GameServer.Server Server { get; private set; }
     public string Root { get; private set; }
+    /// <summary>The app's data folder (Application.persistentDataPath, PlayerPrefs), kept from run to run as on a device.</summary>
+    public string AppData { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-player");
+    /// <summary>The device's language (Application.systemLanguage).</summary>
+    public SystemLanguage Language { get; set; } = SystemLanguage.English;
 
     public Player(string root)
     {
         Root = root;
     }
 
-    /// <summary>Starts the server on the port (a free loopback port if 0) with the data folder, then the game at its login page,
-    /// or at the given debug page as the editor's test scene opens one (as the debug pages' back buttons load them).</summary>
+    /// <summary>Starts the server on the port (a free loopback port if 0) with the data folder, then the game at the terms page
+    /// until they are accepted, else at its login page, or at the given debug page as the editor's test scene opens one
+    /// (as the debug pages' back buttons load them).</summary>
     public void Start(string dataFolder = null, int port = 0, string page = null)
     {
         Host.Reset();
@@ -31,14 +36,12 @@ public class Player
         Server.Start(port != 0 ? port : GameServer.Server.FreePort(), dataFolder ?? Path.Combine(Root, "stubs/GameServer/data"));
         APIConfig.API_SERVER_URL = Server.Url;
         Host.LogWriter = Environment.GetEnvironmentVariable("GAME_LOG") != null ? Console.Error : null;
-        Host.SystemLanguage = SystemLanguage.English;
+        Host.SystemLanguage = Language;
+        Host.PersistentDataPath = AppData;
         string resources = Path.Combine(Root, "002_Assets/src/Assets/Resources");
         if (!Host.ResourcesFolders.Contains(resources))
             Host.ResourcesFolders.Add(resources);
         Daldatra.Localization.initialize();
-        Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-player-" + Environment.ProcessId);
-        if (Directory.Exists(Host.PersistentDataPath))
-            Directory.Delete(Host.PersistentDataPath, true);
 
         Host.LevelLoaded -= CreateScene;
         Host.LevelLoaded += CreateScene;
@@ -48,12 +51,16 @@ public class Player
 
         if (page != null)
             Singleton<PageLoader>.Instance.CleanLoad(page);
+        else if (PlayerPrefs.GetInt("UserAgreement") != 1)
+            Singleton<PageSwitchManager>.Instance.SwitchScene("main_scene", "user_agreement_page", PageSwitchManager.Effect.Loading);
         else
             Singleton<PageSwitchManager>.Instance.SwitchScene("main_scene", "login_page", PageSwitchManager.Effect.Loading, new LoginPagePretask(true));
     }
 
+    /// <summary>Quits the game (Unity writes the PlayerPrefs then) and stops the server.</summary>
     public void Stop()
     {
+        Application.Quit();
         Host.LevelLoaded -= CreateScene;
         Host.Reset();
         if (Server != null)
@@ -105,6 +112,24 @@ public class Player
                 return go;
         }
         return null;
+    }
+
+    private int quietFrames;
+    private string sampled, shown;
+
+    /// <summary>Called once a frame: the screen when it has changed and then stayed the same for half a second with no request
+    /// under way, as when the game waits for the user (a page switch may wait too: error and progress dialogs), else null.</summary>
+    public string NewScreen()
+    {
+        quietFrames = Host.WaitForRequests(0) ? quietFrames + 1 : 0;
+        if (quietFrames == 0 || quietFrames % 15 != 0)
+            return null;
+        string screen = Screen();
+        bool settled = screen == sampled;
+        sampled = screen;
+        if (!settled || screen == shown || screen.Length == 0)
+            return null;
+        return shown = screen;
     }
 
     /// <summary>Taps a button as NGUI's cameras would: press, release, click; refused where no camera takes input from its layer.</summary>

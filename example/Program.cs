@@ -6,7 +6,7 @@ using System.Threading;
 using UnityEngine;
 
 /// <summary>
-/// Plays the game in a terminal: prints the screen when it settles and reads commands from standard input:
+/// Plays the game in a terminal: prints the screen when it settles and the addresses the game opens, and reads commands from standard input:
 /// tap PATH (a button), type PATH TEXT (an input field), drag PATH DX DY (a swipe), gui CAPTION (an OnGUI button), back (the device back key), quit. Time runs as on a device.
 /// </summary>
 public static class Program
@@ -22,41 +22,38 @@ public static class Program
         {
             if (args[i] == "--page" && i + 1 < args.Length)
                 page = args[++i];
+            else if (args[i] == "--language" && i + 1 < args.Length)
+                player.Language = Enum.Parse<SystemLanguage>(args[++i], true);
             else
                 dataFolder = args[i];
         }
+        Host.UrlOpened += url => Console.WriteLine("> opened URL " + url);
         player.Start(dataFolder, 0, page);
 
         var lines = new BlockingCollection<string>();
         new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
 
         var clock = Stopwatch.StartNew();
-        double last = 0;
-        int quiet = 0;
-        string shown = null;
+        double last = 0, lastCommand = 0;
         while (true)
         {
             double now = clock.Elapsed.TotalSeconds;
             Host.Step((float)(now - last));
             last = now;
-            quiet = Host.WaitForRequests(0) && !Singleton<PageSwitchManager>.Instance.IsPageSwitching() ? quiet + 1 : 0;
-            if (quiet >= 15 && quiet % 15 == 0)
+            string screen = player.NewScreen();
+            if (screen != null)
             {
-                string screen = player.Screen();
-                if (screen != shown)
-                {
-                    Console.WriteLine("----");
-                    Console.Write(screen);
-                    shown = screen;
-                }
+                Console.WriteLine("----");
+                Console.Write(screen);
             }
             string line;
             if (!lines.TryTake(out line, 30))
             {
-                if (lines.IsCompleted && quiet > 15)
+                if (lines.IsCompleted && now - lastCommand > 3)
                     break;
                 continue;
             }
+            lastCommand = now;
             string[] cmd = line.Trim().Split(' ', 2);
             if (cmd[0] == "quit")
                 break;

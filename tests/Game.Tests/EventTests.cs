@@ -149,6 +149,7 @@ public class EventTests
         using (var session = QuestTests.AtHome())
         {
             session.Tap("TowerButton");
+            Assert.Contains("\"Tower of Embers\"  (", session.Screen);
             session.Tap("TowerBase(Clone)/TowerRewardButton");
             Assert.Contains("\"Tower of Embers (Hard)\"", session.Screen);
             session.Tap("RewardBase(Clone)/RewardCloseButton");
@@ -167,7 +168,7 @@ public class EventTests
             session.Wait(2);
             session.Tap("PartySelectPageController/StartButton");
             Assert.Equal("battle_scene", Application.loadedLevelName);
-            Assert.Contains("/tower/set_tower_selection", session.Requests());
+            Assert.Contains("tower_mst_id=1", session.LastQuery("/tower/set_tower_selection"));
             Assert.Contains("/tower/get_battle_data", session.Requests());
         }
     }

@@ -31,7 +31,8 @@ public class LocalizationTests
     {
         Localization.initialize(SystemLanguage.French);
 
-        Assert.Equal("Gifts", Localization.getText("text_label_present"));
+        Assert.Equal("Cadeaux", Localization.getText("text_label_present"));
+        Assert.Equal("Page switch {0} skipped: same as {1}", Localization.getText("debug_15_8"));
         Assert.Equal("no_such_key", Localization.getText("no_such_key"));
         Assert.Equal("fr", Localization.getLanguageCode());
         Assert.Equal(new[] { "en", "fr", "de" }, Localization.getAvailableLanguages());
@@ -56,7 +57,7 @@ public class LocalizationTests
         TextAsset asset = Localization.loadResource("Localizations/Localization") as TextAsset;
 
         Assert.NotNull(asset);
-        Assert.Contains("text_label_present", asset.text);
+        Assert.Contains("\"text_label_present\": \"Geschenke\"", asset.text);
         Assert.Null(Localization.loadResource(""));
     }
 }

@@ -7,15 +7,37 @@ using System.Runtime.CompilerServices;
 using MessagePack;
 using UnityEngine;
 
-/// <summary>The player of example/ on the default server data (or a test's own folder), started at the login page (or a debug page).</summary>
+/// <summary>The player of example/ on the default server data (or a test's own folder), with app data of its own (the terms
+/// accepted unless told otherwise), started at the login page (or the terms page, or a debug page).</summary>
 public class PlayerSession : IDisposable
 {
     public Player Player { get; private set; }
 
-    public PlayerSession(string dataFolder = null, string page = null)
+    private readonly string dataFolder, page;
+
+    public PlayerSession(string dataFolder = null, string page = null, bool termsAccepted = true, SystemLanguage language = SystemLanguage.English)
     {
+        this.dataFolder = dataFolder;
+        this.page = page;
         RestoreStatics();
         Player = new Player(LocalizationTests.RepoRoot());
+        Player.AppData = Path.Combine(Path.GetTempPath(), "game-app-" + Guid.NewGuid().ToString("N"));
+        Player.Language = language;
+        if (termsAccepted)
+        {
+            Host.PersistentDataPath = Player.AppData;
+            PlayerPrefs.SetInt("UserAgreement", 1);
+            PlayerPrefs.Save();
+        }
+        Player.Start(dataFolder, Port, page);
+        Player.Run();
+    }
+
+    /// <summary>Quits the game and starts it again on the same app data, as a new process would.</summary>
+    public void Restart()
+    {
+        Player.Stop();
+        RestoreStatics();
         Player.Start(dataFolder, Port, page);
         Player.Run();
     }
@@ -168,5 +190,7 @@ public class PlayerSession : IDisposable
     public void Dispose()
     {
         Player.Stop();
+        if (Directory.Exists(Player.AppData))
+            Directory.Delete(Player.AppData, true);
     }
 }

@@ -81,6 +81,17 @@ public class SocialTests
             Assert.Equal("category=id_name&value=100007", session.LastQuery("/friend/search_users"));
             Assert.Contains("\"Taro\"", session.Screen);
 
+            // a second search from the result page shows its own results
+            session.Tap("friend_search_result_page/FriendSearchButton");
+            Type(session, "KeywordInput", "999999");
+            session.Tap("KeywordSearchResultButton");
+            Assert.Equal("category=id_name&value=999999", session.LastQuery("/friend/search_users"));
+            Assert.DoesNotContain("\"Taro\"", session.Screen);
+
+            session.Tap("friend_search_result_page/FriendSearchButton");
+            Type(session, "KeywordInput", "100007");
+            session.Tap("KeywordSearchResultButton");
+
             session.Tap("FriendRequestButton");
             session.Tap("ConfirmWindow/OptionPopup/OKButton");
             Assert.Equal("friend_uid=100007", session.LastQuery("/friend/apply_friend"));

@@ -93,12 +93,12 @@ public class StartTests
     }
 
     [Fact]
-    public void TermsOfUseRefuseStaysAndAcceptReturnsToLogin()
+    public void TermsAtFirstLaunchRefuseStaysAndAcceptGoesToLoginFromThenOn()
     {
-        using (var s = new PlayerSession())
+        using (var s = new PlayerSession(termsAccepted: false))
         {
-            Singleton<PageSwitchManager>.Instance.SwitchPage("user_agreement_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean);
-            s.Player.Run();
+            Assert.True(Shown(s, "user_agreement_page"));
+            Assert.False(Shown(s, "login_page"));
             s.Tap("RefuseButton");
             Assert.Contains("\"You must agree to the terms of use to play.\"", s.Screen);
             s.Tap("PopupReturnButton");
@@ -107,8 +107,11 @@ public class StartTests
 
             s.Tap("AcceptButton");
             s.Tap("PopupYesButton");
-            Assert.Equal(1, PlayerPrefs.GetInt("UserAgreement"));
             Assert.True(Shown(s, "login_page"));
+
+            s.Restart();
+            Assert.True(Shown(s, "login_page"));
+            Assert.False(Shown(s, "user_agreement_page"));
         }
     }
 
@@ -159,7 +162,16 @@ public class StartTests
             s.Tap("LoginButton");
             error = s.Player.Find("net_ui/ErrorUI").GetComponent<NetUIErrorController>();
             Assert.Equal(NetUIErrorController.ERROR_RETRY, error.ErrorNo);
-            Assert.Contains("Connection refused", s.Screen);
+            // the player prints the dialog though the page switch waits on it
+            string printed = null;
+            for (int i = 0; i < 60 && printed == null; i++)
+            {
+                Host.Step(Player.FrameTime);
+                printed = s.Player.NewScreen();
+            }
+            Assert.True(Singleton<PageSwitchManager>.Instance.IsPageSwitching());
+            Assert.Contains("Connection refused", printed);
+            Assert.Contains("ErrorUI/LeftRetryButton]", printed);
             s.Player.Server.Start(s.Player.Server.Port, data);
             s.Tap("ErrorUI/LeftRetryButton");
             Assert.True(Shown(s, "home_page"));
@@ -174,6 +186,7 @@ public class StartTests
             s.Tap("LoginButton");
             foreach (string text in new[] { "Welcome back, Alto!", "Alto", "Rank:[FFD426]12[-]", ":[FFD426]18[-]/30", "2 new quests" })
                 Assert.Contains("\"" + text + "\"", s.Screen);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.clip.name == "bgm_home");
             Assert.Contains("BannerGrid/Banner_Button_1]", s.Screen);
             Assert.Contains("BannerGrid/Banner_Button_2]", s.Screen);
             Assert.Equal(2, Singleton<DataBase>.Instance.GetModel<FieldSummaryModel[]>().Length);
@@ -181,6 +194,19 @@ public class StartTests
             s.Tap("home_page/GoQuestButton");
             Assert.True(Shown(s, "area_page"));
             Assert.False(Shown(s, "home_page"));
+        }
+    }
+
+    [Fact]
+    public void FrenchDeviceShowsHomeInFrench()
+    {
+        using (var s = new PlayerSession(language: SystemLanguage.French))
+        {
+            s.Tap("LoginButton");
+            Assert.Contains("\"Actualités\"  (main_scene/home_page/LabelInfo)", s.Screen);
+            Assert.Contains("\"2 nouvelles quêtes\"", s.Screen);
+            Assert.Contains("\"Welcome back, Alto!\"", s.Screen);
+            Assert.Contains("/assets/dictionary/fr.json", s.Requests());
         }
     }
 

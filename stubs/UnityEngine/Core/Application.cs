@@ -14,7 +14,11 @@ namespace UnityEngine
         /// <summary>Loads the level at the end of the frame: the scene's objects not kept by DontDestroyOnLoad are destroyed, then Host.LevelLoaded runs.</summary>
         public static void LoadLevel(string name) => Engine.s_pendingLevel = name;
 
-        public static void OpenURL(string url) => Host.LastOpenedUrl = url;
+        public static void OpenURL(string url)
+        {
+            Host.LastOpenedUrl = url;
+            Host.RaiseUrlOpened(url);
+        }
 
         public static void Quit() => PlayerPrefs.Save();
     }

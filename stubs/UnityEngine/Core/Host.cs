@@ -14,6 +14,9 @@ namespace UnityEngine
         /// <summary>Where Debug writes (null: nowhere).</summary>
         public static TextWriter LogWriter { get; set; } = Console.Error;
         public static string LastOpenedUrl { get; internal set; }
+        /// <summary>Raised by Application.OpenURL with the address the device would open.</summary>
+        public static event Action<string> UrlOpened;
+        internal static void RaiseUrlOpened(string url) => UrlOpened?.Invoke(url);
 
         /// <summary>Raised by Application.LoadLevel at the end of the frame, after the old scene is destroyed and loadedLevelName set.</summary>
         public static event Action<string> LevelLoaded;

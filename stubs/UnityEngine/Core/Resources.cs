@@ -284,9 +284,8 @@ namespace UnityEngine
             if (IsList(type)) return Activator.CreateInstance(type);
             if (typeof(Object).IsAssignableFrom(type))
             {
-                if (hidden || depth >= MaxBlankDepth) return null;
-                if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) return Engine.Blank(type, name);
-                if (type.IsAbstract) return null;
+                // An unset asset field (a ScriptableObject, a texture, a clip) stays null, as in Unity.
+                if (hidden || depth >= MaxBlankDepth || type.IsAbstract || (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))) return null;
                 var child = new GameObject(name);
                 child.transform.SetParent(owner.transform, false);
                 queue.Enqueue((child, depth + 1));

@@ -14,6 +14,8 @@ public static class AssetbundleListModel
 
 	private static readonly Dictionary<string, AssetbundleModel> bundles = new Dictionary<string, AssetbundleModel>();
 	private static readonly Dictionary<string, Reservation> reservations = new Dictionary<string, Reservation>();
+	// Sound bundles stay loaded from page to page: the pages play the BGM and sounds fetched before login.
+	private static readonly HashSet<string> soundCategories = new HashSet<string> { "bgm", "se", "story_se", "story_voice" };
 	// The reservations not fetched yet; ConnectionTaskManager fetches them.
 	internal static readonly DownloadQueue queue = new DownloadQueue(loaded);
 
@@ -65,12 +67,12 @@ public static class AssetbundleListModel
 		return asset != null ? asset : Resources.Load<T>(name);
 	}
 
-	// Unloads every bundle but the protected ones.
+	// Unloads every bundle but the protected ones and the sounds.
 	public static void UnloadAllAssetbundle(bool unloadAllLoadedObjects)
 	{
 		foreach (AssetbundleModel model in new List<AssetbundleModel>(bundles.Values))
 		{
-			if (model.IsProtected) continue;
+			if (model.IsProtected || soundCategories.Contains(model.Category)) continue;
 			if (model.Assetbundle != null) model.Assetbundle.Unload(unloadAllLoadedObjects);
 			bundles.Remove(key(model.Category, model.Name));
 		}

@@ -174,6 +174,8 @@ public class PageLoader : Singleton<PageLoader>
 				{
 					leave(openPages[i]);
 				}
+				// shown again as a fresh load: its OnDisable and OnEnable run
+				pages[page].SetActive(false);
 			}
 			break;
 		}
