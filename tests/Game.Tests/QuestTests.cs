@@ -142,7 +142,10 @@ public class QuestTests
             Assert.Contains("\"Alto\"  (main_scene/conversation_page/LabelTitle)", session.Screen);
             Assert.Contains("\"Too quiet. Stay close.\"", session.Screen);
 
-            session.Tap("SkipButton");
+            session.Tap("FrameButton");
+            session.Wait(2);
+            session.Tap("FrameButton");
+            session.Wait(2);
             Assert.Contains("page main_scene/menu_story_page", session.Screen);
             Assert.Contains("/quest/getQuestSerif", session.Requests());
         }
