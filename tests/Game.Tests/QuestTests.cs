@@ -84,13 +84,13 @@ public class QuestTests
             session.Tap("City_2");
             session.Tap("1_MainStoryBase(Clone)");
             session.Wait(2);
-            session.Tap("SubQuestBase(Clone)1");
+            session.Tap("SubQuestBase(Clone)0");
             Assert.Contains("page main_scene/friend_select_page", session.Screen);
             Assert.Contains("\"Mira\"", session.Screen);
             Assert.Contains("\"Kai\"", session.Screen);
             BattleSelectedModel selected = BattleSelectedModel.Get();
             Assert.Equal(10203, selected.questId);
-            Assert.Equal(2, selected.questStepId);
+            Assert.Equal(1, selected.questStepId);
             Assert.Contains("/battle/search_partners", session.Requests());
         }
     }
@@ -104,15 +104,17 @@ public class QuestTests
             session.Tap("City_2");
             session.Tap("1_MainStoryBase(Clone)");
             session.Wait(2);
-            session.Tap("SubQuestBase(Clone)1");
+            session.Tap("SubQuestBase(Clone)0");
             session.Tap("FriendSelectBase(Clone)");
             Assert.Contains("page main_scene/party_select_page", session.Screen);
             Assert.Contains("\"Sera's Wall\"", session.Screen);
 
             session.Wait(2);
             session.Tap("PartySelectPageController/StartButton");
-            Assert.Contains("page main_scene/conversation_page", session.Screen);
+            Assert.Contains("\"Chapter 2\"  (main_scene/conversation_page/StoryPanel/Chapter)", session.Screen);
+            session.Wait(4);
             Assert.Contains("\"Wolves ahead. Get ready, Alto!\"", session.Screen);
+            Assert.DoesNotContain("\"Chapter 2\"", session.Screen);
             Assert.Equal(1, BattleSelectedModel.Get().partyDataId);
 
             session.Tap("SkipButton");
