@@ -48,6 +48,8 @@ public class QuestTests
             session.Tap("FriendSelectPageController/ReturnButton");
             session.Tap("Mass_2");
             Assert.Contains("[main_scene/area_page/area_mass_popup(Clone)/EventPopup/OKButton]", session.Screen);
+            Assert.Contains("\"Summon Stone\"  (main_scene/area_page/area_mass_popup(Clone)/EventPopup/RewardName)", session.Screen);
+            Assert.Contains("\"x3\"  (main_scene/area_page/area_mass_popup(Clone)/EventPopup/RewardCount)", session.Screen);
             Assert.Contains("/mass/get_mass_reward", session.Requests());
         }
     }

@@ -5,4 +5,6 @@ using UnityEngine;
 public class MassRewardModel : ScriptableObject
 {
     public int massId;
+    public string name;
+    public int quantity;
 }

@@ -12,6 +12,8 @@ public class MassPopupController : UIControllerBase
     public GameObject noButton;
 
     public GameObject eventPopup;
+    public UILabel RewardNameLabel;
+    public UILabel RewardCountLabel;
     public GameObject okButton;
     public GameObject toPresentBoxButton;
 
@@ -60,6 +62,8 @@ public class MassPopupController : UIControllerBase
 
     public void ShowEventPopup(MassRewardModel model)
     {
+        RewardNameLabel.text = model.name;
+        RewardCountLabel.text = "x" + model.quantity;
         eventPopup.SetActive(true);
     }
 
