@@ -26,6 +26,8 @@ public class QuestTests
             session.Tap("City_1");
             Assert.Contains("page main_scene/quest_selection_page", session.Screen);
             Assert.Contains("\"Green Plains\"", session.Screen);
+            Assert.Contains("\"Old Bridge\"", session.Screen);
+            Assert.DoesNotContain("\"Into the Woods\"", session.Screen);
             Assert.Equal(1, Singleton<DataBase>.Instance.GetModel<BattleSelectedModel>().areaId);
             Assert.Contains("/quest/quest", session.Requests());
         }
@@ -94,6 +96,9 @@ public class QuestTests
             Assert.Equal(10203, selected.questId);
             Assert.Equal(1, selected.questStepId);
             Assert.Contains("/battle/search_partners", session.Requests());
+
+            session.Tap("FriendSelectBase(Clone)#2");
+            Assert.Contains("\"[8CCE15]Lina[-]\"  (main_scene/party_select_page/PartySelectPageController/Panel/Grid/Party2/Units/Unit_Sprite_BG_5/Status/Name)", session.Screen);
         }
     }
 
