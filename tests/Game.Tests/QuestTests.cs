@@ -26,6 +26,8 @@ public class QuestTests
             session.Tap("City_1");
             Assert.Contains("page main_scene/quest_selection_page", session.Screen);
             Assert.Contains("\"Green Plains\"", session.Screen);
+            Assert.Contains("\"Old Bridge\"", session.Screen);
+            Assert.DoesNotContain("\"Into the Woods\"", session.Screen);
             Assert.Equal(1, Singleton<DataBase>.Instance.GetModel<BattleSelectedModel>().areaId);
             Assert.Contains("/quest/quest", session.Requests());
         }
@@ -48,6 +50,8 @@ public class QuestTests
             session.Tap("FriendSelectPageController/ReturnButton");
             session.Tap("Mass_2");
             Assert.Contains("[main_scene/area_page/area_mass_popup(Clone)/EventPopup/OKButton]", session.Screen);
+            Assert.Contains("\"Summon Stone\"  (main_scene/area_page/area_mass_popup(Clone)/EventPopup/RewardName)", session.Screen);
+            Assert.Contains("\"x3\"  (main_scene/area_page/area_mass_popup(Clone)/EventPopup/RewardCount)", session.Screen);
             Assert.Contains("/mass/get_mass_reward", session.Requests());
         }
     }
@@ -84,14 +88,17 @@ public class QuestTests
             session.Tap("City_2");
             session.Tap("1_MainStoryBase(Clone)");
             session.Wait(2);
-            session.Tap("SubQuestBase(Clone)1");
+            session.Tap("SubQuestBase(Clone)0");
             Assert.Contains("page main_scene/friend_select_page", session.Screen);
             Assert.Contains("\"Mira\"", session.Screen);
             Assert.Contains("\"Kai\"", session.Screen);
             BattleSelectedModel selected = BattleSelectedModel.Get();
             Assert.Equal(10203, selected.questId);
-            Assert.Equal(2, selected.questStepId);
+            Assert.Equal(1, selected.questStepId);
             Assert.Contains("/battle/search_partners", session.Requests());
+
+            session.Tap("FriendSelectBase(Clone)#2");
+            Assert.Contains("\"[8CCE15]Lina[-]\"  (main_scene/party_select_page/PartySelectPageController/Panel/Grid/Party2/Units/Unit_Sprite_BG_5/Status/Name)", session.Screen);
         }
     }
 
@@ -104,15 +111,17 @@ public class QuestTests
             session.Tap("City_2");
             session.Tap("1_MainStoryBase(Clone)");
             session.Wait(2);
-            session.Tap("SubQuestBase(Clone)1");
+            session.Tap("SubQuestBase(Clone)0");
             session.Tap("FriendSelectBase(Clone)");
             Assert.Contains("page main_scene/party_select_page", session.Screen);
             Assert.Contains("\"Sera's Wall\"", session.Screen);
 
             session.Wait(2);
             session.Tap("PartySelectPageController/StartButton");
-            Assert.Contains("page main_scene/conversation_page", session.Screen);
+            Assert.Contains("\"Chapter 2\"  (main_scene/conversation_page/StoryPanel/Chapter)", session.Screen);
+            session.Wait(4);
             Assert.Contains("\"Wolves ahead. Get ready, Alto!\"", session.Screen);
+            Assert.DoesNotContain("\"Chapter 2\"", session.Screen);
             Assert.Equal(1, BattleSelectedModel.Get().partyDataId);
 
             session.Tap("SkipButton");
@@ -142,7 +151,10 @@ public class QuestTests
             Assert.Contains("\"Alto\"  (main_scene/conversation_page/LabelTitle)", session.Screen);
             Assert.Contains("\"Too quiet. Stay close.\"", session.Screen);
 
-            session.Tap("SkipButton");
+            session.Tap("FrameButton");
+            session.Wait(2);
+            session.Tap("FrameButton");
+            session.Wait(2);
             Assert.Contains("page main_scene/menu_story_page", session.Screen);
             Assert.Contains("/quest/getQuestSerif", session.Requests());
         }
