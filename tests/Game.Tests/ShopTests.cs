@@ -34,7 +34,7 @@ public class ShopTests
             Assert.StartsWith("id=11&num=1", session.LastQuery("/summon/execSummon"));
             Assert.Equal("Cain the Mage", Singleton<DataBase>.Instance.GetModel<SummonResultModel>().summonResultUnitList[0].name);
 
-            session.Tap("summon_effect_page/Button");
+            session.Wait(3.5f);
             Assert.Contains("page main_scene/unit_detail_page", session.Screen);
             Assert.Equal(1031, Singleton<DataBase>.Instance.GetModel<UnitSelectedModel>().unitMstModel.unitMstId);
         }
@@ -90,6 +90,13 @@ public class ShopTests
             session.Wait(1);
             Assert.EndsWith("/summon/event/?id=9", WebviewLoader.Url);
             Assert.Contains("\"All-world summon (5 stones)\"  (net_ui/WebviewUI/Link1)", session.Screen);
+
+            // its summon comes with the premium effect, then reveals the unit
+            session.Tap("Link1");
+            session.Tap("PopupOKButton");
+            Assert.True(Singleton<DataBase>.Instance.GetModel<SummonResultModel>().premiumEffect);
+            session.Wait(5);
+            Assert.Contains("page main_scene/unit_detail_page", session.Screen);
         }
     }
 
