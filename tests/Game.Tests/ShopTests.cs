@@ -158,6 +158,29 @@ public class ShopTests
     }
 
     [Fact]
+    public void AClosedShopWithFullBoxesShowsItsNoticeAndGreysTheBoxButtons()
+    {
+        string data = PlayerSession.DataWith(("shop.json", PlayerSession.DefaultDataText("shop.json")
+            .Replace("\"shopEnable\":true,\"message\":\"\"", "\"shopEnable\":false,\"message\":\"The shop is closed.\"")
+            .Replace("\"maxUnit\":100", "\"maxUnit\":200").Replace("\"maxMateria\":100", "\"maxMateria\":200")));
+        try
+        {
+            using (var session = Start(data, "FooterShop"))
+            {
+                session.Wait(1.5f);
+                Assert.Contains("\"The shop is closed.\"  (main_scene/shop_top_page/Popup_Panel/Warning_Closed_Bata/Sprite_Popup_Frame/Sprite_Popup_bg/Label_Unit)", session.Screen);
+                Assert.Contains("\"5 Summon stones\"", session.Screen);
+                Assert.DoesNotContain("BuyUnitButton]", session.Screen);
+                Assert.Equal("btn_materia_add_off", GameObject.Find("BuyMateriaSlotButton/Background").GetComponent<UISprite>().spriteName);
+            }
+        }
+        finally
+        {
+            Directory.Delete(data, true);
+        }
+    }
+
+    [Fact]
     public void AnItemDearerThanTheGoldOnHandCannotBeBought()
     {
         using (var session = Start(null, "FooterShop"))
