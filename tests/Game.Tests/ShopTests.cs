@@ -154,6 +154,7 @@ public class ShopTests
             session.Tap("EneryYesButton");
             Assert.Contains("/shop/recovery_stamina", session.Requests());
             Assert.Equal(30, Singleton<DataBase>.Instance.GetModel<UserDataModel>().stamina);
+            Assert.Contains("\"Your AP is full again.\"  (main_scene/shop_top_page/EnergyWindow/EneryAfterLabel)", session.Screen);
         }
     }
 
