@@ -9,6 +9,7 @@ public class GrowthTests
         using (var s = UnitPlay.Start())
         {
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitEnhancement");
+            Assert.True(UnitPlay.Enabled(s, "enhancement_base_card_selection_page/SortButton"));
             s.TapItem("Slime");
             s.Tap("enhancement_page/PlusButton");
             s.Tap("enhancement_page/PlusButton");

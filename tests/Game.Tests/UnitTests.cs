@@ -83,6 +83,7 @@ public class UnitTests
         using (var s = UnitPlay.Start())
         {
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitSale");
+            Assert.True(UnitPlay.Enabled(s, "unit_sale_page/SortButton"));
             Assert.False(UnitPlay.Enabled(s, "unit_sale_page/SaleButton"));
             Assert.Contains("\"In a party: cannot be sold\"", s.Screen);
             s.TapItem("Slime");
