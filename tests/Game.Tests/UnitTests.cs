@@ -164,6 +164,7 @@ public class UnitTests
             Assert.Contains("page main_scene/party_card_selection_page", s.Screen);
             Assert.Contains("\"Already in the party\"", s.Screen);
             s.TapItem("Lina");
+            Assert.Equal("[8CCE15]Lina[-]", UnitPlay.Label(s, "Party_1/Units/Unit_3/Unit_Sprite_BG/Sprite_Status_Bg/Name"));
             Assert.Equal("210", UnitPlay.Label(s, "Party_1/Units/Unit_3/Unit_Sprite_BG/Sprite_Status_Bg/ATKNum"));
             Assert.Equal("21/60", UnitPlay.Label(s, "joint_party_edit_page/CostLabel"));
         }

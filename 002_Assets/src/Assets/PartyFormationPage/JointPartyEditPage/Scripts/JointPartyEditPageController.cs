@@ -555,6 +555,7 @@ public class JointPartyEditPageController : UIControllerBase {
 				//update mst data
 				controller.model.unitUniqueId = DepartyEditRuntimeModel.UnitModel.unitMst.unitUniqueId;
 				controller.model.name = DepartyEditRuntimeModel.UnitModel.name;
+				controller.model.shortName = DepartyEditRuntimeModel.UnitModel.unitMst.shortName;
 				controller.model.assetName = DepartyEditRuntimeModel.UnitModel.unitMst.assetName;
 				controller.model.img = DepartyEditRuntimeModel.UnitModel.unitMst.img;
 				controller.model.attribute = DepartyEditRuntimeModel.UnitModel.unitMst.attribute;
