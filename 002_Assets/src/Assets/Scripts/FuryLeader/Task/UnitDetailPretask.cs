@@ -28,7 +28,7 @@ public class UnitDetailPretask : ConnectionTask
 		this.fromSummon = fromSummon;
 	}
 
-	// 図鑑から(ページは進化前の姿から表示する)
+	// 図鑑と会話から(呼び出し元は常に 0 を渡し、ページは OnEnable で必ず進化前の姿から表示するので evolutionStep は使わない)
 	public UnitDetailPretask(int evolutionStep)
 	{
 		fromBook = true;
