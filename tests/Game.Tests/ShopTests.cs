@@ -34,7 +34,7 @@ public class ShopTests
             Assert.StartsWith("id=11&num=1", session.LastQuery("/summon/execSummon"));
             Assert.Equal("Cain the Mage", Singleton<DataBase>.Instance.GetModel<SummonResultModel>().summonResultUnitList[0].name);
 
-            session.Tap("summon_effect_page/Button");
+            session.Wait(3.5f);
             Assert.Contains("page main_scene/unit_detail_page", session.Screen);
             Assert.Equal(1031, Singleton<DataBase>.Instance.GetModel<UnitSelectedModel>().unitMstModel.unitMstId);
         }
@@ -90,6 +90,13 @@ public class ShopTests
             session.Wait(1);
             Assert.EndsWith("/summon/event/?id=9", WebviewLoader.Url);
             Assert.Contains("\"All-world summon (5 stones)\"  (net_ui/WebviewUI/Link1)", session.Screen);
+
+            // its summon comes with the premium effect, then reveals the unit
+            session.Tap("Link1");
+            session.Tap("PopupOKButton");
+            Assert.True(Singleton<DataBase>.Instance.GetModel<SummonResultModel>().premiumEffect);
+            session.Wait(5);
+            Assert.Contains("page main_scene/unit_detail_page", session.Screen);
         }
     }
 
@@ -147,6 +154,30 @@ public class ShopTests
             session.Tap("EneryYesButton");
             Assert.Contains("/shop/recovery_stamina", session.Requests());
             Assert.Equal(30, Singleton<DataBase>.Instance.GetModel<UserDataModel>().stamina);
+            Assert.Contains("\"Your AP is full again.\"  (main_scene/shop_top_page/EnergyWindow/EneryAfterLabel)", session.Screen);
+        }
+    }
+
+    [Fact]
+    public void AClosedShopWithFullBoxesShowsItsNoticeAndGreysTheBoxButtons()
+    {
+        string data = PlayerSession.DataWith(("shop.json", PlayerSession.DefaultDataText("shop.json")
+            .Replace("\"shopEnable\":true,\"message\":\"\"", "\"shopEnable\":false,\"message\":\"The shop is closed.\"")
+            .Replace("\"maxUnit\":100", "\"maxUnit\":200").Replace("\"maxMateria\":100", "\"maxMateria\":200")));
+        try
+        {
+            using (var session = Start(data, "FooterShop"))
+            {
+                session.Wait(1.5f);
+                Assert.Contains("\"The shop is closed.\"  (main_scene/shop_top_page/Popup_Panel/Warning_Closed_Bata/Sprite_Popup_Frame/Sprite_Popup_bg/Label_Unit)", session.Screen);
+                Assert.Contains("\"5 Summon stones\"", session.Screen);
+                Assert.DoesNotContain("BuyUnitButton]", session.Screen);
+                Assert.Equal("btn_materia_add_off", GameObject.Find("BuyMateriaSlotButton/Background").GetComponent<UISprite>().spriteName);
+            }
+        }
+        finally
+        {
+            Directory.Delete(data, true);
         }
     }
 
