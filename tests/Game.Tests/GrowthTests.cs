@@ -135,6 +135,7 @@ public class GrowthTests
             Assert.Equal("materia_data_id=20001", s.LastQuery("/materia/power_up"));
             s.Wait(5);
             Assert.Equal("[ff3333]Lv4 [-]Power Stone", UnitPlay.Label(s, "materia_enhancement_page/LabelMateria"));
+            Assert.Equal("Next: +2 to the effect", UnitPlay.Label(s, "materia_enhancement_page/LabelNextPoint"));
             Assert.Equal("Not enough gold (needs 30)", UnitPlay.Label(s, "materia_enhancement_page/GoldLabel"));
             Assert.False(UnitPlay.Enabled(s, "materia_enhancement_page/EnhanceButton"));
         }

@@ -110,6 +110,14 @@ public class QuestTests
             Assert.Contains("\"Sera's Wall\"", session.Screen);
 
             session.Wait(2);
+            UserDataModel user = Singleton<DataBase>.Instance.GetModel<UserDataModel>();
+            int deckCost = user.deckCost;
+            user.deckCost = 1;
+            session.Tap("PartySelectPageController/StartButton");
+            Assert.Contains("\"Cost over\"  (main_scene/party_select_page/PartySelectPageController/WarningWindow/Title)", session.Screen);
+            Assert.Contains("\"The party cost is over the limit.", session.Screen);
+            user.deckCost = deckCost;
+            session.Tap("WarningWindow/ReturnButton");
             session.Tap("PartySelectPageController/StartButton");
             Assert.Contains("page main_scene/conversation_page", session.Screen);
             Assert.Contains("\"Wolves ahead. Get ready, Alto!\"", session.Screen);

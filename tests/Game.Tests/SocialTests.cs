@@ -253,6 +253,7 @@ public class SocialTests
             session.Tap("FooterOther");
             session.Tap("OtherCredit");
             Assert.Contains("\"Arlo Penfield\"", session.Screen);
+            Assert.Contains("\"Easy Save (Elixis)\"", session.Screen);
         }
     }
 }

@@ -71,6 +71,7 @@ public class UnitTests
             Assert.Equal("Rudo Strike", UnitPlay.Label(s, "unit_detail_page/LabelSuperSkillName"));
             Assert.Equal("Empty slot", UnitPlay.Label(s, "unit_detail_page/MaterialInfo1/Detail"));
             Assert.Contains("\"Rudo's Oath\"", s.Screen);
+            Assert.Contains("Clear quest 10203 to unlock", UnitPlay.Label(s, "unit_detail_page/LabelFlavor"));
             s.Tap("unit_detail_page/EnhanceButton");
             Assert.Contains("page main_scene/enhancement_page", s.Screen);
             Assert.Equal("15/50", UnitPlay.Label(s, "enhancement_page/LabelLv"));
