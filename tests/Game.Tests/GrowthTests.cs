@@ -97,6 +97,7 @@ public class GrowthTests
             s.Tap("home_page/MateriaButton");
             s.Tap("material_page/SaleButton");
             Assert.Contains("\"Equipped\"", s.Screen);
+            Assert.Equal("Sell", UnitPlay.Label(s, "materia_sale_page/SaleButton/Label"));
             Assert.False(UnitPlay.Enabled(s, "materia_sale_page/SaleButton"));
             s.TapItem("Lv3/16");
             s.Tap("materia_sale_page/SaleButton");
@@ -131,6 +132,7 @@ public class GrowthTests
             s.Tap("home_page/MateriaButton");
             s.TapItem("Lv3/16");
             Assert.Equal("[00ff00] 20 gold", UnitPlay.Label(s, "materia_enhancement_page/GoldLabel"));
+            Assert.Contains("\"Spend gold to raise the materia's level.\"", s.Screen);
             s.Tap("materia_enhancement_page/EnhanceButton");
             Assert.Equal("materia_data_id=20001", s.LastQuery("/materia/power_up"));
             s.Wait(5);

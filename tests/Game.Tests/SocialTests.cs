@@ -198,7 +198,11 @@ public class SocialTests
             session.Tap("serial_form_page/SearchButton");
             session.Wait(1.5f);
             Assert.Contains("\"Launch campaign\"  (main_scene/menu_serial_code_page/SerialFormPullDown/Label)", session.Screen);
+            session.Tap("SubmitSerialCodeButton");
+            Assert.Contains("\"Cannot send\"", session.Screen);
+            Assert.DoesNotContain("/serial_code/input_serial_code", session.Requests());
 
+            session.Tap("CenterReturnButton");
             Type(session, "SerialCodeInput", "ABCD-1234");
             session.Tap("SubmitSerialCodeButton");
             string body = session.LastBody("/serial_code/input_serial_code");

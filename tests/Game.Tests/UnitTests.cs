@@ -85,6 +85,7 @@ public class UnitTests
         {
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitSale");
             Assert.False(UnitPlay.Enabled(s, "unit_sale_page/SaleButton"));
+            Assert.Equal("Sell", UnitPlay.Label(s, "unit_sale_page/SaleButton/Label"));
             Assert.Contains("\"In a party: cannot be sold\"", s.Screen);
             s.TapItem("Slime");
             Assert.Equal("100", UnitPlay.Label(s, "unit_sale_page/LabelGold"));
