@@ -110,6 +110,11 @@ public class SocialTests
             Assert.DoesNotContain("\"Summon once\"  (main_scene/mission_top_page/Daily", session.Screen);
 
             session.Tap("Popup/OkButton");
+            session.Tap("Left/NormalButton");
+            session.Tap("Normal/Panel/Grid/MissionBase(Clone)#3");
+            Assert.Contains("\"Your mission level is 2: this mission is not open yet. Reward: Summon stone x10\"", session.Screen);
+
+            session.Tap("Popup/OkButton");
             session.Tap("ReceiveHistoryButton");
             Assert.Contains("page main_scene/mission_history_page", session.Screen);
             Assert.Contains("/mission/history", session.Requests());
@@ -190,7 +195,7 @@ public class SocialTests
         using (var session = Other("OtherSerial"))
         {
             session.Tap("SubmitSerialCodeButton");
-            Assert.Contains("\"Choose a campaign and enter a code.\"", session.Screen);
+            Assert.Contains("\"Something is missing. Check your entry and try again.\"", session.Screen);
             Assert.DoesNotContain("/serial_code/input_serial_code", session.Requests());
 
             session.Tap("CenterReturnButton");
@@ -224,6 +229,7 @@ public class SocialTests
             session.Tap("CenterOKButton");
             session.Tap("ReceiveButton");
             Assert.Contains("\"Entry error\"", session.Screen);
+            Assert.Contains("\"Something is missing. Check your entry and try again.\"", session.Screen);
 
             session.Tap("CenterOKButton");
             Type(session, "ReceiveInput", "5550002");
