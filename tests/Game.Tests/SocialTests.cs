@@ -121,6 +121,11 @@ public class SocialTests
             Assert.DoesNotContain("\"Summon once\"  (main_scene/mission_top_page/Daily", session.Screen);
 
             session.Tap("Popup/OkButton");
+            session.Tap("Left/NormalButton");
+            session.Tap("Normal/Panel/Grid/MissionBase(Clone)#3");
+            Assert.Contains("\"Your mission level is 2: this mission is not open yet. Reward: Summon stone x10\"", session.Screen);
+
+            session.Tap("Popup/OkButton");
             session.Tap("ReceiveHistoryButton");
             Assert.Contains("page main_scene/mission_history_page", session.Screen);
             Assert.Contains("/mission/history", session.Requests());
@@ -201,7 +206,7 @@ public class SocialTests
         using (var session = Other("OtherSerial"))
         {
             session.Tap("SubmitSerialCodeButton");
-            Assert.Contains("\"Choose a campaign and enter a code.\"", session.Screen);
+            Assert.Contains("\"Something is missing. Check your entry and try again.\"", session.Screen);
             Assert.DoesNotContain("/serial_code/input_serial_code", session.Requests());
 
             session.Tap("CenterReturnButton");
@@ -209,7 +214,11 @@ public class SocialTests
             session.Tap("serial_form_page/SearchButton");
             session.Wait(1.5f);
             Assert.Contains("\"Launch campaign\"  (main_scene/menu_serial_code_page/SerialFormPullDown/Label)", session.Screen);
+            session.Tap("SubmitSerialCodeButton");
+            Assert.Contains("\"Cannot send\"", session.Screen);
+            Assert.DoesNotContain("/serial_code/input_serial_code", session.Requests());
 
+            session.Tap("CenterReturnButton");
             Type(session, "SerialCodeInput", "ABCD-1234");
             session.Tap("SubmitSerialCodeButton");
             string body = session.LastBody("/serial_code/input_serial_code");
@@ -231,6 +240,7 @@ public class SocialTests
             session.Tap("CenterOKButton");
             session.Tap("ReceiveButton");
             Assert.Contains("\"Entry error\"", session.Screen);
+            Assert.Contains("\"Something is missing. Check your entry and try again.\"", session.Screen);
 
             session.Tap("CenterOKButton");
             Type(session, "ReceiveInput", "5550002");
@@ -264,6 +274,7 @@ public class SocialTests
             session.Tap("FooterOther");
             session.Tap("OtherCredit");
             Assert.Contains("\"Arlo Penfield\"", session.Screen);
+            Assert.Contains("\"Easy Save (Elixis)\"", session.Screen);
         }
     }
 }

@@ -71,6 +71,7 @@ public class UnitTests
             Assert.Equal("Rudo Strike", UnitPlay.Label(s, "unit_detail_page/LabelSuperSkillName"));
             Assert.Equal("Empty slot", UnitPlay.Label(s, "unit_detail_page/MaterialInfo1/Detail"));
             Assert.Contains("\"Rudo's Oath\"", s.Screen);
+            Assert.Contains("Clear quest 10203 to unlock", UnitPlay.Label(s, "unit_detail_page/LabelFlavor"));
             s.Tap("unit_detail_page/EnhanceButton");
             Assert.Contains("page main_scene/enhancement_page", s.Screen);
             Assert.Equal("15/50", UnitPlay.Label(s, "enhancement_page/LabelLv"));
@@ -85,6 +86,7 @@ public class UnitTests
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitSale");
             Assert.True(UnitPlay.Enabled(s, "unit_sale_page/SortButton"));
             Assert.False(UnitPlay.Enabled(s, "unit_sale_page/SaleButton"));
+            Assert.Equal("Sell", UnitPlay.Label(s, "unit_sale_page/SaleButton/Label"));
             Assert.Contains("\"In a party: cannot be sold\"", s.Screen);
             s.TapItem("Slime");
             Assert.Equal("100", UnitPlay.Label(s, "unit_sale_page/LabelGold"));
