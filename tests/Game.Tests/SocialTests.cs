@@ -75,6 +75,12 @@ public class SocialTests
             Assert.DoesNotContain("/friend/search_users", session.Requests());
 
             session.Tap("ErrorPopupBackBtn");
+            UnitPlay.Drag(session, "CategoryPanel/Grid/categ_0", 100); // one row down: leader element
+            UnitPlay.Drag(session, "ValuePanel/Grid/ValueBase(Clone)", 100); // Water
+            session.Tap("ConditionSearchResultButton");
+            Assert.Equal("category=attribute&value=2", session.LastQuery("/friend/search_users"));
+
+            session.Tap("FriendSearchButton");
             Type(session, "KeywordInput", "100007");
             session.Tap("KeywordSearchResultButton");
             Assert.Contains("page main_scene/friend_search_result_page", session.Screen);
@@ -195,14 +201,16 @@ public class SocialTests
 
             session.Tap("CenterReturnButton");
             session.Tap("SerialFormPullDown");
+            session.Player.Drag("serial_form_page/SortGroup/Grid/a0", -200, 0); // the second campaign
             session.Tap("serial_form_page/SearchButton");
             session.Wait(1.5f);
-            Assert.Contains("\"Launch campaign\"  (main_scene/menu_serial_code_page/SerialFormPullDown/Label)", session.Screen);
+            Assert.Contains("\"Magazine code\"  (main_scene/menu_serial_code_page/SerialFormPullDown/Label)", session.Screen);
 
             Type(session, "SerialCodeInput", "ABCD-1234");
             session.Tap("SubmitSerialCodeButton");
             string body = session.LastBody("/serial_code/input_serial_code");
             Assert.Contains("ABCD-1234", body);
+            Assert.Contains("\"eventId\":2", body);
             Assert.Contains("\"The reward was sent to your gift box.\"", session.Screen);
         }
     }
