@@ -56,7 +56,16 @@ public class SocialTests
             session.Tap("FriendNoticeButton");
             Assert.Contains("page main_scene/friend_notice_page", session.Screen);
             Assert.Contains("\"Yuki\"", session.Screen);
+            Assert.DoesNotContain("RemoveApplyButton", session.Screen);
 
+            session.Tap("ApplyingTabButton");
+            Assert.Contains("\"Hana\"", session.Screen);
+            Assert.DoesNotContain("FriendAdmitButton", session.Screen);
+            Assert.DoesNotContain("FriendRefuseButton", session.Screen);
+            session.Tap("RemoveApplyButton");
+            Assert.Equal("friend_uid=100006", session.LastQuery("/friend/cancel_apply_friend"));
+
+            session.Tap("ApplyTabButton");
             session.Tap("FriendAdmitButton");
             Assert.Equal("friend_uid=100005", session.LastQuery("/friend/admit_friend"));
             Assert.DoesNotContain("\"Yuki\"", session.Screen);
