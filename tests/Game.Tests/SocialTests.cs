@@ -69,6 +69,7 @@ public class SocialTests
             session.Tap("FriendAdmitButton");
             Assert.Equal("friend_uid=100005", session.LastQuery("/friend/admit_friend"));
             Assert.DoesNotContain("\"Yuki\"", session.Screen);
+            Assert.Contains("\"No friend requests.\"", session.Screen);
             Assert.Contains(Singleton<DataBase>.Instance.GetModel<FriendListModel>().friendList, f => f.userData.name == "Yuki");
         }
     }
@@ -84,10 +85,16 @@ public class SocialTests
             Assert.DoesNotContain("/friend/search_users", session.Requests());
 
             session.Tap("ErrorPopupBackBtn");
+            session.Tap("ConditionSearchResultButton"); // rank 1-10: nobody
+            Assert.Contains("\"No players found.\"", session.Screen);
+
+            session.Tap("FriendListButton");
+            session.Tap("FriendSearchButton");
             UnitPlay.Drag(session, "CategoryPanel/Grid/categ_0", 100); // one row down: leader element
             UnitPlay.Drag(session, "ValuePanel/Grid/ValueBase(Clone)", 100); // Water
             session.Tap("ConditionSearchResultButton");
             Assert.Equal("category=attribute&value=2", session.LastQuery("/friend/search_users"));
+            Assert.Contains("\"Taro\"", session.Screen);
 
             session.Tap("FriendSearchButton");
             Type(session, "KeywordInput", "100007");
