@@ -118,7 +118,7 @@ public class SocialTests
         {
             Assert.Contains("page main_scene/mission_top_page", session.Screen);
             Assert.Contains("\"Log in today\"", session.Screen);
-            Assert.Contains("\"2\"  (main_scene/mission_top_page/DailyButtonBubbleLabel)", session.Screen);
+            Assert.Contains("\"2\"  (main_scene/mission_top_page/Left/DailyButton/Bubble/Label)", session.Screen);
 
             session.Tap("GetButton");
             Assert.Equal("mission_id=101", session.LastQuery("/mission/receive_daily_reward"));
@@ -130,6 +130,7 @@ public class SocialTests
             Assert.Equal("", session.LastQuery("/mission/receive_daily_reward"));
             Assert.Contains("\"Rewards received\"", session.Screen);
             Assert.DoesNotContain("\"Summon once\"  (main_scene/mission_top_page/Daily", session.Screen);
+            Assert.DoesNotContain("DailyButton/Bubble", session.Screen);
 
             session.Tap("Popup/OkButton");
             session.Tap("ReceiveHistoryButton");
