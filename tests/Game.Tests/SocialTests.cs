@@ -238,6 +238,7 @@ public class SocialTests
         using (var session = Other("OtherInvite"))
         {
             Assert.Contains("\"Your invite ID: 5550001\"", session.Screen);
+            Assert.DoesNotContain("Review", session.Screen); // reviews are off
             session.Tap("InviteIdCopyButton");
             Assert.Contains("\"Your invite ID was copied.\"", session.Screen);
             Assert.Equal("5550001", NGUITools.clipboard);
