@@ -56,10 +56,20 @@ public class SocialTests
             session.Tap("FriendNoticeButton");
             Assert.Contains("page main_scene/friend_notice_page", session.Screen);
             Assert.Contains("\"Yuki\"", session.Screen);
+            Assert.DoesNotContain("RemoveApplyButton", session.Screen);
 
+            session.Tap("ApplyingTabButton");
+            Assert.Contains("\"Hana\"", session.Screen);
+            Assert.DoesNotContain("FriendAdmitButton", session.Screen);
+            Assert.DoesNotContain("FriendRefuseButton", session.Screen);
+            session.Tap("RemoveApplyButton");
+            Assert.Equal("friend_uid=100006", session.LastQuery("/friend/cancel_apply_friend"));
+
+            session.Tap("ApplyTabButton");
             session.Tap("FriendAdmitButton");
             Assert.Equal("friend_uid=100005", session.LastQuery("/friend/admit_friend"));
             Assert.DoesNotContain("\"Yuki\"", session.Screen);
+            Assert.Contains("\"No friend requests.\"", session.Screen);
             Assert.Contains(Singleton<DataBase>.Instance.GetModel<FriendListModel>().friendList, f => f.userData.name == "Yuki");
         }
     }
@@ -75,22 +85,24 @@ public class SocialTests
             Assert.DoesNotContain("/friend/search_users", session.Requests());
 
             session.Tap("ErrorPopupBackBtn");
+            session.Tap("ConditionSearchResultButton"); // rank 1-10: nobody
+            Assert.Contains("\"No players found.\"", session.Screen);
+
+            // a second search from the result page's own Search button shows its own results
+            session.Tap("friend_search_result_page/FriendSearchButton");
+            UnitPlay.Drag(session, "CategoryPanel/Grid/categ_0", 100); // one row down: leader element
+            UnitPlay.Drag(session, "ValuePanel/Grid/ValueBase(Clone)", 100); // Water
+            session.Tap("ConditionSearchResultButton");
+            Assert.Equal("category=attribute&value=2", session.LastQuery("/friend/search_users"));
+            Assert.Contains("\"Taro\"", session.Screen);
+            Assert.DoesNotContain("\"No players found.\"", session.Screen);
+
+            session.Tap("friend_search_result_page/FriendSearchButton");
             Type(session, "KeywordInput", "100007");
             session.Tap("KeywordSearchResultButton");
             Assert.Contains("page main_scene/friend_search_result_page", session.Screen);
             Assert.Equal("category=id_name&value=100007", session.LastQuery("/friend/search_users"));
             Assert.Contains("\"Taro\"", session.Screen);
-
-            // a second search from the result page shows its own results
-            session.Tap("friend_search_result_page/FriendSearchButton");
-            Type(session, "KeywordInput", "999999");
-            session.Tap("KeywordSearchResultButton");
-            Assert.Equal("category=id_name&value=999999", session.LastQuery("/friend/search_users"));
-            Assert.DoesNotContain("\"Taro\"", session.Screen);
-
-            session.Tap("friend_search_result_page/FriendSearchButton");
-            Type(session, "KeywordInput", "100007");
-            session.Tap("KeywordSearchResultButton");
 
             session.Tap("FriendRequestButton");
             session.Tap("ConfirmWindow/OptionPopup/OKButton");
@@ -107,7 +119,7 @@ public class SocialTests
         {
             Assert.Contains("page main_scene/mission_top_page", session.Screen);
             Assert.Contains("\"Log in today\"", session.Screen);
-            Assert.Contains("\"2\"  (main_scene/mission_top_page/DailyButtonBubbleLabel)", session.Screen);
+            Assert.Contains("\"2\"  (main_scene/mission_top_page/Left/DailyButton/Bubble/Label)", session.Screen);
 
             session.Tap("GetButton");
             Assert.Equal("mission_id=101", session.LastQuery("/mission/receive_daily_reward"));
@@ -119,6 +131,7 @@ public class SocialTests
             Assert.Equal("", session.LastQuery("/mission/receive_daily_reward"));
             Assert.Contains("\"Rewards received\"", session.Screen);
             Assert.DoesNotContain("\"Summon once\"  (main_scene/mission_top_page/Daily", session.Screen);
+            Assert.DoesNotContain("DailyButton/Bubble", session.Screen);
 
             session.Tap("Popup/OkButton");
             session.Tap("Left/NormalButton");
@@ -211,9 +224,10 @@ public class SocialTests
 
             session.Tap("CenterReturnButton");
             session.Tap("SerialFormPullDown");
+            session.Player.Drag("serial_form_page/SortGroup/Grid/a0", -200, 0); // the second campaign
             session.Tap("serial_form_page/SearchButton");
             session.Wait(1.5f);
-            Assert.Contains("\"Launch campaign\"  (main_scene/menu_serial_code_page/SerialFormPullDown/Label)", session.Screen);
+            Assert.Contains("\"Magazine code\"  (main_scene/menu_serial_code_page/SerialFormPullDown/Label)", session.Screen);
             session.Tap("SubmitSerialCodeButton");
             Assert.Contains("\"Cannot send\"", session.Screen);
             Assert.DoesNotContain("/serial_code/input_serial_code", session.Requests());
@@ -223,6 +237,7 @@ public class SocialTests
             session.Tap("SubmitSerialCodeButton");
             string body = session.LastBody("/serial_code/input_serial_code");
             Assert.Contains("ABCD-1234", body);
+            Assert.Contains("\"eventId\":2", body);
             Assert.Contains("\"The reward was sent to your gift box.\"", session.Screen);
         }
     }
@@ -233,6 +248,7 @@ public class SocialTests
         using (var session = Other("OtherInvite"))
         {
             Assert.Contains("\"Your invite ID: 5550001\"", session.Screen);
+            Assert.DoesNotContain("Review", session.Screen); // reviews are off
             session.Tap("InviteIdCopyButton");
             Assert.Contains("\"Your invite ID was copied.\"", session.Screen);
             Assert.Equal("5550001", NGUITools.clipboard);
