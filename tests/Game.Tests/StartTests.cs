@@ -67,10 +67,18 @@ public class StartTests
     }
 
     [Fact]
-    public void PendingBattleAsksToContinueAndDenyingGoesHome()
+    public void PendingBattleAsksToContinueAndContinuingGoesToTheBattleAndDenyingGoesHome()
     {
         string pending = "{\"header\": {\"status\": 0, \"errorMessage\": \"\"}, \"pendingBattle\": {\"pendingBattleId\": 7, \"finishTime\": \"21:00\", \"remainCount\": 2}}";
-        using (var s = new PlayerSession(PlayerSession.DataWith(("battle/inquire_pending_battle.json", pending))))
+        string data = PlayerSession.DataWith(("battle/inquire_pending_battle.json", pending));
+        using (var s = new PlayerSession(data))
+        {
+            s.Tap("LoginButton");
+            s.Tap("PendingBattlePopupWindow/YesButton");
+            Assert.Equal("pending_battle_id=7", s.LastQuery("/battle/can_start_pending_battle"));
+            Assert.Contains("page battle_scene/battle_page", s.Screen);
+        }
+        using (var s = new PlayerSession(data))
         {
             s.Tap("LoginButton");
             Assert.Contains("\"A battle was left unfinished (until 21:00, 2 left). Continue it?\"", s.Screen);
