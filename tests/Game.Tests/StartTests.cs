@@ -193,7 +193,7 @@ public class StartTests
     }
 
     [Fact]
-    public void LoginBonusShowsTheDaysStampAndOkClosesIt()
+    public void LoginBonusShowsTheDaysStampAndOkClosesItThenTheNewsOpen()
     {
         string bonus = "{\"header\": {\"status\": 0, \"errorMessage\": \"\"}, \"loginBonusResult\": {\"processed\": false, " +
             "\"loginBonusToday\": {\"mstId\": 103, \"sheet\": 1, \"step\": 3, \"rewardType\": 4, \"rewardName\": \"Gold\", \"rewardNum\": 500}, " +
@@ -213,6 +213,9 @@ public class StartTests
             s.Tap("TouchOKButton");
             Assert.False(Shown(s, "login_bonus_list_page"));
             Assert.True(Singleton<DataBase>.Instance.GetModel<LoginBonusResultModel>().processed);
+            Assert.EndsWith("/info/top/", WebviewLoader.Url);
+            s.Tap("Link2");
+            Assert.True(Shown(s, "present_box_page"));
         }
     }
 
@@ -239,6 +242,7 @@ public class StartTests
                 if (!Shown(s, "home_page"))
                     s.Tap("OpenButton");
                 s.Tap(route[0]);
+                Assert.DoesNotMatch("UnitUnion|OtherItem", s.Screen);
                 if (route[1] != null)
                     s.Tap(route[1]);
                 Assert.True(Shown(s, route[2]), route[2] + " not shown:\n" + s.Screen);

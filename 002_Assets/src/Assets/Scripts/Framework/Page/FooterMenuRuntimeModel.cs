@@ -32,7 +32,7 @@ public class FooterMenuRuntimeModel : ScriptableObject
 	public bool UnitSubMenuEnhancementButton = true;
 	public bool UnitSubMenuEvolutionButton = true;
 	public bool UnitSubMenuSaleButton = true;
-	public bool UnitSubMenuUnionButton = true;
+	public bool UnitSubMenuUnionButton;
 	public bool UnitSubMenuUnitListButton = true;
 	public bool OtherSubMenuAgreementButton = true;
 	public bool OtherSubMenuCreditButton = true;
