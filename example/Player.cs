@@ -172,11 +172,11 @@ public class Player
         return collider != null && !collider.enabled;
     }
 
-    // A collider with a script that takes NGUI's OnClick itself (battle thumbnails and the like).
+    // A collider with a script that takes NGUI's OnClick itself (battle thumbnails and the like), or a slider's drag.
     private static bool Clickable(GameObject go)
     {
-        return go.GetComponent<Collider>() != null && go.GetComponents<MonoBehaviour>().Any(b =>
-            b.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
+        return go.GetComponent<Collider>() != null && (go.GetComponent<UISlider>() != null || go.GetComponents<MonoBehaviour>().Any(b =>
+            b.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null));
     }
 
     private static IEnumerable<GameObject> Active()

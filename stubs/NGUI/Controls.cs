@@ -186,6 +186,12 @@ public class UIProgressBar : MonoBehaviour
 
 public class UISlider : UIProgressBar
 {
+    // A drag along the bar moves the value by the part of the bar's width dragged over.
+    void OnDrag(Vector2 delta)
+    {
+        UIWidget bar = GetComponent<UIWidget>();
+        if (enabled && bar != null) value += delta.x / bar.width;
+    }
 }
 
 public class UIScrollBar : UIProgressBar

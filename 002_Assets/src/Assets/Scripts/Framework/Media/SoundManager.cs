@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// BGM, SE and voices through AudioSources; the volumes are kept in PlayerPrefs.
+// BGM, SE and voices through AudioSources; the volumes are read from PlayerPrefs, where the settings page keeps them.
 public class SoundManager : Singleton<SoundManager>
 {
 	private const float FADE_TIME = 0.5f;
@@ -25,10 +25,6 @@ public class SoundManager : Singleton<SoundManager>
 		{
 			Init();
 			volume = value;
-			PlayerPrefs.SetFloat("bgm_value", value.BGM);
-			PlayerPrefs.SetFloat("se_value", value.SE);
-			PlayerPrefs.SetFloat("voice_value", value.VOICE);
-			PlayerPrefs.Save();
 			applyBgmVolume();
 		}
 	}
@@ -117,8 +113,8 @@ public class SoundManager : Singleton<SoundManager>
 	{
 		if (init) return;
 		init = true;
-		volume.BGM = PlayerPrefs.GetFloat("bgm_value", 1f);
-		volume.SE = PlayerPrefs.GetFloat("se_value", 1f);
+		volume.BGM = PlayerPrefs.GetFloat("bgm_value", 0.7f);
+		volume.SE = PlayerPrefs.GetFloat("se_value", 0.8f);
 		volume.VOICE = PlayerPrefs.GetFloat("voice_value", 1f);
 		bgm = gameObject.AddComponent<AudioSource>();
 	}
