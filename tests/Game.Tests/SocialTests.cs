@@ -124,14 +124,53 @@ public class SocialTests
             foreach (var (button, page) in new[] {
                 ("SettingButton", "menu_setting_page"), ("PlayerButton", "menu_playerinfo_page"), ("SerialCodeButton", "menu_serial_code_page"),
                 ("PresentButton", "menu_invitation_page"), ("LinkButton", "menu_link_page"), ("AgreementButton", "menu_agreement_page"),
-                ("CreditButton", "menu_credit_page"), ("DLButton", "menu_DL_page") })
+                ("CreditButton", "menu_credit_page"), ("MigrationButton", "menu_migration_publication_page"), ("StoryButton", "menu_story_page"),
+                ("UnitButton", "menu_unitlist_page"), ("MateriaButton", "material_page"), ("PentagramButton", "pentagram_page"),
+                ("EvolutionMaterialsButton", "evolution_material_page"), ("HomeButton", "home_page"), ("DLButton", "menu_DL_page") })
             {
-                // as the unit detail page's Menu button does
-                Singleton<PageSwitchManager>.Instance.SwitchPage("menu_top_page", PageSwitchManager.Effect.Fade, PageSwitchManager.LoadType.Clean, new MenuPagePretask());
-                session.Player.Run();
+                // Unit > a unit > Menu
+                if (session.Player.Find("FooterUnit") == null)
+                    session.Tap("OpenButton");
+                UnitPlay.Menu(session, "FooterUnit", "UnitButtonGroup/UnitList");
+                session.TapItem("Rudo");
+                session.Tap("unit_detail_page/MenuButton");
+                session.Wait(1);
                 session.Tap("menu_top_page/" + button);
                 Assert.Contains("page main_scene/" + page, session.Screen);
             }
+        }
+    }
+
+    [Fact]
+    public void DataTransferIssuesAndCopiesAnIdThenTakesAnAccountOver()
+    {
+        using (var session = Other("OtherDataTransfer"))
+        {
+            Type(session, "PWInput", "4821");
+            Type(session, "RePWInput", "4812");
+            session.Tap("PublicationButton");
+            Assert.Contains("\"The passwords do not match.\"", session.Screen);
+            session.Tap("FinishInfoButton");
+            Type(session, "RePWInput", "4821");
+            session.Tap("PublicationButton");
+            session.Tap("OKButton");
+            Assert.Contains("4821", session.LastBody("/migration/set/"));
+            session.Tap("IDCopyButton");
+            Assert.Equal("K7Q2M9XA", NGUITools.clipboard);
+
+            session.Tap("FinishInfoButton");
+            session.Tap("EnterPageButton");
+            session.Tap("StartButton");
+            Assert.Contains("\"Enter the transfer ID and its 4-digit password.\"", session.Screen);
+            session.Tap("FinishInfoButton");
+            Type(session, "IDInput", "K7Q2M9XA");
+            Type(session, "PWInput", "4821");
+            session.Tap("StartButton");
+            session.Tap("OKButton");
+            Assert.Contains("K7Q2M9XA", session.LastBody("/migration/exec/"));
+            Assert.Contains("\"Transfer complete\"", session.Screen);
+            session.Tap("FinishInfoButton");
+            Assert.Contains("page main_scene/login_page", session.Screen);
         }
     }
 
@@ -169,9 +208,13 @@ public class SocialTests
         using (var session = Other("OtherSound"))
         {
             Assert.Contains("[main_scene/menu_setting_page/GoogleLoginButton]", session.Screen);
-            session.Player.Find("BgmSlider").GetComponent<UISlider>().value = 0.3f;
-            Assert.Equal(0.3f, SoundManager.Instance.VOLUME.BGM);
-            Assert.Equal(0.3f, PlayerPrefs.GetFloat("bgm_value", 0f));
+            Assert.Contains("[main_scene/menu_setting_page/BgmSlider]", session.Screen);
+            Assert.Contains("\"Lower frame rate: on\"  (main_scene/menu_setting_page/ReduceFpsToggleOn/Label)", session.Screen);
+            Assert.True(session.Player.Drag("BgmSlider", -40, 0));
+            Assert.Equal(0.3f, SoundManager.Instance.VOLUME.BGM, 3);
+            Assert.Equal(0.3f, PlayerPrefs.GetFloat("bgm_value", 0f), 3);
+            Assert.Equal(0.8f, SoundManager.Instance.VOLUME.SE);
+            Assert.Equal(0.8f, PlayerPrefs.GetFloat("se_value", 0f));
 
             session.Tap("VoiceToggleOff");
             session.Tap("ReduceFpsToggleOn");
@@ -242,11 +285,14 @@ public class SocialTests
             session.Tap("FooterOther");
             session.Tap("OtherHelp");
             Assert.EndsWith("/help/", WebviewLoader.Url);
+            Assert.Contains("\"Pentagram: unlocking abilities\"", session.Screen);
             session.Tap("WebviewUI/CloseButton");
 
             session.Tap("OtherAgreement");
+            Assert.Contains("\"Privacy policy\"  (main_scene/menu_agreement_page/Button4/Label)", session.Screen);
             session.Tap("menu_agreement_page/Button4");
             Assert.EndsWith("/legaldocument/privacyPolicy/", WebviewLoader.Url);
+            Assert.Contains("\"Contact: privacy@daldatra.example\"", session.Screen);
             session.Tap("WebviewUI/CloseButton");
 
             session.Tap("OpenButton");
