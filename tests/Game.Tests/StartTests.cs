@@ -67,10 +67,18 @@ public class StartTests
     }
 
     [Fact]
-    public void PendingBattleAsksToContinueAndDenyingGoesHome()
+    public void PendingBattleAsksToContinueAndContinuingGoesToTheBattleAndDenyingGoesHome()
     {
         string pending = "{\"header\": {\"status\": 0, \"errorMessage\": \"\"}, \"pendingBattle\": {\"pendingBattleId\": 7, \"finishTime\": \"21:00\", \"remainCount\": 2}}";
-        using (var s = new PlayerSession(PlayerSession.DataWith(("battle/inquire_pending_battle.json", pending))))
+        string data = PlayerSession.DataWith(("battle/inquire_pending_battle.json", pending));
+        using (var s = new PlayerSession(data))
+        {
+            s.Tap("LoginButton");
+            s.Tap("PendingBattlePopupWindow/YesButton");
+            Assert.Equal("pending_battle_id=7", s.LastQuery("/battle/can_start_pending_battle"));
+            Assert.Contains("page battle_scene/battle_page", s.Screen);
+        }
+        using (var s = new PlayerSession(data))
         {
             s.Tap("LoginButton");
             Assert.Contains("\"A battle was left unfinished (until 21:00, 2 left). Continue it?\"", s.Screen);
@@ -211,7 +219,7 @@ public class StartTests
     }
 
     [Fact]
-    public void LoginBonusShowsTheDaysStampAndOkClosesIt()
+    public void LoginBonusShowsTheDaysStampAndOkClosesItThenTheNewsOpen()
     {
         string bonus = "{\"header\": {\"status\": 0, \"errorMessage\": \"\"}, \"loginBonusResult\": {\"processed\": false, " +
             "\"loginBonusToday\": {\"mstId\": 103, \"sheet\": 1, \"step\": 3, \"rewardType\": 4, \"rewardName\": \"Gold\", \"rewardNum\": 500}, " +
@@ -231,6 +239,9 @@ public class StartTests
             s.Tap("TouchOKButton");
             Assert.False(Shown(s, "login_bonus_list_page"));
             Assert.True(Singleton<DataBase>.Instance.GetModel<LoginBonusResultModel>().processed);
+            Assert.EndsWith("/info/top/", WebviewLoader.Url);
+            s.Tap("Link2");
+            Assert.True(Shown(s, "present_box_page"));
         }
     }
 
@@ -257,6 +268,7 @@ public class StartTests
                 if (!Shown(s, "home_page"))
                     s.Tap("OpenButton");
                 s.Tap(route[0]);
+                Assert.DoesNotMatch("UnitUnion|OtherItem", s.Screen);
                 if (route[1] != null)
                     s.Tap(route[1]);
                 Assert.True(Shown(s, route[2]), route[2] + " not shown:\n" + s.Screen);
