@@ -212,6 +212,7 @@ public class EventTests
             session.Tap("RefillWindow/RightOkButton");
             Assert.Contains("\"Keys charged\"  (main_scene/pvp_pages/pvp_pages_match/PvpMainPageController/RefillWindow/Title)", session.Screen);
             Assert.Contains("/pvp/charge_pvp_key", session.Requests());
+            Assert.Contains("\"Keys full\"  (main_scene/pvp_pages/pvp_pages_match/PvpMainPageController/GateKey/TimeCount)", session.Screen);
             Assert.DoesNotContain("pvp_pages_versus", session.Screen);
             session.Tap("RefillWindow/CenterReturnButton");
             Assert.DoesNotContain("RefillWindow", session.Screen);
