@@ -43,7 +43,7 @@ public class EventTests
     }
 
     [Fact]
-    public void DailyQuestDetailGoesToHelpersOrAsksForAp()
+    public void DailyQuestDetailGoesToHelpersOrAsksForApAndAWinShowsTheClearReward()
     {
         using (var session = AtEventTop())
         {
@@ -61,6 +61,22 @@ public class EventTests
             Assert.Equal(BattleType.Daily, selected.battleType);
             Assert.Equal(2, selected.questStepId);
             Assert.Contains("/day_quest/search_partners", session.Requests());
+
+            // Winning the daily battle shows its clear reward back on the event top.
+            session.Tap("FriendSelectBase(Clone)");
+            session.Tap("StartButton");
+            BattleTests.PlayUntil(session, "wave_interval(Clone)");
+            session.PassTime(1f);
+            session.Tap("wave_interval(Clone)");
+            BattleTests.PlayUntil(session, "quest_result_page");
+            for (int i = 0; i < 30 && session.Player.Find("Result/BackButton") == null; i++)
+            {
+                session.Player.Tap(session.Player.Find("Confirm/OKButton") != null ? "Confirm/OKButton" : "quest_result_page");
+                session.Wait(1.2f);
+            }
+            session.Tap("Result/BackButton");
+            session.Tap("DailyQuestDetailPageController/BackBtn");
+            Assert.Contains("\"You cleared Gold Cave! Reward: Gold x1000\"  (main_scene/events/event_quest_top_page/EventQuestTopPageController/Popup/Message)", session.Screen);
         }
     }
 
