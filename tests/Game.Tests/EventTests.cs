@@ -270,7 +270,7 @@ public class EventTests
     }
 
     [Fact]
-    public void ArenaShowsARivalsPartiesAndEditsOwnParties()
+    public void ArenaShowsARivalsPartiesAndChangesAUnitOfOwnParties()
     {
         using (var session = QuestTests.AtHome())
         {
@@ -284,8 +284,12 @@ public class EventTests
             session.Tap("FormationButton");
             Assert.Contains("page main_scene/pvp_pages/pvp_party_edit_page", session.Screen);
             Assert.Contains("/Defense/Party_Grid/Unit_1/Unit_Sprite_BG/Status/Name)", session.Screen);
+            session.Tap("Attack/Party_Grid/Unit_2/Unit_Sprite_BG/Change/ChangeButton");
+            Assert.Contains("page main_scene/unit_top_page", session.Screen);
+            session.Tap("Grid/Unit5");
+            Assert.Contains("\"[8CCE15]Gale[-]\"  (main_scene/pvp_pages/pvp_party_edit_page/PvpPartyEditPageController/Panel/Grid/Attack/Party_Grid/Unit_2/Unit_Sprite_BG/Status/Name)", session.Screen);
             session.Tap("Attack/Party_Grid/Unit_1/Unit_Sprite_BG");
-            Assert.Contains("/pvp/save_attack_party", session.Requests());
+            Assert.Equal("party_data_id=101&unit_data_ids=10001,10005,10003,0", session.LastQuery("/pvp/save_attack_party"));
             Assert.Contains("/pvp/save_defense_party", session.Requests());
         }
     }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// PvP の侵攻・守備パーティ編集ページ。編集中のパーティは DataBase の PvpAttackDefenseModel に持つ
+/// PvP の侵攻・守備パーティ編集ページ。編集中のパーティは DataBase の PvpPartyModel[](侵攻、守備)に持つ
 /// </summary>
 public class PvpPartyEditPageController : UIControllerBase
 {
@@ -38,9 +38,15 @@ public class PvpPartyEditPageController : UIControllerBase
 	/// <summary>侵攻と守備のパーティ(それぞれ Party_Grid/Unit_n/Unit_Sprite_BG の枠を持つ)</summary>
 	public GameObject[] Parties;
 
-	/// <summary>DataBase の侵攻・守備パーティを枠に並べる</summary>
+	/// <summary>DataBase の侵攻・守備パーティを枠に並べる(ユニット一覧で選んだユニットは入れ替え中の枠に入れる)</summary>
 	private void OnEnable()
 	{
+		PartyEditRuntimeModel runtime = Singleton<DataBase>.Instance.GetModel<PartyEditRuntimeModel>();
+		if (InChangeUnit != null && runtime != null && runtime.UnitModel != null && runtime.CurrentPvpPartyModel != null)
+		{
+			runtime.CurrentPvpPartyModel.partyUnit[runtime.SelectUnitIndex].updateData(runtime, false);
+		}
+		InChangeUnit = null;
 		PvpPartyModel[] parties = Singleton<DataBase>.Instance.GetModel<PvpPartyModel[]>();
 		for (int p = 0; parties != null && p < Parties.Length && p < parties.Length; p++)
 		{
@@ -52,26 +58,63 @@ public class PvpPartyEditPageController : UIControllerBase
 				unit.isEditPage = true;
 				unit.model = parties[p].partyUnit[j];
 				unit._init = false;
+				RegistUIButton(unit.ChangeUnit.transform.GetChild(0).gameObject, "OnChangeUnitButtonClicked");
 			}
 		}
+	}
+
+	/// <summary>枠のユニットを入れ替える: 編集中のパーティと枠を覚えてユニット一覧を開く(侵攻は editMode 4、守備は 5)</summary>
+	public void OnChangeUnitButtonClicked(GameObject sender)
+	{
+		InChangeUnit = sender.transform.parent.parent.gameObject;
+		Transform slot = InChangeUnit.transform.parent;
+		int p = Array.IndexOf(Parties, slot.parent.parent.gameObject);
+		PvpPartyModel[] parties = Singleton<DataBase>.Instance.GetModel<PvpPartyModel[]>();
+		PartyEditRuntimeModel runtime = ScriptableObject.CreateInstance<PartyEditRuntimeModel>();
+		runtime.CurrentPvpPartyModel = parties[p];
+		runtime.CurrentUnitModel = InChangeUnit.GetComponent<PvpPartySelectBaseController>().model;
+		runtime.SelectUnitIndex = int.Parse(slot.name.Substring(5, 1)) - 1;
+		runtime.IsLeader = runtime.CurrentUnitModel.isLeaderUnit == 1;
+		runtime.IsLastAtkUnit = isLastUnit(parties[0]);
+		runtime.IsLastDefUnit = isLastUnit(parties[1]);
+		runtime.editMode = p == 0 ? 4 : 5;
+		Singleton<DataBase>.Instance.SetModel<PartyEditRuntimeModel>(runtime);
+		if (needSaveParty)
+		{
+			SaveParty(null, null);
+		}
+		MainCamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_NONE;
+		UnitTopPretask pretask = new UnitTopPretask();
+		pretask.SetUnloadAssetBundleAll(false);
+		pretask.SetUnloadTextureAll(false, false);
+		pretask.ListMode = UnitTopPretask.Mode.Select;
+		Singleton<PageSwitchManager>.Instance.SwitchPage("unit_top_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Normal, pretask, null);
+	}
+
+	/// <summary>パーティのユニット(助っ人を除く)が一体だけか</summary>
+	private static bool isLastUnit(PvpPartyModel party)
+	{
+		int count = 0;
+		foreach (PartyUnitModel unit in party.partyUnit)
+		{
+			if (unit.unitMstId > 0 && unit.isPartnerUnit == 0)
+			{
+				count++;
+			}
+		}
+		return count <= 1;
 	}
 
 	/// <summary>侵攻と守備のパーティを保存する(それぞれの結果を渡す)</summary>
 	public void SaveParty(Action<PvpAttackPartyRes> onAttackSaved, Action<PvpDefensePartyRes> onDefenseSaved)
 	{
-		PvpAttackDefenseModel model = Singleton<DataBase>.Instance.GetModel<PvpAttackDefenseModel>();
-		if (model == null)
+		PvpPartyModel[] parties = Singleton<DataBase>.Instance.GetModel<PvpPartyModel[]>();
+		if (parties == null)
 		{
 			return;
 		}
-		if (model.attackParty != null)
-		{
-			Singleton<APIManager>.Instance.StartConnection(MsgPackDataAPI.CreateConnection<PvpAttackPartyRes>("/pvp/save_attack_party" + query(model.attackParty), onAttackSaved));
-		}
-		if (model.defenseParty != null)
-		{
-			Singleton<APIManager>.Instance.StartConnection(MsgPackDataAPI.CreateConnection<PvpDefensePartyRes>("/pvp/save_defense_party" + query(model.defenseParty), onDefenseSaved));
-		}
+		Singleton<APIManager>.Instance.StartConnection(MsgPackDataAPI.CreateConnection<PvpAttackPartyRes>("/pvp/save_attack_party" + query(parties[0]), onAttackSaved));
+		Singleton<APIManager>.Instance.StartConnection(MsgPackDataAPI.CreateConnection<PvpDefensePartyRes>("/pvp/save_defense_party" + query(parties[1]), onDefenseSaved));
 	}
 
 	private static string query(PvpPartyModel party)
