@@ -193,7 +193,20 @@ public class EventQuestDetailPageController : UIControllerBase {
     }
 
     //周りのプレイヤーのランキング
-    protected void SetFriendRankingDisp() { }
+    protected void SetFriendRankingDisp()
+    {
+        RealtimeRankingModel ranking = DataBase.Instance.GetModel<RealtimeRankingModel>();
+        int i = 0;
+        foreach (Transform row in RankingBase.transform)
+        {
+            RankingUnitBaseController controller = row.GetComponent<RankingUnitBaseController>();
+            controller.rankerData = (ranking != null && i < ranking.rankingList.Length) ? ranking.rankingList[i] : null;
+            row.gameObject.SetActive(controller.rankerData != null);
+            controller.Init();
+            i++;
+        }
+        isWorking = false;
+    }
 
     protected IEnumerator CountDownGateKeyRemainingTime( string remainTime )
     {

@@ -81,7 +81,7 @@ public class EventTests
     }
 
     [Fact]
-    public void CompetitionDetailChargesAGateKeyAndGoes()
+    public void CompetitionDetailShowsTheRankingChargesAGateKeyAndGoes()
     {
         using (var session = AtEventTop())
         {
@@ -89,6 +89,14 @@ public class EventTests
             Assert.Contains("page main_scene/events/event_quest_detail_page", session.Screen);
             Assert.Contains("\"5000m\"", session.Screen);
             Assert.Contains("\"14 place\"", session.Screen);
+            Assert.Contains("\"Kai\"  (main_scene/events/event_quest_detail_page/EventQuestCompetitionDetailPageController/RankingBase/Row3/Name)", session.Screen);
+
+            session.Tap("RankingBtn");
+            Assert.Contains("\"Mira\"  (main_scene/events/event_quest_ranking_page/EventQuestFriendRankingPageController/RankingGrid/event_quest_ranking_row(Clone)/Name)", session.Screen);
+            Assert.Contains("\"Fire Stone x 3\"", session.Screen);
+            session.Tap("ReturnButton");
+            Assert.DoesNotContain("event_quest_ranking_page", session.Screen);
+            Assert.Equal(1 << Config.LAYER_DEFAULT, session.Player.Find("EventQuestCompetitionDetailPageController/NGUICamera").GetComponent<UICamera>().eventReceiverMask.value);
 
             session.Tap("ChargeGateKeyBtn");
             session.Tap("ConfirmPopup/Btns1/OkBtn");
@@ -137,7 +145,7 @@ public class EventTests
             session.Tap("JointBannerInfo(Clone)");
             Assert.Contains("page main_scene/events/event_quest_joint_detail_page", session.Screen);
             Assert.Contains("\"Titan Hunt\"", session.Screen);
-            Assert.Contains("/realtime_ranking/get_ranking_friend_joint_quest", session.Requests());
+            Assert.Contains("\"Mira\"  (main_scene/events/event_quest_joint_detail_page/EventQuestJointDetailPageController/RankingBase/Row1/Name)", session.Screen);
 
             session.Tap("GoBtn");
             Assert.Contains("page main_scene/events/event_quest_partner_select_page", session.Screen);

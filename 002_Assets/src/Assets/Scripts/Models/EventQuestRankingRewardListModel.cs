@@ -6,4 +6,5 @@ public class EventQuestRankingRewardListModel : ScriptableObject
 {
     public int lowerDistance;
     public int upperDistance;
+    public EventQuestRankingRewardModel[] rewardList;
 }
