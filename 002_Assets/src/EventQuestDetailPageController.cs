@@ -202,7 +202,7 @@ public class EventQuestDetailPageController : UIControllerBase {
             RankingUnitBaseController controller = row.GetComponent<RankingUnitBaseController>();
             controller.rankerData = (ranking != null && i < ranking.rankingList.Length) ? ranking.rankingList[i] : null;
             row.gameObject.SetActive(controller.rankerData != null);
-            controller.Init();
+            if (controller.rankerData != null) controller.Init();
             i++;
         }
         isWorking = false;
