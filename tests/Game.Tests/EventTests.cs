@@ -43,7 +43,7 @@ public class EventTests
     }
 
     [Fact]
-    public void DailyQuestDetailGoesToHelpersOrAsksForAp()
+    public void DailyQuestDetailGoesToHelpersOrAsksForApAndAWinShowsTheClearReward()
     {
         using (var session = AtEventTop())
         {
@@ -61,11 +61,27 @@ public class EventTests
             Assert.Equal(BattleType.Daily, selected.battleType);
             Assert.Equal(2, selected.questStepId);
             Assert.Contains("/day_quest/search_partners", session.Requests());
+
+            // Winning the daily battle shows its clear reward back on the event top.
+            session.Tap("FriendSelectBase(Clone)");
+            session.Tap("StartButton");
+            BattleTests.PlayUntil(session, "wave_interval(Clone)");
+            session.PassTime(1f);
+            session.Tap("wave_interval(Clone)");
+            BattleTests.PlayUntil(session, "quest_result_page");
+            for (int i = 0; i < 30 && session.Player.Find("Result/BackButton") == null; i++)
+            {
+                session.Player.Tap(session.Player.Find("Confirm/OKButton") != null ? "Confirm/OKButton" : "quest_result_page");
+                session.Wait(1.2f);
+            }
+            session.Tap("Result/BackButton");
+            session.Tap("DailyQuestDetailPageController/BackBtn");
+            Assert.Contains("\"You cleared Gold Cave! Reward: Gold x1000\"  (main_scene/events/event_quest_top_page/EventQuestTopPageController/Popup/Message)", session.Screen);
         }
     }
 
     [Fact]
-    public void CompetitionDetailChargesAGateKeyAndGoes()
+    public void CompetitionDetailShowsTheRankingChargesAGateKeyAndGoes()
     {
         using (var session = AtEventTop())
         {
@@ -73,6 +89,14 @@ public class EventTests
             Assert.Contains("page main_scene/events/event_quest_detail_page", session.Screen);
             Assert.Contains("\"5000m\"", session.Screen);
             Assert.Contains("\"14 place\"", session.Screen);
+            Assert.Contains("\"Kai\"  (main_scene/events/event_quest_detail_page/EventQuestCompetitionDetailPageController/RankingBase/Row3/Name)", session.Screen);
+
+            session.Tap("RankingBtn");
+            Assert.Contains("\"Mira\"  (main_scene/events/event_quest_ranking_page/EventQuestFriendRankingPageController/RankingGrid/event_quest_ranking_row(Clone)/Name)", session.Screen);
+            Assert.Contains("\"Fire Stone x 3\"", session.Screen);
+            session.Tap("ReturnButton");
+            Assert.DoesNotContain("event_quest_ranking_page", session.Screen);
+            Assert.Equal(1 << Config.LAYER_DEFAULT, session.Player.Find("EventQuestCompetitionDetailPageController/NGUICamera").GetComponent<UICamera>().eventReceiverMask.value);
 
             session.Tap("ChargeGateKeyBtn");
             session.Tap("ConfirmPopup/Btns1/OkBtn");
@@ -121,7 +145,7 @@ public class EventTests
             session.Tap("JointBannerInfo(Clone)");
             Assert.Contains("page main_scene/events/event_quest_joint_detail_page", session.Screen);
             Assert.Contains("\"Titan Hunt\"", session.Screen);
-            Assert.Contains("/realtime_ranking/get_ranking_friend_joint_quest", session.Requests());
+            Assert.Contains("\"Mira\"  (main_scene/events/event_quest_joint_detail_page/EventQuestJointDetailPageController/RankingBase/Row1/Name)", session.Screen);
 
             session.Tap("GoBtn");
             Assert.Contains("page main_scene/events/event_quest_partner_select_page", session.Screen);
@@ -213,6 +237,7 @@ public class EventTests
             session.Tap("RefillWindow/RightOkButton");
             Assert.Contains("\"Keys charged\"  (main_scene/pvp_pages/pvp_pages_match/PvpMainPageController/RefillWindow/Title)", session.Screen);
             Assert.Contains("/pvp/charge_pvp_key", session.Requests());
+            Assert.Contains("\"Keys full\"  (main_scene/pvp_pages/pvp_pages_match/PvpMainPageController/GateKey/TimeCount)", session.Screen);
             Assert.DoesNotContain("pvp_pages_versus", session.Screen);
             session.Tap("RefillWindow/CenterReturnButton");
             Assert.DoesNotContain("RefillWindow", session.Screen);
@@ -254,7 +279,7 @@ public class EventTests
     }
 
     [Fact]
-    public void ArenaShowsARivalsPartiesAndEditsOwnParties()
+    public void ArenaShowsARivalsPartiesAndChangesAUnitOfOwnParties()
     {
         using (var session = QuestTests.AtHome())
         {
@@ -268,8 +293,12 @@ public class EventTests
             session.Tap("FormationButton");
             Assert.Contains("page main_scene/pvp_pages/pvp_party_edit_page", session.Screen);
             Assert.Contains("/Defense/Party_Grid/Unit_1/Unit_Sprite_BG/Status/Name)", session.Screen);
+            session.Tap("Attack/Party_Grid/Unit_2/Unit_Sprite_BG/Change/ChangeButton");
+            Assert.Contains("page main_scene/unit_top_page", session.Screen);
+            session.Tap("Grid/Unit5");
+            Assert.Contains("\"[8CCE15]Gale[-]\"  (main_scene/pvp_pages/pvp_party_edit_page/PvpPartyEditPageController/Panel/Grid/Attack/Party_Grid/Unit_2/Unit_Sprite_BG/Status/Name)", session.Screen);
             session.Tap("Attack/Party_Grid/Unit_1/Unit_Sprite_BG");
-            Assert.Contains("/pvp/save_attack_party", session.Requests());
+            Assert.Equal("party_data_id=101&unit_data_ids=10001,10005,10003,0", session.LastQuery("/pvp/save_attack_party"));
             Assert.Contains("/pvp/save_defense_party", session.Requests());
         }
     }
