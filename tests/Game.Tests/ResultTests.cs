@@ -81,6 +81,7 @@ public class ResultTests
             Assert.DoesNotContain("/battle/continue_by_summon_stone", session.Requests());
 
             session.Tap("ShortageWindow/CloseButton");
+            Assert.DoesNotContain("\"Not enough stones\"", session.Screen);
             session.Tap("GiveUpButton");
             Assert.Contains("page main_scene/home_page", session.Screen);
             Assert.Contains("\"win\":false", session.LastBody("/battle/battle_result"));
