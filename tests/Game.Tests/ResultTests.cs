@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text.Json.Nodes;
+using UnityEngine;
 using Xunit;
 
 public class ResultTests
@@ -24,6 +25,7 @@ public class ResultTests
             session.PassTime(1f);   // the next wave is taken a moment after the interval shows
             session.Tap("wave_interval(Clone)");
             BattleTests.PlayUntil(session, "quest_result_page");
+            Assert.Equal("1", Object.FindObjectOfType<BattleUI>().itemCountLabel.text);    // the drop reached the HUD's box
             Assert.Contains("\"Into the Woods\"", session.Screen);
             string json = session.LastBody("/battle/battle_result");
             Assert.Contains("\"win\":true", json);

@@ -18,7 +18,7 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
     }
 
-    public partial class Collider2D : Behaviour
+    public abstract partial class Collider2D : Behaviour
     {
         public bool isTrigger { get; set; }
         public PhysicsMaterial2D sharedMaterial { get; set; }
