@@ -19,7 +19,11 @@ public class ResultTests
     [Fact]
     public void AWonBattleIsSentAndItsResultShowsStepByStepUpToTheFriendRequest()
     {
-        using (var session = BattleTests.ToBattle())
+        // the result of a battle won with no one hurt and finished by an ultra skill
+        string result = PlayerSession.DefaultDataText("battle/battle_result.json")
+            .Replace("\"noInjury\": false, \"isFinishedByEsoteric\": false", "\"noInjury\": true, \"isFinishedByEsoteric\": true");
+        string data = PlayerSession.DataWith(("battle/battle_result.json", result));
+        using (var session = BattleTests.ToBattle(data))
         {
             BattleTests.PlayUntil(session, "wave_interval(Clone)");
             session.PassTime(1f);   // the next wave is taken a moment after the interval shows
@@ -34,6 +38,12 @@ public class ResultTests
             string seen = "";
             for (int i = 0; i < 30 && session.Player.Find("Confirm/OKButton") == null; i++)
             {
+                if (session.Player.Find("Score") != null && session.Player.Find("Score/Rank") == null)
+                {
+                    session.PassTime(4f);
+                    Assert.NotNull(session.Player.Find("Score/Rank"));  // both stamps play on to the rank untapped
+                    seen += session.Screen;
+                }
                 session.Player.Tap("quest_result_page");
                 session.Wait(1.2f);
                 seen += session.Screen;
@@ -49,6 +59,7 @@ public class ResultTests
             session.Tap("Result/BackButton");
             Assert.Contains("page main_scene/quest_selection_page", session.Screen);
         }
+        Directory.Delete(data, true);
     }
 
     [Fact]
