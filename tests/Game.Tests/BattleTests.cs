@@ -59,6 +59,28 @@ public class BattleTests
     }
 
     [Fact]
+    public void AGiantBossLosesItsPartsAndFallsThenTheResultOpens()
+    {
+        using (var session = new PlayerSession())
+        {
+            foreach (string button in new[] { "LoginButton", "GoQuestButton", "City_4" })
+                session.Tap(button);
+            session.Wait(8f);   // the walk to the Slime Marsh
+            session.Tap("SubQuestBase(Clone)0");
+            session.Tap("FriendSelectBase(Clone)");
+            session.Tap("StartButton");
+            session.Wait(4f);
+            session.Tap("SkipButton");
+            BattleBoss boss = Battle.giantBoss;
+            Assert.Equal(BattleType.Boss, Battle.battleType);
+
+            PlayUntil(session, "quest_result_page", 120f);
+            Assert.All(boss.parts, p => Assert.Equal(0, p.unitContext.parameter.hp));
+            Assert.Contains("\"win\":true", session.LastBody("/battle/battle_result"));
+        }
+    }
+
+    [Fact]
     public void DamageGrowsAgainstAWeakAttributeAndShrinksAgainstAStrongOne()
     {
         using (var session = ToBattle())
