@@ -124,6 +124,34 @@ public class BattleTests
     }
 
     [Fact]
+    public void AnUltraSkillLaysItsFieldThatHurtsEveryoneUntilTheWaveEnds()
+    {
+        using (var session = ToBattle())
+        {
+            PlayUntil(session, "wave_interval(Clone)");
+            session.PassTime(1f);
+            session.Tap("wave_interval(Clone)");
+            BattleUnit rudo = Unit("Rudo"), sera = Unit("Sera");
+            for (float t = 0; t < 10f && !(rudo.CanInvokeUltraSkill() && Battle.enemies.Count > 0); t += Player.FrameTime)
+            {
+                rudo.unitContext.parameter.ultraSkillPower = 1f;    // the gauge full
+                Host.Step(Player.FrameTime);
+            }
+            Battle.enemies.First().unitContext.parameter.hp = 9000;     // the goblin outlasts the field's first blow
+            session.Player.Drag("thumbnail2", 0, 100);
+            for (float t = 0; t < 10f && !(Battle.stage.field is LavaField); t += Player.FrameTime)
+                Host.Step(Player.FrameTime);
+            BattleFieldComponent lava = Battle.stage.field;
+            int hp = sera.unitContext.parameter.hp;
+            session.PassTime(1.1f);
+            Assert.True(sera.unitContext.parameter.hp <= hp - 100);
+
+            PlayUntil(session, "quest_result_page");
+            Assert.False(lava.enabled);
+        }
+    }
+
+    [Fact]
     public void PoisonHurtsEverySecondUntilItWearsOffAndFullResistanceKeepsItOff()
     {
         using (var session = ToBattle())
@@ -146,6 +174,19 @@ public class BattleTests
             cain.unitContext.parameter.resistances[(int)BadStatus.Poison] = ResistanceLevel.None;
             cain.helper.DealBadStatus(bite);
             Assert.Equal(BadStatus.Poison, cain.unitContext.parameter.badStatus.status);
+
+            // the units carry the other statuses in their ranges: each takes hold and wears off
+            foreach (var (carrier, status, target) in new[] { ("Rudo", BadStatus.Petrifaction, "Sera"), ("Lina", BadStatus.Blindness, "Rudo"),
+                ("Lina", BadStatus.Curse, "Rudo"), ("Cain", BadStatus.Silence, "Rudo"), ("Sera", BadStatus.Paralysis, "Rudo") })
+            {
+                AttackRangeTrigger range = Unit(carrier).GetComponentsInChildren<AttackRangeTrigger>(true).First(r => r.badStatus == status);
+                range.badStatusProbability = 1f;
+                BattleUnit unit = Unit(target);
+                unit.helper.DealBadStatus(range);
+                Assert.Equal(status, unit.unitContext.parameter.badStatus.status);
+                session.PassTime(10.5f);
+                Assert.Null(unit.unitContext.parameter.badStatus);
+            }
         }
     }
 }
