@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text.Json.Nodes;
+using UnityEngine;
 using Xunit;
 
 public class ResultTests
@@ -18,12 +19,17 @@ public class ResultTests
     [Fact]
     public void AWonBattleIsSentAndItsResultShowsStepByStepUpToTheFriendRequest()
     {
-        using (var session = BattleTests.ToBattle())
+        // the result of a battle won with no one hurt and finished by an ultra skill
+        string result = PlayerSession.DefaultDataText("battle/battle_result.json")
+            .Replace("\"noInjury\": false, \"isFinishedByEsoteric\": false", "\"noInjury\": true, \"isFinishedByEsoteric\": true");
+        string data = PlayerSession.DataWith(("battle/battle_result.json", result));
+        using (var session = BattleTests.ToBattle(data))
         {
             BattleTests.PlayUntil(session, "wave_interval(Clone)");
             session.PassTime(1f);   // the next wave is taken a moment after the interval shows
             session.Tap("wave_interval(Clone)");
             BattleTests.PlayUntil(session, "quest_result_page");
+            Assert.Equal("1", Object.FindObjectOfType<BattleUI>().itemCountLabel.text);    // the drop reached the HUD's box
             Assert.Contains("\"Into the Woods\"", session.Screen);
             string json = session.LastBody("/battle/battle_result");
             Assert.Contains("\"win\":true", json);
@@ -32,6 +38,12 @@ public class ResultTests
             string seen = "";
             for (int i = 0; i < 30 && session.Player.Find("Confirm/OKButton") == null; i++)
             {
+                if (session.Player.Find("Score") != null && session.Player.Find("Score/Rank") == null)
+                {
+                    session.PassTime(4f);
+                    Assert.NotNull(session.Player.Find("Score/Rank"));  // both stamps play on to the rank untapped
+                    seen += session.Screen;
+                }
                 session.Player.Tap("quest_result_page");
                 session.Wait(1.2f);
                 seen += session.Screen;
@@ -47,6 +59,7 @@ public class ResultTests
             session.Tap("Result/BackButton");
             Assert.Contains("page main_scene/quest_selection_page", session.Screen);
         }
+        Directory.Delete(data, true);
     }
 
     [Fact]
@@ -81,6 +94,7 @@ public class ResultTests
             Assert.DoesNotContain("/battle/continue_by_summon_stone", session.Requests());
 
             session.Tap("ShortageWindow/CloseButton");
+            Assert.DoesNotContain("\"Not enough stones\"", session.Screen);
             session.Tap("GiveUpButton");
             Assert.Contains("page main_scene/home_page", session.Screen);
             Assert.Contains("\"win\":false", session.LastBody("/battle/battle_result"));
