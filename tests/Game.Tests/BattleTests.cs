@@ -157,6 +157,8 @@ public class BattleTests
         using (var session = ToBattle())
         {
             PlayUntil(session, "wave_interval(Clone)");
+            foreach (BattleUnit unit in Battle.players.Where(u => u.unitContext.parameter.badStatus != null))
+                unit.unitContext.parameter.badStatus.ForceFinish();     // a status from the wave waits for the next one
             BattleUnit rudo = Unit("Rudo"), cain = Unit("Cain");
             int hp = rudo.unitContext.parameter.hp;
             rudo.helper.DealBadStatus(BadStatus.Poison);
