@@ -15,7 +15,9 @@ public class TutorialTests : IDisposable
     private PlayerSession LogIn(int step, params (string file, string json)[] files)
     {
         string user = Regex.Replace(PlayerSession.DefaultDataText("user.json"), "\"tutorialStep\": *\\d+", "\"tutorialStep\": " + step);
-        data = PlayerSession.DataWith(files.Prepend(("user.json", user)).ToArray());
+        // the road from the woods to the wolf den is open to the tutorial's hero
+        string map = PlayerSession.DefaultDataText("map/get_area_map.json").Replace("{\"areaId\": 3, \"showRoadImg\": 1, \"roadOpenFlag\": 0", "{\"areaId\": 3, \"showRoadImg\": 1, \"roadOpenFlag\": 1");
+        data = PlayerSession.DataWith(files.Prepend(("map/get_area_map.json", map)).Prepend(("user.json", user)).ToArray());
         session = new PlayerSession(data);
         session.Tap("LoginButton");
         return session;
@@ -113,6 +115,29 @@ public class TutorialTests : IDisposable
 
         WaitFor("\"This is the map. Slimes block the road ahead.\"");
         Assert.Equal("City_1", session.Player.Find("AreaPageController").GetComponent<AreaPageController>().crntCharaStandObj.name);
+    }
+
+    [Fact]
+    public void AfterTheSlimesTheVillageTalkLeadsOverTheMapToTheGoblinBattle()
+    {
+        LogIn(7);
+        WaitFor("\"The slimes are gone. Well done, Alto!\"  (main_scene/conversation_page/LabelContent)");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        Assert.DoesNotContain("conversation_page", session.Screen);
+
+        session.Tap("City_3");
+
+        WaitFor("\"Goblins have taken the village!\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("\"Their chief waits in the square. Stay close.\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("page battle_scene/battle_page");
+        Assert.Contains("\"Goblin\"  (battle_scene/battle_page/UI/targetUnitNameLabel)", session.Screen);
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90003&"));
+        Assert.Equal(new[] { "step=7", "step=8", "step=8", "step=9" }, SavedSteps());
     }
 
     [Fact]
