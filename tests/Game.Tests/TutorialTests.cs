@@ -168,7 +168,11 @@ public class TutorialTests : IDisposable
 
         Assert.Contains("page main_scene/party_edit_page", session.Screen);
         Assert.Contains("/tutorial/get_parties", session.Requests());
-        Assert.Equal(215, TutorialManager.ppt_id);
+        WaitFor("\"Tap the second slot to add a unit.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_9217)");
+
+        session.Tap("Party_1/Units/Unit_2/Unit_Sprite_BG/Change/ChangeButton");
+
+        Assert.Contains("page main_scene/unit_top_page", session.Screen);
     }
 
     [Fact]
