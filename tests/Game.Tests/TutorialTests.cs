@@ -78,16 +78,15 @@ public class TutorialTests : IDisposable
         session.Tap("ConfirmButton");
         Assert.DoesNotContain("ConfirmPopup", session.Screen);
 
-        session.Tap("DefaultNameButton");
-        string name = session.Player.Find("Step/LabelName").GetComponent<UILabel>().text;
+        Assert.True(session.Player.Type("LabelName", "Bram"));
         session.Wait(1);
         session.Tap("ConfirmButton");
-        Assert.Contains("\"Call the hero " + name + "? The name can be changed later.\"", session.Screen);
+        Assert.Contains("\"Call the hero Bram? The name can be changed later.\"", session.Screen);
 
         session.Tap("ConfirmPopup/ButtonYes");
 
         var save = session.Player.Server.Requests.Single(r => r.Path == "/user/save_name");
-        Assert.Contains(name, Encoding.UTF8.GetString(save.Body));
+        Assert.Contains("Bram", Encoding.UTF8.GetString(save.Body));
         Assert.Equal(new[] { "step=4", "step=4" }, SavedSteps());
         Assert.Contains("\"Alto. A fine name.\"  (main_scene/conversation_page/LabelContent)", session.Screen);
     }
