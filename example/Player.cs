@@ -23,7 +23,7 @@ public class Player
     }
 
     /// <summary>Starts the server on the port (a free loopback port if 0) with the data folder, then the game at its login page,
-    /// or at the given debug page as the editor's test scene opens one (as the debug pages' back buttons load them).</summary>
+    /// or at the given debug page as the editor's test scene opens one (as the debug pages' back buttons load them), logged in as the game logs in.</summary>
     public void Start(string dataFolder = null, int port = 0, string page = null)
     {
         Host.Reset();
@@ -47,7 +47,10 @@ public class Player
         Host.Step(FrameTime);
 
         if (page != null)
+        {
+            Singleton<LoginManager>.Instance.ReLogin();
             Singleton<PageLoader>.Instance.CleanLoad(page);
+        }
         else
             Singleton<PageSwitchManager>.Instance.SwitchScene("main_scene", "login_page", PageSwitchManager.Effect.Loading, new LoginPagePretask(true));
     }

@@ -58,9 +58,10 @@ public class DebugTests
             Assert.NotEmpty(party);
             Assert.NotEmpty(enemies);
 
-            // the battle debug dialog's part: each party unit gets the status
+            // the editor's part: the status is put on each party unit
             foreach (BattleUnitBase unit in party)
-                unit.helper.ApplyDebugStatus(DebugStatus.Unrivaled);
+                Assert.True(Program.AddComponent(session.Player, unit.name, "UnrivaledStatus"));
+            session.PassTime(0.1f);
             int[] partyHp = party.Select(u => u.unitContext.parameter.hp).ToArray();
             int enemyHp = enemies.Sum(u => u.unitContext.parameter.hp);
             session.PassTime(10);
@@ -90,11 +91,12 @@ public class DebugTests
         using (var session = new PlayerSession())
         {
             Singleton<DataBase>.Instance.DeleteModel<HomeDataModel>();
-            TestHomeAPI probe = new GameObject("probe").AddComponent<TestHomeAPI>();
+            Assert.True(Program.AddComponent(session.Player, "probe", "TestHomeAPI"));
             session.Player.Run();
+            TestHomeAPI probe = session.Player.Find("probe").GetComponent<TestHomeAPI>();
             int sent = session.Requests().Count(r => r == "/home");
 
-            probe.getHomeData = true;
+            Assert.True(Program.SetField(session.Player, "probe", "getHomeData", "true"));
             session.Player.Run();
 
             Assert.Equal(sent + 1, session.Requests().Count(r => r == "/home"));
@@ -108,11 +110,7 @@ public class DebugTests
     {
         using (var session = new PlayerSession(page: "test_server_page"))
         {
-            Assert.Null(session.Player.Find("test_server_page/Panel"));
-
-            Singleton<LoginManager>.Instance.ReLogin();
-            session.Player.Run();
-
+            Assert.Contains("/user", session.Requests());
             Assert.NotNull(session.Player.Find("test_server_page/Panel"));
         }
     }

@@ -20,7 +20,23 @@ public class DebugStatusComponent : MonoBehaviour
         battleContext.OnFinishWave += OnFinishWave;
         battleContext.OnStartWave += Resume;
 
+        Register(unitContext.parameter.DebugStatus);
         OnStart();
+    }
+
+    // Put on the unit by hand (in the editor) as well as by the debug dialog: the unit holds it as its status of that kind.
+    void Register(BattleUnitRuntimeParameter.DebugStatusComponentList list)
+    {
+        switch (status)
+        {
+            case DebugStatus.Unrivaled: list.Unrivaled = this; break;
+            case DebugStatus.SkillGaugeMax: list.SkillGaugeMax = this; break;
+            case DebugStatus.SpecialGaugeMax: list.SpecialGaugeMax = this; break;
+            case DebugStatus.GiveFixedDamage: list.GiveFixedDamage = this; break;
+            case DebugStatus.ReceiveFixedDamage: list.ReceiveFixedDamage = this; break;
+            case DebugStatus.GiveHitInvalid: list.GiveHitInvalid = this; break;
+            case DebugStatus.ReceiveHitInvalid: list.ReceiveHitInvalid = this; break;
+        }
     }
 
     protected virtual void OnStart()
