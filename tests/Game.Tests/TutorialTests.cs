@@ -140,6 +140,35 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
+    public void TheWolfBattleStopsForItsTalksAndTheBarrierLessonThenEndsInVictory()
+    {
+        LogIn(10);
+        WaitFor("\"The goblins flee! The village is safe.\"  (main_scene/conversation_page/LabelContent)");
+        for (int i = 0; i < 3; i++)
+            ReadAndTap("FrameButton");
+        WaitFor("wave_interval(Clone)]");
+        session.PassTime(1f);
+        session.Tap("wave_interval(Clone)");
+
+        WaitFor("\"The Dire Wolf! Watch its fangs.\"  (battle_scene/conversation_page/LabelContent)");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("\"It is gathering itself for a stronger blow.\"");    // after the wolf's first blow
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("\"Now! Tap Rudo's portrait to raise a barrier.\"");
+        ReadAndTap("FrameButton");
+        Assert.Contains("\"Tap the portrait to raise a barrier.\"  (battle_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_187)", session.Screen);
+        session.Tap("Thumbnails/thumbnail3");
+        WaitFor("\"The barrier held!\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+
+        WaitFor("\"The Wolf of the Woods\"  (battle_scene/battle_scene_pages/quest_result_page/Base/title)");
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90004&"));
+    }
+
+    [Fact]
     public void AfterTheFourthBattleTheOverlayPointsAtSummonWhichOpensTheFirstSummon()
     {
         LogIn(13);

@@ -60,6 +60,19 @@ public class BattleUnit : BattleUnitBase
         if (inactive && unitContext.parameter.hp == 0) {
             brain.SwitchMode(BattleUnitMode.Normal);
         }
+        _hitWhileInactive = inactive && unitContext.parameter.hp > 0;
+    }
+
+    bool _hitWhileInactive;
+
+    // A waiting unit that was hit stands idle again once its damage motion is over (the boss tutorial waits for that).
+    void Update()
+    {
+        if (_hitWhileInactive && brain.mode == BattleUnitMode.Inactive && Time.time >= unitContext.parameter.damageMotionFinishTime) {
+            _hitWhileInactive = false;
+            helper.SetAnimatorState(UnitAnimatorState.Idle);
+            unitContext.NoticeStartIdle();
+        }
     }
 
     protected override void OnHeal(AttackRangeTrigger trigger)
