@@ -200,7 +200,8 @@ public class TutorialTests : IDisposable
 
         session.Tap("Party_1/Units/Unit_2/Unit_Sprite_BG/Change/ChangeButton");
 
-        Assert.Contains("page main_scene/unit_top_page", session.Screen);
+        Assert.Contains("\"Choose a unit\"  (main_scene/unit_top_page/UnitTopTitle/Label_title)", session.Screen);
+        Assert.Contains("\"Lina\"  (main_scene/unit_top_page/Panel/Grid/Unit2/LabelProperty)", session.Screen);
     }
 
     [Fact]
