@@ -28,7 +28,7 @@ public class Player
 
     /// <summary>Starts the server on the port (a free loopback port if 0) with the data folder, then the game at the terms page
     /// until they are accepted, else at its login page, or at the given debug page as the editor's test scene opens one
-    /// (as the debug pages' back buttons load them).</summary>
+    /// (as the debug pages' back buttons load them), logged in as the game logs in.</summary>
     public void Start(string dataFolder = null, int port = 0, string page = null)
     {
         Host.Reset();
@@ -50,7 +50,10 @@ public class Player
         Host.Step(FrameTime);
 
         if (page != null)
+        {
+            Singleton<LoginManager>.Instance.ReLogin();
             Singleton<PageLoader>.Instance.CleanLoad(page);
+        }
         else if (PlayerPrefs.GetInt("UserAgreement") != 1)
             Singleton<PageSwitchManager>.Instance.SwitchScene("main_scene", "user_agreement_page", PageSwitchManager.Effect.Loading);
         else

@@ -15,7 +15,9 @@ public class TutorialTests : IDisposable
     private PlayerSession LogIn(int step, params (string file, string json)[] files)
     {
         string user = Regex.Replace(PlayerSession.DefaultDataText("user.json"), "\"tutorialStep\": *\\d+", "\"tutorialStep\": " + step);
-        data = PlayerSession.DataWith(files.Prepend(("user.json", user)).ToArray());
+        // the road from the woods to the wolf den is open to the tutorial's hero
+        string map = PlayerSession.DefaultDataText("map/get_area_map.json").Replace("{\"areaId\": 3, \"showRoadImg\": 1, \"roadOpenFlag\": 0", "{\"areaId\": 3, \"showRoadImg\": 1, \"roadOpenFlag\": 1");
+        data = PlayerSession.DataWith(files.Prepend(("map/get_area_map.json", map)).Prepend(("user.json", user)).ToArray());
         session = new PlayerSession(data);
         session.Tap("LoginButton");
         return session;
@@ -76,16 +78,15 @@ public class TutorialTests : IDisposable
         session.Tap("ConfirmButton");
         Assert.DoesNotContain("ConfirmPopup", session.Screen);
 
-        session.Tap("DefaultNameButton");
-        string name = session.Player.Find("Step/LabelName").GetComponent<UILabel>().text;
+        Assert.True(session.Player.Type("LabelName", "Bram"));
         session.Wait(1);
         session.Tap("ConfirmButton");
-        Assert.Contains("\"Call the hero " + name + "? The name can be changed later.\"", session.Screen);
+        Assert.Contains("\"Call the hero Bram? The name can be changed later.\"", session.Screen);
 
         session.Tap("ConfirmPopup/ButtonYes");
 
         var save = session.Player.Server.Requests.Single(r => r.Path == "/user/save_name");
-        Assert.Contains(name, Encoding.UTF8.GetString(save.Body));
+        Assert.Contains("Bram", Encoding.UTF8.GetString(save.Body));
         Assert.Equal(new[] { "step=4", "step=4" }, SavedSteps());
         Assert.Contains("\"Alto. A fine name.\"  (main_scene/conversation_page/LabelContent)", session.Screen);
     }
@@ -116,6 +117,58 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
+    public void AfterTheSlimesTheVillageTalkLeadsOverTheMapToTheGoblinBattle()
+    {
+        LogIn(7);
+        WaitFor("\"The slimes are gone. Well done, Alto!\"  (main_scene/conversation_page/LabelContent)");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        Assert.DoesNotContain("conversation_page", session.Screen);
+
+        session.Tap("City_3");
+
+        WaitFor("\"Goblins have taken the village!\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("\"Their chief waits in the square. Stay close.\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("page battle_scene/battle_page");
+        Assert.Contains("\"Goblin\"  (battle_scene/battle_page/UI/targetUnitNameLabel)", session.Screen);
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90003&"));
+        Assert.Equal(new[] { "step=7", "step=8", "step=8", "step=9" }, SavedSteps());
+    }
+
+    [Fact]
+    public void TheWolfBattleStopsForItsTalksAndTheBarrierLessonThenEndsInVictory()
+    {
+        LogIn(10);
+        WaitFor("\"The goblins flee! The village is safe.\"  (main_scene/conversation_page/LabelContent)");
+        for (int i = 0; i < 3; i++)
+            ReadAndTap("FrameButton");
+        WaitFor("wave_interval(Clone)]");
+        session.PassTime(1f);
+        session.Tap("wave_interval(Clone)");
+
+        WaitFor("\"The Dire Wolf! Watch its fangs.\"  (battle_scene/conversation_page/LabelContent)");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("\"It is gathering itself for a stronger blow.\"");    // after the wolf's first blow
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("\"Now! Tap Rudo's portrait to raise a barrier.\"");
+        ReadAndTap("FrameButton");
+        Assert.Contains("\"Tap the portrait to raise a barrier.\"  (battle_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_187)", session.Screen);
+        session.Tap("Thumbnails/thumbnail3");
+        WaitFor("\"The barrier held!\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+
+        WaitFor("\"The Wolf of the Woods\"  (battle_scene/battle_scene_pages/quest_result_page/Base/title)");
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90004&"));
+    }
+
+    [Fact]
     public void AfterTheFourthBattleTheOverlayPointsAtSummonWhichOpensTheFirstSummon()
     {
         LogIn(13);
@@ -143,7 +196,12 @@ public class TutorialTests : IDisposable
 
         Assert.Contains("page main_scene/party_edit_page", session.Screen);
         Assert.Contains("/tutorial/get_parties", session.Requests());
-        Assert.Equal(215, TutorialManager.ppt_id);
+        WaitFor("\"Tap the second slot to add a unit.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_9217)");
+
+        session.Tap("Party_1/Units/Unit_2/Unit_Sprite_BG/Change/ChangeButton");
+
+        Assert.Contains("\"Choose a unit\"  (main_scene/unit_top_page/UnitTopTitle/Label_title)", session.Screen);
+        Assert.Contains("\"Lina\"  (main_scene/unit_top_page/Panel/Grid/Unit2/LabelProperty)", session.Screen);
     }
 
     [Fact]
