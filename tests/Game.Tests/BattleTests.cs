@@ -167,7 +167,7 @@ public class BattleTests
             session.PassTime(7f);
             Assert.Null(rudo.unitContext.parameter.badStatus);
 
-            AttackRangeTrigger bite = Unit("Sera").GetComponentsInChildren<AttackRangeTrigger>(true).First();
+            AttackRangeTrigger bite = Unit("Rudo").GetComponentsInChildren<AttackRangeTrigger>(true).First();
             bite.badStatus = BadStatus.Poison;
             bite.badStatusProbability = 1f;
             cain.unitContext.parameter.resistances[(int)BadStatus.Poison] = (ResistanceLevel)7;
@@ -178,7 +178,7 @@ public class BattleTests
             Assert.Equal(BadStatus.Poison, cain.unitContext.parameter.badStatus.status);
 
             // the units carry the other statuses in their ranges: each takes hold and wears off
-            foreach (var (carrier, status, target) in new[] { ("Rudo", BadStatus.Petrifaction, "Sera"), ("Lina", BadStatus.Blindness, "Rudo"),
+            foreach (var (carrier, status, target) in new[] { ("Sera", BadStatus.Petrifaction, "Lina"), ("Lina", BadStatus.Blindness, "Rudo"),
                 ("Lina", BadStatus.Curse, "Rudo"), ("Cain", BadStatus.Silence, "Rudo"), ("Sera", BadStatus.Paralysis, "Rudo") })
             {
                 AttackRangeTrigger range = Unit(carrier).GetComponentsInChildren<AttackRangeTrigger>(true).First(r => r.badStatus == status);
