@@ -73,8 +73,12 @@ public class BattleTests
             session.Tap("SkipButton");
             BattleBoss boss = Battle.giantBoss;
             Assert.Equal(BattleType.Boss, Battle.battleType);
+            var broken = new System.Collections.Generic.List<BattleUnitBase>();     // its armor breaks before it falls
+            foreach (var part in boss.parts)
+                part.unitContext.OnStartBreak += unit => { if (boss.IsAlive(boss.bodyPart)) broken.Add(unit); };
 
             PlayUntil(session, "quest_result_page", 120f);
+            Assert.NotEmpty(broken);
             Assert.All(boss.parts, p => Assert.Equal(0, p.unitContext.parameter.hp));
             Assert.Contains("\"win\":true", session.LastBody("/battle/battle_result"));
         }

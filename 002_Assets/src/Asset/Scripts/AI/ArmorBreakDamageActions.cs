@@ -2,10 +2,17 @@ using UnityEngine;
 
 // Damage to an armored enemy: it does not flinch while its armor points last; each hit takes one, and they
 // recover over time. At zero the armor breaks: the enemy drops power items and stays down until it recovers.
+// The giant boss's parts wear and recover their armor the same way, through the static halves.
 public class ArmorBreakDamageActions : DamageActions {
     private float _recovery;
 
     protected override int DealSuperArmorDamage(AttackRangeTrigger trigger) {
+        return WearArmor(unit);
+    }
+
+    public static int WearArmor(BattleUnitBase unit) {
+        var unitContext = unit.unitContext;
+        var parameter = unitContext.parameter;
         if (parameter.isBreak) {
             return 0;
         }
@@ -27,6 +34,11 @@ public class ArmorBreakDamageActions : DamageActions {
     }
 
     private void Update() {
+        RecoverArmor(unitContext, ref _recovery);
+    }
+
+    public static void RecoverArmor(BattleUnitContext unitContext, ref float recovery) {
+        var parameter = unitContext.parameter;
         if (parameter == null || parameter.isDead) {
             return;
         }
@@ -41,10 +53,10 @@ public class ArmorBreakDamageActions : DamageActions {
         if (parameter.superArmorPoint >= unitContext.initialParameter.superArmorPoint) {
             return;
         }
-        _recovery += unitContext.initialParameter.superArmorRecoveryPerSecond * Time.deltaTime;
-        if (_recovery >= 1) {
-            unitContext.UpdateSuperArmorPoint((int)_recovery);
-            _recovery -= (int)_recovery;
+        recovery += unitContext.initialParameter.superArmorRecoveryPerSecond * Time.deltaTime;
+        if (recovery >= 1) {
+            unitContext.UpdateSuperArmorPoint((int)recovery);
+            recovery -= (int)recovery;
         }
     }
 }

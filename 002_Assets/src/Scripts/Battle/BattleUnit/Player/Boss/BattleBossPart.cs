@@ -7,6 +7,7 @@ public class BattleBossPart : BattleUnitBase
     [System.NonSerialized] public UnitAIBase ai;
 
     bool _dead;
+    float _armorRecovery;
 
     public override bool IsBossPart { get { return true; } }
 
@@ -36,7 +37,14 @@ public class BattleBossPart : BattleUnitBase
         boss.OnPartDie(this);
     }
 
-    // The boss does not flinch: a hit only takes its HP and counts to the combo.
+    void Update()
+    {
+        if (unitContext != null && unitContext.initialParameter.superArmorPoint > 0) {
+            ArmorBreakDamageActions.RecoverArmor(unitContext, ref _armorRecovery);
+        }
+    }
+
+    // The boss does not flinch: a hit takes its HP and a point of its armor, and counts to the combo.
     protected override void OnDamage(AttackRangeTrigger trigger)
     {
         if (_dead) {
@@ -44,6 +52,9 @@ public class BattleBossPart : BattleUnitBase
         }
         IncrementCombo(trigger);
         helper.DealDamage(trigger);
+        if (!unitContext.parameter.isDead) {
+            ArmorBreakDamageActions.WearArmor(this);
+        }
         helper.DrawDamageDropItem();
         if (trigger.effect != null) {
             trigger.effect.GetComponent<EffectLoader>().Load(this);
