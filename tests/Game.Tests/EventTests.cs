@@ -275,6 +275,29 @@ public class EventTests
             Assert.Equal("battle_scene", Application.loadedLevelName);
             Assert.Equal(100003, BattleSelectedModel.Get().enemyUid);
             Assert.Contains("/pvp/get_battle_data", session.Requests());
+
+            // the rival Mira's ultra skill poisons everyone, Gale's then weighs the rivals down until the next field takes its place
+            BattleTests.PlayUntil(session, "0104_Healer_Mira(Clone)");
+            BattleUnit gale = BattleTests.Unit("Gale"), mira = BattleTests.Unit("Mira");
+            mira.gameObject.AddComponent<UnrivaledStatus>();   // the rival outlasts the fields
+            float mass = mira.rigidbody2D.mass;
+            void Lay(BattleUnit unit, System.Type field)
+            {
+                for (float t = 0; t < 10f && BattleTests.Battle.stage.field?.GetType() != field; t += Player.FrameTime)
+                {
+                    unit.unitContext.parameter.ultraSkillPower = 1f;    // the gauge full
+                    Host.Step(Player.FrameTime);
+                }
+                Assert.IsType(field, BattleTests.Battle.stage.field);
+            }
+            Lay(mira, typeof(PoisonField));
+            int hp = gale.unitContext.parameter.hp;
+            session.PassTime(1.1f);
+            Assert.True(gale.unitContext.parameter.hp <= hp - 33);     // 3% of 1100 a second
+            Lay(gale, typeof(GravityForceField));
+            Assert.Equal(2 * mass, mira.rigidbody2D.mass);
+            Lay(mira, typeof(PoisonField));
+            Assert.Equal(mass, mira.rigidbody2D.mass);
         }
     }
 
@@ -295,10 +318,10 @@ public class EventTests
             Assert.Contains("/Defense/Party_Grid/Unit_1/Unit_Sprite_BG/Status/Name)", session.Screen);
             session.Tap("Attack/Party_Grid/Unit_2/Unit_Sprite_BG/Change/ChangeButton");
             Assert.Contains("page main_scene/unit_top_page", session.Screen);
-            session.Tap("Grid/Unit5");
-            Assert.Contains("\"[8CCE15]Gale[-]\"  (main_scene/pvp_pages/pvp_party_edit_page/PvpPartyEditPageController/Panel/Grid/Attack/Party_Grid/Unit_2/Unit_Sprite_BG/Status/Name)", session.Screen);
+            session.Tap("Grid/Unit4");
+            Assert.Contains("\"[8CCE15]Mira[-]\"  (main_scene/pvp_pages/pvp_party_edit_page/PvpPartyEditPageController/Panel/Grid/Attack/Party_Grid/Unit_2/Unit_Sprite_BG/Status/Name)", session.Screen);
             session.Tap("Attack/Party_Grid/Unit_1/Unit_Sprite_BG");
-            Assert.Equal("party_data_id=101&unit_data_ids=10001,10005,10003,0", session.LastQuery("/pvp/save_attack_party"));
+            Assert.Equal("party_data_id=101&unit_data_ids=10001,10004,10003,10005", session.LastQuery("/pvp/save_attack_party"));
             Assert.Contains("/pvp/save_defense_party", session.Requests());
         }
     }
