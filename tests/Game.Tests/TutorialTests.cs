@@ -201,7 +201,18 @@ public class TutorialTests : IDisposable
         session.Tap("Party_1/Units/Unit_2/Unit_Sprite_BG/Change/ChangeButton");
 
         Assert.Contains("\"Choose a unit\"  (main_scene/unit_top_page/UnitTopTitle/Label_title)", session.Screen);
-        Assert.Contains("\"Lina\"  (main_scene/unit_top_page/Panel/Grid/Unit2/LabelProperty)", session.Screen);
+        Assert.Contains("\"Tap Ven, your new ally.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_9218)", session.Screen);
+        session.TapItem("Ven");
+        WaitFor("\"[8CCE15]Ven[-]\"  (main_scene/party_edit_page/Panel/Grid/Party_1/Units/Unit_2/Unit_Sprite_BG/Sprite_Status_Bg/Name)");
+        Assert.Contains("\"Save the party, then tap Quest and Story to set out.\"", session.Screen);
+        session.Tap("DecisionButton");
+        Assert.Contains("10007", session.LastBody("/party/saveParties"));
+
+        session.Tap("QuestStory");
+
+        WaitFor("page main_scene/conversation_page");
+        Assert.Contains("page main_scene/area_page", session.Screen);
+        Assert.Equal(new[] { "step=15", "step=16", "step=16" }, SavedSteps());
     }
 
     [Fact]

@@ -31,7 +31,7 @@ public class TutorialOverlayPageController : UIControllerBase
 				child.gameObject.SetActive(child.name == "Ppt_" + TutorialManager.ppt_id);
 			}
 		}
-		// 案内が指すフッターのボタンだけを出す(召喚を案内する 205、編成を案内する 212)
+		// 案内が指すフッターのボタンだけを出す(召喚を案内する 205、編成を案内する 212、ストーリーを案内する 9221)
 		if (FooterMenuUtility.getFooterController() == null)
 		{
 			return;
@@ -43,6 +43,10 @@ public class TutorialOverlayPageController : UIControllerBase
 		else if (TutorialManager.ppt_id == 212)
 		{
 			FooterMenuUtility.ShowFooterMenuTutorialPartySelect();
+		}
+		else if (TutorialManager.ppt_id == 9221)
+		{
+			FooterMenuUtility.ShowFooterMenuTutorialMap();
 		}
 	}
 }
