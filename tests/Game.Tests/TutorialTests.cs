@@ -185,7 +185,7 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
-    public void OverlayPointsAtThePartyButtonWhichOpensTheTutorialParty()
+    public void OverlayPointsAtThePartyButtonWhichOpensTheTutorialPartyThenTheFirstQuest()
     {
         LogIn(15);
         Assert.Contains("\"Tap Party to choose who fights with you.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_212)", session.Screen);
@@ -213,6 +213,16 @@ public class TutorialTests : IDisposable
         WaitFor("page main_scene/conversation_page");
         Assert.Contains("page main_scene/area_page", session.Screen);
         Assert.Equal(new[] { "step=15", "step=16", "step=16" }, SavedSteps());
+        WaitFor("\"Ven stands with you now. The first quest awaits on the map.\"  (main_scene/conversation_page/LabelContent)");
+        ReadAndTap("FrameButton");
+        session.Tap("Mass_12");
+        session.Tap("BattlePopup/YesButton");
+        WaitFor("\"Take a friend along: choose one to fight beside you.\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        session.Tap("FriendSelectBase(Clone)");
+        WaitFor("page main_scene/party_select_page");
+        Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16" }, SavedSteps());
     }
 
     [Fact]
