@@ -223,6 +223,21 @@ public class TutorialTests : IDisposable
         session.Tap("FriendSelectBase(Clone)");
         WaitFor("page main_scene/party_select_page");
         Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16" }, SavedSteps());
+        session.Tap("StartButton");
+        WaitFor("\"The First Quest\"  (battle_scene/battle_scene_pages/quest_result_page/Base/title)");
+        for (int i = 0; i < 30 && session.Player.Find("Confirm/CancelButton") == null; i++) { session.Player.Tap("quest_result_page"); session.Wait(1.2f); }
+        session.Tap("Confirm/CancelButton");
+        WaitFor("page main_scene/conversation_page");
+        Assert.Contains("page main_scene/area_page", session.Screen);
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90005&"));
+        Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16", "step=17", "step=17" }, SavedSteps());
+        WaitFor("\"A fine first quest! Your units grew stronger.\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("\"Tap Unit, then Enhance.\"");
+        session.Tap("UnitEnhancement");
+        WaitFor("\"Tap the unit to enhance.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_229)");
+        Assert.Contains("page main_scene/enhancement_base_card_selection_page", session.Screen);
     }
 
     [Fact]

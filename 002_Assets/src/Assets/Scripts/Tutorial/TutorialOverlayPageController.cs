@@ -31,7 +31,7 @@ public class TutorialOverlayPageController : UIControllerBase
 				child.gameObject.SetActive(child.name == "Ppt_" + TutorialManager.ppt_id);
 			}
 		}
-		// 案内が指すフッターのボタンだけを出す(召喚を案内する 205、編成を案内する 212、ストーリーを案内する 9221)
+		// 案内が指すフッターのボタンだけを出す(召喚を案内する 205、編成を案内する 212、ストーリーを案内する 9221、強化を案内する 227)
 		if (FooterMenuUtility.getFooterController() == null)
 		{
 			return;
@@ -47,6 +47,10 @@ public class TutorialOverlayPageController : UIControllerBase
 		else if (TutorialManager.ppt_id == 9221)
 		{
 			FooterMenuUtility.ShowFooterMenuTutorialMap();
+		}
+		else if (TutorialManager.ppt_id == 227)
+		{
+			FooterMenuUtility.ShowFooterMenuTutorialEnhancement();
 		}
 	}
 }
