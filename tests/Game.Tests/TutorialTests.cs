@@ -238,6 +238,19 @@ public class TutorialTests : IDisposable
         session.Tap("UnitEnhancement");
         WaitFor("\"Tap the unit to enhance.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_229)");
         Assert.Contains("page main_scene/enhancement_base_card_selection_page", session.Screen);
+        session.TapItem("Alto");
+        WaitFor("\"Tap + to choose the level to reach.\"");
+        session.Tap("PlusButton");
+        WaitFor("\"Now tap Enhance.\"");
+        session.Tap("EnhanceButton");
+        WaitFor("\"Tap + to choose the level to reach.\"");
+        Assert.StartsWith("unit_data_id=10008&unit_growth_point=8&", session.LastQuery("/unit/power_up"));
+        session.Tap("PlusButton");
+        WaitFor("\"Now tap Enhance.\"");
+        session.Tap("EnhanceButton");
+        WaitFor("page main_scene/conversation_page");
+        Assert.Contains("page main_scene/area_page", session.Screen);
+        Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16", "step=17", "step=17", "step=18", "step=18", "step=18" }, SavedSteps());
     }
 
     [Fact]

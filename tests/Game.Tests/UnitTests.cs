@@ -49,7 +49,7 @@ public class UnitTests
         using (var s = UnitPlay.Start())
         {
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitList");
-            Assert.Contains("\"[ffd11b]7[-]/100\"", s.Screen);
+            Assert.Contains("\"[ffd11b]8[-]/100\"", s.Screen);
             Assert.Contains("\"Slime\"", s.Screen);
             s.Wait(1.5f);
             s.TapItem("Cain");
@@ -111,8 +111,8 @@ public class UnitTests
             UnitPlay.Drag(s, "BattlePanel/Grid/Button0", 100); // one row down: close range
             s.Tap("SortGroup/SearchButton");
             s.Wait(2);
-            Assert.Equal(new[] { "Gale", "Rudo", "Slime" }, new[] { 1, 2, 3 }.Select(i => UnitPlay.Label(s, "Grid/Unit" + i + "/LabelProperty")));
-            Assert.Null(s.Player.Find("Grid/Unit4"));
+            Assert.Equal(new[] { "Gale", "Rudo", "Slime", "Alto" }, new[] { 1, 2, 3, 4 }.Select(i => UnitPlay.Label(s, "Grid/Unit" + i + "/LabelProperty")));
+            Assert.Null(s.Player.Find("Grid/Unit5"));
         }
     }
 
@@ -213,11 +213,11 @@ public class UnitTests
             UIUnitSortUtility.SortUnits(6, 2);   // water, oldest first
             Assert.Equal(new[] { "Lina", "Slime" }, visible());
             UIUnitSortUtility.SortUnits(0, 1);   // all, newest first
-            Assert.Equal(new[] { "Ven", "Slime", "Gale", "Mira", "Cain", "Lina", "Rudo" }, visible());
+            Assert.Equal(new[] { "Ven", "Slime", "Gale", "Mira", "Cain", "Lina", "Rudo", "Alto" }, visible());
             UIUnitSortUtility.SortUnits(4, 3);   // healers, rarity high first
             Assert.Equal(new[] { "Mira" }, visible());
             UIUnitSortUtility.SortUnits(0, 4);   // all, rarity low first
-            Assert.Equal(new[] { 1, 2, 2, 3, 3, 3, 4 }, Singleton<DataBase>.Instance.GetModel<UnitListModel>().unitList.Select(u => u.unitMst.rarity));
+            Assert.Equal(new[] { 1, 1, 2, 2, 3, 3, 3, 4 }, Singleton<DataBase>.Instance.GetModel<UnitListModel>().unitList.Select(u => u.unitMst.rarity));
         }
     }
 }
