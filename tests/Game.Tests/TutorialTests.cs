@@ -251,6 +251,14 @@ public class TutorialTests : IDisposable
         WaitFor("page main_scene/conversation_page");
         Assert.Contains("page main_scene/area_page", session.Screen);
         Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16", "step=17", "step=17", "step=18", "step=18", "step=18" }, SavedSteps());
+        WaitFor("\"Stronger already! Now, on to the next quest.\"");
+        ReadAndTap("FrameButton");
+        session.Tap("City_4");
+        WaitFor("\"Tap the quest to set out.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_235)");
+        session.Tap("SubQuestBase(Clone)0");
+        WaitFor("\"Choose a friend to go with you.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_236)");
+        session.Tap("FriendSelectBase(Clone)");
+        WaitFor("\"Tap Start.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_237)");
     }
 
     [Fact]

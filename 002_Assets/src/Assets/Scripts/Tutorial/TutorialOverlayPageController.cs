@@ -15,6 +15,15 @@ public class TutorialOverlayPageController : UIControllerBase
 		Reset();
 	}
 
+	// 案内の番号が変わったら出し直す(showingPpt を -1 にすると出し直しになる)
+	private void Update()
+	{
+		if (TutorialManager.showingPpt != TutorialManager.ppt_id)
+		{
+			Reset();
+		}
+	}
+
 	/// <summary>表示中の案内を消して、現在の TutorialManager.ppt_id の案内を出し直す</summary>
 	public void Reset()
 	{
