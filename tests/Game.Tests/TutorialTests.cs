@@ -185,7 +185,7 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
-    public void OverlayPointsAtThePartyButtonWhichOpensTheTutorialPartyThenTheFirstQuest()
+    public void PartyLessonLeadsThroughTheFirstQuestAndEnhancementToTheSecondQuestsBattle()
     {
         LogIn(15);
         Assert.Contains("\"Tap Party to choose who fights with you.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_212)", session.Screen);
@@ -259,6 +259,13 @@ public class TutorialTests : IDisposable
         WaitFor("\"Choose a friend to go with you.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_236)");
         session.Tap("FriendSelectBase(Clone)");
         WaitFor("\"Tap Start.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_237)");
+        session.Tap("StartButton");
+        WaitFor("\"Something huge stirs in the marsh.\"  (main_scene/conversation_page/LabelContent)");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+
+        WaitFor("\"Marsh Giant\"  (battle_scene/battle_page/UI/targetUnitNameLabel)");
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=10401&"));
     }
 
     [Fact]
