@@ -185,7 +185,7 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
-    public void OverlayPointsAtThePartyButtonWhichOpensTheTutorialParty()
+    public void PartyLessonLeadsThroughTheFirstQuestAndEnhancementToTheSecondQuestsBattle()
     {
         LogIn(15);
         Assert.Contains("\"Tap Party to choose who fights with you.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_212)", session.Screen);
@@ -201,7 +201,71 @@ public class TutorialTests : IDisposable
         session.Tap("Party_1/Units/Unit_2/Unit_Sprite_BG/Change/ChangeButton");
 
         Assert.Contains("\"Choose a unit\"  (main_scene/unit_top_page/UnitTopTitle/Label_title)", session.Screen);
-        Assert.Contains("\"Lina\"  (main_scene/unit_top_page/Panel/Grid/Unit2/LabelProperty)", session.Screen);
+        Assert.Contains("\"Tap Ven, your new ally.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_9218)", session.Screen);
+        session.TapItem("Ven");
+        WaitFor("\"[8CCE15]Ven[-]\"  (main_scene/party_edit_page/Panel/Grid/Party_1/Units/Unit_2/Unit_Sprite_BG/Sprite_Status_Bg/Name)");
+        Assert.Contains("\"Save the party, then tap Quest and Story to set out.\"", session.Screen);
+        session.Tap("DecisionButton");
+        Assert.Contains("10007", session.LastBody("/party/saveParties"));
+
+        session.Tap("QuestStory");
+
+        WaitFor("page main_scene/conversation_page");
+        Assert.Contains("page main_scene/area_page", session.Screen);
+        Assert.Equal(new[] { "step=15", "step=16", "step=16" }, SavedSteps());
+        WaitFor("\"Ven stands with you now. The first quest awaits on the map.\"  (main_scene/conversation_page/LabelContent)");
+        ReadAndTap("FrameButton");
+        session.Tap("Mass_12");
+        session.Tap("BattlePopup/YesButton");
+        WaitFor("\"Take a friend along: choose one to fight beside you.\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        session.Tap("FriendSelectBase(Clone)");
+        WaitFor("page main_scene/party_select_page");
+        Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16" }, SavedSteps());
+        session.Tap("StartButton");
+        WaitFor("\"The First Quest\"  (battle_scene/battle_scene_pages/quest_result_page/Base/title)");
+        for (int i = 0; i < 30 && session.Player.Find("Confirm/CancelButton") == null; i++) { session.Player.Tap("quest_result_page"); session.Wait(1.2f); }
+        session.Tap("Confirm/CancelButton");
+        WaitFor("page main_scene/conversation_page");
+        Assert.Contains("page main_scene/area_page", session.Screen);
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90005&"));
+        Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16", "step=17", "step=17" }, SavedSteps());
+        WaitFor("\"A fine first quest! Your units grew stronger.\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("\"Tap Unit, then Enhance.\"");
+        session.Tap("UnitEnhancement");
+        WaitFor("\"Tap the unit to enhance.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_229)");
+        Assert.Contains("page main_scene/enhancement_base_card_selection_page", session.Screen);
+        session.TapItem("Alto");
+        WaitFor("\"Tap + to choose the level to reach.\"");
+        session.Tap("PlusButton");
+        WaitFor("\"Now tap Enhance.\"");
+        session.Tap("EnhanceButton");
+        WaitFor("\"Tap + to choose the level to reach.\"");
+        Assert.StartsWith("unit_data_id=10008&unit_growth_point=8&", session.LastQuery("/unit/power_up"));
+        session.Tap("PlusButton");
+        WaitFor("\"Now tap Enhance.\"");
+        session.Tap("EnhanceButton");
+        WaitFor("page main_scene/conversation_page");
+        Assert.Contains("page main_scene/area_page", session.Screen);
+        Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16", "step=17", "step=17", "step=18", "step=18", "step=18" }, SavedSteps());
+        WaitFor("\"Stronger already! Now, on to the next quest.\"");
+        ReadAndTap("FrameButton");
+        session.Tap("City_4");
+        WaitFor("\"Tap the quest to set out.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_235)");
+        session.Tap("SubQuestBase(Clone)0");
+        WaitFor("\"Choose a friend to go with you.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_236)");
+        session.Tap("FriendSelectBase(Clone)");
+        WaitFor("\"Tap Start.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_237)");
+        session.Tap("StartButton");
+        WaitFor("\"Something huge stirs in the marsh.\"  (main_scene/conversation_page/LabelContent)");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+
+        WaitFor("\"Marsh Giant\"  (battle_scene/battle_page/UI/targetUnitNameLabel)");
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=10401&"));
     }
 
     [Fact]

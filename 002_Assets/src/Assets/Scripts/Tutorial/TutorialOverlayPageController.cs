@@ -15,6 +15,15 @@ public class TutorialOverlayPageController : UIControllerBase
 		Reset();
 	}
 
+	// 案内の番号が変わったら出し直す(showingPpt を -1 にすると出し直しになる)
+	private void Update()
+	{
+		if (TutorialManager.showingPpt != TutorialManager.ppt_id)
+		{
+			Reset();
+		}
+	}
+
 	/// <summary>表示中の案内を消して、現在の TutorialManager.ppt_id の案内を出し直す</summary>
 	public void Reset()
 	{
@@ -31,7 +40,7 @@ public class TutorialOverlayPageController : UIControllerBase
 				child.gameObject.SetActive(child.name == "Ppt_" + TutorialManager.ppt_id);
 			}
 		}
-		// 案内が指すフッターのボタンだけを出す(召喚を案内する 205、編成を案内する 212)
+		// 案内が指すフッターのボタンだけを出す(召喚を案内する 205、編成を案内する 212、ストーリーを案内する 9221、強化を案内する 227)
 		if (FooterMenuUtility.getFooterController() == null)
 		{
 			return;
@@ -43,6 +52,14 @@ public class TutorialOverlayPageController : UIControllerBase
 		else if (TutorialManager.ppt_id == 212)
 		{
 			FooterMenuUtility.ShowFooterMenuTutorialPartySelect();
+		}
+		else if (TutorialManager.ppt_id == 9221)
+		{
+			FooterMenuUtility.ShowFooterMenuTutorialMap();
+		}
+		else if (TutorialManager.ppt_id == 227)
+		{
+			FooterMenuUtility.ShowFooterMenuTutorialEnhancement();
 		}
 	}
 }
