@@ -107,12 +107,13 @@ namespace GameServer
             else
             {
                 string api = "/" + path.Trim('/');
-                string file = Path.Combine(dataFolder, api.TrimStart('/') + ".json");
-                // the answer kept for one of the query's values, if any: <path>/<name>=<value>.json
+                string dir = Path.Combine(dataFolder, api.TrimStart('/'));
+                string file = dir + ".json";
+                // the answer kept for one of the query's values, if any: <path>/<name>=<value>.json, or for a later value too <path>/<name>=<value>/<name2>=<value2>.json
                 foreach (string pair in req.Url.Query.TrimStart('?').Split('&'))
                 {
-                    string own = Path.Combine(dataFolder, api.TrimStart('/'), Uri.UnescapeDataString(pair) + ".json");
-                    if (pair.Length > 0 && File.Exists(own)) { file = own; break; }
+                    string own = Path.Combine(dir, Uri.UnescapeDataString(pair));
+                    if (pair.Length > 0 && File.Exists(own + ".json")) { file = own + ".json"; if (!Directory.Exists(own)) break; dir = own; }
                 }
                 bytes = File.Exists(file) ? ToMsgPack(File.ReadAllText(file)) : NotFound(api);
             }

@@ -266,6 +266,17 @@ public class TutorialTests : IDisposable
 
         WaitFor("\"Marsh Giant\"  (battle_scene/battle_page/UI/targetUnitNameLabel)");
         Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=10401&"));
+        for (int i = 0; i < 40 && !session.Screen.Contains("quest_result_page"); i++) session.Wait(1);
+        for (int i = 0; i < 30 && session.Player.Find("Confirm/CancelButton") == null; i++) { session.Player.Tap("quest_result_page"); session.Wait(1.2f); }
+        session.Tap("Confirm/CancelButton");
+        WaitFor("\"The Marsh Giant has fallen!\"  (main_scene/conversation_page/LabelContent)");
+        Assert.EndsWith("quest_id=10401&quest_step_id=1&quest_self_position=2", session.LastQuery("/quest/get_serif_list"));
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("page main_scene/tutorial_overlay_page");
+        Assert.Contains("page main_scene/area_page", session.Screen);
+        Assert.Equal(new[] { "step=18", "step=20", "step=21" }, SavedSteps().Skip(10).Distinct());
+        Assert.Contains("/tutorial/enableEvolution", session.Requests());
     }
 
     [Fact]
