@@ -185,7 +185,7 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
-    public void PartyLessonLeadsThroughTheFirstQuestAndEnhancementToTheSecondQuestsBattle()
+    public void PartyLessonLeadsThroughTwoQuestsEnhancementAndEvolutionToLizaTown()
     {
         LogIn(15);
         Assert.Contains("\"Tap Party to choose who fights with you.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_212)", session.Screen);
@@ -275,8 +275,19 @@ public class TutorialTests : IDisposable
         ReadAndTap("FrameButton");
         WaitFor("page main_scene/tutorial_overlay_page");
         Assert.Contains("page main_scene/area_page", session.Screen);
-        Assert.Equal(new[] { "step=18", "step=20", "step=21" }, SavedSteps().Skip(10).Distinct());
         Assert.Contains("/tutorial/enableEvolution", session.Requests());
+        WaitFor("\"Tap Unit, then Evolve, and choose the unit to evolve.\"");
+        session.Tap("UnitEvolution");
+        session.TapItem("Ven");
+        session.Tap("EvolutionButton");
+        WaitFor("page main_scene/unit_detail_page");
+        session.Tap("EvolutionStatusPopup/ReturnButton");
+        WaitFor("\"Ven has evolved into a stronger form!\"  (main_scene/conversation_page/LabelContent)");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("\"Liza Town\"  (main_scene/quest_selection_page/QuestSelectionPageController/AreaName)");
+        Assert.Equal("unit_data_id=10007", session.LastQuery("/unit/evolution"));
+        Assert.Equal(new[] { "step=18", "step=20", "step=21", "step=22" }, SavedSteps().Skip(10).Distinct());
     }
 
     [Fact]

@@ -40,7 +40,7 @@ public class TutorialOverlayPageController : UIControllerBase
 				child.gameObject.SetActive(child.name == "Ppt_" + TutorialManager.ppt_id);
 			}
 		}
-		// 案内が指すフッターのボタンだけを出す(召喚を案内する 205、編成を案内する 212、ストーリーを案内する 9221、強化を案内する 227)
+		// 案内が指すフッターのボタンだけを出す(召喚を案内する 205、編成を案内する 212、ストーリーを案内する 9221、強化を案内する 227、進化を案内する 273)
 		if (FooterMenuUtility.getFooterController() == null)
 		{
 			return;
@@ -60,6 +60,10 @@ public class TutorialOverlayPageController : UIControllerBase
 		else if (TutorialManager.ppt_id == 227)
 		{
 			FooterMenuUtility.ShowFooterMenuTutorialEnhancement();
+		}
+		else if (TutorialManager.ppt_id == 273)
+		{
+			FooterMenuUtility.ShowFooterMenuTutorialMaterial();
 		}
 	}
 }
