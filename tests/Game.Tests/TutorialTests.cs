@@ -185,7 +185,7 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
-    public void PartyLessonLeadsThroughTwoQuestsEnhancementAndEvolutionToLizaTown()
+    public void PartyLessonLeadsThroughQuestsEnhancementAndEvolutionToLizaTown()
     {
         LogIn(15);
         Assert.Contains("\"Tap Party to choose who fights with you.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_212)", session.Screen);
@@ -225,8 +225,7 @@ public class TutorialTests : IDisposable
         Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16" }, SavedSteps());
         session.Tap("StartButton");
         WaitFor("\"The First Quest\"  (battle_scene/battle_scene_pages/quest_result_page/Base/title)");
-        for (int i = 0; i < 30 && session.Player.Find("Confirm/CancelButton") == null; i++) { session.Player.Tap("quest_result_page"); session.Wait(1.2f); }
-        session.Tap("Confirm/CancelButton");
+        LeaveQuestResult();
         WaitFor("page main_scene/conversation_page");
         Assert.Contains("page main_scene/area_page", session.Screen);
         Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90005&"));
@@ -266,9 +265,7 @@ public class TutorialTests : IDisposable
 
         WaitFor("\"Marsh Giant\"  (battle_scene/battle_page/UI/targetUnitNameLabel)");
         Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=10401&"));
-        for (int i = 0; i < 40 && !session.Screen.Contains("quest_result_page"); i++) session.Wait(1);
-        for (int i = 0; i < 30 && session.Player.Find("Confirm/CancelButton") == null; i++) { session.Player.Tap("quest_result_page"); session.Wait(1.2f); }
-        session.Tap("Confirm/CancelButton");
+        LeaveQuestResult();
         WaitFor("\"The Marsh Giant has fallen!\"  (main_scene/conversation_page/LabelContent)");
         Assert.EndsWith("quest_id=10401&quest_step_id=1&quest_self_position=2", session.LastQuery("/quest/get_serif_list"));
         ReadAndTap("FrameButton");
@@ -287,7 +284,23 @@ public class TutorialTests : IDisposable
         ReadAndTap("FrameButton");
         WaitFor("\"Liza Town\"  (main_scene/quest_selection_page/QuestSelectionPageController/AreaName)");
         Assert.Equal("unit_data_id=10007", session.LastQuery("/unit/evolution"));
-        Assert.Equal(new[] { "step=18", "step=20", "step=21", "step=22" }, SavedSteps().Skip(10).Distinct());
+        Assert.Equal(new[] { "step=18", "step=20", "step=21", "step=22" }, SavedSteps().Skip(10).Take(5).Distinct());
+        session.Tap("1_MainStoryBase(Clone)");
+        session.Wait(1);
+        session.Tap("SubQuestBase(Clone)0");
+        session.Tap("FriendSelectBase(Clone)");
+        WaitFor("page main_scene/party_select_page");
+        session.Tap("StartButton");
+        WaitFor("\"Slimes block the gate to Liza Town.\"  (main_scene/conversation_page/LabelContent)");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        LeaveQuestResult();
+        WaitFor("\"The gate is open. Liza Town welcomes you!\"  (main_scene/conversation_page/LabelContent)");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("[main_scene/footer_menu_page/Camera/Controller/OpenButton]");
+        Assert.Equal("quest_id=10001&quest_step_id=1&quest_self_position=2", session.LastQuery("/quest/get_serif_list"));
+        Assert.Equal(new[] { "step=22", "step=23", "step=24" }, SavedSteps().Skip(14).Distinct());
     }
 
     [Fact]
@@ -325,6 +338,14 @@ public class TutorialTests : IDisposable
     }
 
     // The player reads (the text has typed out), then taps.
+    // Waits out a won quest battle and taps through its result page, declining the friend request.
+    private void LeaveQuestResult()
+    {
+        for (int i = 0; i < 40 && !session.Screen.Contains("quest_result_page"); i++) session.Wait(1);
+        for (int i = 0; i < 30 && session.Player.Find("Confirm/CancelButton") == null; i++) { session.Player.Tap("quest_result_page"); session.Wait(1.2f); }
+        session.Tap("Confirm/CancelButton");
+    }
+
     private void ReadAndTap(string path)
     {
         session.Wait(2);
