@@ -301,6 +301,56 @@ public class TutorialTests : IDisposable
         WaitFor("[main_scene/footer_menu_page/Camera/Controller/OpenButton]");
         Assert.Equal("quest_id=10001&quest_step_id=1&quest_self_position=2", session.LastQuery("/quest/get_serif_list"));
         Assert.Equal(new[] { "step=22", "step=23", "step=24" }, SavedSteps().Skip(14).Distinct());
+        PlayFromLizaTownToTheHomePage();
+    }
+
+    // Back on the map the released-map lesson shows Liza Town; its six story quests, then the Whisper Forest's seven and
+    // the Shrine of Waking's last one, each a talk, a battle and a talk, lead to the home page with the whole footer.
+    private void PlayFromLizaTownToTheHomePage()
+    {
+        session.Tap("ReturnButton");
+        WaitFor("\"The road to Liza Town is open! New areas appear on the map as the story goes on. Tap to go on.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_331)");
+        Assert.DoesNotContain("MedalLabel", session.Screen);
+        session.Tap("TouchButton");
+        session.Tap("City_11");
+        WaitFor("\"Story quests carry the tale on; free quests can be played again and again. Tap to go on.\"");
+        session.Tap("TouchButton");
+        Assert.DoesNotContain("tutorial_overlay_page", session.Screen);
+        PlayStoryQuests(6);
+        WaitFor("\"Liz\"");
+        session.Tap("ReturnButton");
+        WaitFor("City_13");
+        session.Tap("City_13");
+        WaitFor("\"Whisper Forest\"  (main_scene/quest_selection_page/QuestSelectionPageController/AreaName)");
+        PlayStoryQuests(7);
+        WaitFor("\"Shrine of Waking\"");
+        session.Tap("City_12");
+        session.Wait(1);
+        PlayStoryQuests(1);
+
+        WaitFor("page main_scene/home_page");
+        Assert.Equal("quest_id=11201&quest_step_id=1&quest_self_position=2", session.LastQuery("/quest/get_serif_list"));
+        Assert.Contains("[main_scene/footer_menu_page/Camera/Controller/FooterButtonGroup/FooterOther]", session.Screen);
+        Assert.False(TutorialManager.inTutorial);
+        Assert.Equal(new[] { "step=24", "step=25", "step=27", "step=30", "step=33", "step=35", "step=38", "step=42", "step=45", "step=48", "step=51", "step=53", "step=56", "step=59", "step=62", "step=65", "step=67" },
+            SavedSteps().SkipWhile(q => q != "step=24").Distinct());
+    }
+
+    // Plays the area's first count story quests in turn, each up to its last after-story line.
+    private void PlayStoryQuests(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            session.Tap(i + "_MainStoryBase(Clone)");
+            session.Wait(1);
+            session.Tap("SubQuestBase(Clone)0");
+            session.Tap("FriendSelectBase(Clone)");
+            WaitFor("page main_scene/party_select_page");
+            session.Tap("StartButton");
+            ReadToTheEnd();
+            LeaveQuestResult();
+            ReadToTheEnd();
+        }
     }
 
     [Fact]
@@ -341,7 +391,12 @@ public class TutorialTests : IDisposable
     // Waits out a won quest battle and taps through its result page, declining the friend request.
     private void LeaveQuestResult()
     {
-        for (int i = 0; i < 40 && !session.Screen.Contains("quest_result_page"); i++) session.Wait(1);
+        for (int i = 0; i < 60 && !session.Screen.Contains("quest_result_page"); i++)
+        {
+            if (session.Screen.Contains("wave_interval(Clone)]"))
+                session.Player.Tap("wave_interval(Clone)");
+            session.Wait(1);
+        }
         for (int i = 0; i < 30 && session.Player.Find("Confirm/CancelButton") == null; i++) { session.Player.Tap("quest_result_page"); session.Wait(1.2f); }
         session.Tap("Confirm/CancelButton");
     }
@@ -350,6 +405,14 @@ public class TutorialTests : IDisposable
     {
         session.Wait(2);
         session.Tap(path);
+    }
+
+    // Taps through the talk that opens, line by line, until it closes.
+    private void ReadToTheEnd()
+    {
+        WaitFor("conversation_page/FrameButton");
+        for (int i = 0; i < 10 && session.Screen.Contains("conversation_page/FrameButton"); i++)
+            ReadAndTap("FrameButton");
     }
 
     // Luu talks on, a tap a line, until the screen shows the text.

@@ -7,6 +7,12 @@ public class TutorialOverlayPageController : UIControllerBase
 {
 	public Transform AnchorCenter;
 	public Transform AnchorTopRight;
+	public GameObject TouchButton;
+
+	private void Awake()
+	{
+		RegistUIButtonWithoutDelay(TouchButton, "OnTouchButtonClicked");
+	}
 
 	private void OnEnable()
 	{
@@ -40,6 +46,8 @@ public class TutorialOverlayPageController : UIControllerBase
 				child.gameObject.SetActive(child.name == "Ppt_" + TutorialManager.ppt_id);
 			}
 		}
+		// 開放したマップ(331)とクエスト選択(333)の案内は、ページのカメラを止めているので、タップで閉じる
+		TouchButton.SetActive(TutorialManager.ppt_id == 331 || TutorialManager.ppt_id == 333);
 		// 案内が指すフッターのボタンだけを出す(召喚を案内する 205、編成を案内する 212、ストーリーを案内する 9221、強化を案内する 227、進化を案内する 273)
 		if (FooterMenuUtility.getFooterController() == null)
 		{
@@ -65,5 +73,26 @@ public class TutorialOverlayPageController : UIControllerBase
 		{
 			FooterMenuUtility.ShowFooterMenuTutorialMaterial();
 		}
+	}
+
+	/// <summary>案内を閉じて、止めていたページのカメラとキャラクターを戻す。マップ開放の案内(331)を閉じるとマップ開放チュートリアルの終わり</summary>
+	public void OnTouchButtonClicked()
+	{
+		if (TutorialManager.ppt_id == 331)
+		{
+			TutorialManager.SetTutorialStatus(TutorialManager.TutorialStatus.ReleaseFirstMapEndAfterTutorial);
+		}
+		AreaPageController area = FindObjectOfType<AreaPageController>();
+		if (area != null)
+		{
+			area.SetCharacterVisible();
+			area.SetMainCameraEnable(true);
+		}
+		QuestSelectionPageController quest = FindObjectOfType<QuestSelectionPageController>();
+		if (quest != null)
+		{
+			quest.SetMainCameraEnable(true);
+		}
+		Singleton<PageLoader>.Instance.SetPageActive("tutorial_overlay_page", false);
 	}
 }
