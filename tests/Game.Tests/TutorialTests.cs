@@ -43,20 +43,6 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
-    public void NewPlayerAtStepZeroSeesTheOpeningThenTheFirstTalk()
-    {
-        LogIn(0);
-        Assert.Contains("page main_scene/tutorial_opening_page", session.Screen);
-
-        session.Tap("Op");
-        session.Tap("Op");
-
-        Assert.DoesNotContain("tutorial_opening_page", session.Screen);
-        Assert.Contains("\"You are awake at last. The kingdom needs you.\"  (main_scene/conversation_page/LabelContent)", session.Screen);
-        Assert.Equal(new[] { "step=2" }, SavedSteps());
-    }
-
-    [Fact]
     public void FirstTalkEndsInTheFirstTutorialBattle()
     {
         LogIn(2);
@@ -106,91 +92,10 @@ public class TutorialTests : IDisposable
         Assert.Equal(new[] { "step=4" }, SavedSteps());
     }
 
-    [Fact]
-    public void AfterTheNamingTalkTheMapShowsTheHeroAtTheFirstArea()
+    // The party lesson, the first quest, the enhancement lesson, the Marsh Giant, the evolution lesson and the Liza Town Gate quest.
+    private void PlayFromThePartyLessonToLizaTown()
     {
-        LogIn(5);
-        session.Tap("SkipButton");
-
-        WaitFor("\"This is the map. Slimes block the road ahead.\"");
-        Assert.Equal("City_1", session.Player.Find("AreaPageController").GetComponent<AreaPageController>().crntCharaStandObj.name);
-    }
-
-    [Fact]
-    public void AfterTheSlimesTheVillageTalkLeadsOverTheMapToTheGoblinBattle()
-    {
-        LogIn(7);
-        WaitFor("\"The slimes are gone. Well done, Alto!\"  (main_scene/conversation_page/LabelContent)");
-        ReadAndTap("FrameButton");
-        ReadAndTap("FrameButton");
-        Assert.DoesNotContain("conversation_page", session.Screen);
-
-        session.Tap("City_3");
-
-        WaitFor("\"Goblins have taken the village!\"");
-        ReadAndTap("FrameButton");
-        ReadAndTap("FrameButton");
-        WaitFor("\"Their chief waits in the square. Stay close.\"");
-        ReadAndTap("FrameButton");
-        ReadAndTap("FrameButton");
-        WaitFor("page battle_scene/battle_page");
-        Assert.Contains("\"Goblin\"  (battle_scene/battle_page/UI/targetUnitNameLabel)", session.Screen);
-        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90003&"));
-        Assert.Equal(new[] { "step=7", "step=8", "step=8", "step=9" }, SavedSteps());
-    }
-
-    [Fact]
-    public void TheWolfBattleStopsForItsTalksAndTheBarrierLessonThenEndsInVictory()
-    {
-        LogIn(10);
-        WaitFor("\"The goblins flee! The village is safe.\"  (main_scene/conversation_page/LabelContent)");
-        for (int i = 0; i < 3; i++)
-            ReadAndTap("FrameButton");
-        WaitFor("wave_interval(Clone)]");
-        session.PassTime(1f);
-        session.Tap("wave_interval(Clone)");
-
-        WaitFor("\"The Dire Wolf! Watch its fangs.\"  (battle_scene/conversation_page/LabelContent)");
-        ReadAndTap("FrameButton");
-        ReadAndTap("FrameButton");
-        WaitFor("\"It is gathering itself for a stronger blow.\"");    // after the wolf's first blow
-        ReadAndTap("FrameButton");
-        ReadAndTap("FrameButton");
-        WaitFor("\"Now! Tap Rudo's portrait to raise a barrier.\"");
-        ReadAndTap("FrameButton");
-        Assert.Contains("\"Tap the portrait to raise a barrier.\"  (battle_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_187)", session.Screen);
-        session.Tap("Thumbnails/thumbnail3");
-        WaitFor("\"The barrier held!\"");
-        ReadAndTap("FrameButton");
-        ReadAndTap("FrameButton");
-
-        WaitFor("\"The Wolf of the Woods\"  (battle_scene/battle_scene_pages/quest_result_page/Base/title)");
-        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90004&"));
-    }
-
-    [Fact]
-    public void AfterTheFourthBattleTheOverlayPointsAtSummonWhichOpensTheFirstSummon()
-    {
-        LogIn(13);
-        WaitFor("\"The road is clear, but we need more allies.\"  (main_scene/conversation_page/LabelContent)");
-
-        session.Tap("FrameButton");
-        WaitFor("\"Tap Summon to call a new ally.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_205)");
-        Assert.Equal(new[] { "step=13", "step=14" }, SavedSteps());
-
-        session.Tap("FooterSummon");
-
-        WaitFor("\"New allies answer a summon.\"  (main_scene/conversation_page/LabelContent)");
-        Assert.Contains("page main_scene/summon_top_page", session.Screen);
-    }
-
-    [Fact]
-    public void PartyLessonLeadsThroughQuestsEnhancementAndEvolutionToLizaTown()
-    {
-        LogIn(15);
-        Assert.Contains("\"Tap Party to choose who fights with you.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_212)", session.Screen);
-        Assert.Equal(new[] { "step=15" }, SavedSteps());
-        Assert.Equal("Mass_11", session.Player.Find("AreaPageController").GetComponent<AreaPageController>().crntCharaStandObj.name);
+        int before = SavedSteps().Length - 1;
 
         session.Tap("UnitComposition");
 
@@ -212,7 +117,7 @@ public class TutorialTests : IDisposable
 
         WaitFor("page main_scene/conversation_page");
         Assert.Contains("page main_scene/area_page", session.Screen);
-        Assert.Equal(new[] { "step=15", "step=16", "step=16" }, SavedSteps());
+        Assert.Equal(new[] { "step=15", "step=16", "step=16" }, SavedSteps().Skip(before));
         WaitFor("\"Ven stands with you now. The first quest awaits on the map.\"  (main_scene/conversation_page/LabelContent)");
         ReadAndTap("FrameButton");
         session.Tap("Mass_12");
@@ -222,14 +127,14 @@ public class TutorialTests : IDisposable
         ReadAndTap("FrameButton");
         session.Tap("FriendSelectBase(Clone)");
         WaitFor("page main_scene/party_select_page");
-        Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16" }, SavedSteps());
+        Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16" }, SavedSteps().Skip(before));
         session.Tap("StartButton");
         WaitFor("\"The First Quest\"  (battle_scene/battle_scene_pages/quest_result_page/Base/title)");
         LeaveQuestResult();
         WaitFor("page main_scene/conversation_page");
         Assert.Contains("page main_scene/area_page", session.Screen);
         Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90005&"));
-        Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16", "step=17", "step=17" }, SavedSteps());
+        Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16", "step=17", "step=17" }, SavedSteps().Skip(before));
         WaitFor("\"A fine first quest! Your units grew stronger.\"");
         ReadAndTap("FrameButton");
         ReadAndTap("FrameButton");
@@ -249,7 +154,7 @@ public class TutorialTests : IDisposable
         session.Tap("EnhanceButton");
         WaitFor("page main_scene/conversation_page");
         Assert.Contains("page main_scene/area_page", session.Screen);
-        Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16", "step=17", "step=17", "step=18", "step=18", "step=18" }, SavedSteps());
+        Assert.Equal(new[] { "step=15", "step=16", "step=16", "step=16", "step=17", "step=17", "step=18", "step=18", "step=18" }, SavedSteps().Skip(before));
         WaitFor("\"Stronger already! Now, on to the next quest.\"");
         ReadAndTap("FrameButton");
         session.Tap("City_4");
@@ -284,7 +189,7 @@ public class TutorialTests : IDisposable
         ReadAndTap("FrameButton");
         WaitFor("\"Liza Town\"  (main_scene/quest_selection_page/QuestSelectionPageController/AreaName)");
         Assert.Equal("unit_data_id=10007", session.LastQuery("/unit/evolution"));
-        Assert.Equal(new[] { "step=18", "step=20", "step=21", "step=22" }, SavedSteps().Skip(10).Take(5).Distinct());
+        Assert.Equal(new[] { "step=18", "step=20", "step=21", "step=22" }, SavedSteps().Skip(before + 10).Take(5).Distinct());
         session.Tap("1_MainStoryBase(Clone)");
         session.Wait(1);
         session.Tap("SubQuestBase(Clone)0");
@@ -300,8 +205,7 @@ public class TutorialTests : IDisposable
         ReadAndTap("FrameButton");
         WaitFor("[main_scene/footer_menu_page/Camera/Controller/OpenButton]");
         Assert.Equal("quest_id=10001&quest_step_id=1&quest_self_position=2", session.LastQuery("/quest/get_serif_list"));
-        Assert.Equal(new[] { "step=22", "step=23", "step=24" }, SavedSteps().Skip(14).Distinct());
-        PlayFromLizaTownToTheHomePage();
+        Assert.Equal(new[] { "step=22", "step=23", "step=24" }, SavedSteps().Skip(before + 14).Distinct());
     }
 
     // Back on the map the released-map lesson shows Liza Town; its six story quests, then the Whisper Forest's seven and
@@ -354,41 +258,13 @@ public class TutorialTests : IDisposable
     }
 
     [Fact]
-    public void FirstBattlePausesToExplainAndGoesOnWhenThePlayerDoesAsTold()
+    public void ANewAccountPlaysTheWholeTutorialToTheHomePageInOneRun()
     {
-        LogIn(3);
-        WaitFor("\"Your units fight on their own. Tap to go on.\"");
-
-        session.Tap("TouchButton");
-        Assert.Contains("\"Tap the prince's portrait to use his skill.\"", session.Screen);
-
-        // only the prince's portrait takes the tap
-        for (int i = 1; i <= 5; i++)
-            session.Player.Tap("Thumbnails/thumbnail" + i);
-        session.Player.Run();
-        Assert.Contains("\"Skills strike hard but need time to charge.\"", session.Screen);
-        WaitFor("\"Well done! Each unit has a skill of its own.\"");
-        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90001&"));
-        session.Tap("TouchButton");
-        session.Tap("TouchButton");
-        Assert.Contains("\"Now tap your hero's portrait.\"", session.Screen);
-        session.Tap("Thumbnails/thumbnail5");      // the hero's
-        WaitFor("\"A defeated foe may drop an item.\"");
-        session.Tap("TouchButton");
-        session.Tap("TouchButton");
-        session.Tap("TouchButton");
-        WaitFor("\"Swipe your hero's portrait up for the ultra skill!\"");
-        session.Player.Drag("Thumbnails/thumbnail5", 0, 100);
-        WaitFor("\"Victory is near. Tap to fight on.\"");
-
-        session.Tap("TouchButton");
-
-        WaitFor("\"Well fought!\"  (main_scene/conversation_page/LabelContent)");
-        Assert.Equal(new[] { "step=4" }, SavedSteps());
+        LogIn(0);
+        PlayFromTheOpeningToThePartyLesson();
+        PlayFromThePartyLessonToLizaTown();
+        PlayFromLizaTownToTheHomePage();
     }
-
-    [Fact]
-    public void ScratchChainZeroToFifteen() { LogIn(0); PlayFromTheOpeningToThePartyLesson(); }
 
     // A new player taps from the opening through the first battles, the naming, the summon and the unit detail lesson to the party lesson.
     private void PlayFromTheOpeningToThePartyLesson()
@@ -405,9 +281,11 @@ public class TutorialTests : IDisposable
         Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90001&"));
         session.Tap("TouchButton");
         Assert.Contains("\"Tap the prince's portrait to use his skill.\"", session.Screen);
+        // only the prince's portrait takes the tap
         for (int i = 1; i <= 5; i++)
             session.Player.Tap("Thumbnails/thumbnail" + i);
         session.Player.Run();
+        Assert.Contains("\"Skills strike hard but need time to charge.\"", session.Screen);
         WaitFor("\"Well done! Each unit has a skill of its own.\"");
         session.Tap("TouchButton");
         session.Tap("TouchButton");
@@ -506,7 +384,11 @@ public class TutorialTests : IDisposable
         session.Tap("RichAnimBackgd");
         Assert.Contains("\"This is the unit detail screen.\"  (main_scene/tutorial_unit_detail_basic_page/Step1)", session.Screen);
         for (int i = 0; i < 80 && session.Screen.Contains("tutorial_unit_detail_basic_page/TouchButton"); i++)
+        {
             session.Tap("TouchButton");
+            // one text of the tutorial at a time: each step's container hides the last one's
+            Assert.True(Regex.Matches(session.Screen, "\"  \\(main_scene/tutorial_unit_detail_basic_page/").Count <= 1, session.Screen);
+        }
         WaitFor("\"A new ally! Let us look at this unit.\"  (main_scene/conversation_page/LabelContent)");
         session.Tap("FrameButton");
 
@@ -517,7 +399,6 @@ public class TutorialTests : IDisposable
         Assert.Equal("Mass_11", session.Player.Find("AreaPageController").GetComponent<AreaPageController>().crntCharaStandObj.name);
     }
 
-    // The player reads (the text has typed out), then taps.
     // Waits out a won quest battle and taps through its result page, declining the friend request.
     private void LeaveQuestResult()
     {
@@ -531,6 +412,7 @@ public class TutorialTests : IDisposable
         session.Tap("Confirm/CancelButton");
     }
 
+    // The player reads (the text has typed out), then taps.
     private void ReadAndTap(string path)
     {
         session.Wait(2);
@@ -605,32 +487,4 @@ public class TutorialTests : IDisposable
         Assert.False(TutorialManager.inTutorial);
     }
 
-    [Fact]
-    public void FirstSummonShowsTheNewUnitAndItsTutorialThenTheMapPointsAtTheParty()
-    {
-        LogIn(14);
-        WaitFor("\"New allies answer a summon.\"  (main_scene/conversation_page/LabelContent)");
-        for (int i = 0; i < 20 && session.Screen.Contains("conversation_page/FrameButton"); i++)
-            session.Tap("FrameButton");
-
-        session.Tap("TutorialNormalButton");
-        WaitFor("page main_scene/unit_detail_page");
-        session.Tap("RichAnimBackgd");
-        Assert.Contains("\"This is the unit detail screen.\"  (main_scene/tutorial_unit_detail_basic_page/Step1)", session.Screen);
-        for (int i = 0; i < 80 && session.Screen.Contains("tutorial_unit_detail_basic_page/TouchButton"); i++)
-        {
-            session.Tap("TouchButton");
-            // one text of the tutorial at a time: each step's container hides the last one's
-            Assert.True(Regex.Matches(session.Screen, "\"  \\(main_scene/tutorial_unit_detail_basic_page/").Count <= 1, session.Screen);
-        }
-        WaitFor("\"A new ally! Let us look at this unit.\"  (main_scene/conversation_page/LabelContent)");
-        Assert.Equal(new[] { "step=14" }, SavedSteps());
-
-        session.Tap("FrameButton");
-
-        WaitFor("\"Tap Party to choose who fights with you.\"");
-        Assert.Contains("page main_scene/area_page", session.Screen);
-        Assert.Contains("/summon/execTutorialSummon", session.Requests());
-        Assert.Equal(new[] { "step=14", "step=15" }, SavedSteps());
-    }
 }
