@@ -17,7 +17,7 @@ public class Player
     public GameServer.Server Server { get; private set; }
     public string Root { get; private set; }
     /// <summary>The app's data folder (Application.persistentDataPath, PlayerPrefs), kept from run to run as on a device.</summary>
-    public string AppData { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game-player");
+    public string AppData { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "game-player");
     /// <summary>The device's language (Application.systemLanguage).</summary>
     public SystemLanguage Language { get; set; } = SystemLanguage.English;
 

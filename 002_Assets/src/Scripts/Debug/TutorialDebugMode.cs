@@ -223,7 +223,7 @@ public class TutorialDebugMode : MonoBehaviour
 			TutorialManager.step = 22;
 			TutorialManager.serif_id = 10003;
 			TutorialManager.order = 1;
-			PageSwitchManager.Instance.SwitchPage("quest_selection_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean, new QuestSelectionPagePretask(4));
+			PageSwitchManager.Instance.SwitchPage("quest_selection_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean, new QuestSelectionPagePretask(4, false, model2.questId));
 			break;
 		case TutorialStep.Step23:
 		case TutorialStep.Step24:
