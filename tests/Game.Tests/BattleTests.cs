@@ -17,7 +17,10 @@ public class BattleTests
     internal static void PlayUntil(PlayerSession session, string path, float seconds = 60f)
     {
         for (float t = 0; t < seconds && session.Player.Find(path) == null; t += Player.FrameTime)
+        {
+            Host.WaitForRequests(5000);
             Host.Step(Player.FrameTime);
+        }
         session.Player.Run();
         Assert.True(session.Player.Find(path) != null, path + " did not show:\n" + session.Screen);
     }

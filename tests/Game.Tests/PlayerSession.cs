@@ -121,7 +121,10 @@ public class PlayerSession : IDisposable
     public void PassTime(float seconds)
     {
         for (float t = 0; t < seconds; t += Player.FrameTime)
+        {
+            Host.WaitForRequests(5000);     // the server answers within the frame, however busy the machine
             Host.Step(Player.FrameTime);
+        }
     }
 
     /// <summary>Lets game time pass (delayed buttons, effects, walks, springs), then lets the game settle.</summary>
