@@ -92,6 +92,148 @@ public class TutorialTests : IDisposable
         Assert.Equal(new[] { "step=4" }, SavedSteps());
     }
 
+    [Fact]
+    public void ANewAccountPlaysTheWholeTutorialToTheHomePageInOneRun()
+    {
+        LogIn(0);
+        PlayFromTheOpeningToThePartyLesson();
+        PlayFromThePartyLessonToLizaTown();
+        PlayFromLizaTownToTheHomePage();
+    }
+
+    // A new player taps from the opening through the first battles, the naming, the summon and the unit detail lesson to the party lesson.
+    private void PlayFromTheOpeningToThePartyLesson()
+    {
+        Assert.Contains("page main_scene/tutorial_opening_page", session.Screen);
+        session.Tap("Op");
+        session.Tap("Op");
+        Assert.Contains("\"You are awake at last. The kingdom needs you.\"  (main_scene/conversation_page/LabelContent)", session.Screen);
+        ReadAndTap("FrameButton");
+        WaitFor("\"Goblins at the gate! Take up your sword.\"");
+        ReadAndTap("FrameButton");
+
+        WaitFor("\"Your units fight on their own. Tap to go on.\"");
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90001&"));
+        session.Tap("TouchButton");
+        Assert.Contains("\"Tap the prince's portrait to use his skill.\"", session.Screen);
+        // only the prince's portrait takes the tap
+        for (int i = 1; i <= 5; i++)
+            session.Player.Tap("Thumbnails/thumbnail" + i);
+        session.Player.Run();
+        Assert.Contains("\"Skills strike hard but need time to charge.\"", session.Screen);
+        WaitFor("\"Well done! Each unit has a skill of its own.\"");
+        session.Tap("TouchButton");
+        session.Tap("TouchButton");
+        Assert.Contains("\"Now tap your hero's portrait.\"", session.Screen);
+        session.Tap("Thumbnails/thumbnail5");
+        WaitFor("\"A defeated foe may drop an item.\"");
+        session.Tap("TouchButton");
+        session.Tap("TouchButton");
+        session.Tap("TouchButton");
+        WaitFor("\"Swipe your hero's portrait up for the ultra skill!\"");
+        session.Player.Drag("Thumbnails/thumbnail5", 0, 100);
+        WaitFor("\"Victory is near. Tap to fight on.\"");
+        session.Tap("TouchButton");
+        WaitFor("\"Well fought!\"  (main_scene/conversation_page/LabelContent)");
+        Assert.Equal(new[] { "step=2", "step=3", "step=4" }, SavedSteps());
+
+        ReadAndTap("FrameButton");
+        WaitFor("\"Forgive me, hero. What is your name?\"");
+        ReadAndTap("FrameButton");
+        WaitFor("\"Enter a name (up to 8 letters)\"  (main_scene/tutorial_story_page/Step/LabelName)");
+        Assert.True(session.Player.Type("LabelName", "Alto"));
+        session.Wait(1);
+        session.Tap("ConfirmButton");
+        Assert.Contains("\"Call the hero Alto? The name can be changed later.\"", session.Screen);
+        session.Tap("ConfirmPopup/ButtonYes");
+        WaitFor("\"Alto. A fine name.\"  (main_scene/conversation_page/LabelContent)");
+        Assert.Contains("Alto", Encoding.UTF8.GetString(session.Player.Server.Requests.Single(r => r.Path == "/user/save_name").Body));
+        ReadAndTap("FrameButton");
+        WaitFor("\"Come, Alto. The plains await.\"");
+        ReadAndTap("FrameButton");
+
+        WaitFor("\"This is the map. Slimes block the road ahead.\"");
+        Assert.Equal("City_1", session.Player.Find("AreaPageController").GetComponent<AreaPageController>().crntCharaStandObj.name);
+        ReadAndTap("FrameButton");
+        WaitFor("\"Clear them out, Alto!\"");
+        ReadAndTap("FrameButton");
+        WaitFor("\"Slime\"  (battle_scene/battle_page/UI/targetUnitNameLabel)");
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90002&"));
+        for (int i = 0; i < 60 && !session.Screen.Contains("main_scene/conversation_page"); i++)
+            session.Wait(1);
+
+        WaitFor("\"The slimes are gone. Well done, Alto!\"  (main_scene/conversation_page/LabelContent)");
+        Assert.Equal(new[] { "step=4", "step=4", "step=4", "step=5", "step=5", "step=6", "step=7", "step=7" }, SavedSteps().Skip(2));
+        ReadAndTap("FrameButton");
+        WaitFor("\"Smoke rises over the village. Tap it on the map.\"");
+        ReadAndTap("FrameButton");
+        Assert.DoesNotContain("conversation_page", session.Screen);
+        session.Tap("City_3");
+        WaitFor("\"Goblins have taken the village!\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("\"Their chief waits in the square. Stay close.\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("page battle_scene/battle_page");
+        Assert.Contains("\"Goblin\"  (battle_scene/battle_page/UI/targetUnitNameLabel)", session.Screen);
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90003&"));
+        Assert.Equal(new[] { "step=7", "step=8", "step=8", "step=9" }, SavedSteps().Skip(9));
+        LeaveQuestResult();
+
+        WaitFor("\"The goblins flee! The village is safe.\"  (main_scene/conversation_page/LabelContent)");
+        for (int i = 0; i < 3; i++)
+            ReadAndTap("FrameButton");
+        WaitFor("wave_interval(Clone)]");
+        session.PassTime(1f);
+        session.Tap("wave_interval(Clone)");
+        WaitFor("\"The Dire Wolf! Watch its fangs.\"  (battle_scene/conversation_page/LabelContent)");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("\"It is gathering itself for a stronger blow.\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("\"Now! Tap Rudo's portrait to raise a barrier.\"");
+        ReadAndTap("FrameButton");
+        Assert.Contains("\"Tap the portrait to raise a barrier.\"  (battle_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_187)", session.Screen);
+        session.Tap("Thumbnails/thumbnail3");
+        WaitFor("\"The barrier held!\"");
+        ReadAndTap("FrameButton");
+        ReadAndTap("FrameButton");
+        WaitFor("\"The Wolf of the Woods\"  (battle_scene/battle_scene_pages/quest_result_page/Base/title)");
+        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90004&"));
+        LeaveQuestResult();
+
+        WaitFor("\"The road is clear, but we need more allies.\"  (main_scene/conversation_page/LabelContent)");
+        session.Tap("FrameButton");
+        WaitFor("\"Tap Summon to call a new ally.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_205)");
+        Assert.Equal(new[] { "step=9", "step=10", "step=10", "step=12", "step=13", "step=13", "step=14" }, SavedSteps().Skip(12));
+        session.Tap("FooterSummon");
+        WaitFor("\"New allies answer a summon.\"  (main_scene/conversation_page/LabelContent)");
+        Assert.Contains("page main_scene/summon_top_page", session.Screen);
+        ReadAndTap("FrameButton");
+        WaitFor("\"Tap Summon to call your first one.\"");
+        ReadAndTap("FrameButton");
+        session.Tap("TutorialNormalButton");
+        WaitFor("page main_scene/unit_detail_page");
+        session.Tap("RichAnimBackgd");
+        Assert.Contains("\"This is the unit detail screen.\"  (main_scene/tutorial_unit_detail_basic_page/Step1)", session.Screen);
+        for (int i = 0; i < 80 && session.Screen.Contains("tutorial_unit_detail_basic_page/TouchButton"); i++)
+        {
+            session.Tap("TouchButton");
+            // one text of the tutorial at a time: each step's container hides the last one's
+            Assert.True(Regex.Matches(session.Screen, "\"  \\(main_scene/tutorial_unit_detail_basic_page/").Count <= 1, session.Screen);
+        }
+        WaitFor("\"A new ally! Let us look at this unit.\"  (main_scene/conversation_page/LabelContent)");
+        session.Tap("FrameButton");
+
+        WaitFor("\"Tap Party to choose who fights with you.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_212)");
+        Assert.Contains("page main_scene/area_page", session.Screen);
+        Assert.Contains("/summon/execTutorialSummon", session.Requests());
+        Assert.Equal(new[] { "step=14", "step=14", "step=15" }, SavedSteps().Skip(18));
+        Assert.Equal("Mass_11", session.Player.Find("AreaPageController").GetComponent<AreaPageController>().crntCharaStandObj.name);
+    }
+
     // The party lesson, the first quest, the enhancement lesson, the Marsh Giant, the evolution lesson and the Liza Town Gate quest.
     private void PlayFromThePartyLessonToLizaTown()
     {
@@ -255,148 +397,6 @@ public class TutorialTests : IDisposable
             LeaveQuestResult();
             ReadToTheEnd();
         }
-    }
-
-    [Fact]
-    public void ANewAccountPlaysTheWholeTutorialToTheHomePageInOneRun()
-    {
-        LogIn(0);
-        PlayFromTheOpeningToThePartyLesson();
-        PlayFromThePartyLessonToLizaTown();
-        PlayFromLizaTownToTheHomePage();
-    }
-
-    // A new player taps from the opening through the first battles, the naming, the summon and the unit detail lesson to the party lesson.
-    private void PlayFromTheOpeningToThePartyLesson()
-    {
-        Assert.Contains("page main_scene/tutorial_opening_page", session.Screen);
-        session.Tap("Op");
-        session.Tap("Op");
-        Assert.Contains("\"You are awake at last. The kingdom needs you.\"  (main_scene/conversation_page/LabelContent)", session.Screen);
-        ReadAndTap("FrameButton");
-        WaitFor("\"Goblins at the gate! Take up your sword.\"");
-        ReadAndTap("FrameButton");
-
-        WaitFor("\"Your units fight on their own. Tap to go on.\"");
-        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90001&"));
-        session.Tap("TouchButton");
-        Assert.Contains("\"Tap the prince's portrait to use his skill.\"", session.Screen);
-        // only the prince's portrait takes the tap
-        for (int i = 1; i <= 5; i++)
-            session.Player.Tap("Thumbnails/thumbnail" + i);
-        session.Player.Run();
-        Assert.Contains("\"Skills strike hard but need time to charge.\"", session.Screen);
-        WaitFor("\"Well done! Each unit has a skill of its own.\"");
-        session.Tap("TouchButton");
-        session.Tap("TouchButton");
-        Assert.Contains("\"Now tap your hero's portrait.\"", session.Screen);
-        session.Tap("Thumbnails/thumbnail5");
-        WaitFor("\"A defeated foe may drop an item.\"");
-        session.Tap("TouchButton");
-        session.Tap("TouchButton");
-        session.Tap("TouchButton");
-        WaitFor("\"Swipe your hero's portrait up for the ultra skill!\"");
-        session.Player.Drag("Thumbnails/thumbnail5", 0, 100);
-        WaitFor("\"Victory is near. Tap to fight on.\"");
-        session.Tap("TouchButton");
-        WaitFor("\"Well fought!\"  (main_scene/conversation_page/LabelContent)");
-        Assert.Equal(new[] { "step=2", "step=3", "step=4" }, SavedSteps());
-
-        ReadAndTap("FrameButton");
-        WaitFor("\"Forgive me, hero. What is your name?\"");
-        ReadAndTap("FrameButton");
-        WaitFor("\"Enter a name (up to 8 letters)\"  (main_scene/tutorial_story_page/Step/LabelName)");
-        Assert.True(session.Player.Type("LabelName", "Alto"));
-        session.Wait(1);
-        session.Tap("ConfirmButton");
-        Assert.Contains("\"Call the hero Alto? The name can be changed later.\"", session.Screen);
-        session.Tap("ConfirmPopup/ButtonYes");
-        WaitFor("\"Alto. A fine name.\"  (main_scene/conversation_page/LabelContent)");
-        Assert.Contains("Alto", Encoding.UTF8.GetString(session.Player.Server.Requests.Single(r => r.Path == "/user/save_name").Body));
-        ReadAndTap("FrameButton");
-        WaitFor("\"Come, Alto. The plains await.\"");
-        ReadAndTap("FrameButton");
-
-        WaitFor("\"This is the map. Slimes block the road ahead.\"");
-        Assert.Equal("City_1", session.Player.Find("AreaPageController").GetComponent<AreaPageController>().crntCharaStandObj.name);
-        ReadAndTap("FrameButton");
-        WaitFor("\"Clear them out, Alto!\"");
-        ReadAndTap("FrameButton");
-        WaitFor("\"Slime\"  (battle_scene/battle_page/UI/targetUnitNameLabel)");
-        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90002&"));
-        for (int i = 0; i < 60 && !session.Screen.Contains("main_scene/conversation_page"); i++)
-            session.Wait(1);
-
-        WaitFor("\"The slimes are gone. Well done, Alto!\"  (main_scene/conversation_page/LabelContent)");
-        Assert.Equal(new[] { "step=4", "step=4", "step=4", "step=5", "step=5", "step=6", "step=7", "step=7" }, SavedSteps().Skip(2));
-        ReadAndTap("FrameButton");
-        WaitFor("\"Smoke rises over the village. Tap it on the map.\"");
-        ReadAndTap("FrameButton");
-        Assert.DoesNotContain("conversation_page", session.Screen);
-        session.Tap("City_3");
-        WaitFor("\"Goblins have taken the village!\"");
-        ReadAndTap("FrameButton");
-        ReadAndTap("FrameButton");
-        WaitFor("\"Their chief waits in the square. Stay close.\"");
-        ReadAndTap("FrameButton");
-        ReadAndTap("FrameButton");
-        WaitFor("page battle_scene/battle_page");
-        Assert.Contains("\"Goblin\"  (battle_scene/battle_page/UI/targetUnitNameLabel)", session.Screen);
-        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90003&"));
-        Assert.Equal(new[] { "step=7", "step=8", "step=8", "step=9" }, SavedSteps().Skip(9));
-        LeaveQuestResult();
-
-        WaitFor("\"The goblins flee! The village is safe.\"  (main_scene/conversation_page/LabelContent)");
-        for (int i = 0; i < 3; i++)
-            ReadAndTap("FrameButton");
-        WaitFor("wave_interval(Clone)]");
-        session.PassTime(1f);
-        session.Tap("wave_interval(Clone)");
-        WaitFor("\"The Dire Wolf! Watch its fangs.\"  (battle_scene/conversation_page/LabelContent)");
-        ReadAndTap("FrameButton");
-        ReadAndTap("FrameButton");
-        WaitFor("\"It is gathering itself for a stronger blow.\"");
-        ReadAndTap("FrameButton");
-        ReadAndTap("FrameButton");
-        WaitFor("\"Now! Tap Rudo's portrait to raise a barrier.\"");
-        ReadAndTap("FrameButton");
-        Assert.Contains("\"Tap the portrait to raise a barrier.\"  (battle_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_187)", session.Screen);
-        session.Tap("Thumbnails/thumbnail3");
-        WaitFor("\"The barrier held!\"");
-        ReadAndTap("FrameButton");
-        ReadAndTap("FrameButton");
-        WaitFor("\"The Wolf of the Woods\"  (battle_scene/battle_scene_pages/quest_result_page/Base/title)");
-        Assert.Contains(session.Player.Server.Requests, r => r.Path == "/battle/get_battle_data" && r.Query.StartsWith("quest_id=90004&"));
-        LeaveQuestResult();
-
-        WaitFor("\"The road is clear, but we need more allies.\"  (main_scene/conversation_page/LabelContent)");
-        session.Tap("FrameButton");
-        WaitFor("\"Tap Summon to call a new ally.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_205)");
-        Assert.Equal(new[] { "step=9", "step=10", "step=10", "step=12", "step=13", "step=13", "step=14" }, SavedSteps().Skip(12));
-        session.Tap("FooterSummon");
-        WaitFor("\"New allies answer a summon.\"  (main_scene/conversation_page/LabelContent)");
-        Assert.Contains("page main_scene/summon_top_page", session.Screen);
-        ReadAndTap("FrameButton");
-        WaitFor("\"Tap Summon to call your first one.\"");
-        ReadAndTap("FrameButton");
-        session.Tap("TutorialNormalButton");
-        WaitFor("page main_scene/unit_detail_page");
-        session.Tap("RichAnimBackgd");
-        Assert.Contains("\"This is the unit detail screen.\"  (main_scene/tutorial_unit_detail_basic_page/Step1)", session.Screen);
-        for (int i = 0; i < 80 && session.Screen.Contains("tutorial_unit_detail_basic_page/TouchButton"); i++)
-        {
-            session.Tap("TouchButton");
-            // one text of the tutorial at a time: each step's container hides the last one's
-            Assert.True(Regex.Matches(session.Screen, "\"  \\(main_scene/tutorial_unit_detail_basic_page/").Count <= 1, session.Screen);
-        }
-        WaitFor("\"A new ally! Let us look at this unit.\"  (main_scene/conversation_page/LabelContent)");
-        session.Tap("FrameButton");
-
-        WaitFor("\"Tap Party to choose who fights with you.\"  (main_scene/tutorial_overlay_page/TutorialOverlayPageController/AnchorCenter/Ppt_212)");
-        Assert.Contains("page main_scene/area_page", session.Screen);
-        Assert.Contains("/summon/execTutorialSummon", session.Requests());
-        Assert.Equal(new[] { "step=14", "step=14", "step=15" }, SavedSteps().Skip(18));
-        Assert.Equal("Mass_11", session.Player.Find("AreaPageController").GetComponent<AreaPageController>().crntCharaStandObj.name);
     }
 
     // Waits out a won quest battle and taps through its result page, declining the friend request.
