@@ -10,6 +10,16 @@ public class GrowthTests
         {
             UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitEnhancement");
             Assert.True(UnitPlay.Enabled(s, "enhancement_base_card_selection_page/SortButton"));
+            s.Tap("enhancement_base_card_selection_page/SortButton");
+            UnitPlay.Drag(s, "SortPanel/Grid/Button0", 500); // level, high first
+            s.Tap("SortGroup/SearchButton");
+            s.Wait(2);
+            Assert.Equal("Gale", UnitPlay.Label(s, "Grid/unit_base(Clone)/LabelProperty"));
+            s.Tap("enhancement_base_card_selection_page/SortButton");
+            UnitPlay.Drag(s, "SortPanel/Grid/Button0", 100); // level, low first
+            s.Tap("SortGroup/SearchButton");
+            s.Wait(2);
+            Assert.Equal("Slime", UnitPlay.Label(s, "Grid/unit_base(Clone)/LabelProperty"));
             s.TapItem("Slime");
             s.Tap("enhancement_page/PlusButton");
             s.Tap("enhancement_page/PlusButton");
