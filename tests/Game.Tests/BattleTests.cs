@@ -72,6 +72,9 @@ public class BattleTests
             session.Tap("SubQuestBase(Clone)0");
             session.Tap("FriendSelectBase(Clone)");
             session.Tap("StartButton");
+            Assert.Contains("\"Chapter 3\"  (main_scene/conversation_page/StoryPanel/Chapter)", session.Screen);
+            Assert.Contains("\"The Slime Marsh\"  (main_scene/conversation_page/StoryPanel/SubChapter)", session.Screen);
+            Assert.Contains("\"Marsh Giant\"  (main_scene/conversation_page/StoryPanel/StoryTitle)", session.Screen);
             session.Wait(4f);
             session.Tap("SkipButton");
             BattleBoss boss = Battle.giantBoss;
