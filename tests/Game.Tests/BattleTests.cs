@@ -37,6 +37,17 @@ public class BattleTests
         {
             Assert.Contains("\"BATTLE:[FBC500]1[-]/2\"", session.Screen);
             session.PassTime(1.5f);
+            // Lina's thumbnail: her skill lays her curse, the battle's only one (no quest enemy uses its skill)
+            BattleUnit slime = Unit("Slime");
+            slime.gameObject.AddComponent<UnrivaledStatus>();   // the slime outlasts the blows, and only the curse takes hold
+            slime.unitContext.parameter.badStatus?.ForceFinish();
+            foreach (BadStatus other in new[] { BadStatus.Silence, BadStatus.Blindness, BadStatus.Petrifaction })
+                slime.unitContext.parameter.resistances[(int)other] = (ResistanceLevel)7;
+            Unit("Lina").GetComponentsInChildren<AttackRangeTrigger>(true).First(r => r.badStatus == BadStatus.Curse).badStatusProbability = 1f;
+            session.Tap("thumbnail3");
+            for (float t = 0; t < 5f && slime.unitContext.parameter.badStatus == null; t += Player.FrameTime)
+                session.PassTime(Player.FrameTime);
+            Assert.Equal(BadStatus.Curse, slime.unitContext.parameter.badStatus.status);
             BattleUnit rudo = Unit("Rudo");
             session.Tap("thumbnail2");      // the leader's thumbnail: its skill, at once or after the move under way
             session.PassTime(1f);
@@ -44,6 +55,13 @@ public class BattleTests
             session.Tap("AutoBattleButton");
             Assert.True(Battle.autoBattleEnabled);
             Assert.Equal(1.5f, Time.timeScale);
+            // every gauge full: AUTO plays the ultra skills one at a time (two at once stopped each other for good)
+            foreach (BattleUnit unit in Battle.players)
+                unit.unitContext.parameter.ultraSkillPower = 1f;
+            for (float t = 0; t < 30f && (Battle.inAnotherWorld || Battle.players.Any(u => u.unitContext.parameter.esotericSkillCount == 0)); t += Player.FrameTime)
+                session.PassTime(Player.FrameTime);
+            Assert.False(Battle.inAnotherWorld);
+            Assert.All(Battle.players, u => Assert.NotEqual(0, u.unitContext.parameter.esotericSkillCount));
             session.Tap("FastButton");
             Assert.Equal(1.6f, Time.timeScale);
 

@@ -283,9 +283,11 @@ public class EventTests
             float mass = mira.rigidbody2D.mass;
             void Lay(BattleUnit unit, System.Type field)
             {
-                for (float t = 0; t < 10f && BattleTests.Battle.stage.field?.GetType() != field; t += Player.FrameTime)
+                // ultra skills play one at a time, so the unit may wait for others' first
+                for (float t = 0; t < 30f && BattleTests.Battle.stage.field?.GetType() != field; t += Player.FrameTime)
                 {
-                    unit.unitContext.parameter.ultraSkillPower = 1f;    // the gauge full
+                    if (unit.brain.mode != BattleUnitMode.UltraSkill)
+                        unit.unitContext.parameter.ultraSkillPower = 1f;    // the gauge full (till its ultra skill starts, else AUTO plays it again)
                     Host.Step(Player.FrameTime);
                 }
                 Assert.IsType(field, BattleTests.Battle.stage.field);
@@ -298,6 +300,10 @@ public class EventTests
             Assert.Equal(2 * mass, mira.rigidbody2D.mass);
             Lay(mira, typeof(PoisonField));
             Assert.Equal(mass, mira.rigidbody2D.mass);
+            // both sides' AUTO with every gauge full: one ultra skill at a time, and the battle runs to its result
+            foreach (BattleUnit unit in BattleTests.Battle.all)
+                unit.unitContext.parameter.ultraSkillPower = 1f;
+            BattleTests.PlayUntil(session, "quest_result_page", 120f);
         }
     }
 

@@ -114,9 +114,22 @@ public class BattleUnit : BattleUnitBase
             && !battleContext.inAnotherWorld && unitContext.IsAvailableSkill();
     }
 
+    // Another ultra skill asked for or playing (its cut-in may have yet to take the battle to the other world): its start
+    // stops every other unit, so a second one started alongside would stop the first and be stopped by it, and neither would end.
+    bool IsUltraSkillComing()
+    {
+        foreach (var b in battleContext.brains) {
+            if (b.isInUltraSkill) {
+                return true;
+            }
+        }
+        return false;
+    }
+
     public bool CanInvokeUltraSkill()
     {
-        return IsAvailableUltraSkill() && unitContext.parameter.ultraSkillPower >= aiSetting.ultraSkillUsePower && IsInvokable();
+        return IsAvailableUltraSkill() && unitContext.parameter.ultraSkillPower >= aiSetting.ultraSkillUsePower && IsInvokable()
+            && !IsUltraSkillComing();
     }
 
     // Tapping the thumbnail: the skill, while the skill count lasts and it has recovered.

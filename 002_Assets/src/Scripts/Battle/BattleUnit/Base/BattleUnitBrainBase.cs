@@ -25,6 +25,9 @@ public abstract class BattleUnitBrainBase : MonoBehaviour
 
     public UnitAIBase currentAI { get { return ai; } }
 
+    // An ultra skill plays, or is asked for and waits for the AI to allow it.
+    public bool isInUltraSkill { get { return mode == BattleUnitMode.UltraSkill || (_requested && _requestedMode == BattleUnitMode.UltraSkill); } }
+
     protected abstract UnitAIBase GetAI(BattleUnitMode mode);
 
     protected abstract void PlayAppear();
