@@ -69,4 +69,18 @@ public class JSONDataTests
         Assert.Equal("2", json.getString("b"));
         Assert.Null(json.getJSON("a"));
     }
+
+    [Fact]
+    public void EscapedQuotesAndEmptyObjectsKeepTheOtherKeys()
+    {
+        var json = new JSONData("{\"story\": \"say \\\"{hi\\\", then go\", \"dir\": \"C:\\\\\", \"none\":{},"
+            + " \"units\": [{\"name\": \"the \\\"[A\\\" team\"}], \"level\": 3}");
+
+        Assert.Equal("say \\\"{hi\\\", then go", json.getString("story"));
+        Assert.Equal("C:\\\\", json.getString("dir"));
+        Assert.False(json.hasKey("none"));
+        Assert.Equal("the \\\"[A\\\" team", json.getJSONArray("units")[0].getString("name"));
+        Assert.Equal(3, json.getInt("level"));
+        Assert.Equal(0, new JSONData("{}").length());
+    }
 }

@@ -27,7 +27,9 @@ public class JSONData {
 		bool hittingKey = false;
 		string key = null;
 		for (int i = 0; i < jsonString.Length; i++) {
-			if (jsonString[i] == '"') {
+			if (hittingQuote && jsonString[i] == '\\') {
+				i++;
+			} else if (jsonString[i] == '"') {
 				hittingQuote = !hittingQuote;
 			} else if (jsonString[i] == '[' || jsonString[i] == '{') {
 				if (hittingQuote == false) {
@@ -41,7 +43,8 @@ public class JSONData {
 					pos = i + 1;
 				} else if (jsonString[i] == ',' || jsonString[i] == ']' || jsonString[i] == '}') {
 					string data = jsonString.Substring(pos, i - pos);
-					if (data[0] == '{') {
+					if (data.Length == 0) {
+					} else if (data[0] == '{') {
 						JSONData json = new JSONData(data);
 						if (json != null && json.length() > 0) {
 							setData(key, json.toString());
@@ -95,7 +98,9 @@ public class JSONData {
 		bool hittingQuote = false;
 		
 		for (int i = 0; i < jsonString.Length; i++) {
-			if (jsonString[i] == '"') {
+			if (hittingQuote && jsonString[i] == '\\') {
+				i++;
+			} else if (jsonString[i] == '"') {
 				hittingQuote = !hittingQuote;
 			} else if (jsonString[i] == '[' || jsonString[i] == '{') {
 				if (hittingQuote == false) {
@@ -264,7 +269,7 @@ public class JSONData {
 				clearData(key);
 			} else {
 				JSONData[] jsonArray = createJsonArray(jsonString);
-				if (jsonArray.Length == 0) {
+				if (jsonArray == null || jsonArray.Length == 0) {
 					clearData(key);
 				} else {
 					return jsonArray;
