@@ -146,6 +146,34 @@ public class SocialTests
     }
 
     [Fact]
+    public void MissionHistoryShowsTheEventListAndTheBackKeyLeavesAfterADetail()
+    {
+        string mission = "{\"condition\": {\"status\": 2}, \"missionMst\": {\"missionId\": 191, \"missionLevel\": 1, \"missionName\": \"Reach rank 5\", \"description\": \"Raise your rank to 5.\"}, \"rewardList\": []}";
+        string list = "\"missionLevel\": 1, \"missionDataList\": [" + mission + "], \"nextMissionDataList\": [], \"compRewardList\": []";
+        string history = "{\"header\": {\"status\": 0, \"errorMessage\": \"\"}, \"topData\": {\"dailyMission\": [{\"missionLevel\": 0, \"missionDataList\": []}], " +
+            "\"normalMission\": [{" + list + "}], \"eventMission\": [{\"eventId\": 7, " + list + "}]}}";
+        string data = PlayerSession.DataWith(("mission/history.json", history));
+        try
+        {
+            using (var session = ShopTests.Start(data, "MissionButton", "ReceiveHistoryButton"))
+            {
+                Assert.Null(session.Player.Find("mission_history_page/Mahoujin"));
+
+                session.Tap("Left/NormalButton");
+                session.Tap("Normal/Panel/Grid/MissionBase(Clone)");
+                session.Tap("Popup/OkButton");
+                Host.KeyDown(KeyCode.Escape);
+                session.Player.Run();
+                Assert.Contains("page main_scene/mission_top_page", session.Screen);
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(data, true);
+        }
+    }
+
+    [Fact]
     public void MenuTopButtonsOpenTheirPages()
     {
         using (var session = ShopTests.Start(null))

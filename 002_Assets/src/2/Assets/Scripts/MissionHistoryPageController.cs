@@ -278,8 +278,8 @@ public class MissionHistoryPageController : UIControllerBase
 				}
 						
 				MissionListNormalHistoryCreate ();
-				MissionEventListHistoryCreate ();
 				MissionListDailyHistoryCreate ();
+				MissionEventListHistoryCreate ();
 
 				_init = true;
 
@@ -627,6 +627,7 @@ public class MissionHistoryPageController : UIControllerBase
 				PopupWindow.Contents.SetActive (false);
 				NGUICamera.GetComponent<UICamera> ().eventReceiverMask = 1 << Config.LAYER_DEFAULT;
 				FooterMenuUtility.SetFooterMenuLayer (Config.LAYER_FOOTERMENU);
+				RegistNativeButton (gameObject, NativeButtonUtility.buttonType.Escape, OnReturnButtonClicked);
 		}
 
 		/// <summary>
