@@ -120,6 +120,9 @@ public class MoveActions : UnitActionsComponent {
     private bool IsTooNear() {
         if (targetUnit == null) {
             targetUnit = unit.helper.SearchTargetUnitPreferOnGround(false);
+            if (targetUnit == null) {
+                return true;
+            }
         }
         float diff = (targetUnit.center.x - unit.center.x) * Mathf.Sign(transform.localScale.x);
         return diff < 0.5f;
