@@ -33,8 +33,8 @@ public class QuestResultPvpController : QuestResultStepController
 	CompAchievementEffectModel[] _achievementModel;
 	bool _isShowingAchievement;
 	int _achievementIndex;
-	List<QuestResultPvpUnitController> _unitControllers;
-	List<int> _randomVoiceList;
+	List<QuestResultPvpUnitController> _unitControllers = new List<QuestResultPvpUnitController>();
+	List<int> _randomVoiceList = new List<int>();
 	bool _mustCheckIfVoiceIsPlaying;
 
 	void Awake()
