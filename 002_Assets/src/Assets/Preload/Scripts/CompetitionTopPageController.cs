@@ -894,7 +894,7 @@ public class CompetitionTopPageController : UIControllerBase
 	{
 		if (Top.StartButton != null) {
 			// 開始ゲートキーがあれば起動
-			if (competitionTop.userData.gateKey > 0) {
+			if (competitionTop.userData.gateKey > 0 && competitionTop.isCompetitionOpen && competitionTop.isEntry) {
 				RegistUIButton (Top.StartButton, "OnTopStartButtonClicked", UIButtonMessage.Trigger.OnClick, 0.5f);
 				Top.StartButton.GetComponent<UIButton>().isEnabled = true;
 				Top.StartButtonSplite.color = Color.white;
