@@ -774,6 +774,7 @@ public class PresentBoxPageController : UIControllerBase
 
         if (this.StoryReleaseQueue.Count > 0)
         {
+            this.StoryReleaseQueue.Dequeue();
             this.ShowStoryPopup();
             return;
         }
