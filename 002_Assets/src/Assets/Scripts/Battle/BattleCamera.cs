@@ -31,6 +31,7 @@ public class BattleCamera : MonoBehaviour
 	private BattleUnitBase _subTargetUnit;
 	private Quaternion _defaultRotation;
 	private Vector3 _position;
+	private float _defaultPositionY;
 	private float _zoom;
 
 	public void Init(BattleContext context)
@@ -39,6 +40,7 @@ public class BattleCamera : MonoBehaviour
 		_camera = GetComponent<Camera>();
 		_defaultRotation = transform.rotation;
 		_position = transform.position;
+		_defaultPositionY = _position.y;
 		_zoom = zoomMax;
 		moveNow = true;
 		// ボス出現の演出中は動かさない
@@ -79,6 +81,7 @@ public class BattleCamera : MonoBehaviour
 		if (!fixedCamera)
 		{
 			Vector3 target = _position;
+			target.y = _defaultPositionY;
 			float targetZoom = _zoom;
 			if (enableFreeMove)
 			{
