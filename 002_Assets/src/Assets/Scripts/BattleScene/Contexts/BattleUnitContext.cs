@@ -384,7 +384,10 @@ public class BattleUnitContext
     public void SetInfinitySkillCount()
     {
         parameter.isInfinitySkillCount = true;
-        OnChangeSkillCount();
+        if (OnChangeSkillCount != null)
+        {
+            OnChangeSkillCount();
+        }
     }
 
     public void UnsetInfinitySkillCount()
