@@ -28,6 +28,7 @@ using System.Collections.Generic;
 			mList = this.GetComponent<UIPopupList>();
 			if(mList != null){
 				mList.items.Clear();
+				popupListDataMap.Clear();
 				if (rankingData.rankingRewardList != null) {
 					foreach (EventQuestRankingRewardListModel model in rankingData.rankingRewardList) {
 						string label = this.GetLabel(model);

@@ -17,6 +17,10 @@ public class EventQuestFriendRankingPageController : UIControllerBase
 	{
 		RegistUIButton(ReturnButton, "OnReturnButtonClicked");
 		RealtimeRankingModel ranking = Singleton<DataBase>.Instance.GetModel<RealtimeRankingModel>();
+		foreach (Transform child in RankingGrid.transform)
+		{
+			Destroy(child.gameObject);
+		}
 		foreach (RankingListModel ranker in ranking.rankingList)
 		{
 			GameObject row = NGUITools.AddChild(RankingGrid.gameObject, RankingBase);
