@@ -5,6 +5,7 @@ public static class LayerManager
 {
 	// Cameras whose input DisableBackInput took away.
 	private static readonly List<UICamera> blocked = new List<UICamera>();
+	private static readonly Dictionary<UICamera, LayerMask> masks = new Dictionary<UICamera, LayerMask>();
 
 	public static void ChangeLayerRecursively(Transform target, int layer)
 	{
@@ -23,6 +24,7 @@ public static class LayerManager
 			if ((cam.eventReceiverMask.value & (1 << Config.LAYER_DEFAULT)) != 0)
 			{
 				blocked.Add(cam);
+				masks[cam] = cam.eventReceiverMask;
 				cam.eventReceiverMask = 1 << Config.LAYER_2DPOPUP;
 			}
 		}
@@ -32,6 +34,7 @@ public static class LayerManager
 	{
 		int back = (1 << Config.LAYER_DEFAULT) | (1 << Config.LAYER_2DPOPUP) | (1 << Config.LAYER_NONE);
 		List<UICamera> cameras = new List<UICamera>(blocked);
+		Dictionary<UICamera, LayerMask> saved = new Dictionary<UICamera, LayerMask>(masks);
 		if (cameras.Count == 0)
 		{
 			foreach (UICamera cam in Object.FindObjectsOfType<UICamera>())
@@ -43,11 +46,13 @@ public static class LayerManager
 			}
 		}
 		blocked.Clear();
+		masks.Clear();
 		foreach (UICamera cam in cameras)
 		{
 			if (cam != null)
 			{
-				cam.eventReceiverMask = 1 << layer;
+				LayerMask mask;
+				cam.eventReceiverMask = saved.TryGetValue(cam, out mask) ? mask.value : 1 << layer;
 			}
 		}
 	}
