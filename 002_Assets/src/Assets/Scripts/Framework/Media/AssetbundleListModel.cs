@@ -92,17 +92,18 @@ public static class AssetbundleListModel
 
 	private static string loaded(string k, WWW www)
 	{
+		AssetbundleModel current;
+		if (bundles.TryGetValue(k, out current) && current.Assetbundle != null)
+		{
+			current.Assetbundle.Unload(false);
+			bundles.Remove(k);
+		}
 		AssetBundle bundle = www.assetBundle;
 		if (bundle == null) return "not an asset bundle";
 		Reservation r = reservations[k];
 		if (r.saveLocal)
 		{
 			FileManager.WriteBinary(FileManager.GetPersistentDataPath("assetbundle/" + k + ".unity3d"), www.bytes);
-		}
-		AssetbundleModel old;
-		if (bundles.TryGetValue(k, out old) && old.Assetbundle != null && old.Assetbundle != bundle)
-		{
-			old.Assetbundle.Unload(false);
 		}
 		bundles[k] = new AssetbundleModel { Category = r.category, Name = r.name, Assetbundle = bundle, IsProtected = r.isProtected };
 		reservations.Remove(k);
