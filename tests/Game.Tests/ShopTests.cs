@@ -41,6 +41,20 @@ public class ShopTests
     }
 
     [Fact]
+    public void TheWebPageLoadedTwiceAtOnceShowsEachLinkOnce()
+    {
+        using (var session = Start(null, "FooterSummon"))
+        {
+            session.Wait(1);
+            WebviewLoader.LoadURL(WebviewLoader.Url);
+            WebviewLoader.LoadURL(WebviewLoader.Url);
+            session.Wait(1);
+            Assert.Contains("(net_ui/WebviewUI/Link2)", session.Screen);
+            Assert.False(session.Player.Tap("net_ui/WebviewUI/Link2#2"));
+        }
+    }
+
+    [Fact]
     public void ARefusedSummonReturnsToTheSummonPageWithTheServersMessage()
     {
         string data = PlayerSession.DataWith(("summon/execSummon.json", "{\"header\": {\"status\": 1, \"errorMessage\": \"Not enough summon stones.\"}}"));

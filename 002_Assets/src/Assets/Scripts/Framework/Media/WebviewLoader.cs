@@ -66,6 +66,11 @@ public class WebviewLoader : MonoBehaviour
 	private void show(string url, WebviewPageRes res)
 	{
 		if (url != Url || !res.header.IsSuccess() || res.links == null) return;
+		foreach (GameObject old in links)
+		{
+			Destroy(old);
+		}
+		links.Clear();
 		page = res.links;
 		for (int i = 0; i < page.Length; i++)
 		{
