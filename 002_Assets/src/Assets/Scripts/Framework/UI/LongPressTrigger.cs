@@ -45,6 +45,7 @@ public class LongPressTrigger : MonoBehaviour
 
 	private void OnDisable()
 	{
+		DisconnectLongPress();
 		ResetPress();
 	}
 
