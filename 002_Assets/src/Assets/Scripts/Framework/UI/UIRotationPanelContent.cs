@@ -38,7 +38,9 @@ public class UIRotationPanelContent : MonoBehaviour
 		}
 		else if (Mathf.Abs(drag.x) >= SWIPE)
 		{
-			release(drag.x < 0f ? NextItem : PreviousItem);
+			GameObject target = drag.x < 0f ? NextItem : PreviousItem;
+			UIRotationPanelContent content = target != null ? target.GetComponent<UIRotationPanelContent>() : null;
+			if (content == null || content.active) release(target);
 		}
 	}
 
