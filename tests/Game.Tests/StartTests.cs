@@ -206,6 +206,20 @@ public class StartTests
     }
 
     [Fact]
+    public void HomeShowsTwoExternalBannersFromOneDomain()
+    {
+        string banners = PlayerSession.DefaultDataText("info/get_home_banners.json")
+            .Replace("\"img\": \"banner_event_1.png\"", "\"externalImgDomain\": \"cdn.example\", \"externalImg\": \"event_1.png\"")
+            .Replace("\"img\": \"banner_tower_1.png\"", "\"externalImgDomain\": \"cdn.example\", \"externalImg\": \"tower_1.png\"");
+        using (var s = new PlayerSession(PlayerSession.DataWith(("info/get_home_banners.json", banners))))
+        {
+            s.Tap("LoginButton");
+            Assert.Contains("BannerGrid/Banner_Button_1]", s.Screen);
+            Assert.Contains("BannerGrid/Banner_Button_2]", s.Screen);
+        }
+    }
+
+    [Fact]
     public void FrenchDeviceShowsHomeInFrench()
     {
         using (var s = new PlayerSession(language: SystemLanguage.French))

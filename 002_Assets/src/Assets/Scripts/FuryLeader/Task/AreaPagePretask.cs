@@ -64,6 +64,11 @@ public class AreaPagePretask : ConnectionTask
 		{
 			if (!string.IsNullOrEmpty(banner.externalImgDomain) && !string.IsNullOrEmpty(banner.externalImg))
 			{
+				if (external.ContainsKey(banner.externalImgDomain))
+				{
+					AddExternalTextureList("banner/external", external);
+					external = new Dictionary<string, string>();
+				}
 				external[banner.externalImgDomain] = banner.externalImg;
 			}
 			else if (!string.IsNullOrEmpty(banner.img))

@@ -45,6 +45,11 @@ public class HomePagePretask : ConnectionTask
 		{
 			if (!string.IsNullOrEmpty(model[i].externalImgDomain) && !string.IsNullOrEmpty(model[i].externalImg))
 			{
+				if (dic.ContainsKey(model[i].externalImgDomain))
+				{
+					AddExternalTextureList("banner/external", dic);
+					dic = new Dictionary<string, string>();
+				}
 				dic[model[i].externalImgDomain] = model[i].externalImg;
 			}
 			else if (!string.IsNullOrEmpty(model[i].img))
