@@ -92,7 +92,7 @@ public class HpBar : UnitBaseBehaviour
         ht["from"] = (float)_viewHp;
         ht["to"] = (float)unitContext.parameter.hp;
         ht["time"] = _setting.hpTweenTime;
-        ht["onupdate"] = "UpdateHp";
+        ht["onupdate"] = "UpdateHpTween";
         ht["oncomplete"] = "OnCompleteHpTween";
         iTween.ValueTo(gameObject, ht);
     }
@@ -102,6 +102,11 @@ public class HpBar : UnitBaseBehaviour
         _viewHp = hp;
         float hpProportion = (float)hp / (float)unitContext.initialParameter.hp;
         slider.value = hpProportion;
+    }
+
+    private void UpdateHpTween(float hp)
+    {
+        UpdateHp(Mathf.RoundToInt(hp));
     }
 
     private void OnCompleteHpTween()
