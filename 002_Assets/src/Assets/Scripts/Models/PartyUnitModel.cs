@@ -103,6 +103,11 @@ public class PartyUnitModel : ScriptableObject
                 leaderSkillName = mst.leaderSkill.name;
                 leaderSkillStatement = mst.leaderSkill.statement;
             }
+            else
+            {
+                leaderSkillName = string.Empty;
+                leaderSkillStatement = string.Empty;
+            }
         }
         isLeaderUnit = isFirstUnit || model.IsLeader ? 1 : 0;
     }
