@@ -68,7 +68,9 @@ public class MsgPackDataAPI : APIRequestBase {
     }
 
     public virtual void SetOnSuccessEvent<M>(Action<M> onSuccess) {
+        Type type = typeof(M).IsAssignableFrom(resType) ? resType : typeof(M);
         this.setSuccessEvent<BaseMsgPackDataRes>((res) => onSuccess((M)(object)res));
+        resType = typeof(BaseMsgPackDataRes).IsAssignableFrom(type) ? type : typeof(BaseMsgPackDataRes);
     }
 
     /// <summary>ヘッダーが失敗だった時に呼ばれる</summary>
