@@ -62,7 +62,7 @@ public class BattleMainPage : PageRoot {
 		var bcc = this.gameObject.AddComponent<BattleComboCounter>();
 		bcc.Init(this.battleContext);
 
-		if (bsm.battleType == BattleType.Pvp) {
+		if (bsm != null && bsm.battleType == BattleType.Pvp) {
 			var bccEnemy =this.gameObject.AddComponent<BattleComboCounter>();
 			bccEnemy.Init(this.battleContext, isEnemyCounter:true);
 		}
@@ -112,7 +112,7 @@ public class BattleMainPage : PageRoot {
 			if (battleStartData.battleType == BattleType.Competition || battleStartData.battleType == BattleType.Joint ) {
 				this.battleContext.OnLoseBattle += OnLoseBattleOfCompetition;
 				this.gameObject.AddComponent<BattleFeverComponent>().Init(this.battleContext);
-			} else if(bsm.battleType == BattleType.Pvp) {
+			} else if(bsm != null && bsm.battleType == BattleType.Pvp) {
 				this.battleContext.OnLoseBattle += OnLoseBattlePvp;
 			} else {
 				this.battleContext.OnLoseBattle += OnLoseBattle;
@@ -126,7 +126,7 @@ public class BattleMainPage : PageRoot {
 		Singleton<TimeManager>.Instance.SetNormalPlaySpeed();
 
 		this.mainCamera.Init(this.battleContext);
-		if (bsm.battleType == BattleType.Pvp) {
+		if (bsm != null && bsm.battleType == BattleType.Pvp) {
 			this.mainCamera.zoomMin = 50f;
 			this.mainCamera.zoomMax = 100f;
 		}
@@ -174,7 +174,7 @@ public class BattleMainPage : PageRoot {
 			iTween.Stop(); //tween止める
 			this.GetComponent<BattleObjectLoader>().Continue(bcm);
 			BattleSelectedModel bsm = BattleSelectedModel.Get();
-			if (bsm.battleType == BattleType.Competition || bsm.battleType == BattleType.Joint) {
+			if (bsm != null && (bsm.battleType == BattleType.Competition || bsm.battleType == BattleType.Joint)) {
 				this.battleContext.spBattleMgr.allowEnemyAppear = true;
 			} 
 		}
