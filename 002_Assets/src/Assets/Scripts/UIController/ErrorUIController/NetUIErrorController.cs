@@ -158,7 +158,7 @@ public class NetUIErrorController : UIControllerBase
 	/// </summary>
 	public void OnCancelButtonClicked()
 	{
-		IsCancel = false;
+		IsCancel = true;
 	}
 
 	/// <summary>
