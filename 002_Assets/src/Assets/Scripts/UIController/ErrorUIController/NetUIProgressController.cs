@@ -211,6 +211,8 @@ public class NetUIProgressController : UIControllerBase
 		float numValue = Slider.value + EffectSPD * Time.deltaTime;
 		numValue = numValue >= mProgress ? mProgress : numValue;
 		Slider.value = numValue;
+		if (numValue >= mProgress)
+			mIsEffect = false;
 		NowValue.text = ((int)(numValue * Max)).ToString();
 		if (Now == Max)
 		{
