@@ -260,6 +260,22 @@ public class StartTests
     }
 
     [Fact]
+    public void TheLastDaysLoginBonusWithNoNextBonusShowsItsSpecialReward()
+    {
+        string bonus = "{\"header\": {\"status\": 0, \"errorMessage\": \"\"}, \"loginBonusResult\": {\"processed\": false, " +
+            "\"loginBonusToday\": {\"mstId\": 105, \"sheet\": 1, \"step\": 5, \"rewardType\": 6, \"rewardName\": \"Medal\", \"rewardNum\": 2}, " +
+            "\"loginBonusList\": [{\"mstId\": 104, \"step\": 4, \"rewardType\": 3, \"rewardNum\": 1}, {\"mstId\": 105, \"step\": 5, \"rewardType\": 6, \"rewardNum\": 2}], " +
+            "\"loginSpecialRewardToday\": [{\"mstId\": 9, \"title\": \"Sheet complete\", \"rewardType\": 3, \"rewardName\": \"Summon stone\", \"rewardNum\": 5}]}}";
+        using (var s = new PlayerSession(PlayerSession.DataWith(("loginbonus/check.json", bonus))))
+        {
+            s.Tap("LoginButton");
+            Assert.True(Shown(s, "login_bonus_list_page"));
+            Assert.StartsWith("Sheet complete:", s.Player.Find("Detail/SpecialLabel").GetComponent<UILabel>().text);
+            Assert.True(s.Player.Find("login_bonus_list_page").GetComponent<Animation>().isPlaying);
+        }
+    }
+
+    [Fact]
     public void FooterTabsAndSubMenusSwitchToTheirPagesAndTheBackKeyAsksToQuit()
     {
         using (var s = new PlayerSession())

@@ -102,10 +102,8 @@ public class LoginBonusListPageController : UIControllerBase
 
 //次回ログイン報酬
 		LoginBonusMstModel nextModel = lrModel.loginBonusNext;
-		if(nextModel == null)
+		if(nextModel != null)
 		{
-			return;
-		}
 		UnityEngine.GameObject nextParent = UnityEngine.GameObject.Find("Sprite_Next_Bonus/Label_Reward_Name");
 		nextParent.GetComponentInChildren<UILabel>().text = string.Format(Daldatra.Localization.getText("text_login_reward"), nextModel.rewardName, System.Environment.NewLine, nextModel.rewardNum.ToString());//報酬名および報酬アイテム個数
 		ShowLoginBonusItemNum("Sprite_Next_Bonus" , nextModel.rewardNum );
@@ -115,6 +113,7 @@ public class LoginBonusListPageController : UIControllerBase
 		UnityEngine.GameObject nextStep = UnityEngine.GameObject.Find("Sprite_Next_Bonus/Sprite_Bonus_Step");
 		nextStep.GetComponentInChildren<UISprite>().atlas.name = "login_bonus_parts";
 		nextStep.GetComponentInChildren<UISprite>().spriteName = nextModel.step.ToString();
+		}
 
 		if (BonusAnimParent != null)
 		{
