@@ -191,6 +191,29 @@ public class GrowthTests
     }
 
     [Fact]
+    public void ARefusedEnhancementGivesThePageAndFooterTheirInputBack()
+    {
+        string data = PlayerSession.DataWith(("unit/power_up.json", "{\"header\": {\"status\": 1, \"errorMessage\": \"Not enough points.\"}}"));
+        try
+        {
+            using (var s = ShopTests.Start(data))
+            {
+                UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitEnhancement");
+                s.TapItem("Slime");
+                s.Tap("enhancement_page/PlusButton");
+                s.Tap("enhancement_page/EnhanceButton");
+                Assert.Contains("/unit/power_up", s.Requests());
+                Assert.Equal(1 << Config.LAYER_DEFAULT, s.Player.Find("enhancement_page/Camera").GetComponent<UICamera>().eventReceiverMask.value);
+                Assert.Equal(1 << Config.LAYER_FOOTERMENU, s.Player.Find("footer_menu_page/Camera").GetComponent<UICamera>().eventReceiverMask.value);
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(data, true);
+        }
+    }
+
+    [Fact]
     public void EnhancementRefusesMorePointsThanThePlayerHas()
     {
         using (var s = UnitPlay.Start())

@@ -1293,6 +1293,8 @@ public class EnhancementPageController : UIControllerBase
 		
 		CheckEnhancement(_level, _SuperSkillLevel, _EsotericSkillLevel);
 		CheckNextLevel(_level);
+		CheckNextSuperSkillLevel(_SuperSkillLevel);
+		CheckNextEsotericSkillLevel(_EsotericSkillLevel);
 		
 		HelpButton.SetActive(true);
 		
@@ -1940,6 +1942,10 @@ public class EnhancementPageController : UIControllerBase
 		else
 		{
             Debug.LogWarning("server error: [" + res.header.status + "]" + res.header.errorMessage);
+			// FootermenuのLayerを元に戻す
+			NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_DEFAULT;
+			FooterMenuUtility.SetFooterCameraEventMask(Config.LAYER_FOOTERMENU, false);
+			FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_FOOTERMENU);
 		}
 		
 		Init();
