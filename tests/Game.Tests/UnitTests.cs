@@ -100,6 +100,32 @@ public class UnitTests
     }
 
     [Fact]
+    public void UnitSaleAnswersAgainAfterAUnitsDetailFails()
+    {
+        string data = PlayerSession.DataWith(("unit/get_entire_unit/unit_data_id=10006.json", "{\"header\": {\"status\": 1, \"errorMessage\": \"No such unit.\"}}"));
+        try
+        {
+            using (var s = ShopTests.Start(data))
+            {
+                UnitPlay.Menu(s, "FooterUnit", "UnitButtonGroup/UnitSale");
+                GameObject slime = UnityEngine.Object.FindObjectsOfType<UILabel>().First(l => l.name == "LabelProperty" && l.text == "Slime").transform.parent.gameObject;
+                UICamera.Notify(slime, "OnPress", true);
+                s.Wait(1);
+                UICamera.Notify(slime, "OnPress", false);
+                s.Wait(1);
+                Assert.Equal("unit_data_id=10006", s.LastQuery("/unit/get_entire_unit"));
+                Assert.True(UnitPlay.Enabled(s, "unit_sale_page/SortButton"));
+                s.TapItem("Slime");
+                Assert.True(UnitPlay.Enabled(s, "unit_sale_page/SaleButton"));
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(data, true);
+        }
+    }
+
+    [Fact]
     public void UnitSortFiltersAndOrdersTheList()
     {
         using (var s = UnitPlay.Start())

@@ -852,6 +852,7 @@ public class UnitTopPageController : UIControllerBase
             FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_DEFAULT);
         } else {
             UnityEngine.Debug.LogWarning("server error: [" + res.header.status + "]" + res.header.errorMessage);
+            OnUnitDetailReturnButtonClicked();
         }
     }
 

@@ -990,6 +990,7 @@ public class UnitSalePageController : UIControllerBase
         } else {
             //エラー
             Debug.LogWarning("server error: [" + res.header.status + "]" + res.header.errorMessage);
+            OnUnitDetailReturnButtonClicked();
         }
     }
 
