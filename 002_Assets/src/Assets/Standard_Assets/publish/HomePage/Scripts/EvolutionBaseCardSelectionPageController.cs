@@ -395,6 +395,7 @@ public class EvolutionBaseCardSelectionPageController : UIControllerBase
 				"]",
 				res.header.errorMessage
 			}));
+            this.OnUnitDetailReturnButtonClicked();
         }
     }
 
