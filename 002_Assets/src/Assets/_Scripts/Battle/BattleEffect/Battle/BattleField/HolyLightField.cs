@@ -40,7 +40,7 @@ public class HolyLightField : BattleFieldComponent
                 var healed = unit.unitContext.UpdateHp(heal);
                 if (healed <= 0)
                 {
-                    return;
+                    continue;
                 }
 
                 unit.helper.ShowDamageText(healed, DamageTextType.Heal);
