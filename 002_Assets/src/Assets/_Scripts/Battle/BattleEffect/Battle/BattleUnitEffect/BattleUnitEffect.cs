@@ -61,7 +61,8 @@ public class BattleUnitEffect : BattleBehaviour
                 {
                     _basePosition = unitTransform.position + transform.localPosition;
                 }
-                _baseScale = Vector3.Scale(unitTransform.localScale, transform.localScale/1f);
+                var effectScale = transform.localScale;
+                _baseScale = new Vector3(unitTransform.localScale.x/effectScale.x, unitTransform.localScale.y/effectScale.y, unitTransform.localScale.z/effectScale.z);
             }
             unitTransform.position = CalculatePosition();
             unitTransform.localScale = Vector3.Scale(_baseScale, transform.localScale);
