@@ -19,7 +19,7 @@ public class QuestResultUnitExpController : QuestResultStepController {
 
 	private BattleEffectModel _effectModel;
 
-	private List<QuestResultUnitController> _unitControllers;
+	private List<QuestResultUnitController> _unitControllers = new List<QuestResultUnitController>();
 
 	private int _unitGainExp;
 
@@ -85,8 +85,10 @@ public class QuestResultUnitExpController : QuestResultStepController {
 		}
 		
 		_unitGainExp = 0;
-		foreach (var effectModel in _effectModel.unitEffect) {
-			_unitGainExp = Mathf.Max(_unitGainExp, effectModel.unitGainExp);
+		if (_effectModel.unitEffect != null) {
+			foreach (var effectModel in _effectModel.unitEffect) {
+				_unitGainExp = Mathf.Max(_unitGainExp, effectModel.unitGainExp);
+			}
 		}
 
 		initRandomVoiceList ();
