@@ -392,10 +392,19 @@ public class BattleThumbnail : UnitBehaviour
 		param["from"] = (float)_viewHp;
 		param["to"] = (float)unitContext.parameter.hp;
 		param["time"] = hpTweenTime;
-		param["onupdate"] = "UpdateHp";
+		param["onupdate"] = "UpdateHpTween";
 		param["oncomplete"] = "OnCompleteHpTween";
 
 		iTween.ValueTo(this.gameObject, param);
+	}
+
+	/// <summary>
+	/// 体力ツイーンの更新。
+	/// </summary>
+	/// <param name="value">Value.</param>
+	private void UpdateHpTween(float value)
+	{
+		UpdateHp(Mathf.RoundToInt(value));
 	}
 
 	/// <summary>

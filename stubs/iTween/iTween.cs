@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 public class iTween : MonoBehaviour
@@ -156,15 +155,6 @@ public class iTween : MonoBehaviour
         string method = args[key] as string;
         if (string.IsNullOrEmpty(method)) return;
         GameObject target = args[targetKey] as GameObject ?? gameObject;
-        // A number goes as the receiver's number type (a float tween feeds UpdateHp(int)).
-        if (value != null && value.GetType().IsPrimitive)
-            foreach (var mb in target.GetComponents<MonoBehaviour>())
-            {
-                var m = mb.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                var ps = m == null ? null : m.GetParameters();
-                if (ps != null && ps.Length == 1 && ps[0].ParameterType.IsPrimitive)
-                    value = Convert.ChangeType(value, ps[0].ParameterType);
-            }
         target.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
     }
 }

@@ -109,6 +109,29 @@ public class BattleTests
     }
 
     [Fact]
+    public void ThumbnailsAndHpBarsCountTheHpDownToWhatALossLeaves()
+    {
+        using (var session = ToBattle())
+        {
+            BattleUnit rudo = Unit("Rudo"), slime = Unit("Slime");
+            rudo.gameObject.AddComponent<UnrivaledStatus>();
+            slime.gameObject.AddComponent<UnrivaledStatus>();
+            BattleThumbnail thumbnail = rudo.unitContext.thumbnail;
+            HpBar bar = slime.GetComponentInChildren<HpBar>();
+            Assert.Equal("820", thumbnail.hpNum.text);
+            Assert.Equal(1f, bar.slider.value);
+            rudo.unitContext.UpdateHp(-400);
+            slime.unitContext.UpdateHp(-slime.unitContext.parameter.hp / 2);
+            session.PassTime(0.1f);
+            Assert.InRange(int.Parse(thumbnail.hpNum.text), 421, 819);     // on their way down
+            Assert.InRange(bar.slider.value, 0.51f, 0.99f);
+            session.PassTime(1f);
+            Assert.Equal("420", thumbnail.hpNum.text);
+            Assert.Equal((float)slime.unitContext.parameter.hp / slime.unitContext.initialParameter.hp, bar.slider.value);
+        }
+    }
+
+    [Fact]
     public void DamageGrowsAgainstAWeakAttributeAndShrinksAgainstAStrongOne()
     {
         using (var session = ToBattle())

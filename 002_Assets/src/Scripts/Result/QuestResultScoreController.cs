@@ -155,11 +155,11 @@ public class QuestResultScoreController : QuestResultStepController
 		}
 	}
 
-	void OnUpdateComboLabel(int value)
+	void OnUpdateComboLabel(float value)
 	{
 		if (!_isPlayingAnimation) return;
 
-		comboLabel.text = string.Format(_comboFormat, value);
+		comboLabel.text = string.Format(_comboFormat, Mathf.RoundToInt(value));
 	}
 
 	void OnCompleteComboIncrement()

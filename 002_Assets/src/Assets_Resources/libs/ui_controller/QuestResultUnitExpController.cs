@@ -171,12 +171,12 @@ public class QuestResultUnitExpController : QuestResultStepController {
 		Singleton<SoundManager>.Instance.PlaySE (clip, 1f, false, true);
 	}
 
-	private void OnUpdateEnhancePointLabel(int value) {
+	private void OnUpdateEnhancePointLabel(float value) {
 		if (!_isPlayingAnimation) {
 			return;
 		}
 
-		enhancePointLabel.text = value.ToString();
+		enhancePointLabel.text = Mathf.RoundToInt(value).ToString();
 	}
 
 	private void OnCompleteEnhancePointIncrement() {
@@ -203,12 +203,12 @@ public class QuestResultUnitExpController : QuestResultStepController {
 		iTween.ValueTo(gameObject, hash);
 	}
 
-	private void OnUpdateUnitExpLabel(int value) {
+	private void OnUpdateUnitExpLabel(float value) {
 		if (!_isPlayingAnimation) {
 			return;
 		}
 
-		unitExpLabel.text = value.ToString();
+		unitExpLabel.text = Mathf.RoundToInt(value).ToString();
 	}
 
 	private void OnCompleteUnitExpIncrement() {
