@@ -276,6 +276,20 @@ public class StartTests
     }
 
     [Fact]
+    public void ABannerLinkingHomeLeavesHomeTappable()
+    {
+        string banners = "{\"header\": {\"status\": 0, \"errorMessage\": \"\"}, \"homeBanners\": [" +
+            "{\"bannerId\": 1, \"img\": \"banner_event_1.png\", \"link\": \"home_page\", \"text\": \"\", \"priority\": 1, \"type\": 0, \"shadow\": 0}]}";
+        using (var s = new PlayerSession(PlayerSession.DataWith(("info/get_home_banners.json", banners))))
+        {
+            s.Tap("LoginButton");
+            s.Tap("BannerGrid/Banner_Button_1");
+            Assert.True(Shown(s, "home_page"));
+            Assert.Equal(1 << Config.LAYER_DEFAULT, s.Player.Find("home_page/Camera").GetComponent<UICamera>().eventReceiverMask.value);
+        }
+    }
+
+    [Fact]
     public void FooterTabsAndSubMenusSwitchToTheirPagesAndTheBackKeyAsksToQuit()
     {
         using (var s = new PlayerSession())

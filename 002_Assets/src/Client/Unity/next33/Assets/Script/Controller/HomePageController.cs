@@ -37,6 +37,7 @@ public class HomePageController : UIControllerBase {
 	private GameObject BigBannerWin;					// 大バナーの中身
 	private GameObject ToggleNoDisplay;					// 「今日は表示しない」トグル
 	private bool isToggleClicked = false;				// 今日はトグルをクリックしたか
+	private GameObject bigBannerRequestWin;				// 更新を要求した大バナー
 	Queue<GameObject> BigBannerWinQueue = new Queue<GameObject>( );
 	public GameObject ExitWindow;						// 終了確認ウィンドウ
 	public GameObject ExitCancelButton;					// 終了確認ウィンドウのキャンセルボタン
@@ -287,6 +288,10 @@ public class HomePageController : UIControllerBase {
 					GameObject BigBannerWin = NGUITools.AddChild(PopUpPanel, BigBannerWindow);
 					BigBannerWin.transform.localPosition = new Vector3( 0, 55, 0 );
 					TextureModel texturemodel = TextureListModel.GetTextureModel("banner", model.img);
+					if (texturemodel == null) {
+						Destroy(BigBannerWin);
+						continue;
+					}
 					GameObject BannerObject = BigBannerWin.transform.FindChild("Sprite_Popup_bg/Banner").gameObject;
 					BannerObject.GetComponent<UITexture>().mainTexture = texturemodel.Texture;
 					GameObject bannerIdLabel = BigBannerWin.transform.FindChild("Sprite_Popup_bg/Banner/Label_banner_mst_id").gameObject;
@@ -343,6 +348,7 @@ public class HomePageController : UIControllerBase {
 		BannerInfoModel model = this.GetBannerModelFromButton(sender);
 		
 		if (model == null) {
+			NGUICamera.eventReceiverMask = 1 << Config.LAYER_DEFAULT;
 			return ;
 		}
 		string linkPage = model.link;
@@ -351,6 +357,7 @@ public class HomePageController : UIControllerBase {
 		switch (linkPage) {
 			// はカット
 			case "home_page":
+				NGUICamera.eventReceiverMask = 1 << Config.LAYER_DEFAULT;
 				return;
 
 			case "quest_selection_page":
@@ -511,6 +518,7 @@ public class HomePageController : UIControllerBase {
 				isToggleClicked = true;
 				GameObject bannerIdLabel = BigBannerWin.transform.FindChild("Sprite_Popup_bg/Banner/Label_banner_mst_id").gameObject;
 				UILabel bannerIdLabel_ = bannerIdLabel.GetComponent<UILabel>();
+				bigBannerRequestWin = BigBannerWin;
 				MsgPackDataAPI api = MsgPackDataAPI.CreateConnection<BigBannerUserDataRes>("/home/updateBigBannerUserData/?banner_mst_id="+bannerIdLabel_.text.Trim(), OnReceiveBigBannerUserData);
 				Singleton<APIManager>.Instance.StartConnection(api);
 			}
@@ -667,6 +675,7 @@ public class HomePageController : UIControllerBase {
 			FooterMenuUtility.SetFooterCameraEventMask(Config.LAYER_NONE);
 			FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_DEFAULT);
 			controller.CloseCallback = delegate {
+				NGUICamera.eventReceiverMask = 1 << Config.LAYER_DEFAULT;
 				FooterMenuUtility.SetFooterCameraEventMask(Config.LAYER_FOOTERMENU);
 				FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_FOOTERMENU);
 				return;
@@ -1019,7 +1028,7 @@ public class HomePageController : UIControllerBase {
 											  whole[0].userRanking + Daldatra.Localization.getText("text_13_614");
 
 				//modelは削除する
-				Singleton<DataBase>.Instance.SetModel<EventQuestGetRankingRewardModel>(null);
+				Singleton<DataBase>.Instance.SetModel<EventQuestGetRankingRewardModel[]>(null);
 			}
 
 			FieldSummaryModel[] models = Singleton<DataBase>.Instance.GetModel<FieldSummaryModel[]>();
@@ -1160,7 +1169,8 @@ public class HomePageController : UIControllerBase {
 	}
 	
 	public void OnReceiveBigBannerUserData(BigBannerUserDataRes res) {
-		if (res.bigBannerResponse.isUpdated) {
+		if (res.header.IsSuccess() && res.bigBannerResponse != null && res.bigBannerResponse.isUpdated
+			&& BigBannerWin != null && BigBannerWin == bigBannerRequestWin) {
 			OnBigBannerCancelClicked();
 		}
 	}
