@@ -155,6 +155,27 @@ public class GrowthTests
     }
 
     [Fact]
+    public void ARefusedMateriaEnhancementLeavesTheButtonUsable()
+    {
+        string data = PlayerSession.DataWith(("materia/power_up.json", "{\"header\": {\"status\": 1, \"errorMessage\": \"Not enough gold.\"}}"));
+        try
+        {
+            using (var s = ShopTests.Start(data, "home_page/MateriaButton"))
+            {
+                s.TapItem("Lv3/16");
+                s.Tap("materia_enhancement_page/EnhanceButton");
+                Assert.Equal("materia_data_id=20001", s.LastQuery("/materia/power_up"));
+                Assert.True(UnitPlay.Enabled(s, "materia_enhancement_page/EnhanceButton"));
+                Assert.Equal(1 << Config.LAYER_DEFAULT, s.Player.Find("materia_enhancement_page/Camera").GetComponent<UICamera>().eventReceiverMask.value);
+            }
+        }
+        finally
+        {
+            System.IO.Directory.Delete(data, true);
+        }
+    }
+
+    [Fact]
     public void PentagramUnlocksAnAbilityWithItsCost()
     {
         using (var s = UnitPlay.Start())

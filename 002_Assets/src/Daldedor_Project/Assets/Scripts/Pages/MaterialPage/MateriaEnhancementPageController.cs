@@ -397,6 +397,11 @@ public class MateriaEnhancementPageController : UIControllerBase
 		{
 			
 			Debug.LogWarning("server error: [" + res.header.status + "]" + res.header.errorMessage);
+
+			NGUICamera.GetComponent<UICamera>().eventReceiverMask = (0x1 << Config.LAYER_DEFAULT);			// default layer を受け付ける
+			FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_FOOTERMENU);			// footer menu layer を受け付ける
+			EnhanceButton.collider.enabled = true;
+			EnhanceButton.GetComponentInChildren<UISprite>().color = Color.white;
 		}
 
 	}
