@@ -13,6 +13,7 @@ public class TowerSetTowerSelectionRequest : MsgPackDataAPIRetryable {
 
     override public void SetOnSuccessEvent<M>(Action<M> onSuccess) {
 		this.setSuccessEvent<EmptyRes>((res) => {
+			onSuccess((M)(object)res);
         });
 	}
 }
