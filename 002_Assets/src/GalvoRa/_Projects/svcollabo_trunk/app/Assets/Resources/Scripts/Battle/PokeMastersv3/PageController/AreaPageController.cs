@@ -349,7 +349,10 @@ public class AreaPageController : UIControllerBase
             {
                 popupCamera.gameObject.transform.FindChild("Popup Camera").GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_2DPOPUP;
             }
-            EnableCamera();
+            if (!TutorialManager.inTutorial)
+            {
+                StartCoroutine(EnableCamera());
+            }
             SetCharacterVisible();
 
             SummonStoneLabel.transform.parent.gameObject.SetActive(true);
