@@ -394,7 +394,10 @@ public class TutorialTests : IDisposable
             WaitFor("page main_scene/party_select_page");
             session.Tap("StartButton");
             ReadToTheEnd();
+            string started = SavedSteps().Last();
             LeaveQuestResult();
+            // the won battle saves the step that follows it
+            Assert.NotEqual(started, SavedSteps().Last());
             ReadToTheEnd();
         }
     }

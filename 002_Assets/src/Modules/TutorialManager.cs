@@ -167,10 +167,10 @@ public class TutorialManager : Singleton<TutorialManager>
     public static bool IsFirstEnhancementEnd() { return inTutorial && step == 18; }
     public static bool IsFirstMaterial() { return inTutorial && step == 41; }
     public static bool IsStep22_23BattleStart() { return inTutorial && (step == 22||step==23); }
-    public static bool IsStep24_26BattleStart() { return inTutorial && step == 24; }
+    public static bool IsStep24_26BattleStart() { return inTutorial && step == 25; }
     public static bool IsStep27_29BattleStart() { return inTutorial && step == 27; }
     public static bool IsStep30_32BattleStart() { return inTutorial && step == 30; }
-    public static bool IsStep33_34BattleStart() { return inTutorial && step == 34; }
+    public static bool IsStep33_34BattleStart() { return inTutorial && step == 33; }
     public static bool IsStep35_37BattleStart() { return inTutorial && step == 35; }
     public static bool IsStep38_40BattleStart() { return inTutorial && step == 38; }
     public static bool IsStep42_44BattleStart() { return inTutorial && step == 42; }
