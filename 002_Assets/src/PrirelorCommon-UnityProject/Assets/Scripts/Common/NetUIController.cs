@@ -386,6 +386,8 @@ public class NetUIController : UIControllerBase
 					return;
 				}
 			}
+			LoadingUI.SetActive(false);
+			finish();
 			Debug.LogWarning("no animation for fade in");
 			break;
 
@@ -414,6 +416,8 @@ public class NetUIController : UIControllerBase
 					return;
 				}
 			}
+			FadeUI.SetActive(false);
+			finish();
 			Debug.LogWarning("no animation for fade in");
 			break;
 
