@@ -232,6 +232,24 @@ public class SocialTests
     }
 
     [Fact]
+    public void TheBackKeyOnACompletedTransferLogsInAgain()
+    {
+        using (var session = Other("OtherDataTransfer"))
+        {
+            session.Tap("EnterPageButton");
+            Type(session, "IDInput", "K7Q2M9XA");
+            Type(session, "PWInput", "4821");
+            session.Tap("StartButton");
+            session.Tap("OKButton");
+            Assert.Contains("\"Transfer complete\"", session.Screen);
+
+            Host.KeyDown(KeyCode.Escape);
+            session.Player.Run();
+            Assert.Contains("page main_scene/login_page", session.Screen);
+        }
+    }
+
+    [Fact]
     public void PlayerInfoShowsThePlayerAndSavesANewName()
     {
         using (var session = Other("OtherUserInfo"))

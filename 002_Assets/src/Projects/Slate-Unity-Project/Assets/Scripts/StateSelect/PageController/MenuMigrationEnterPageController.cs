@@ -204,6 +204,7 @@ public class MenuMigrationEnterPageController : UIControllerBase {
 			InfoTitleLabel.text = Daldatra.Localization.getText("text_migrate_done");
 			InfoHint.text = System.String.Format (Daldatra.Localization.getText("msg_migrate_done"), System.Environment.NewLine );
 			IsAfterMigration = true;
+			RegistNativeButton(ConfirmWindow, NativeButtonUtility.buttonType.Escape, OnFinishInfoButtonClicked);
 			if (NGUICamera != null) {
 				NGUICamera.GetComponent<UICamera> ().eventReceiverMask = 1 << Config.LAYER_2DPOPUP;
 			}
