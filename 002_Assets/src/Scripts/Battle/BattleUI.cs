@@ -883,6 +883,10 @@ public class BattleUI : UIControllerBase {
 		{
 			targetUnitWeakJobLabel.text = Daldatra.Localization.getText("text_15_72") + parameter.weakJobName;
 		}
+		else
+		{
+			targetUnitWeakJobLabel.text = string.Empty;
+		}
 
 		targetUnitHpBar.Stop();
 		targetUnitHpBar.Init(_battleContext.currentTargetUnit);
