@@ -76,13 +76,17 @@ public abstract class BattleUnitBase : MonoBehaviour
         unitContext.ResetParameter();
         unitContext.OnDestroy += OnDestroyUnit;
 
-        helper = GetComponent<BattleUnitHelper>() ?? gameObject.AddComponent<BattleUnitHelper>();
-        voice = GetComponentInChildren<UnitVoice>() ?? gameObject.AddComponent<UnitVoice>();
+        helper = GetComponent<BattleUnitHelper>();
+        if (helper == null) helper = gameObject.AddComponent<BattleUnitHelper>();
+        voice = GetComponentInChildren<UnitVoice>();
+        if (voice == null) voice = gameObject.AddComponent<UnitVoice>();
         _comboCounter = gameObject.AddComponent<ComboCounter>();
         _comboCounter.Init(this);
-        effect = GetComponentInChildren<UnitEffect>() ?? gameObject.AddComponent<UnitEffect>();
+        effect = GetComponentInChildren<UnitEffect>();
+        if (effect == null) effect = gameObject.AddComponent<UnitEffect>();
         effect.Init(this);
-        component = GetComponentInChildren<UnitComponent>() ?? gameObject.AddComponent<UnitComponent>();
+        component = GetComponentInChildren<UnitComponent>();
+        if (component == null) component = gameObject.AddComponent<UnitComponent>();
         component.Init(this);
         // Items drop while the unit takes part in the battle.
         unitContext.OnFinishInactive += component.EnableItemLoader;

@@ -16,7 +16,8 @@ public class BattleBoss : BattleUnitBrainBase
     public void Init(BattleUnitParameter parameter, BattleContext context, BattleUnitMode mode)
     {
         battleContext = context;
-        _helper = GetComponent<BattleBossHelper>() ?? gameObject.AddComponent<BattleBossHelper>();
+        _helper = GetComponent<BattleBossHelper>();
+        if (_helper == null) _helper = gameObject.AddComponent<BattleBossHelper>();
         leftPart.Init(this, parameter, context);
         bodyPart.Init(this, parameter, context);
         rightPart.Init(this, parameter, context);
