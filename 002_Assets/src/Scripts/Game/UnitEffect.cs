@@ -257,9 +257,15 @@ public class UnitEffect : UnitBaseBehaviour {
 
 	#region ダメージテキスト
 	public void ShowDamageText(int damage, DamageTypeSetting typeSetting) {
+		if (_damageText == null) {
+			return;
+		}
 		_damageText.Add(damage.ToString(), typeSetting.color, typeSetting.iconName, 0, typeSetting.fontScale);
 	}
 	public void ShowDamageText(DamageTypeSetting typeSetting) {
+		if (_damageText == null) {
+			return;
+		}
 		_damageText.Add(string.Empty, typeSetting.color, typeSetting.iconName, 0, typeSetting.fontScale);
 	}
 
