@@ -169,6 +169,24 @@ public class QuestTests
     }
 
     [Fact]
+    public void StoryReplayShowsAChapterOnceAfterQuickPageTurns()
+    {
+        using (var session = AtHome())
+        {
+            session.Tap("FooterOther");
+            session.Tap("OtherStory");
+            session.Wait(1);
+
+            session.Player.Tap("menu_story_page/Right");
+            session.Player.Tap("menu_story_page/Left");
+            session.Wait(1);
+
+            Assert.Contains("[main_scene/menu_story_page/StoryGrid/10001]", session.Screen);
+            Assert.DoesNotContain("StoryGrid/10001#2", session.Screen);
+        }
+    }
+
+    [Fact]
     public void AreaMapWalksTheShortestRoad()
     {
         var graph = new AreaMapGraph();

@@ -16,6 +16,7 @@ public class MenuStoryPageController : UIControllerBase {
     public int min = 0;
     public int max = 10;
     private ChapterListModel StoryList;
+    private int genCount;
     public static int StaticIndex;
     public static bool IsShowingMenuStorySerif = false;
 
@@ -107,8 +108,13 @@ public class MenuStoryPageController : UIControllerBase {
             }
         }
         StoryBase.SetActive(false);
+        int gen = ++genCount;
         Singleton<CoroutineUtility>.Instance.WaitAndExecute(0.2f, () =>
         {
+            if (gen != genCount)
+            {
+                return;
+            }
             if (index == 0)
             {
                 GameObject obj = NGUITools.AddChild(StoryGrid, StoryBase);
