@@ -172,7 +172,7 @@ public class LoginPageController : UIControllerBase
 			DestroyOpeningCI();
 		}
 
-		if(Input.GetKey(KeyCode.Escape))
+		if(Input.GetKeyDown(KeyCode.Escape))
 		{
 			if(OpeningCI != null && OpeningTouch != null)
 			{
