@@ -533,6 +533,7 @@ public class EnhancementBaseCardSelectionPageController : UIControllerBase
         else
         {
             Debug.LogWarning("server error: [" + res.header.status + "]" + res.header.errorMessage);
+            OnUnitDetailReturnButtonClicked();
         }
     }
 
