@@ -1099,7 +1099,6 @@ public class ConversationPageController : UIControllerBase
 				{
 					TutorialManager.order = 186;
 					Singleton<PageLoader>.Instance.SetPageActive("conversation_page", false);
-					TutorialManager.order = 45;	// go to area page
 					GameObject areaPage = GameObject.Find("AreaPageController");
 					if (areaPage != null)
 					{
