@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -76,6 +77,30 @@ public class QuestTests
             session.Tap("HardButton");
             session.Tap("SubQuestBase(Clone)0");
             Assert.Contains("\"Your max AP is too low\"", session.Screen);
+        }
+    }
+
+    [Fact]
+    public void TappingTheEleventhQuestCentersIt()
+    {
+        var list = JsonNode.Parse(PlayerSession.DefaultDataText("quest/quest/area_id=2.json"));
+        var quests = list["questList"].AsArray();
+        // eleven story quests in the Dark Woods
+        for (int i = 0; i < 9; i++)
+        {
+            var quest = quests[1].DeepClone();
+            quest["questId"] = 10300 + i;
+            quest["questName"] = "Den " + i;
+            quests.Add(quest);
+        }
+        using (var session = new PlayerSession(PlayerSession.DataWith(("quest/quest/area_id=2.json", list.ToJsonString()))))
+        {
+            session.Tap("LoginButton");
+            session.Tap("GoQuestButton");
+            session.Tap("City_2");
+            session.Tap("10_MainStoryBase(Clone)");
+            session.Wait(1);
+            Assert.Contains("\"Den 8 (1)\"  (main_scene/quest_selection_page/QuestSelectionPageController/SubScroll/SubQuest_UIGrid/SubQuestBase(Clone)0/StoryNameLabel)", session.Screen);
         }
     }
 

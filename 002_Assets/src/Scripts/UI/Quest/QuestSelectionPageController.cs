@@ -489,7 +489,7 @@ public class QuestSelectionPageController : UIControllerBase
         data.questStepId = step.questStepId;
         data.questStepStatus = (int) step.stepStatus;
             int index = 0;
-            int.TryParse(currentCenter.name.Substring(0, 1), out index);
+            int.TryParse(currentCenter.name.Split('_')[0], out index);
             data.selectedIndex = index;
         Singleton<DataBase>.Instance.SetModel<BattleSelectedModel>(data);
         if (step.useStamina > userData.staminaMax) {
@@ -522,7 +522,7 @@ public class QuestSelectionPageController : UIControllerBase
                 NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_NONE;
             }
             int index = 0;
-            Int32.TryParse(sender.name.Substring(0, 1), out index);
+            Int32.TryParse(sender.name.Split('_')[0], out index);
             UICOC.Recenter(index);
             StartCoroutine (EnableCamera ());
         }
