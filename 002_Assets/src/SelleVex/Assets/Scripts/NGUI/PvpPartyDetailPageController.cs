@@ -316,7 +316,7 @@ public class PvpPartyDetailPageController : UIControllerBase
         int parIdx = 0;
         foreach (GameObject party in Parties)
         {
-            for (; parIdx < 4; parIdx++)
+            for (parIdx = 0; parIdx < 4; parIdx++)
             {
                 Transform targetPartInfoTransform = party.transform.GetChild(0).FindChild("Unit_Sprite_BG_" + (parIdx + 2));
                 PartyUnitModel model = targetPartInfoTransform.gameObject.GetComponent<PvpPartyDetailBaseController>().model;
@@ -841,9 +841,11 @@ public class PvpPartyDetailPageController : UIControllerBase
         Refill.LeftReturnButton.SetActive(false);
         Refill.RightOkButton.SetActive(false);
         Refill.CenterReturnButton.SetActive(false);
+        Refill.ShopButton.SetActive(false);
 
         //ボタンを元に戻す
         NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_DEFAULT;
+        Front2DCamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_FRONT2D;
 
         FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_FOOTERMENU);
     }
@@ -854,9 +856,11 @@ public class PvpPartyDetailPageController : UIControllerBase
         Refill.LeftReturnButton.SetActive(false);
         Refill.RightOkButton.SetActive(false);
         Refill.CenterReturnButton.SetActive(false);
+        Refill.ShopButton.SetActive(false);
 
         //ボタンを元に戻す
         NGUICamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_DEFAULT;
+        Front2DCamera.GetComponent<UICamera>().eventReceiverMask = 1 << Config.LAYER_FRONT2D;
 
         FooterMenuUtility.SetFooterMenuLayer(Config.LAYER_FOOTERMENU);
     }
