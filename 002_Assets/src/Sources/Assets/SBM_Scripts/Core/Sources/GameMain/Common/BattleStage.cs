@@ -35,7 +35,7 @@ public class BattleStage : BattleBehaviour
 
 			public void CalcCenterLeftOf(PanelObject right)
 			{
-				center = right.center - panel.width - right.offset;
+				center = right.center - panel.width + right.offset;
 			}
 
 			public void CalcCenterRightOf(PanelObject left)
