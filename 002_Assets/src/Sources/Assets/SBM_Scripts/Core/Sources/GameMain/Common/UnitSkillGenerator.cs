@@ -209,7 +209,9 @@ public class UnitSkillGenerator : MonoBehaviour {
 		}
 
 		// 記録を削除
-		skillData.effectiveEffects.Clear();
+		foreach (var pair in skillData.effectiveEffects) {
+			pair.Value.Clear();
+		}
 	}
 
 	/// <summary>
