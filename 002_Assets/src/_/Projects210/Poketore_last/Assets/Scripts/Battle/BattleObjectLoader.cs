@@ -825,6 +825,7 @@ public class BattleObjectLoader : MonoBehaviour
 
         this.Invoke("ResetCamera", 0f);
 
+        this._battleContext.OnFinishBossAppear -= this.OnFinishBossUnitAppear;
         this._battleContext.OnFinishBossAppear += this.OnFinishBossUnitAppear;
 
         if(this._battleContext.autoBattleEnabled == true)
@@ -853,6 +854,7 @@ public class BattleObjectLoader : MonoBehaviour
 
     private void OnFinishBossUnitAppear()
     {
+        this._battleContext.OnFinishBossAppear -= this.OnFinishBossUnitAppear;
         this.StartWave();
     }
 
@@ -1065,8 +1067,8 @@ public class BattleObjectLoader : MonoBehaviour
                 continue;
             }
 
-            var warpTransform = playerPositions[i];
-            warpTransform.position = new Vector3(playerPosition - 5, playerPositions[i].position.y, playerPositions[i].position.z);
+            var warpTransform = friendPositions1[i];
+            warpTransform.position = new Vector3(playerPosition - 5, friendPositions1[i].position.y, friendPositions1[i].position.z);
 
             GameObject gameObject = GameObjectUtility.AddChild(this.playArea, this._startData.friendParty1[i].prefab, warpTransform);
             gameObject.layer = LayerMask.NameToLayer("Unit");
@@ -1094,8 +1096,8 @@ public class BattleObjectLoader : MonoBehaviour
                 continue;
             }
 
-            var warpTransform = playerPositions[i];
-            warpTransform.position = new Vector3(playerPosition - 5, playerPositions[i].position.y, playerPositions[i].position.z);
+            var warpTransform = friendPositions2[i];
+            warpTransform.position = new Vector3(playerPosition - 5, friendPositions2[i].position.y, friendPositions2[i].position.z);
 
             GameObject gameObject = GameObjectUtility.AddChild(this.playArea, this._startData.friendParty2[i].prefab, warpTransform);
             gameObject.layer = LayerMask.NameToLayer("Unit");
