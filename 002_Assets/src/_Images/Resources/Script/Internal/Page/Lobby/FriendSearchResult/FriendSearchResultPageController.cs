@@ -158,6 +158,7 @@ public class FriendSearchResultPageController : UIControllerBase {
         Grid.Reposition();
         Grid.transform.parent.gameObject.GetComponent<UIDraggablePanel>().ResetPosition();
 
+        goSwitchContainer = null;
         foreach(Transform friendObj in FriendInfoBase.transform.parent) {
             if(friendObj.gameObject != FriendInfoBase) {
                 friendObj.gameObject.SetActive(false);
