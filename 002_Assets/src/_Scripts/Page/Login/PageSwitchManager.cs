@@ -628,6 +628,8 @@ public class PageSwitchManager : Singleton<PageSwitchManager>
 				{
 					// 遷移先を強制的に空にする
 					currentItem.SetEmptyPage();
+					hideLoading(currentItem.effect);
+					loading = false;
 
 					state = State.Idle;
 
