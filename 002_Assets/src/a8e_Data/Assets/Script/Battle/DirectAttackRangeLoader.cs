@@ -46,6 +46,10 @@ public class DirectAttackRangeLoader : UnitRange {
 	void OnEnable()
 	{
 		BattleUnitBase target = this.unit.unitContext.parameter.attackTarget;
+		if (target == null)
+		{
+			return;
+		}
 
 		GameObject child = GameObjectUtility.AddChild(target.gameObject, rangePrefab);
 
