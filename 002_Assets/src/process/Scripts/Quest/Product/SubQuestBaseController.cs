@@ -137,8 +137,10 @@ public void Init(){
         }
 
         BGSprite.spriteName = "quest_lv_deta_bg";
-		BossInfoUseBadConditionIcon.spriteName = StepData.bossInfo.useBadConditionIconLabel;
-		BossInfoAttributeIcon.spriteName = StepData.bossInfo.attributeIconLabel;
+		if (StepData != null) {
+			BossInfoUseBadConditionIcon.spriteName = StepData.bossInfo.useBadConditionIconLabel;
+			BossInfoAttributeIcon.spriteName = StepData.bossInfo.attributeIconLabel;
+		}
         StoryNameLabel.text = StoryName;
         APLabel.text = AP.ToString();
         DiffcultLabel.text = Diffcult.ToString();
