@@ -326,9 +326,9 @@ public static class FooterMenuUtility
 		// フッターコントローラのレイヤー
 		if (FooterController != null)
 		{
-			if (FooterController.PrefabRoot.activeSelf == false)
+			if (FooterController.PrefabRoot.activeSelf == true)
 			{
-				FooterController.PrefabRoot.SetActive(true);
+				FooterController.PrefabRoot.SetActive(false);
 			}
 		}
 	}
