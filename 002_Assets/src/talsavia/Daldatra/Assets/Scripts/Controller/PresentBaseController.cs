@@ -24,6 +24,7 @@ public class PresentBaseController : UIControllerBase
 	public GameObject ItemIconBase;
 	
 	bool _init = false;
+	GameObject _iconChild;
 	
 	void Awake()
 	{
@@ -55,7 +56,11 @@ public class PresentBaseController : UIControllerBase
 				Name.text = ItemIconUtility.GetItemName(model.categoryId, model.objectId);	
 			}
 			
+			if(_iconChild != null) {
+				Object.Destroy(_iconChild);
+			}
 			var child = NGUITools.AddChild(Item, ItemIconBase);
+			_iconChild = child;
 			
 			ItemIconController controller = child.GetComponent<ItemIconController>();
 			
