@@ -117,7 +117,9 @@ public static class Program
             Type type = field != null ? field.FieldType : property != null && property.CanWrite ? property.PropertyType : null;
             if (type == null)
                 continue;
-            object parsed = type.IsEnum ? Enum.Parse(type, value) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+            object parsed;
+            try { parsed = type.IsEnum ? Enum.Parse(type, value) : Convert.ChangeType(value, type, CultureInfo.InvariantCulture); }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is ArgumentException || e is OverflowException) { continue; }
             if (field != null)
                 field.SetValue(component, parsed);
             else
