@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The start (issue 7): login, terms, version up and maintenance, the net error overlay, home, login bonus, footer menu.
+// The start: login, terms, version up and maintenance, the net error overlay, home, login bonus, footer menu.
 public class StartTests
 {
     static bool Shown(PlayerSession s, string page) => s.Screen.Contains("page main_scene/" + page + "\n");

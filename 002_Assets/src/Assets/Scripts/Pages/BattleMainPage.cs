@@ -34,15 +34,15 @@ public class BattleMainPage : PageRoot {
 		if (bsm != null && bsm.battleType == BattleType.Daily){
 			OnErrorModel ems = Singleton<DataBase>.Instance.GetModel<OnErrorModel>();
 			if(ems != null && ems.header != null){
-				// 期間限定モードのバトルリトライ時にホーム画面に戻り、 [CHRBTLIE-1101] で実装したロックに引っかかると警告ダイアログが出る。 [CHRBTLIE-1177 ]で修正。
+				// 期間限定モードのバトルリトライ時にホーム画面に戻り、ロックに引っかかると警告ダイアログが出る。
 				// サーバーエラー or 参加期間外アラートダイアログ用に期間限定モードトップに戻る
-				// EventQuestTopPagePretask も別タスクで設定されるが、待ち受けされないため細工 ([CHRBTLIE-1177] 指示に基づく)
+				// EventQuestTopPagePretask も別タスクで設定されるが、待ち受けされないため細工
 				Singleton<PageSwitchManager>.Instance.SwitchScene("main_scene", "events/event_quest_top_page",PageSwitchManager.Effect.Fade, new EventQuestTopPagePretask());
 				return;	
 			}
 		}
 
-		//[CHRBTLIE-1214]サーバーエラー時に期間限定モードの詳細ページに戻す
+		//サーバーエラー時に期間限定モードの詳細ページに戻す
 		if(bsm != null){
 			if(bsm.battleType == BattleType.Competition || bsm.battleType == BattleType.Joint ){
 				OnErrorModel ems = Singleton<DataBase>.Instance.GetModel<OnErrorModel>();
@@ -200,7 +200,6 @@ public class BattleMainPage : PageRoot {
 
 		BattleResultModel brm = this.battleContext.GetResultModel();
 		brm.win = true;
-		//[CHRBTLIE-758]
 		//継続操作でのEP回復の有無を格納
 		brm.useSummonstoneContinued = BattleRuntimeModel.Get().useSummonstoneContinued;
 		

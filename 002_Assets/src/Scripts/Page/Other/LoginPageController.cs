@@ -210,7 +210,7 @@ public class LoginPageController : UIControllerBase
 	private void OnLoginButtonClicked()
 	{
 		//------------------------------
-		// 残肉#7169 [QA][#7060][PLAN] ログイン可否判断変更
+		// ログイン可否判断変更
 		//[変更仕様]
 		//ログインボタンを押してゲーム進行か判断する処理追加。
 		//貫通フラグの受け取り先追加。
