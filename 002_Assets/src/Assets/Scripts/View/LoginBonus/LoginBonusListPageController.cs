@@ -104,15 +104,15 @@ public class LoginBonusListPageController : UIControllerBase
 		LoginBonusMstModel nextModel = lrModel.loginBonusNext;
 		if(nextModel != null)
 		{
-		UnityEngine.GameObject nextParent = UnityEngine.GameObject.Find("Sprite_Next_Bonus/Label_Reward_Name");
-		nextParent.GetComponentInChildren<UILabel>().text = string.Format(Daldatra.Localization.getText("text_login_reward"), nextModel.rewardName, System.Environment.NewLine, nextModel.rewardNum.ToString());//報酬名および報酬アイテム個数
-		ShowLoginBonusItemNum("Sprite_Next_Bonus" , nextModel.rewardNum );
-		UnityEngine.GameObject nextItemBg = UnityEngine.GameObject.Find("Sprite_Next_Bonus/Sprite_Bonus_Bg");
-		nextItemBg.GetComponentInChildren<UISprite>().atlas.name = "login_bonus_parts";
-		nextItemBg.GetComponentInChildren<UISprite>().spriteName = GetSpriteNameByRewardType(nextModel.rewardType);
-		UnityEngine.GameObject nextStep = UnityEngine.GameObject.Find("Sprite_Next_Bonus/Sprite_Bonus_Step");
-		nextStep.GetComponentInChildren<UISprite>().atlas.name = "login_bonus_parts";
-		nextStep.GetComponentInChildren<UISprite>().spriteName = nextModel.step.ToString();
+			UnityEngine.GameObject nextParent = UnityEngine.GameObject.Find("Sprite_Next_Bonus/Label_Reward_Name");
+			nextParent.GetComponentInChildren<UILabel>().text = string.Format(Daldatra.Localization.getText("text_login_reward"), nextModel.rewardName, System.Environment.NewLine, nextModel.rewardNum.ToString());//報酬名および報酬アイテム個数
+			ShowLoginBonusItemNum("Sprite_Next_Bonus" , nextModel.rewardNum );
+			UnityEngine.GameObject nextItemBg = UnityEngine.GameObject.Find("Sprite_Next_Bonus/Sprite_Bonus_Bg");
+			nextItemBg.GetComponentInChildren<UISprite>().atlas.name = "login_bonus_parts";
+			nextItemBg.GetComponentInChildren<UISprite>().spriteName = GetSpriteNameByRewardType(nextModel.rewardType);
+			UnityEngine.GameObject nextStep = UnityEngine.GameObject.Find("Sprite_Next_Bonus/Sprite_Bonus_Step");
+			nextStep.GetComponentInChildren<UISprite>().atlas.name = "login_bonus_parts";
+			nextStep.GetComponentInChildren<UISprite>().spriteName = nextModel.step.ToString();
 		}
 
 		if (BonusAnimParent != null)
