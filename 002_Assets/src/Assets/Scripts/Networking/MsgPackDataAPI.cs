@@ -64,7 +64,7 @@ public class MsgPackDataAPI : APIRequestBase {
 
     protected void setSuccessEvent<TRes>(Action<TRes> onSuccess) where TRes : BaseMsgPackDataRes {
         resType = typeof(TRes);
-        this.onSuccess = onSuccess == null ? null : (Action<BaseMsgPackDataRes>)((res) => onSuccess((TRes)res));
+        this.onSuccess = onSuccess == null ? null : (res) => onSuccess((TRes)res);
     }
 
     public virtual void SetOnSuccessEvent<M>(Action<M> onSuccess) {

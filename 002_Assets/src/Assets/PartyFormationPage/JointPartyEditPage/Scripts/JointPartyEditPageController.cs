@@ -638,7 +638,7 @@ public class JointPartyEditPageController : UIControllerBase {
 			OnEnable();
 		} else {
 			Debug.LogWarning("server error: [" + res.header.status + "]" + res.header.errorMessage);
-			DecisionLabel.text = Convert.ToString(res.header.errorMessage);
+			DecisionLabel.text = res.header.errorMessage;
 			DecisionPopupWindow.SetActive (true);
 		}
 	}
