@@ -88,11 +88,11 @@ public class EvolutionTopPageController : UIControllerBase
 	}
 	public void OnBaseSelectButtonClicked()
 	{
-		Singleton<PageSwitchManager>.Instance.SwitchPage("enhancement_base_card_selection_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean, new EnhancementPagePretask(), null);
+		Singleton<PageSwitchManager>.Instance.SwitchPage("evolution_base_card_selection_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Clean, new EvolutionPagePretask(), null);
 	}
 	public void OnMaterialSelectButtonClicked()
 	{
-		Singleton<PageSwitchManager>.Instance.SwitchPage("enhancement_material_card_selection_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Normal, null, null);
+		Singleton<PageSwitchManager>.Instance.SwitchPage("evolution_material_card_selection_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Normal, new EnvolutionMaterialCardSelectionPagePretask(), null);
 	}
 
 	public void OnEnhanceButtonClicked()
@@ -109,7 +109,7 @@ public class EvolutionTopPageController : UIControllerBase
 	}
 	public void OnOKButtonClicked()
 	{
-		Singleton<PageSwitchManager>.Instance.SwitchPage("enhancement_result_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Normal, null, null);
+		Singleton<PageSwitchManager>.Instance.SwitchPage("evolution_effect_page", PageSwitchManager.Effect.Loading, PageSwitchManager.LoadType.Normal, new EvolutionEffectPagePretask(), null);
 
 	}
 	public void OnCancelButtonClicked()
