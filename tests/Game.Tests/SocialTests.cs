@@ -120,6 +120,7 @@ public class SocialTests
             Assert.Contains("page main_scene/mission_top_page", session.Screen);
             Assert.Contains("\"Log in today\"", session.Screen);
             Assert.Contains("\"2\"  (main_scene/mission_top_page/Left/DailyButton/Bubble/Label)", session.Screen);
+            Assert.Equal("item_icon_3", GameObject.Find("CompleteReward/ItemIcon").GetComponent<ItemIconController>().ItemSprite.spriteName);   // the reward type names the icon
 
             session.Tap("GetButton");
             Assert.Equal("mission_id=101", session.LastQuery("/mission/receive_daily_reward"));

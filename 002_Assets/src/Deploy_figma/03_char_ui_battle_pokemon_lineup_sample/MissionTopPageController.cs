@@ -688,7 +688,7 @@ public class MissionTopPageController : UIControllerBase
 
             ItemIconController icon = CompleteReward.itemIcon.GetComponent<ItemIconController>();
             icon.CategoryId = compRewardItem.rewardType;
-            icon.CategoryId = compRewardItem.dataId;
+            icon.ObjectId = compRewardItem.dataId;
             icon.CardImg = compRewardItem.img;
             icon.Init();
 
