@@ -105,6 +105,7 @@ public class TutorialTests : IDisposable
     private void PlayFromTheOpeningToThePartyLesson()
     {
         Assert.Contains("page main_scene/tutorial_opening_page", session.Screen);
+        Assert.False(TutorialManager.IsQuestTutorialEnd());
         session.Tap("Op");
         session.Tap("Op");
         Assert.Contains("\"You are awake at last. The kingdom needs you.\"  (main_scene/conversation_page/LabelContent)", session.Screen);
@@ -378,6 +379,7 @@ public class TutorialTests : IDisposable
         Assert.Equal("quest_id=11201&quest_step_id=1&quest_self_position=2", session.LastQuery("/quest/get_serif_list"));
         Assert.Contains("[main_scene/footer_menu_page/Camera/Controller/FooterButtonGroup/FooterOther]", session.Screen);
         Assert.False(TutorialManager.inTutorial);
+        Assert.True(TutorialManager.IsQuestTutorialEnd());
         Assert.Equal(new[] { "step=24", "step=25", "step=27", "step=30", "step=33", "step=35", "step=38", "step=42", "step=45", "step=48", "step=51", "step=53", "step=56", "step=59", "step=62", "step=65", "step=67" },
             SavedSteps().SkipWhile(q => q != "step=24").Distinct());
     }

@@ -292,7 +292,7 @@ public class TutorialManager : Singleton<TutorialManager>
     /// チュートリアル済みかどうか（flurryバナー用）
     /// </summary>
     /// <returns></returns>
-    public static bool IsQuestTutorialEnd() { return inTutorial || !(step > 23); }
+    public static bool IsQuestTutorialEnd() { return !inTutorial || step > 23; }
 
     /// <summary>
     /// 地図でチュートリアルを表示できるか
