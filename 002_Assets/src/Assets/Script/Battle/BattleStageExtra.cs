@@ -33,7 +33,7 @@ public class BattleStageExtra : BattleStage {
 
     public override void slideWalls(float x) {
         leftWall.transform.position = new Vector3(x, leftWall.transform.position.y, leftWall.transform.position.z);
-        rightWall.transform.position = new Vector3(x, rightWall.transform.position.y, rightWall.transform.position.z);
+        rightWall.transform.position = new Vector3(x + _rightSide.x - _leftSide.x, rightWall.transform.position.y, rightWall.transform.position.z);
 
         updateWallPositionInfo();
     }
