@@ -121,9 +121,11 @@ public class NetUIController : UIControllerBase
 							{
 								LoadingUI.SetActive(false);
 							});
+							return LoadingUI;
 						}
 					}
 				}
+				LoadingUI.SetActive(false);
 			}
 			return LoadingUI;
 
@@ -172,9 +174,11 @@ public class NetUIController : UIControllerBase
 							{
 								FadeUI.SetActive(false);
 							});
+							return FadeUI;
 						}
 					}
 				}
+				FadeUI.SetActive(false);
 			}
 			return FadeUI;
 
