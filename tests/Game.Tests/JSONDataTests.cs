@@ -83,4 +83,24 @@ public class JSONDataTests
         Assert.Equal(3, json.getInt("level"));
         Assert.Equal(0, new JSONData("{}").length());
     }
+
+    [Fact]
+    public void NumbersKeepTheirDotOnADeviceThatWritesDecimalCommas()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            var json = new JSONData("{\"rate\": 1.5, \"speeds\": [0.25, 2.5]}");
+            json.setData("scale", 0.75);
+
+            Assert.Equal(1.5f, json.getFloat("rate"));
+            Assert.Equal(new[] { 0.25f, 2.5f }, json.getArrayFloat("speeds"));
+            Assert.Equal("0.75", json.getString("scale"));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
 }

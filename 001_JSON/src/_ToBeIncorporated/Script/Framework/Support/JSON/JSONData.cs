@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Daldatra {
 public class JSONData {
@@ -319,15 +320,15 @@ public class JSONData {
 	}
 	
 	public void setData(string key, decimal data) {
-		setData(key, Convert.ToString(data));
+		setData(key, Convert.ToString(data, CultureInfo.InvariantCulture));
 	}
 	
 	public void setData(string key, double data) {
-		setData(key, Convert.ToString(data));
+		setData(key, Convert.ToString(data, CultureInfo.InvariantCulture));
 	}
 	
 	public void setData(string key, float data) {
-		setData(key, Convert.ToString(data));
+		setData(key, Convert.ToString(data, CultureInfo.InvariantCulture));
 	}
 	
 	public string getString(string key, string defaultValue = "") {
@@ -407,7 +408,7 @@ public class JSONData {
 	public decimal getDecimal(string key, decimal defaultValue = 0) {
 		string data = getString(key, string.Empty);
 		try {
-			return Convert.ToDecimal(data);
+			return Convert.ToDecimal(data, CultureInfo.InvariantCulture);
 		} catch {
 			return defaultValue;
 		}
@@ -416,7 +417,7 @@ public class JSONData {
 	public double getDouble(string key, double defaultValue = 0) {
 		string data = getString(key, string.Empty);
 		try {
-			return Convert.ToDouble(data);
+			return Convert.ToDouble(data, CultureInfo.InvariantCulture);
 		} catch {
 			return defaultValue;
 		}
@@ -425,7 +426,7 @@ public class JSONData {
 	public float getFloat(string key, float defaultValue = 0) {
 		string data = getString(key, string.Empty);
 		try {
-			return Convert.ToSingle(data);
+			return Convert.ToSingle(data, CultureInfo.InvariantCulture);
 		} catch {
 			return defaultValue;
 		}
@@ -477,15 +478,15 @@ public class JSONData {
 	}
 	
 	public void setArray(string key, decimal[] arrayData) {
-		setArray(key, Array.ConvertAll<decimal, string>(arrayData, delegate(decimal data) {return data.ToString();}));
+		setArray(key, Array.ConvertAll<decimal, string>(arrayData, delegate(decimal data) {return data.ToString(CultureInfo.InvariantCulture);}));
 	}
 	
 	public void setArray(string key, double[] arrayData) {
-		setArray(key, Array.ConvertAll<double, string>(arrayData, delegate(double data) {return data.ToString();}));
+		setArray(key, Array.ConvertAll<double, string>(arrayData, delegate(double data) {return data.ToString(CultureInfo.InvariantCulture);}));
 	}
 	
 	public void setArray(string key, float[] arrayData) {
-		setArray(key, Array.ConvertAll<float, string>(arrayData, delegate(float data) {return data.ToString();}));
+		setArray(key, Array.ConvertAll<float, string>(arrayData, delegate(float data) {return data.ToString(CultureInfo.InvariantCulture);}));
 	}
 	
 	public string[] getArrayString(string key) {
@@ -573,7 +574,7 @@ public class JSONData {
 	public decimal[] getArrayDecimal(string key) {
 		string[] data = getArrayString(key);
 		try {
-			return Array.ConvertAll<string, decimal>(data, delegate(string tempData) {return decimal.Parse(tempData);});
+			return Array.ConvertAll<string, decimal>(data, delegate(string tempData) {return decimal.Parse(tempData, CultureInfo.InvariantCulture);});
 		} catch {
 			return null;
 		}
@@ -582,7 +583,7 @@ public class JSONData {
 	public double[] getArrayDouble(string key) {
 		string[] data = getArrayString(key);
 		try {
-			return Array.ConvertAll<string, double>(data, delegate(string tempData) {return double.Parse(tempData);});
+			return Array.ConvertAll<string, double>(data, delegate(string tempData) {return double.Parse(tempData, CultureInfo.InvariantCulture);});
 		} catch {
 			return null;
 		}
@@ -591,7 +592,7 @@ public class JSONData {
 	public float[] getArrayFloat(string key) {
 		string[] data = getArrayString(key);
 		try {
-			return Array.ConvertAll<string, float>(data, delegate(string tempData) {return float.Parse(tempData);});
+			return Array.ConvertAll<string, float>(data, delegate(string tempData) {return float.Parse(tempData, CultureInfo.InvariantCulture);});
 		} catch {
 			return null;
 		}
