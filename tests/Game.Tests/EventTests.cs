@@ -329,6 +329,7 @@ public class EventTests
             session.Tap("Attack/Party_Grid/Unit_1/Unit_Sprite_BG");
             Assert.Equal("party_data_id=101&unit_data_ids=10001,10004,10003,10005", session.LastQuery("/pvp/save_attack_party"));
             Assert.Contains("/pvp/save_defense_party", session.Requests());
+            Assert.False(PvpPartyEditPageController.needSaveParty);    // saved: a later footer exit saves the normal parties again
         }
     }
 }

@@ -105,13 +105,21 @@ public class PvpPartyEditPageController : UIControllerBase
 		return count <= 1;
 	}
 
-	/// <summary>侵攻と守備のパーティを保存する(それぞれの結果を渡す)</summary>
+	/// <summary>侵攻と守備のパーティを保存する(それぞれの結果を渡す。渡さなければ、保存できたら保存済みにする)</summary>
 	public void SaveParty(Action<PvpAttackPartyRes> onAttackSaved, Action<PvpDefensePartyRes> onDefenseSaved)
 	{
 		PvpPartyModel[] parties = Singleton<DataBase>.Instance.GetModel<PvpPartyModel[]>();
 		if (parties == null)
 		{
 			return;
+		}
+		if (onAttackSaved == null)
+		{
+			onAttackSaved = res => { if (res.header.IsSuccess()) needSaveParty = false; };
+		}
+		if (onDefenseSaved == null)
+		{
+			onDefenseSaved = res => { if (res.header.IsSuccess()) needSaveParty = false; };
 		}
 		Singleton<APIManager>.Instance.StartConnection(MsgPackDataAPI.CreateConnection<PvpAttackPartyRes>("/pvp/save_attack_party" + query(parties[0]), onAttackSaved));
 		Singleton<APIManager>.Instance.StartConnection(MsgPackDataAPI.CreateConnection<PvpDefensePartyRes>("/pvp/save_defense_party" + query(parties[1]), onDefenseSaved));
